@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class CameraRotate : MonoBehaviour 
+{
+	private Camera cam;
+
+	void Start () 
+	{
+	}
+	
+	void Update () 
+	{
+	}
+}

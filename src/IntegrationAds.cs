@@ -1,0 +1,11 @@
+/*
+ * An empty MonoBehaviour that can be attached but does nothing itself.
+ */
+using UnityEngine;
+
+public class IntegrationAds : MonoBehaviour
+{
+	public IntegrationAds()
+	{
+	}
+}

@@ -1,0 +1,72 @@
+/*
+ * Copies the keyboard axes and the fire button into a CarInput every frame, once one has been
+ * handed over through SetInput; until then Update does nothing.
+ */
+using System.Collections;
+using UnityEngine;
+
+public class KeyboardInput : MonoBehaviour
+{
+	private const float lag = 0.2f;
+
+	private CarInput input;
+
+	private void SetInput(CarInput carInput)
+	{
+		this.input = carInput;
+		carInput.Reset();
+	}
+
+	private void Update()
+	{
+		if (this.input == null)
+		{
+			return;
+		}
+		// With no vertical input the car still accelerates forward at 1; only a negative axis
+		// reverses it.
+		if (Input.GetAxis("Vertical") > 0f)
+		{
+			base.StartCoroutine(this.SetAccel(1f));
+		}
+		else if (Input.GetAxis("Vertical") < 0f)
+		{
+			base.StartCoroutine(this.SetAccel(-1f));
+		}
+		else
+		{
+			base.StartCoroutine(this.SetAccel(1f));
+		}
+		if (Input.GetButton("Fire1"))
+		{
+			base.StartCoroutine(this.SetShoot(1f));
+		}
+		else
+		{
+			base.StartCoroutine(this.SetShoot(0f));
+		}
+		// Horizontal is negated, so pressing right (+1) gives rotate -1.
+		base.StartCoroutine(this.SetRotate(-Input.GetAxis("Horizontal")));
+	}
+
+	private IEnumerator SetAccel(float accelerate)
+	{
+		this.input.accelerate = accelerate;
+		yield return null;
+		yield break;
+	}
+
+	private IEnumerator SetShoot(float shoot)
+	{
+		this.input.shoot = shoot;
+		yield return null;
+		yield break;
+	}
+
+	private IEnumerator SetRotate(float rotate)
+	{
+		this.input.rotate = rotate;
+		yield return null;
+		yield break;
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ValterixRankEntry {
+	public int id;
+	public int position;
+	public int points;
+	public string name;
+	
+	public ValterixRankEntry(int Position, string name, int points, int id){
+		position = Position;
+		this.name = name;
+		this.points = points;
+		this.id = id;
+	}
+}

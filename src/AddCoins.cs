@@ -251,7 +251,7 @@ public class AddCoins : MonoBehaviour {
 			print("[IAB] Going to start purchase transaction with Amazon");
 			StartCoroutine(AmazonBuy());
 		}
-		else if(ValterixSettings.marketVendor == ValterixSettings.MarketVendor.Google_Play)
+		else if(ValterixSettings.marketVendor == ValterixSettings.MarketVendor.GooglePlay)
 		{
 			// let's try Android!
 			if(IntegrationGoogleIAB.CanPerformPurchases) 

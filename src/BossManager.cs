@@ -138,7 +138,7 @@ public class BossManager : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        if (GlobalVars.gameMode == GlobalVars.GameMode.Progression)
+        if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
         {
             // Verifica se há um boss a ser mostrado
             int bossToShow = ValteRixPlayerPrefs.GetInt("HasBossToShow", -1);

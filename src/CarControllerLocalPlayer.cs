@@ -90,13 +90,13 @@ public class CarControllerLocalPlayer : CarControllerBase {
 			inputConfig2.SetActiveRecursively(false);
 			float offset = ValteRixPlayerPrefs.GetFloat("InputOffset");
 			inputConfig1.SendMessage("SetOffset", offset, SendMessageOptions.DontRequireReceiver);
-			inputConfig1.SendMessage("SetOpacity", 1, SendMessageOptions.DontRequireReceiver);
+			inputConfig1.SendMessage("SetOpacity", 1f, SendMessageOptions.DontRequireReceiver);
 		} else if(playerInputConfig == 2) {
 			inputConfig1.SetActiveRecursively(false);
 			inputConfig2.SetActiveRecursively(true);
 			float offset = ValteRixPlayerPrefs.GetFloat("InputOffset");
 			inputConfig2.SendMessage("SetOffset", offset, SendMessageOptions.DontRequireReceiver);
-			inputConfig2.SendMessage("SetOpacity", 1, SendMessageOptions.DontRequireReceiver);
+			inputConfig2.SendMessage("SetOpacity", 1f, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 	

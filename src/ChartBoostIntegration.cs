@@ -18,7 +18,7 @@ public class ChartBoostIntegration : MonoBehaviour
 	
 	IEnumerator Start()
 	{
-		if(ValterixSettings.marketVendor == ValterixSettings.MarketVendor.ANDROID)
+		if(ValterixSettings.marketVendor == ValterixSettings.MarketVendor.GooglePlay)
 		{
 		Instance = this;
 		DontDestroyOnLoad( this.gameObject );

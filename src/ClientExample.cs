@@ -34,7 +34,7 @@ public class ClientExample : MonoBehaviour, IMatchmakingClient
     {
         Rect rect = new Rect(200, 0, 150, 40);
         MatchmakingPublicState publicState = manager.GetPublicState();
-        if (publicState == MatchmakingPublicState.None)
+        if (publicState == MatchmakingPublicState.Disabled)
         {
             if (GUI.Button(rect, "START"))
             {

@@ -91,7 +91,7 @@ public static class CredentialManager
         }
 
         if (wasUpdated)
-            ValteRixPlayerPrefs.Save(register: false);
+            ValteRixPlayerPrefs.Save(useCloud: false);
     }
 
     public static bool HasRankId()
@@ -203,7 +203,7 @@ public static class CredentialManager
                 ValteRixPlayerPrefs.SetString(type, credential);
             }
 
-            ValteRixPlayerPrefs.Save(register: false);
+            ValteRixPlayerPrefs.Save(useCloud: false);
 
             AddCredential(type, credential);
         }

@@ -15,7 +15,7 @@ public class CrowCollision : MonoBehaviour
 		{
 			bool isResponsible = false;
 			
-			if (GlobalVars.gameMode == GlobalVars.GameMode.OnePlayer)
+			if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 			{
 				PlayerGUI aux = other.transform.root.gameObject.GetComponent<PlayerGUI>();
 				isResponsible = aux != null;

@@ -178,5 +178,9 @@ public class Downloader : MonoBehaviour {
         Application.Quit();
     }
 
+    private void AlertBtnClicked() {
+        AlertBtnClicked(null);
+    }
+
    
 }

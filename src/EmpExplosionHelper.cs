@@ -200,7 +200,7 @@ public class EmpExplosionHelper : MonoBehaviour
 	}
 	
 	void HandleDestructibleInsideExplosion(Destructible destructible, float dmg) {
-		if(destructible.type != DestructibleType.Default && source.GetComponent<Destructible>().type != DestructibleType.Default) {
+		if(destructible.type != DestructibleType.Normal && source.GetComponent<Destructible>().type != DestructibleType.Normal) {
 			print("nothing to do here!");
 			return;
 		}

@@ -193,7 +193,7 @@ public class FlameHelper : MonoBehaviour
 	}
 	
 	void HandleDestructibleInsideExplosion(Destructible destructible, float dmg) {
-		if(destructible.type != DestructibleType.Default && source.GetComponent<Destructible>().type != DestructibleType.Default) {
+		if(destructible.type != DestructibleType.Normal && source.GetComponent<Destructible>().type != DestructibleType.Normal) {
 			return;
 		}
 		if(source) {

@@ -9,7 +9,6 @@ using System.Linq;
 
 using KeyString = System.String;
 using ValueString = System.String;
-using Valterix.SocialGameCenter;
 
 public class GameManager : MonoBehaviour
 {

@@ -11,7 +11,7 @@ public class IABPreloaderCallbacks : MonoBehaviour
         IABAndroid.init("YOUR_BASE64_ENCODED_PUBLIC_KEY");
         IABAndroid.startCheckBillingAvailableRequest();
 		
-		LoadScreen.DontDestroy(this.gameObject);
+		SceneManager.DontDestroy(this.gameObject);
 	}
 	
 	// Update is called once per frame

@@ -47,9 +47,9 @@ public class InstantBullet : Projectile {
 	protected virtual void OnHit(Destructible target) {
 		if(target != null) {
 			//make sure car is friended
-			if(target.type != Destructible.DestructibleType.Player) {
+			if(target.type != DestructibleType.Normal) {
 				Destructible destructible = source.GetComponent<Destructible>();
-				if(destructible.type != Destructible.DestructibleType.Player) {
+				if(destructible.type != DestructibleType.Normal) {
 					return;
 				}
 			}

@@ -158,12 +158,12 @@ public class IntegrationFlurry
         }
     }
 
-    public static void LogEvent(string eventName, bool isTimed)
+    public static void LogEvent(string eventName, bool isTimed = false)
     {
         FlurryAndroid.logEvent(eventName, isTimed);
     }
 
-    public static void LogEventWithParameters(string eventName, Dictionary<string, string> parameters, bool isTimed)
+    public static void LogEventWithParameters(string eventName, Dictionary<string, string> parameters, bool isTimed = false)
     {
         FlurryAndroid.logEvent(eventName, parameters, isTimed);
     }

@@ -19,7 +19,7 @@ public class LeaguePicture : MonoBehaviour
 
 	void Start()
 	{
-		if (GlobalVars.leagueMode == GlobalVars.LeagueMode.JokerLeague)
+		if (GlobalVars.leagueMode == GlobalVars.LeagueMode.RandomLeague)
 		{
 			SetPicture("Joker");
 		}

@@ -14,13 +14,6 @@ using System.Collections.Generic;
 using Photon;
 
 /// <summary>
-/// Lets callers read a coarse progress value without seeing the detailed MatchmakingState.
-/// </summary>
-public interface IMatchmakingManager {
-    MatchmakingPublicState GetPublicState();
-}
-
-/// <summary>
 /// Coarse view produced by GetPublicState: Idle maps to Disabled, InGameRoom to InGame,
 /// NoConnection to NoConnection, and every other state to Working.
 /// </summary>

@@ -88,7 +88,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 
 		switch (state)
 		{
-		case MatchmakingPublicState.Idle:
+		case MatchmakingPublicState.Disabled:
 			if (GUI.Button (rect, "START"))
 			{
 				matchmakingManagerUsed.StartMatchmaking(
@@ -231,7 +231,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 		statusText.Text = Localization.get(Messages.StartingIn) + countdown;
 		if (countdown == 0 && !isExiting)
 		{
-			IntegrationFlurry.EndTimedEvent("MatchMakingTime");
+			IntegrationFlurry.EndTimedEvent("MatchMaking");
 			GameManager.Instance.GotoRace(levelName);
 			isExiting = true;
 		}
@@ -242,7 +242,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 	{
 		RaceParameters rp = DecideRaceParameters();
 
-		if (GlobalVars.leagueMode == GlobalVars.LeagueMode.JokerLeague)
+		if (GlobalVars.leagueMode == GlobalVars.LeagueMode.RandomLeague)
 		{
 			DecideCarAndWeapon(rp);
 		}
@@ -276,7 +276,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 		}
 
 		RaceParameters.RaceType raceType;
-		if (GlobalVars.leagueMode == GlobalVars.LeagueMode.JokerLeague)
+		if (GlobalVars.leagueMode == GlobalVars.LeagueMode.RandomLeague)
 		{
 			raceType = RaceParameters.RaceType.MultiplayerRandom;
 		}

@@ -146,7 +146,7 @@ public class Missile2 : Projectile {
 
 	private void HandleDestructibleInsideExplosion(Destructible destructible) {
 		//make sure car is friended
-		if(destructible.type != Destructible.DestructibleType.Player && source.GetComponent<Destructible>().type != Destructible.DestructibleType.Player) {
+		if(destructible.type != DestructibleType.Normal && source.GetComponent<Destructible>().type != DestructibleType.Normal) {
 			return;
 		}
 		destructible.ChangeLife(-damage, true, source.GetComponent<CarControlNoTorque>().index);

@@ -138,7 +138,7 @@ public class MultiplayerResult : MonoBehaviour {
 			yield break;
 		}
 
-		ValterixRankEnums.ScoreType scoreType = (GlobalVars.leagueMode == GlobalVars.LeagueMode.CareerLeague) ? ValterixRankEnums.ScoreType.CAREER : ValterixRankEnums.ScoreType.LATEST;
+		ValterixRankEnums.ScoreType scoreType = (GlobalVars.leagueMode == GlobalVars.LeagueMode.CareerLeague) ? ValterixRankEnums.ScoreType.Normal : ValterixRankEnums.ScoreType.Random;
 		
 		yield return StartCoroutine(client.GetRankList(myId, info.rewardsPosition.points, scoreType));
 		ValterixRankResponse resp = client.getResponse(ValterixRankEnums.RankRequestType.GetRankList);
@@ -262,7 +262,7 @@ public class MultiplayerResult : MonoBehaviour {
 				
 				ResultListItem itemComponent = item.GetComponent<ResultListItem>();
 				
-				itemComponent.time.Text = Localization.Get(Messages.StillRacing);
+				itemComponent.time.Text = Localization.get(Messages.StillRacing);
 				itemComponent.points.Text = "";
 				itemComponent.position.Text = "-";
 			}
@@ -294,7 +294,7 @@ public class MultiplayerResult : MonoBehaviour {
 
 		itemComponent.time.transform.localPosition = itemComponent.points.transform.localPosition;
 
-		itemComponent.time.Text = Localization.Get(Messages.Disconnected);
+		itemComponent.time.Text = Localization.get(Messages.Disconnected);
 		itemComponent.points.Text = string.Empty;
 		itemComponent.position.Text = "-";
 		item.transform.parent = resultsItemsTransform;
@@ -351,7 +351,7 @@ public class MultiplayerResult : MonoBehaviour {
 			
 			GameObject item = Instantiate(resultListItem) as GameObject;
 			ResultListItem itemComponent = item.GetComponent<ResultListItem>();
-			if (carDefinition.type == RaceCarDefinition.RaceCarType.Player){
+			if (carDefinition.type == ControllerType.LocalPlayer){
 				itemComponent.regularBack.renderer.enabled = false;
 			}
 
@@ -372,7 +372,7 @@ public class MultiplayerResult : MonoBehaviour {
 				badgeObject.transform.localScale = new Vector3(0.5f, 0.5f, 1.0f);
 				badgeObject.name = carDefinition.name + " Badge - " + carDefinition.badgeType + ", level " + carDefinition.badgeLevel;
 			}
-			itemComponent.time.Text = Localization.Get(Messages.StillRacing);
+			itemComponent.time.Text = Localization.get(Messages.StillRacing);
 			itemComponent.time.transform.localPosition = itemComponent.points.transform.localPosition;
 
 			resultItems[i] = item;
@@ -424,7 +424,7 @@ public class MultiplayerResult : MonoBehaviour {
 		while (true){
 			switch (currentState){
 			case MultiplayerResultStates.raceResults:
-				title.Text = Localization.Get(Messages.RaceResults);
+				title.Text = Localization.get(Messages.RaceResults);
 
 				ShowList(resultItems, true);
 				ShowList(leagueItems, false);
@@ -524,7 +524,7 @@ public class MultiplayerResult : MonoBehaviour {
 
 			case MultiplayerResultStates.gameCenter:
 				if (gamecenterEntries != null){
-					title.Text = Localization.Get(Messages.TrackRecords);
+					title.Text = Localization.get(Messages.TrackRecords);
 					UpdateLeagueList(gamecenterItems, gamecenterEntries);
 
 					ShowList(resultItems, false);

@@ -85,7 +85,7 @@ public class PauseGUI : MonoBehaviour {
 
         transform.FindChild("ShowNames").position += new Vector3(0, 2.307656f, 0);
 
-        if(GlobalVars.gameMode == GlobalVars.GameMode.Training)
+        if(GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
             Destroy(transform.FindChild("ShowNames").gameObject);
     }
 

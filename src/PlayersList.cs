@@ -31,7 +31,7 @@ public class PlayersList : MonoBehaviour {
 	}
 	
 	public GameObject InstantiatePlayer (MatchmakingPlayerData pd, CarAndBadges cab) {
-		GameObject newItem = (GameObject) Instantiate(playerListItem);
+		GameObject newItem = (GameObject) Instantiate(this.playerListItem);
 		Transform newItemT = newItem.transform;
 		newItemT.Find("Name").GetComponent<SpriteText>().Text = 
 			pd.playerName.Length >= 12? (pd.playerName.Substring(0, 11)) : (pd.playerName);

@@ -13,12 +13,12 @@ public class PocketChangeIntegration : MonoBehaviour {
 	private static bool initd = false;
 
 	protected void Start() {
-		if (SettingsChecker.market != SettingsCheckerContainer.MarketVendor.Amazon) {
+		if (ValterixSettings.marketVendor != ValterixSettings.MarketVendor.Amazon) {
 			DestroyObject(gameObject);
 		} else if (!initd) {
 			initd = true;
 			
-			LoadScreen.DontDestroy(gameObject);
+			SceneManager.DontDestroy(gameObject);
 			InitializePlugin();
 		
 			StartCoroutine(waitForGarage());
@@ -29,7 +29,7 @@ public class PocketChangeIntegration : MonoBehaviour {
 	/// Polls once per second, shows the reward once, then ends.
 	/// </summary>
 	private IEnumerator waitForGarage() {
-		while (LoadScreen.loadedLevelName != "Garage") {
+		while (Application.loadedLevelName != "Garage") {
 			yield return new WaitForSeconds(1);
 		}
 		PocketChangeAndroid.DisplayReward();
@@ -45,9 +45,9 @@ public class PocketChangeIntegration : MonoBehaviour {
 	}
 	
 	protected void InitializePlugin() {
-		if (SettingsChecker.market == SettingsCheckerContainer.MarketVendor.GooglePlay) {
+		if (ValterixSettings.marketVendor == ValterixSettings.MarketVendor.GooglePlay) {
 			PocketChangeAndroid.Initialize("YOUR_GOOGLE_PLAY_POCKETCHANGE_APP_KEY", false);
-		} else if (SettingsChecker.market == SettingsCheckerContainer.MarketVendor.Amazon) {
+		} else if (ValterixSettings.marketVendor == ValterixSettings.MarketVendor.Amazon) {
 			PocketChangeAndroid.Initialize("YOUR_AMAZON_POCKETCHANGE_APP_KEY", false);
 		}
 	}

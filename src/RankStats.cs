@@ -105,7 +105,7 @@ public class RankStats : MonoBehaviour
         }
 
         v = ValterixPlayer.GetLevelBadge(ValterixPlayer.BADGE_LEVEL_TOP_0_0_8_KEY, (int)GlobalVars.leagueMode);
-        string topString = (v == 2 || v == -2) ? Localization.Get(Messages.BadgeTop20) : Localization.Get(Messages.BadgeTop50);
+        string topString = (v == 2 || v == -2) ? Localization.get(Messages.BadgeTop20) : Localization.get(Messages.BadgeTop50);
         if (v > 0) {
             yield return StartCoroutine(alertDialog.ShowWinBadge(Badge.Top8P, playerInfo));
         } else if(v < 0) {
@@ -127,7 +127,7 @@ public class RankStats : MonoBehaviour
             yield return StartCoroutine(alertDialog.ShowWinBadge(Badge.Record, playerInfo));
         } else if (actualLevel < savedLevel)
         {
-            yield return StartCoroutine(alertDialog.ShowLostBadge(Badge.Record, Localization.Get(Messages.BadgeRecord), playerInfo));	
+            yield return StartCoroutine(alertDialog.ShowLostBadge(Badge.Record, Localization.get(Messages.BadgeRecord), playerInfo));	
         }
 
         v = ValterixPlayer.GetLevelBadge(ValterixPlayer.BADGE_LEVEL_LEAGUE_KEY, (int)GlobalVars.leagueMode);
@@ -188,7 +188,7 @@ public class RankStats : MonoBehaviour
             leagueScreen.transform.position = new Vector3(camPos.x, camPos.y, camPos.z + 3.0f);
             while (leagueScreen != null)
                 yield return null;				
-            ValterixPlayer.GetLevelBadge(ValterixPlayer.BADGE_LEVEL_LEAGUE_KEY, (int)GlobalVars.LeagueMode.Multiplayer);
+            ValterixPlayer.GetLevelBadge(ValterixPlayer.BADGE_LEVEL_LEAGUE_KEY, (int)GlobalVars.LeagueMode.RandomLeague);
             ValterixPlayer.GetLevelBadge(ValterixPlayer.BADGE_LEVEL_LEAGUE_KEY, (int)GlobalVars.LeagueMode.CareerLeague);
             needShowBadges = false;
         }
@@ -216,7 +216,7 @@ public class RankStats : MonoBehaviour
         {
             SpriteText non = nextLeagueStats.gameObject.GetComponent<SpriteText>();
             non.gameObject.SetActiveRecursively(true);
-            nextLeagueStats.Text = "" + (player.league.Value == (int) League.Extreme ? 0 : player.pointsToNextLeague.Value);
+            nextLeagueStats.Text = "" + (player.league.Value == (int) League.Warriors ? 0 : player.pointsToNextLeague.Value);
             bestRankStats.Text = player.bestRankInBestLeague.Value > 0 ? 
                 "#" + player.bestRankInBestLeague.Value + " " + LeagueUtil.GetName((League)player.bestLeague.Value) : 
                 "#";
@@ -288,13 +288,13 @@ public class RankStats : MonoBehaviour
         newBadge.transform.localScale = badgeScale;
         badgeList.Add(newBadge);
         newBadge = GameObject.Find("TopLabel");
-        if (playerInfo.rankInLeague <= 20 && playerInfo.league == (int) League.Extreme && playerInfo.leagueMode == (int) GlobalVars.LeagueMode.Multiplayer)
+        if (playerInfo.rankInLeague <= 20 && playerInfo.league == (int) League.Warriors && playerInfo.leagueMode == (int) GlobalVars.LeagueMode.RandomLeague)
         {
-            newBadge.GetComponent<SpriteText>().Text = Localization.Get(Messages.BadgeTop20);
+            newBadge.GetComponent<SpriteText>().Text = Localization.get(Messages.BadgeTop20);
         }
         else
         {
-            newBadge.GetComponent<SpriteText>().Text = playerInfo.rankRelative > 8 ? Localization.Get(Messages.League) : Localization.Get(Messages.BadgeTop50);
+            newBadge.GetComponent<SpriteText>().Text = playerInfo.rankRelative > 8 ? Localization.get(Messages.League) : Localization.get(Messages.BadgeTop50);
         }
         newBadge.transform.position = new Vector3(((GameObject)badgeList[4]).transform.position.x, newBadge.transform.position.y, newBadge.transform.position.z);
 

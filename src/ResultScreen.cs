@@ -128,13 +128,13 @@ public class ResultScreen : MonoBehaviour
             yield break;
         }
 
-        if (GlobalVars.leagueMode == GlobalVars.LeagueMode.Off)
+        if (GlobalVars.leagueMode == GlobalVars.LeagueMode.RandomLeague)
         {
             raceNumber = 0;
         }
 
-        RecordBadge recordBadge = timeScope == LeaderboardTimeScope.Week ? RecordBadge.SilverRecord : RecordBadge.GoldRecord;
-        RecordBadge oldRecordBadge = timeScope == LeaderboardTimeScope.Week ? RecordBadge.SilverOldRecord : RecordBadge.GoldOldRecord;
+        RecordBadge recordBadge = timeScope == LeaderboardTimeScope.Week ? RecordBadge.CurrentWeeklyRecord : RecordBadge.CurrentAllTimeRecord;
+        RecordBadge oldRecordBadge = timeScope == LeaderboardTimeScope.Week ? RecordBadge.OldWeeklyRecord : RecordBadge.OldAllTimeRecord;
         yield return mb.StartCoroutine(LeaderboardManager.WaitToBeIdle());
         LeaderboardManager.ExitBusy();
         LeaderboardRequestResult<System.Collections.Generic.List<LeaderboardScore>> topRequest = LeaderboardManager.RetrieveScores(false, LeaderboardSettings.GetLeaderboardID(raceNumber),

@@ -26,7 +26,7 @@ public class ResultSugestionManager : MonoBehaviour
 		List<String> buyableElements = new List<String>();
 		
 		var carData = carInstantiator.cars[actualCarData.carIndex];
-		if(GlobalVars.gameMode != GlobalVars.GameMode.Multiplayer && GlobalVars.leagueMode != GlobalVars.League.Carnival)
+		if(GlobalVars.gameMode != GlobalVars.GameMode.Multiplayer && GlobalVars.leagueMode != GlobalVars.LeagueMode.RandomLeague)
 		{
 			if(actualCarData.weaponLevel != carInstantiator.weaponUpgradesCount 
 				&& RaceSettings.Instance.specialRule != SpecialRule.NoWeapon 
@@ -76,7 +76,7 @@ public class ResultSugestionManager : MonoBehaviour
 			for(int i = 0; i < buttonCars.Count; i++)
 			{
 				
-				if(buttonCars[i]!=null && carInstantiator.cars[i].type == CarTypeEnum.NORMAL && !ownedParts[i].isCarOwned)
+				if(buttonCars[i]!=null && carInstantiator.cars[i].type == CarType.REGULAR && !ownedParts[i].isCarOwned)
 				{
 					buyableElements.Add("Car " + i);
 				}

@@ -210,7 +210,7 @@ public class ValterixPlayer {
         }
 
         int lastRankInLeague = ValteRixPlayerPrefs.GetInt(LeagueModeString(RANK_IN_LEAGUE_KEY, mode), 0);
-        if ((player.rankInLeague <= 20 || lastRankInLeague <= 20) && player.league == (int) League.Fifth) { //global rank, whole global league
+        if ((player.rankInLeague <= 20 || lastRankInLeague <= 20) && player.league == (int) League.Warriors) { //global rank, whole global league
             if ((lastRankInLeague <= 20) && (player.rankInLeague > 20)) { //You lost your position in the top list! You regret.
                 ValteRixPlayerPrefs.SetInt(LeagueModeString(BADGE_LEVEL_TOP_0_0_8_KEY, mode), -2);
             } else if ((lastRankInLeague > 20) && (player.rankInLeague <= 20)) { //You climbed the mountain and entered the top list!

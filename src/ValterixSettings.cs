@@ -2,6 +2,7 @@
  * Static global settings that hold the chosen graphics vendor and app store for the whole process.
  * They start at RGBA16 and GooglePlay.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 
@@ -18,6 +19,21 @@ public static class ValterixSettings
     };
 
     public static MarketVendor marketVendor = MarketVendor.GooglePlay;
+
+    // Switches on the multiplayer debug overlays.
+    public static bool useMultiplayerTester = false;
+
+    /// <summary>
+    /// The store links of SettingsCheckerContainer, indexed by this MarketVendor (AppStore first).
+    /// </summary>
+    public static List<string> MarketURL
+    {
+        get
+        {
+            List<string> links = new SettingsCheckerContainer().MarketURL;
+            return new List<string>() { links[3], links[0], links[1], links[2] };
+        }
+    }
     /// <summary>
     /// These explicit numbers differ from SettingsCheckerContainer.MarketVendor, where GooglePlay
     /// is 0 and AppStore is 3.
@@ -27,7 +43,10 @@ public static class ValterixSettings
         AppStore = 0,
         GooglePlay = 1,
         Amazon = 2,
-        MoVend = 3
+        MoVend = 3,
+        ChineseMarket = 4,
+        BluePage = 5,
+        POCKET_CHANGE = 6
 
     };
 	

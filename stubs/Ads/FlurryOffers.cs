@@ -1,0 +1,45 @@
+// Stand-in for the Flurry AppCircle offer wall plugin (used only by FlurryDebugger): it has no offers to give,
+// and its catalog is shown blank (a log line).
+using System.Collections.Generic;
+using System.Text.Json;
+using UnityEngine;
+
+public class FlurryOffer
+{
+    public int imageWidth;
+    public int imageHeight;
+    public byte[] imageData;
+}
+
+public class OfferWallController : MonoBehaviour
+{
+}
+
+public static class FlurryPlugin
+{
+    private static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+
+    public static void Init(string apiKey, string userId)
+    {
+    }
+
+    // Answers the object named with OfferListCallback(json): the list of offers, none here.
+    public static void GetAllOffers(string objectName)
+    {
+        GameObject go = GameObject.Find(objectName);
+        if (go != null)
+        {
+            go.SendMessage("OfferListCallback", "[]", SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
+    public static void OpenCatalog()
+    {
+        Debug.Log("[Flurry] offer catalog shown blank");
+    }
+
+    public static List<FlurryOffer> AllOffersHandler(string json)
+    {
+        return JsonSerializer.Deserialize<List<FlurryOffer>>(json, options) ?? new List<FlurryOffer>();
+    }
+}

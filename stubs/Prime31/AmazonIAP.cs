@@ -57,7 +57,7 @@ public static class AmazonIAP
                 items.Add(item);
             }
         }
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (AmazonIAPManager.itemDataRequestFinishedEvent != null)
             {
@@ -70,13 +70,13 @@ public static class AmazonIAP
     {
         startSdk();
         Debug.Log("[AmazonIAP] purchase of " + sku + " requested");
-        P31Callbacks.later(delegate { purchaseAnswer(sku); });
+        HostLoop.Later(delegate { purchaseAnswer(sku); });
     }
 
     public static void initiateGetUserIdRequest()
     {
         startSdk();
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (AmazonIAPManager.onGetUserIdResponseEvent != null)
             {
@@ -100,7 +100,7 @@ public static class AmazonIAP
             return;
         }
         sdkStarted = true;
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (AmazonIAPManager.onSdkAvailableEvent != null)
             {

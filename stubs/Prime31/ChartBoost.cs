@@ -43,7 +43,7 @@ public static class ChartBoostAndroid
         bool shown = interstitialCached;
         interstitialCached = false;
         Debug.Log(shown ? "[Chartboost] interstitial shown blank" : "[Chartboost] no interstitial cached");
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (shown && ChartBoostAndroidManager.didFinishInterstitialEvent != null)
             {
@@ -71,7 +71,7 @@ public static class ChartBoostAndroid
         bool shown = moreAppsCached;
         moreAppsCached = false;
         Debug.Log(shown ? "[Chartboost] more apps shown blank" : "[Chartboost] no more apps cached");
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (shown && ChartBoostAndroidManager.didFinishMoreAppsEvent != null)
             {

@@ -60,7 +60,7 @@ public static class FacebookAndroid
     {
         string setting = Environment.GetEnvironmentVariable(AccountSetting);
         string[] account = parseAccount(setting);
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (account == null)
             {
@@ -88,12 +88,12 @@ public static class FacebookAndroid
 
     public static void reauthorizeWithReadPermissions(string[] permissions)
     {
-        P31Callbacks.later(delegate { addPermissions(permissions); });
+        HostLoop.Later(delegate { addPermissions(permissions); });
     }
 
     public static void reauthorizeWithPublishPermissions(string[] permissions, FacebookSessionDefaultAudience defaultAudience)
     {
-        P31Callbacks.later(delegate { addPermissions(permissions); });
+        HostLoop.Later(delegate { addPermissions(permissions); });
     }
 
     public static List<object> getSessionPermissions()
@@ -113,7 +113,7 @@ public static class FacebookAndroid
         }
         UnityEngine.Debug.Log("[Facebook] dialog " + dialogType + ": " + string.Join(", ", pairs.ToArray()));
         string token = sessionToken;
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (token == null || token != sessionToken)
             {
@@ -222,7 +222,7 @@ namespace Prime31
         public void graphRequest(string path, HTTPVerb verb, Action<string, object> completionHandler)
         {
             string token = accessToken;
-            P31Callbacks.later(delegate
+            HostLoop.Later(delegate
             {
                 string error = null;
                 object result = null;

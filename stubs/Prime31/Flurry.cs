@@ -64,7 +64,7 @@ public static class FlurryAndroid
 
     public static void checkIfAdIsAvailable(string adSpace, FlurryAdPlacement adSize, long timeout)
     {
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (FlurryAndroidManager.adAvailableForSpaceEvent != null)
             {
@@ -81,7 +81,7 @@ public static class FlurryAndroid
     public static void displayAd(string adSpace, FlurryAdPlacement adSize, long timeout)
     {
         Debug.Log("[Flurry] ad " + adSpace + " shown blank");
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (FlurryAndroidManager.onVideoCompletedEvent != null)
             {

@@ -33,7 +33,7 @@ public static class IABAndroid
     public static void startCheckBillingAvailableRequest()
     {
         bool supported = serviceStarted;
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (IABAndroidManager.billingSupportedEvent != null)
             {
@@ -51,7 +51,7 @@ public static class IABAndroid
     {
         bool started = serviceStarted;
         Debug.Log("[IAB] purchase of " + sku + " requested");
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (!started)
             {

@@ -37,7 +37,7 @@ public static class VungleAndroid
             return;
         }
         Debug.Log("[Vungle] video shown blank");
-        P31Callbacks.later(delegate
+        HostLoop.Later(delegate
         {
             if (VungleAndroidManager.onVungleViewEvent != null)
             {

@@ -144,6 +144,11 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
 
+        public static void Log(object message, Object context)
+        {
+            Console.WriteLine(message);
+        }
+
         public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + message);

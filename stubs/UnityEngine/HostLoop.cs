@@ -27,6 +27,7 @@ namespace UnityEngine
         private static readonly List<Invocation> invokes = new List<Invocation>();
         private static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
         private static readonly List<string> levels = new List<string>();
+        private static List<Action> answers = new List<Action>();
         private static string pendingLevel;
         private static bool pendingAdditive;
         private static AsyncOperation pendingOperation;
@@ -55,6 +56,31 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(name, true);
             return go;
+        }
+
+        // A stand-in's answer that the native side or a server gives on a later frame: it runs
+        // before the next frame's Update.
+        public static void Later(Action answer)
+        {
+            answers.Add(answer);
+        }
+
+        private static void RunAnswers()
+        {
+            List<Action> now = answers;
+            answers = new List<Action>();
+            foreach (Action answer in now)
+            {
+                try
+                {
+                    answer();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e.ToString());
+                    errors.Add(e);
+                }
+            }
         }
 
         internal static void Register(GameObject go)
@@ -136,6 +162,7 @@ namespace UnityEngine
                 Time.deltaTime = dt;
             }
 
+            RunAnswers();
             CallAll("Update");
             ResumeCoroutines(null);
             RunInvokes();
@@ -190,6 +217,7 @@ namespace UnityEngine
             invokes.Clear();
             destroys.Clear();
             levels.Clear();
+            answers.Clear();
             SceneBuilders.Clear();
             errors.Clear();
             pendingLevel = null;

@@ -1,0 +1,84 @@
+/*
+ * The garage's GO button; its EZ GUI control invokes onClick. It leaves car selection for the
+ * garage's second screen: in single player the stage list, filled with one StageButton per race
+ * that GameProgression generates; in multiplayer the tournament panel, whose rank stats it starts.
+ * GarageGUI calls GoToSecondState(false) to come back straight to that screen after a race.
+ */
+using UnityEngine;
+
+public class GoButton : MonoBehaviour
+{
+	public GarageGUI garageGUI;
+	public GameProgression gameProgression;
+	public UIScrollList stageList;
+	public UIPanel stagePanel;
+	public UIPanel tournamentPanel;
+	public RankStats rankStats;
+	
+	void onClick()
+	{
+		// A car that is still for sale cannot race.
+		if (!garageGUI.inventory.IsCurrentCarOwned())
+			return;
+		
+		GoToSecondState(true);
+	}
+	
+	public void GoToSecondState(bool animate)
+	{
+		UIPanel secondPanel;
+		if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
+		{
+			garageGUI.garageState = GarageState.StageSelection;
+			FillStageList();
+			secondPanel = stagePanel;
+		}
+		else
+		{
+			garageGUI.garageState = GarageState.TournamentSelection;
+			secondPanel = tournamentPanel;
+		}
+		
+		UIPanel[] carSelectionPanels = new UIPanel[]
+		{
+			garageGUI.topList.GetComponent<UIPanel>(),
+			garageGUI.bottomList,
+			garageGUI.leftArrow,
+			garageGUI.rightArrow
+		};
+		
+		if (animate)
+		{
+			garageGUI.DismissCar();
+			foreach (UIPanel panel in carSelectionPanels)
+				panel.StartTransition(UIPanelManager.SHOW_MODE.DismissForward);
+			secondPanel.StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
+		}
+		else
+		{
+			foreach (UIPanel panel in carSelectionPanels)
+				panel.gameObject.SetActiveRecursively(false);
+			secondPanel.gameObject.SetActiveRecursively(true);
+		}
+		
+		// The rank stats run their coroutine on the panel, so it has to be shown first.
+		if (garageGUI.garageState == GarageState.TournamentSelection)
+			rankStats.InitGetRankInfo();
+	}
+	
+	void FillStageList()
+	{
+		Inventory inventory = garageGUI.inventory;
+		RaceDefinition[] races = gameProgression.GenerateLevels(inventory.ownedWeapons, inventory.ownedCars);
+		
+		stageList.ClearList(true);
+		foreach (RaceDefinition race in races)
+		{
+			GameObject button = (GameObject)Instantiate(race.buttonPrefab);
+			StageButton stageButton = button.GetComponent<StageButton>();
+			stageButton.gameProgression = gameProgression;
+			stageButton.raceDefinition = race;
+			stageList.AddItem(button.GetComponent<UIListItem>());
+		}
+	}
+}

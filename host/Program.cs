@@ -1,4 +1,5 @@
-// The start: does the engine host's part for the first scene and runs the frame loop.
+// The start: does the engine host's part for the first scene and runs the frame loop until the
+// game quits or the frame limit, printing the game's log.
 using System;
 using UnityEngine;
 
@@ -7,8 +8,10 @@ public static class Program
     public static int Main(string[] args)
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+        Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
+        Scenes.PreLoader();
         HostLoop.RunUntil(() => false, frames);
-        Console.WriteLine("Host: ran " + HostLoop.FrameCount + " frames");
+        Console.WriteLine("Host: " + HostLoop.FrameCount + " frames, state " + GameManager.Instance.CurrentState + ", level " + Application.loadedLevelName);
         return 0;
     }
 }

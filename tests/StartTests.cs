@@ -1,0 +1,26 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    private static void Start()
+    {
+        Scenes.PreLoader();
+        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
+    }
+
+    [Fact]
+    public void TheGameStartsIntoTheMainMenuAndFindsItsSavedKeysOnTheNextStart()
+    {
+        World.Fresh();
+        Start();
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+        Assert.Equal("1.4.6", ValteRixPlayerPrefs.GetString("Version"));
+        Assert.Equal(1, ValteRixPlayerPrefs.GetInt("PlayedIntroFromYoutube"));
+
+        World.Restart();
+        Assert.Equal(1, ValteRixPlayerPrefs.GetInt("PlayedIntroFromYoutube"));
+        Start();
+        Assert.Equal("MainMenu", Application.loadedLevelName);
+    }
+}

@@ -10,13 +10,13 @@ using UnityEngine;
 
 public class RoadWarriorDialog : MonoBehaviour
 {
-	private const string BADGE_IMAGE_URL = "http://games.example/Roadwarriorurl/Badges/IMG_NAME.png";
-
 	public SpriteText title;
 	public SpriteText text;
 	public RoadWarriorDialogImageMapping[] images;
 	public GameObject shareButton;
 	public BadgeInstantiator badgeInstantiator;
+	// Where the shared badge pictures lie, with IMG_NAME in place of the picture's name.
+	public string badgeImageUrl;
 
 	// What the share button posts: a badge and its level, or the player's league for Badge.League.
 	private Badge sharedBadge = Badge.None;
@@ -140,7 +140,7 @@ public class RoadWarriorDialog : MonoBehaviour
 		}
 		else
 		{
-			string url = BADGE_IMAGE_URL.Replace("IMG_NAME", sharedBadge.ToString().ToLower() + "_" + (sharedLevel + 1));
+			string url = badgeImageUrl.Replace("IMG_NAME", sharedBadge.ToString().ToLower() + "_" + (sharedLevel + 1));
 			IntegrationFacebook.SendDialogBadge(GameManager.Instance, sharedBadge, url);
 		}
 	}

@@ -9,6 +9,8 @@ public static class Program
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
         Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
+        StandInServers.Start();
+        Console.WriteLine("Host: stand-in servers at " + StandInServers.Address);
         Scenes.PreLoader();
         HostLoop.RunUntil(() => false, frames);
         Console.WriteLine("Host: " + HostLoop.FrameCount + " frames, state " + GameManager.Instance.CurrentState + ", level " + Application.loadedLevelName);

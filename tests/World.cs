@@ -78,6 +78,8 @@ public static class World
                 f.SetValue(null, pair.Value);
             }
         }
+        StandInServers.Start();
+        StandInServers.Reset();
         AlertDialog.Reset();
         PhotonNetwork.Reset();
         NativePlayerPrefsStore.Reset();

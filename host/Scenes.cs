@@ -3,7 +3,7 @@
 using System;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
     // The first scene: the game's managers and services.
     public static void PreLoader()

@@ -41,6 +41,9 @@ public static class FacebookAndroid
     private static int logins;
     private static int posts;
 
+    // Stand-in only: the dialogs the player completed (posted), with their parameters, in order.
+    public static readonly List<Dictionary<string, string>> Posted = new List<Dictionary<string, string>>();
+
     public static void init(bool printKeyHash)
     {
         UnityEngine.Debug.Log("[Facebook] init");
@@ -113,6 +116,7 @@ public static class FacebookAndroid
         }
         UnityEngine.Debug.Log("[Facebook] dialog " + dialogType + ": " + string.Join(", ", pairs.ToArray()));
         string token = sessionToken;
+        Dictionary<string, string> post = new Dictionary<string, string>(parameters ?? new Dictionary<string, string>());
         HostLoop.Later(delegate
         {
             if (token == null || token != sessionToken)
@@ -124,6 +128,7 @@ public static class FacebookAndroid
                 return;
             }
             posts++;
+            Posted.Add(post);
             if (FacebookManager.dialogCompletedWithUrlEvent != null)
             {
                 FacebookManager.dialogCompletedWithUrlEvent("fbconnect://success?post_id=" + sessionAccount[0] + "_" + posts);
@@ -148,6 +153,7 @@ public static class FacebookAndroid
         closeSession();
         logins = 0;
         posts = 0;
+        Posted.Clear();
         Facebook.instance.accessToken = null;
         Facebook.instance.appAccessToken = null;
     }

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         public static bool Button(Rect position, string text)
         {
-            return TakeClick(text);
+            return Clicked(text);
         }
 
         public static void Label(Rect position, string text)
@@ -81,6 +81,14 @@ namespace UnityEngine
             return clicks.Remove(text);
         }
 
+        // A clicked button reports a change, as the engine's does.
+        internal static bool Clicked(string text)
+        {
+            bool clicked = TakeClick(text);
+            changed |= clicked;
+            return clicked;
+        }
+
         internal static bool Toggled(bool value, string text)
         {
             if (TakeClick(text))
@@ -141,7 +149,7 @@ namespace UnityEngine
 
         public static bool Button(string text)
         {
-            return GUI.TakeClick(text);
+            return GUI.Clicked(text);
         }
 
         public static bool Toggle(bool value, string text)

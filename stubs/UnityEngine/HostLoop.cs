@@ -125,6 +125,11 @@ namespace UnityEngine
             {
                 if (b.Running && b.started)
                 {
+                    if (message == "OnGUI")
+                    {
+                        // Each script's OnGUI starts with no change seen, as in the engine.
+                        GUI.changed = false;
+                    }
                     Messages.Call(b, message);
                 }
             }

@@ -21,6 +21,11 @@ namespace UnityEngine
         private static readonly Dictionary<string, byte[]> cache = new Dictionary<string, byte[]>();
         private static readonly List<Task> pending = new List<Task>();
 
+        // A download through LoadFromCacheOrDownload arrives at this many bytes a frame of
+        // simulated time, so its progress rises as a download's does.
+        private const int DownloadBytesPerFrame = 65536;
+        private int downloadStartFrame = -1;
+
         private readonly string requestUrl;
         private readonly string cacheKey;
         private volatile bool done;
@@ -59,22 +64,34 @@ namespace UnityEngine
 
         public bool isDone
         {
-            get { return done; }
+            get { return progress >= 1f; }
         }
 
         public float progress
         {
-            get { return done ? 1f : 0f; }
+            get
+            {
+                if (!done)
+                {
+                    return 0f;
+                }
+                if (downloadStartFrame < 0 || failure != null || data == null || data.Length == 0)
+                {
+                    return 1f;
+                }
+                long arrived = (long)(HostLoop.FrameCount - downloadStartFrame) * DownloadBytesPerFrame;
+                return arrived >= data.Length ? 1f : (float)arrived / data.Length;
+            }
         }
 
         public string error
         {
-            get { return done ? failure : null; }
+            get { return isDone ? failure : null; }
         }
 
         public byte[] bytes
         {
-            get { return done && data != null ? data : new byte[0]; }
+            get { return isDone && data != null ? data : new byte[0]; }
         }
 
         public string text
@@ -93,7 +110,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!done || failure != null || data == null)
+                if (!isDone || failure != null || data == null)
                 {
                     return null;
                 }
@@ -123,6 +140,7 @@ namespace UnityEngine
             }
             else
             {
+                www.downloadStartFrame = HostLoop.FrameCount;
                 www.Send(null, null);
             }
             return www;

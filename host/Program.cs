@@ -1,5 +1,6 @@
 // The start: does the engine host's part for the first scene and runs the frame loop until the
-// game quits or the frame limit, printing the game's log.
+// game quits or the frame limit, printing the game's log. The optional arguments are the frame
+// limit and the first scene: PreLoader, or Downloader, where the downloader build starts.
 using System;
 using UnityEngine;
 
@@ -11,7 +12,15 @@ public static class Program
         Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
         StandInServers.Start();
         Console.WriteLine("Host: stand-in servers at " + StandInServers.Address);
-        Scenes.PreLoader();
+        ValterixSettings.pushServerUrl = StandInServers.Address + "/push/new_device.php";
+        if (args.Length > 1 && args[1] == "Downloader")
+        {
+            Scenes.Downloader();
+        }
+        else
+        {
+            Scenes.PreLoader();
+        }
         HostLoop.RunUntil(() => false, frames);
         Console.WriteLine("Host: " + HostLoop.FrameCount + " frames, state " + GameManager.Instance.CurrentState + ", level " + Application.loadedLevelName);
         return 0;

@@ -5,7 +5,7 @@ public class IntegrationNotifications
 {
     public static void InitPush()
     {
-        Notifications.InitPushNotifications("http://203.0.113.10/push/new_device.php", "roadpush");
+        Notifications.InitPushNotifications(ValterixSettings.pushServerUrl, "roadpush");
     }
 
     public static void ScheduleSingleLocalNotification(int currentBossIndex, int racesToWin)

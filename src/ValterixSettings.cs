@@ -23,6 +23,9 @@ public static class ValterixSettings
     // Switches on the multiplayer debug overlays.
     public static bool useMultiplayerTester = false;
 
+    // The push server that the notifications plugin registers the device with.
+    public static string pushServerUrl = "http://203.0.113.10/push/new_device.php";
+
     /// <summary>
     /// The store links of SettingsCheckerContainer, indexed by this MarketVendor (AppStore first).
     /// </summary>

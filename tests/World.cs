@@ -52,6 +52,7 @@ public static class World
     {
         HostLoop.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, null);
         Restart();
     }
 
@@ -80,7 +81,10 @@ public static class World
         }
         StandInServers.Start();
         StandInServers.Reset();
+        ValterixSettings.pushServerUrl = StandInServers.Address + "/push/new_device.php";
         AlertDialog.Reset();
+        FacebookAndroid.Reset();
+        Notifications.Reset();
         PhotonNetwork.Reset();
         NativePlayerPrefsStore.Reset();
     }

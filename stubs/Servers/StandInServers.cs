@@ -56,6 +56,7 @@ public static class StandInServers
             Thread thread = new Thread(Serve);
             thread.IsBackground = true;
             thread.Start();
+            ContentBundleServer.Register();
         }
         Environment.SetEnvironmentVariable("GAME_SERVERS", Address);
     }

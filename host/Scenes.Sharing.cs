@@ -1,0 +1,47 @@
+// The share buttons, which sit on screens of other scenes: the score share on the result screen
+// (it reads that screen's track record), the code share on the redeem-code screen of the main
+// menu. Each is an EZ GUI button invoking the handler of its share script.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public static ScoreShareButtons ScoreShareButtons(ResultScreen result)
+    {
+        GameObject panel = Inactive("ShareButtons");
+        ScoreShareButtons share = panel.AddComponent<ScoreShareButtons>();
+        share.uibtn = ButtonClick();
+        share.result = result;
+        ShareButtons(panel, share);
+        panel.SetActiveRecursively(true);
+        return share;
+    }
+
+    public static RedeemCodeShareButtons RedeemCodeShareButtons(GameObject redeemScreen)
+    {
+        GameObject panel = Inactive("ShareButtons");
+        panel.transform.parent = redeemScreen.transform;
+        RedeemCodeShareButtons share = panel.AddComponent<RedeemCodeShareButtons>();
+        share.uibtn = ButtonClick();
+        ShareButtons(panel, share);
+        panel.SetActiveRecursively(true);
+        return share;
+    }
+
+    private static void ShareButtons(GameObject panel, MonoBehaviour share)
+    {
+        foreach (string network in new string[] { "Facebook", "Twitter", "Email" })
+        {
+            UIButton button = Child(panel, network).AddComponent<UIButton>();
+            button.scriptWithMethodToInvoke = share;
+            button.methodToInvoke = "doShare" + network;
+        }
+    }
+
+    private static AudioClip ButtonClick()
+    {
+        AudioClip clip = new AudioClip();
+        clip.name = "uibtn";
+        clip.length = 0.2f;
+        return clip;
+    }
+}

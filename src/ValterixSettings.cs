@@ -1,6 +1,6 @@
 /*
- * Static global settings that hold the chosen graphics vendor and app store for the whole process.
- * They start at RGBA16 and GooglePlay.
+ * Static global settings that hold the chosen graphics vendor and app store, and the addresses of
+ * the game's servers, for the whole process. They start at RGBA16 and GooglePlay.
  */
 using System.Collections.Generic;
 using UnityEngine;

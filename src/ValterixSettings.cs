@@ -1,6 +1,6 @@
 /*
- * Static global settings that hold the chosen graphics vendor and app store for the whole process.
- * They start at RGBA16 and GooglePlay.
+ * Static global settings that hold the chosen graphics vendor and app store, and the addresses of
+ * the game's servers, for the whole process. They start at RGBA16 and GooglePlay.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,6 +22,9 @@ public static class ValterixSettings
 
     // Switches on the multiplayer debug overlays.
     public static bool useMultiplayerTester = false;
+
+    // The push server that the notifications plugin registers the device with.
+    public static string pushServerUrl = "http://203.0.113.10/push/new_device.php";
 
     /// <summary>
     /// The store links of SettingsCheckerContainer, indexed by this MarketVendor (AppStore first).

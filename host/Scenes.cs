@@ -34,11 +34,6 @@ public static partial class Scenes
         return prefab;
     }
 
-    // The main menu.
-    public static void MainMenu()
-    {
-    }
-
     // An object whose scripts wake only when it is switched on, once its fields are set as the
     // scene would have set them.
     public static GameObject Inactive(string name)
@@ -48,10 +43,26 @@ public static partial class Scenes
         return go;
     }
 
+    // A child is switched off with an inactive parent, as SetActiveRecursively leaves a hierarchy.
     public static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
         child.transform.parent = parent.transform;
+        child.SetActiveRecursively(parent.active);
         return child;
+    }
+
+    // An EZ GUI button that invokes method on script when tapped (or none: its script adds a delegate).
+    public static UIButton Button(GameObject parent, string name, MonoBehaviour script, string method)
+    {
+        UIButton button = Child(parent, name).AddComponent<UIButton>();
+        button.scriptWithMethodToInvoke = script;
+        button.methodToInvoke = method ?? "";
+        return button;
+    }
+
+    public static SpriteText Text(GameObject parent, string name)
+    {
+        return Child(parent, name).AddComponent<SpriteText>();
     }
 }

@@ -18,7 +18,7 @@ public class MainMenuAndroidHardButtons : MonoBehaviour {
 
 			if(temp3 != null)
 			{
-				Destroy(temp3);
+				Destroy(temp3.gameObject);
 			}
 			else if(temp1 != null)
 			{
@@ -49,7 +49,7 @@ public class MainMenuAndroidHardButtons : MonoBehaviour {
 			
 			if(temp3 != null)
 			{
-				Destroy(temp3);
+				Destroy(temp3.gameObject);
 			}
 			else if(temp2 != null)
 			{

@@ -53,9 +53,12 @@ public static class World
         HostLoop.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Restart();
+        StandInServers.Reset();
+        LeaderboardService.Reset();
     }
 
-    // The game starts again on the same phone: the saved data stays, what was in memory is gone.
+    // The game starts again on the same phone: the saved data and what the servers stored stay,
+    // what was in memory is gone.
     public static void Restart()
     {
         HostLoop.Reset();
@@ -79,7 +82,6 @@ public static class World
             }
         }
         StandInServers.Start();
-        StandInServers.Reset();
         AlertDialog.Reset();
         PhotonNetwork.Reset();
         NativePlayerPrefsStore.Reset();

@@ -54,9 +54,12 @@ public static class World
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, null);
         Restart();
+        StandInServers.Reset();
+        LeaderboardService.Reset();
     }
 
-    // The game starts again on the same phone: the saved data stays, what was in memory is gone.
+    // The game starts again on the same phone: the saved data and what the servers stored stay,
+    // what was in memory is gone.
     public static void Restart()
     {
         HostLoop.Reset();
@@ -80,7 +83,6 @@ public static class World
             }
         }
         StandInServers.Start();
-        StandInServers.Reset();
         ValterixSettings.pushServerUrl = StandInServers.Address + "/push/new_device.php";
         AlertDialog.Reset();
         FacebookAndroid.Reset();

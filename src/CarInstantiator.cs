@@ -162,7 +162,7 @@ public class CarInstantiator : MonoBehaviour
 
 	public int MapGarageIndexInverse(int car)
 	{
-		for (int i = 0; i < this.cars.Length; i++)
+		for (int i = 0; i < this.garageCarCount; i++)
 		{
 			if (this.MapGarageIndex(i) == car)
 			{

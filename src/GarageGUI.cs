@@ -79,6 +79,7 @@ public class GarageGUI : MonoBehaviour
 	IEnumerator Start()
 	{
 		isExiting = false;
+		money = Money.Instance;
 		garageState = GarageState.CarSelection;
 		Woman.Instance.Hide();
 

@@ -384,8 +384,8 @@ public class Inventory : MonoBehaviour
     public void UnlockEverything() {
         if (ValteRixPlayerPrefs.GetInt("PremiumPackNotSet", 0) != 1 || ValteRixPlayerPrefs.GetInt("PremiumPack", 0) != 1)
             return;
-        ValteRixPlayerPrefs.DeleteIntKey("PremiumPackNotSet");
         Money.Instance.UpdateMPMoney(300);
+        ValteRixPlayerPrefs.DeleteIntKey("PremiumPackNotSet");
         // get all cars
         for (int i = 0; i < this.GetCarCount(); i++) {
             if (carInstantiator.IsCarBoss(i)) {

@@ -52,7 +52,7 @@ public class Upgrades : MonoBehaviour
             else
             {
                 if (ValteRixPlayerPrefs.GetInt("PremiumPack", 0) == 1)
-                    this.currentLevel = 5;
+                    this.currentLevel = Mathf.Max(5, this.currentLevel);
             }
 
             this.upgradeCost = this.currentLevel == this.levelCount - 1 ? int.MaxValue : instan.weapons[this.inventory.usedWeaponIndex].upgradeCost;

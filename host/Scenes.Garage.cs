@@ -1,0 +1,335 @@
+// The garage scene: the cars on show with their parts, paint and upgrades, the money bar, the
+// saleswoman, the consumables, and the GO button that leads to the stage list with its boss.
+using System;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// The garage's 16 cars, in the car index order the code uses: name, type, cash and MP price.
+	private static readonly object[][] garageCars = new object[][]
+	{
+		new object[] { "Car 1", CarType.REGULAR, 0, 0 },
+		new object[] { "Car 2", CarType.REGULAR, 4000, 0 },
+		new object[] { "Car 3", CarType.REGULAR, 9000, 0 },
+		new object[] { "Car 4", CarType.REGULAR, 16000, 5 },
+		new object[] { "Car 5", CarType.REGULAR, 25000, 10 },
+		new object[] { "Car 6", CarType.REGULAR, 36000, 20 },
+		new object[] { "Car 7", CarType.REGULAR, 50000, 40 },
+		new object[] { "Car 8", CarType.REGULAR, 70000, 60 },
+		new object[] { "Escalade", CarType.BOSS, 0, 0 },
+		new object[] { "Wraith", CarType.BOSS, 0, 0 },
+		new object[] { "Vindicator", CarType.BOSS, 0, 0 },
+		new object[] { "Car 10", CarType.REGULAR, 0, 250 },
+		new object[] { "Jacker", CarType.BOSS, 0, 0 },
+		new object[] { "Car Like", CarType.LIKE, 0, 0 },
+		new object[] { "Car 9", CarType.REGULAR, 90000, 100 },
+		new object[] { "Tesla", CarType.BOSS, 0, 0 },
+	};
+
+	private static readonly string[] garageWeapons = { "Machine Gun", "Flamethrower", "Harpoon", "Trojan Missile", "Shock Chaos", "Emp" };
+
+	public static void Garage()
+	{
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		new GameObject("HUDCamera").AddComponent<Camera>();
+
+		CarInstantiator carInstantiator = GarageCarInstantiator();
+
+		GameObject garage = Inactive("Garage");
+		GarageGUI gui = garage.AddComponent<GarageGUI>();
+		garage.AddComponent<GarageAndroidHardButtons>();
+		gui.carInstantiator = carInstantiator;
+		gui.engineSounds = new AudioClip[] { new AudioClip() };
+		gui.alertDialog = GarageDialogPrefab();
+
+		GameObject topList = Part(garage, "TopList");
+		topList.AddComponent<UIPanel>();
+		gui.topList = topList.AddComponent<UIScrollList>();
+		gui.weaponIcons = new GameObject[garageWeapons.Length];
+		for (int i = 0; i < gui.weaponIcons.Length; i++)
+			gui.weaponIcons[i] = GaragePartIcon("WeaponIcon");
+		gui.wheelIcons = new GameObject[10];
+		for (int i = 0; i < gui.wheelIcons.Length; i++)
+			gui.wheelIcons[i] = GaragePartIcon("WheelIcon");
+		gui.colorIcon = GaragePartIcon("ColorIcon");
+		gui.accessoryIcon = GaragePartIcon("AccessoryIcon");
+		gui.accessoryIconWithRed = GaragePartIcon("AccessoryIconWithRed");
+		gui.stripIcon = GaragePartIcon("StripIcon");
+		gui.stripIconWithRed = GaragePartIcon("StripIconWithRed");
+		gui.decalIcon = GaragePartIcon("DecalIcon");
+		gui.decalIconWithRed = GaragePartIcon("DecalIconWithRed");
+		gui.colorPicker = GarageColorPickerPrefab().GetComponent<ColorPicker>();
+
+		GameObject bottomList = Part(garage, "BottomList");
+		gui.bottomList = bottomList.AddComponent<UIPanel>();
+		string[] upgrades = { "Weapon", "Boost", "Armor", "Speed" };
+		gui.upgradeBars = new GameObject[upgrades.Length];
+		for (int i = 0; i < upgrades.Length; i++)
+		{
+			GameObject bar = Part(bottomList, upgrades[i]);
+			GarageButton(bar, null, null);
+			bar.AddComponent<Upgrades>();
+			Progress progress = Part(bar, "UpgradeProgress").AddComponent<Progress>();
+			progress.units = new ProgressBarUnit[10];
+			for (int u = 0; u < 10; u++)
+			{
+				ProgressBarUnit unit = Part(progress.gameObject, "Unit" + u).AddComponent<ProgressBarUnit>();
+				unit.units = new Transform[] { GarageSprite(unit.gameObject, "Off").transform, GarageSprite(unit.gameObject, "On").transform };
+				progress.units[u] = unit;
+			}
+			gui.upgradeBars[i] = bar;
+		}
+
+		gui.leftArrow = Part(garage, "LeftArrow").AddComponent<UIPanel>();
+		GarageButton(Part(gui.leftArrow.gameObject, "Button"), gui, "onLeftArrow");
+		gui.rightArrow = Part(garage, "RightArrow").AddComponent<UIPanel>();
+		GarageButton(Part(gui.rightArrow.gameObject, "Button"), gui, "onRightArrow");
+		gui.descriptionLabel = Part(garage, "Description").AddComponent<UIPanelTab>();
+
+		gui.unlock = Part(garage, "Unlock");
+		GarageButton(gui.unlock, gui, "onUnlock");
+		MPDisplayController price = gui.unlock.AddComponent<MPDisplayController>();
+		price.controltext = gui.unlock.GetComponent<UIButton>().spriteText;
+		price.mp = Part(gui.unlock, "MP").AddComponent<SpriteText>();
+		price.plus = Part(gui.unlock, "Plus").AddComponent<SpriteText>();
+		gui.prerequisite = Part(garage, "Prerequisite");
+		gui.prerequisite.AddComponent<UIPanelTab>();
+		GetLikeButton like = Part(garage, "GetLikeButton").AddComponent<GetLikeButton>();
+		like.garageGUI = gui;
+
+		GameObject stagePanel = Part(garage, "StagePanel");
+		stagePanel.AddComponent<UIPanel>();
+		GameObject stageList = Part(stagePanel, "StageList");
+		stageList.AddComponent<UIScrollList>();
+		gui.goButton = Part(bottomList, "GoButton");
+
+		GameObject statsBar = Part(garage, "PlayerStatsBar");
+		GameObject moneyBar = Part(statsBar, "MoneyBar");
+		Money money = Part(moneyBar, "Money").AddComponent<Money>();
+		money.moneyValue = Part(money.gameObject, "Cash").AddComponent<SpriteText>();
+		money.MPmoneyValue = Part(money.gameObject, "MP").AddComponent<SpriteText>();
+		money.topList = topList.transform;
+		money.stageList = stageList.transform;
+		money.playerStatsBar = statsBar.transform;
+		money.coinShop = HostLoop.NewPrefab("CoinShop");
+		GarageButton(Part(moneyBar, "BuyCoins"), money, "BuyCoins");
+		GarageButton(Part(moneyBar, "BuyMP"), money, "BuyMP");
+		Part(stagePanel, "CashLabel").AddComponent<SpriteText>().gameObject.AddComponent<MoneyLabel>();
+		Part(stagePanel, "MPLabel").AddComponent<SpriteText>().gameObject.AddComponent<MoneyLabel>().isMp = true;
+
+		GameObject consumables = Part(stagePanel, "Consumables");
+		foreach (ConsumableType type in Enum.GetValues(typeof(ConsumableType)))
+		{
+			GameObject c = Part(consumables, type.ToString());
+			GarageButton(c, null, null);
+			Consumable consumable = c.AddComponent<Consumable>();
+			consumable.type = type;
+			consumable.consumableCost = type == ConsumableType.Boost ? 5 : 10;
+		}
+
+		GameObject woman = Part(garage, "Woman");
+		Woman w = woman.AddComponent<Woman>();
+		w.panel = Part(woman, "Offer").AddComponent<UIPanel>();
+		w.offerText = Part(w.panel.gameObject, "Text").AddComponent<SpriteText>();
+		w.costText = Part(w.panel.gameObject, "Cost").AddComponent<SpriteText>();
+		GarageButton(Part(w.panel.gameObject, "Yes"), w, "Yes");
+		GarageButton(Part(w.panel.gameObject, "No"), w, "No");
+
+		garage.SetActiveRecursively(true);
+	}
+
+	// The garage's car factory with each car, wheel and weapon the game sells.
+	private static CarInstantiator GarageCarInstantiator()
+	{
+		GameObject go = Inactive("CarInstantiator");
+		CarInstantiator ci = go.AddComponent<CarInstantiator>();
+		ci.accessoryCost = 1500;
+		ci.decalCost = 1000;
+		ci.stripCost = 1000;
+		ci.wheelCost = 2000;
+		ci.colorCost = 500;
+		ci.wheels = new Transform[10];
+		for (int i = 0; i < ci.wheels.Length; i++)
+		{
+			GameObject wheel = HostLoop.NewPrefab("Wheel");
+			Child(wheel, "Wheel");
+			ci.wheels[i] = wheel.transform;
+		}
+		ci.weapons = new WeaponData[garageWeapons.Length];
+		for (int i = 0; i < ci.weapons.Length; i++)
+		{
+			WeaponData weapon = new WeaponData();
+			weapon.description = garageWeapons[i];
+			weapon.weapon = GarageWeaponPrefab(garageWeapons[i]).GetComponent<WeaponFire>();
+			weapon.basePerformanceIndex = 10 * i;
+			weapon.baseAmmo = 10;
+			weapon.baseDamage = 2 + i;
+			weapon.purchaseCost = i == 0 ? 0 : 3000 * i;
+			weapon.upgradeCost = 1000 + 500 * i;
+			weapon.maxAmmoPerLevel = new int[0];
+			ci.weapons[i] = weapon;
+		}
+		ci.cars = new CarInstantiatorData[garageCars.Length];
+		for (int i = 0; i < garageCars.Length; i++)
+		{
+			CarInstantiatorData car = new CarInstantiatorData();
+			car.description = (string)garageCars[i][0];
+			car.type = (CarType)garageCars[i][1];
+			car.cashPriceAndroid = (int)garageCars[i][2];
+			car.mpPriceAndroid = (int)garageCars[i][3];
+			car.upgradeCashPriceAndroid = 1000 + 250 * i;
+			car.initialColor = new Color(0.1f * (i % 10), 0.4f, 0.2f);
+			car.basePerformanceIndex = 100 + 20 * i;
+			car.bestCarOrder = i;
+			car.speedUpgradeTable = new SpeedUpgradeEntry[6];
+			car.boostUpgradeTable = new BoostUpgradeEntry[6];
+			car.armorUpgradeTable = new HealthUpgradeEntry[6];
+			for (int l = 0; l < 6; l++)
+			{
+				car.speedUpgradeTable[l] = new SpeedUpgradeEntry { topSpeed = 20 + l, topSpeedFullTorque = 1, acceleration = 50 + l };
+				car.boostUpgradeTable[l] = new BoostUpgradeEntry { boostDuration = 1 + 0.1f * l, boostForce = 20 + l };
+				car.armorUpgradeTable[l] = new HealthUpgradeEntry { health = 10 + 2 * l };
+			}
+			bool boss = car.type == CarType.BOSS;
+			car.fullCar = GarageCarPrefab(car.description, boss);
+			if (!boss)
+				car.emptyCar = GarageCarPrefab(car.description + " Empty", false);
+			ci.cars[i] = car;
+		}
+		ci.moneyCars = new CarInstantiatorData[0];
+		go.SetActiveRecursively(true);
+		return ci;
+	}
+
+	// A car as the garage shows it: body, parts, wheels and the weapon mount on a driven body.
+	private static GameObject GarageCarPrefab(string name, bool boss)
+	{
+		GameObject car = HostLoop.NewPrefab(name);
+		car.AddComponent<Rigidbody>();
+		car.AddComponent<CarInput>();
+		car.AddComponent<Destructible>();
+		GameObject body = Child(car, "BodyGraphics");
+		GarageSprite(body, "Front");
+		GarageSprite(body, "Back");
+		int parts = boss ? 0 : 3;
+		CarUseMask accessories = Child(car, "Accessories").AddComponent<CarUseMask>();
+		accessories.options = GarageOptions(accessories.gameObject, "Accessory", parts);
+		CarUseOne decals = Child(car, "Decals").AddComponent<CarUseOne>();
+		decals.canUseNone = true;
+		decals.options = GarageOptions(decals.gameObject, "Decal", parts);
+		CarUseOne strips = Child(car, "Strips").AddComponent<CarUseOne>();
+		strips.canUseNone = true;
+		strips.options = GarageOptions(strips.gameObject, "Strip", parts);
+		GameObject weapon = Child(car, "Weapon");
+		if (boss)
+			GarageWeaponPrefab("Built-in").transform.parent = weapon.transform;
+		Child(weapon, "Missile");
+		GameObject wheels = Child(car, "Wheels");
+		CarSetupNoTorque setup = car.AddComponent<CarSetupNoTorque>();
+		setup.centerOfMass = Child(car, "CenterOfMass").transform;
+		setup.wheels = new SetupWheel[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject wheel = Child(wheels, "Wheel" + i);
+			Child(wheel, "Wheel");
+			wheel.transform.localPosition = new Vector3(i == 0 ? -1 : 1, -0.5f, 0);
+			setup.wheels[i] = new SetupWheel { wheelGraphic = wheel.transform, suspensionSpring = 100, suspensionDamping = 10, suspensionLenght = 0.2f, driveWheel = true };
+		}
+		CarControlNoTorque control = car.AddComponent<CarControlNoTorque>();
+		control.wheels = new RuntimeWheel[0];
+		GameObject particles = Child(car, "Particles");
+		control.boostParticleSystem = Child(particles, "Boost").AddComponent<ParticleEmitter>();
+		control.boostParticleSystem2 = Child(particles, "Boost2").AddComponent<ParticleEmitter>();
+		control.smokeParticleSystem = Child(particles, "Smoke").AddComponent<ParticleEmitter>();
+		return car;
+	}
+
+	// A scene object under the garage, switched on with the garage once its fields are set.
+	private static GameObject Part(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.active = false;
+		return go;
+	}
+
+	private static Transform[] GarageOptions(GameObject parent, string name, int count)
+	{
+		Transform[] options = new Transform[count];
+		for (int i = 0; i < count; i++)
+			options[i] = GarageSprite(parent, name + i).transform;
+		return options;
+	}
+
+	private static GameObject GarageWeaponPrefab(string name)
+	{
+		GameObject weapon = HostLoop.NewPrefab(name);
+		weapon.AddComponent<FireSpread>();
+		weapon.AddComponent<WeaponFire>();
+		return weapon;
+	}
+
+	// A part button of the garage's top list: its price text and the square shown when in use.
+	private static GameObject GaragePartIcon(string name)
+	{
+		GameObject icon = HostLoop.NewPrefab(name);
+		UIListItem item = icon.AddComponent<UIListItem>();
+		item.spriteText = Child(icon, "control_text").AddComponent<SpriteText>();
+		PartButton part = icon.AddComponent<PartButton>();
+		part.selected = GarageSprite(icon, "Selected");
+		item.scriptWithMethodToInvoke = part;
+		item.methodToInvoke = "onClick";
+		return icon;
+	}
+
+	private static GameObject GarageColorPickerPrefab()
+	{
+		GameObject picker = HostLoop.NewPrefab("ColorPicker");
+		ColorPicker cp = picker.AddComponent<ColorPicker>();
+		cp.hueScale = GarageSprite(picker, "H");
+		cp.hueScale.gameObject.AddComponent<BoxCollider>();
+		cp.hueSelector = GarageSprite(picker, "HueSelector");
+		GarageSprite(cp.hueSelector.gameObject, "Color");
+		cp.colorScale = GarageSprite(picker, "SV");
+		cp.colorScale.gameObject.AddComponent<BoxCollider>();
+		cp.svSelector = GarageSprite(cp.colorScale.gameObject, "SVSelector");
+		GarageSprite(cp.svSelector.gameObject, "Color");
+		cp.HueTexture = new Texture2D(64, 1);
+		return picker;
+	}
+
+	// The modal dialog prefab: title, text, the share button and its pictures.
+	private static RoadWarriorDialog GarageDialogPrefab()
+	{
+		GameObject prefab = HostLoop.NewPrefab("RoadWarriorDialog");
+		RoadWarriorDialog dialog = prefab.AddComponent<RoadWarriorDialog>();
+		dialog.title = Child(prefab, "Title").AddComponent<SpriteText>();
+		dialog.text = Child(prefab, "Text").AddComponent<SpriteText>();
+		dialog.shareButton = Child(prefab, "Share");
+		GarageButton(dialog.shareButton, dialog, "Share");
+		GarageButton(Child(prefab, "Close"), dialog, "Close");
+		Array images = Enum.GetValues(typeof(RoadWarriorDialogImage));
+		dialog.images = new RoadWarriorDialogImageMapping[images.Length];
+		for (int i = 0; i < images.Length; i++)
+		{
+			RoadWarriorDialogImage image = (RoadWarriorDialogImage)images.GetValue(i);
+			dialog.images[i] = new RoadWarriorDialogImageMapping { image = image, go = GarageSprite(prefab, image.ToString()).gameObject };
+		}
+		return dialog;
+	}
+
+	private static UIButton GarageButton(GameObject go, MonoBehaviour script, string method)
+	{
+		UIButton button = go.AddComponent<UIButton>();
+		button.spriteText = Child(go, "control_text").AddComponent<SpriteText>();
+		button.scriptWithMethodToInvoke = script;
+		button.methodToInvoke = method;
+		return button;
+	}
+
+	private static PackedSprite GarageSprite(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<MeshRenderer>();
+		return go.AddComponent<PackedSprite>();
+	}
+}

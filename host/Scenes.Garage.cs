@@ -111,7 +111,7 @@ public static partial class Scenes
 		money.topList = topList.transform;
 		money.stageList = stageList.transform;
 		money.playerStatsBar = statsBar.transform;
-		money.coinShop = HostLoop.NewPrefab("CoinShop");
+		money.coinShop = GarageCoinShopPrefab();
 		GarageButton(Part(moneyBar, "BuyCoins"), money, "BuyCoins");
 		GarageButton(Part(moneyBar, "BuyMP"), money, "BuyMP");
 		Part(stagePanel, "CashLabel").AddComponent<SpriteText>().gameObject.AddComponent<MoneyLabel>();
@@ -295,6 +295,75 @@ public static partial class Scenes
 		GarageSprite(cp.svSelector.gameObject, "Color");
 		cp.HueTexture = new Texture2D(64, 1);
 		return picker;
+	}
+
+	// The coin shop over the garage: a tab per CoinShopState (free MP, buy MP, MP to cash, more
+	// games) with the shop's items, and its close button.
+	private static GameObject GarageCoinShopPrefab()
+	{
+		GameObject shop = HostLoop.NewPrefab("CoinShop");
+		CoinShopManager manager = shop.AddComponent<CoinShopManager>();
+		string[] tabs = { "FreeMP", "BuyMP", "MPtoCash", "MoreGames" };
+		manager.panels = new UIPanel[tabs.Length];
+		for (int i = 0; i < tabs.Length; i++)
+			manager.panels[i] = Child(shop, tabs[i]).AddComponent<UIPanel>();
+
+		FreeStuffButtons free = manager.panels[0].gameObject.AddComponent<FreeStuffButtons>();
+		free.tapjoyButton = GarageButton(Child(free.gameObject, "Tapjoy"), free, "AddFree").gameObject;
+		free.flurryButton = GarageButton(Child(free.gameObject, "Flurry"), free, "AddFreeFlurry").gameObject;
+		free.videosButton = GarageButton(Child(free.gameObject, "Videos"), free, "AddVideos").gameObject;
+		GarageSprite(free.videosButton, "Icon");
+		free.WatchVideosText = free.videosButton.GetComponent<UIButton>().spriteText;
+		free.videoDialogPrefab = GarageVideoDialogPrefab();
+
+		Popup popup = GaragePopupPrefab();
+		AddCoins first = null;
+		for (int i = 0; i < Money.inappMpPackage.Length + 2; i++)
+		{
+			bool mp = i < Money.inappMpPackage.Length;
+			InappType type = mp ? InappType.MP : i == Money.inappMpPackage.Length ? InappType.PREMIUM_PACK : InappType.DOUBLE_CASH;
+			GameObject tab = manager.panels[type == InappType.DOUBLE_CASH ? 2 : 1].gameObject;
+			GameObject item = Child(tab, mp ? "MP" + (i + 1) : type.ToString());
+			AddCoins coins = item.AddComponent<AddCoins>();
+			coins.inappType = type;
+			coins.index = mp ? i : 0;
+			coins.popupPrefab = popup;
+			coins.coinShopManager = manager;
+			Child(item, "bonus").AddComponent<SpriteText>();
+			Child(item, "cost").AddComponent<SpriteText>();
+			Child(item, "loadingcost");
+			GarageButton(Child(item, "Buy"), coins, "BuyInapp");
+			if (first == null)
+				first = coins;
+		}
+		GarageButton(Child(shop, "Close"), first, "Close");
+		return shop;
+	}
+
+	// The "checking" popup of a purchase, with its OK and cancel buttons.
+	private static Popup GaragePopupPrefab()
+	{
+		GameObject prefab = HostLoop.NewPrefab("Popup");
+		Popup popup = prefab.AddComponent<Popup>();
+		popup.text = Child(prefab, "Text").AddComponent<SpriteText>();
+		popup.buttonOK = GarageButton(Child(prefab, "OK"), popup, "OnOK");
+		popup.buttonCancel = GarageButton(Child(prefab, "Cancel"), popup, "OnCancel");
+		return popup;
+	}
+
+	// The free video offer: its texts, the play button and the close button.
+	private static VideoDialog GarageVideoDialogPrefab()
+	{
+		GameObject prefab = HostLoop.NewPrefab("VideoDialog");
+		VideoDialog dialog = prefab.AddComponent<VideoDialog>();
+		GameObject texts = Child(prefab, "Texts");
+		dialog.textsTransform = texts.transform;
+		dialog.text = Child(texts, "Text").AddComponent<SpriteText>();
+		dialog.text2 = Child(texts, "Text2").AddComponent<SpriteText>();
+		dialog.text2Shadow = Child(texts, "Text2Shadow").AddComponent<SpriteText>();
+		dialog.playButton = GarageButton(Child(prefab, "Play"), dialog, "OnPlay").gameObject;
+		GarageButton(Child(prefab, "Close"), dialog, "OnClose");
+		return dialog;
 	}
 
 	// The modal dialog prefab: title, text, the share button and its pictures.

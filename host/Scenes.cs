@@ -18,6 +18,9 @@ public static partial class Scenes
         new GameObject("SettingsChecker").AddComponent<SettingsChecker>();
         new GameObject("Startup").AddComponent<Startup>();
         new GameObject("BGM Control").AddComponent<BGMControl>();
+        new GameObject("IABPreloaderCallbacks").AddComponent<IABPreloaderCallbacks>();
+        new GameObject("VideoLoadingPreference").AddComponent<VideoLoadingPreference>();
+        new GameObject("IntegrationVungle").AddComponent<IntegrationVungle>();
     }
 
     // The SceneManager prefab that GameManager instantiates: the fade with its black sprite and camera.

@@ -249,6 +249,7 @@ public class AddCoins : MonoBehaviour {
 		if(ValterixSettings.marketVendor == ValterixSettings.MarketVendor.Amazon)
 		{
 			print("[IAB] Going to start purchase transaction with Amazon");
+			StartedTransaction();
 			StartCoroutine(AmazonBuy());
 		}
 		else if(ValterixSettings.marketVendor == ValterixSettings.MarketVendor.GooglePlay)
@@ -257,7 +258,7 @@ public class AddCoins : MonoBehaviour {
 			if(IntegrationGoogleIAB.CanPerformPurchases) 
 			{
 				print("[IAB] going to start Google Play purchase transaction");
-				ongoingTransaction = true;
+				StartedTransaction();
 				IntegrationGoogleIAB.PurchaseProduct(productIdentifier);
 			}
 			else if(!IntegrationGoogleIAB.BillingSupported) 

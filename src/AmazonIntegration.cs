@@ -89,6 +89,7 @@ public class AmazonIntegration : MonoBehaviour
             AmazonIAPManager.purchaseUpdatesRequestFailedEvent += purchaseUpdatesRequestFailedEvent;
             AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent += purchaseUpdatesRequestSuccessfulEvent;
             AmazonIAP.initiateItemDataRequest(BuyableItems);
+            AmazonIAP.initiatePurchaseUpdatesRequest();
         }
     }
 

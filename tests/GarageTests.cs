@@ -24,7 +24,7 @@ public class GarageTests
     public static void Tap(string name)
     {
         GameObject.Find(name).GetComponent<UIButton>().Tap();
-        HostLoop.RunFrames(2);
+        HostLoop.RunFrames(5);
     }
 
     private static int Saved(string key)

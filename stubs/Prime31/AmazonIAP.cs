@@ -1,7 +1,7 @@
 // Stand-in for the Prime31 Amazon in-app purchasing plugin (AmazonIAP, AmazonIAPManager, AmazonItem,
-// AmazonReceipt): the SDK is available, item data lists every requested sku as available, the user
-// id is a fixed stand-in id, and a purchase ends unpaid as AmazonIAP.purchaseAnswer says (by
-// default: failed). Answers arrive on a later frame, as the native plugin's do.
+// AmazonReceipt): the SDK is available, item data lists every requested sku as available, the
+// purchase history is empty, the user id is a fixed stand-in id, and a purchase ends unpaid as
+// AmazonIAP.purchaseAnswer says (by default: failed). Answers arrive on a later frame, as the native plugin's do.
 using System;
 using System.Collections.Generic;
 using Prime31;
@@ -71,6 +71,19 @@ public static class AmazonIAP
         startSdk();
         Debug.Log("[AmazonIAP] purchase of " + sku + " requested");
         HostLoop.Later(delegate { purchaseAnswer(sku); });
+    }
+
+    // The user's earlier purchases of items kept for good: none, since no purchase is paid here.
+    public static void initiatePurchaseUpdatesRequest()
+    {
+        startSdk();
+        HostLoop.Later(delegate
+        {
+            if (AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent != null)
+            {
+                AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent(new List<string>(), new List<AmazonReceipt>());
+            }
+        });
     }
 
     public static void initiateGetUserIdRequest()

@@ -102,6 +102,25 @@ public static partial class Scenes
 		GameObject stageList = Part(stagePanel, "StageList");
 		stageList.AddComponent<UIScrollList>();
 		gui.goButton = Part(bottomList, "GoButton");
+		GameProgression progression = GarageGameProgression(carInstantiator);
+		GoButton go = gui.goButton.AddComponent<GoButton>();
+		GarageButton(gui.goButton, go, "onClick");
+		go.garageGUI = gui;
+		go.gameProgression = progression;
+		go.stageList = stageList.GetComponent<UIScrollList>();
+		go.stagePanel = stagePanel.GetComponent<UIPanel>();
+		go.tournamentPanel = Part(garage, "TournamentPanel").AddComponent<UIPanel>();
+		GarageBossButton(stagePanel, progression);
+		GarageBossManager(progression);
+		LeaguePicture league = Part(stagePanel, "LeaguePicture").AddComponent<LeaguePicture>();
+		league.gameProgression = progression;
+		league.stageName = Part(league.gameObject, "StageName").AddComponent<SpriteText>();
+		league.specialRule = Part(league.gameObject, "SpecialRule").AddComponent<SpriteText>();
+		league.raceParametersBackground = Part(league.gameObject, "Background").AddComponent<MeshRenderer>();
+		foreach (string picture in new string[] { "Joker", "Boss1", "Boss2", "Boss3", "Boss4", "Boss5" })
+			Part(league.gameObject, picture).AddComponent<MeshRenderer>();
+		for (int i = 0; i < (int)Track.Number; i++)
+			Part(league.gameObject, "Stage" + i).AddComponent<MeshRenderer>();
 
 		GameObject statsBar = Part(garage, "PlayerStatsBar");
 		GameObject moneyBar = Part(statsBar, "MoneyBar");
@@ -136,6 +155,135 @@ public static partial class Scenes
 		GarageButton(Part(w.panel.gameObject, "No"), w, "No");
 
 		garage.SetActiveRecursively(true);
+	}
+
+	// The story races are the bosses in the order they are met (three a gang, the gang's leader
+	// last); the boss races use the boss's car.
+	private static readonly string[] garageBosses = { "SubJacker1", "SubJacker2", "Jacker", "SubButcher1", "SubButcher2", "Escalade",
+		"SubWraith1", "SubWraith2", "Wraith", "SubVindicator1", "SubVindicator2", "Cobra", "SubThunder1", "SubThunder2", "Tesla" };
+	private static readonly int[] garageBossCars = { 12, 8, 9, 10, 15 };
+
+	// The career: the story and random races and the tracks they run on.
+	private static GameProgression GarageGameProgression(CarInstantiator carInstantiator)
+	{
+		GameProgression progression = Inactive("GameProgression").AddComponent<GameProgression>();
+		progression.carInstantiator = carInstantiator;
+		GameObject stageButton = HostLoop.NewPrefab("StageButton");
+		StageButton button = stageButton.AddComponent<StageButton>();
+		GarageButton(stageButton, null, null);
+		UnityEngine.Object.DestroyImmediate(stageButton.GetComponent<UIButton>());
+		UIListItem item = stageButton.AddComponent<UIListItem>();
+		item.spriteText = stageButton.transform.Find("control_text").GetComponent<SpriteText>();
+		item.scriptWithMethodToInvoke = button;
+		item.methodToInvoke = "onClick";
+		progression.tracks = new TrackInfo[(int)Track.Number];
+		for (int i = 0; i < progression.tracks.Length; i++)
+			progression.tracks[i] = new TrackInfo { name = ((Track)i).ToString(), sceneName = ((Track)i).ToString(), buttonPrefab = stageButton, groupNumber = i / 3 };
+		progression.storyRaces = new RaceDefinition[garageBosses.Length];
+		for (int i = 0; i < garageBosses.Length; i++)
+		{
+			RaceDefinition race = GarageRace(garageBosses[i], 3, 1 + i / 5);
+			race.racesWonRequired = 3;
+			race.specialRule = SpecialRule.BossRace;
+			race.levelIndex = i % (int)Track.Number;
+			race.enemies[2].isBoss = true;
+			race.enemies[2].useRandomCarConfig = false;
+			race.enemies[2].fixedConfig = new CarData();
+			race.enemies[2].fixedConfig.carIndex = garageBossCars[i / 3];
+			progression.storyRaces[i] = race;
+		}
+		progression.randomRaces = new RaceDefinition[5];
+		for (int i = 0; i < progression.randomRaces.Length; i++)
+			progression.randomRaces[i] = GarageRace("Race" + i, 4, 1 + i % 3);
+		progression.allBossesRace = GarageRace("AllBosses", 5, 3);
+		progression.gameObject.SetActiveRecursively(true);
+		return progression;
+	}
+
+	private static RaceDefinition GarageRace(string name, int enemies, int difficulty)
+	{
+		RaceDefinition race = new RaceDefinition();
+		race.name = name;
+		race.difficultyLevel = difficulty;
+		race.enemies = new EnemyCarConfig[enemies];
+		for (int i = 0; i < enemies; i++)
+			race.enemies[i] = new EnemyCarConfig { name = "Enemy" + i, startingAIProfile = new DriverProfile(), randomConfigPerformanceOffset = 10 * (i - 1) };
+		return race;
+	}
+
+	// The boss button on the stage list, with the picture of each boss and the wins still needed.
+	private static void GarageBossButton(GameObject stagePanel, GameProgression progression)
+	{
+		GameObject panel = Part(stagePanel, "BossPanel");
+		panel.AddComponent<UIPanel>();
+		GameObject bossButton = Part(panel, "BossButton");
+		BossUIManager boss = bossButton.AddComponent<BossUIManager>();
+		boss.gameProgression = progression;
+		boss.allBoss = Part(bossButton, "AllBoss");
+		boss.botao = Part(bossButton, "Button");
+		GarageButton(boss.botao, null, null);
+		boss.bossNameText = Part(bossButton, "BossName").AddComponent<SpriteText>();
+		string[] pictures = { "subJacker1", "subJacker2", "jacker", "subButcher1", "subButcher2", "butcher", "subWraith1", "subWraith2", "wraith",
+			"subVindicator1", "subVindicator2", "vindicator", "subTesla1", "subTesla2", "tesla" };
+		foreach (string picture in pictures)
+		{
+			PackedSprite sprite = GarageSprite(boss.allBoss, picture);
+			sprite.gameObject.AddComponent<Animation>();
+			typeof(BossUIManager).GetField(picture).SetValue(boss, sprite);
+		}
+		BossCountDownTextGUI countDown = Part(bossButton, "WinsLeft").AddComponent<BossCountDownTextGUI>();
+		countDown.gameObject.AddComponent<SpriteText>();
+		countDown.gp = progression;
+		countDown.raceNowBtn = Part(bossButton, "RaceNow");
+		countDown.ruido = Part(bossButton, "Noise");
+	}
+
+	// The boss manager with one popup per boss and the last one for the end of the gangs.
+	private static void GarageBossManager(GameProgression progression)
+	{
+		GameObject go = Inactive("BossManager");
+		BossManager manager = go.AddComponent<BossManager>();
+		manager.gameProgression = progression;
+		manager.bossPopupGUI = new System.Collections.Generic.List<BossPopupGUI>();
+		for (int i = 0; i <= garageBosses.Length; i++)
+			manager.bossPopupGUI.Add(GarageBossPopupPrefab(i < garageBosses.Length ? garageBosses[i] : "AllGangs"));
+		go.SetActiveRecursively(true);
+	}
+
+	private static BossPopupGUI GarageBossPopupPrefab(string name)
+	{
+		GameObject prefab = HostLoop.NewPrefab("BossPopup" + name);
+		BossPopupGUI popup = prefab.AddComponent<BossPopupGUI>();
+		popup._currentGang = Child(prefab, "CurrentGang");
+		popup._defeatedGang = Child(prefab, "DefeatedGang");
+		popup._hideBossAnimation = new Animation[3];
+		popup._noiseEffects = new GameObject[3];
+		popup._stamp = new GameObject[3];
+		popup._currentBossPortrait = new BossPopupGUI.Portrait[3];
+		popup._defeatedBossPortrait = new BossPopupGUI.Portrait[3];
+		GameObject portrait = HostLoop.NewPrefab("Portrait");
+		portrait.AddComponent<MeshRenderer>();
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject boss = Child(popup._currentGang, "Boss" + i);
+			popup._hideBossAnimation[i] = boss.AddComponent<Animation>();
+			popup._noiseEffects[i] = Child(boss, "Noise");
+			popup._stamp[i] = Child(boss, "Stamp");
+			popup._currentBossPortrait[i] = new BossPopupGUI.Portrait { _anchor = boss.transform, _prefab = portrait };
+			popup._defeatedBossPortrait[i] = new BossPopupGUI.Portrait { _anchor = Child(popup._defeatedGang, "Boss" + i).transform, _prefab = portrait };
+		}
+		popup._blackAndWhiteShader = new Shader { name = "BlackAndWhite" };
+		popup._gangName = Child(popup._currentGang, "GangName").AddComponent<SpriteText>();
+		popup._bossName = Child(popup._currentGang, "BossName").AddComponent<SpriteText>();
+		popup._introText = Child(popup._currentGang, "IntroText").AddComponent<SpriteText>();
+		popup._mainText = Child(popup._currentGang, "MainText").AddComponent<SpriteText>();
+		popup._mainText.gameObject.AddComponent<MeshRenderer>();
+		popup._mainText.gameObject.AddComponent<FontFade>()._fadeCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		popup._defeatedGangName = Child(popup._defeatedGang, "GangName").AddComponent<SpriteText>();
+		popup._tapToContinue = Child(prefab, "TapToContinue").AddComponent<SpriteText>();
+		popup._currentGangClose = GarageButton(Child(popup._currentGang, "Close"), null, null);
+		popup._defeatedGangClose = GarageButton(Child(popup._defeatedGang, "Close"), null, null);
+		return popup;
 	}
 
 	// The garage's car factory with each car, wheel and weapon the game sells.

@@ -51,6 +51,8 @@ namespace UnityEngine
         }
     }
 
+    // Serialized with its object, so Instantiate copies it.
+    [Serializable]
     public class AnimationCurve
     {
         private Keyframe[] m_Keys;

@@ -9,6 +9,7 @@ public static partial class Scenes
     public static void PreLoader()
     {
         HostLoop.SceneBuilders["MainMenu"] = MainMenu;
+        HostLoop.SceneBuilders["Garage"] = Garage;
         new GameObject("DataManager").AddComponent<DataManager>();
         GameObject gameManager = Inactive("GameManager");
         gameManager.AddComponent<GameManager>()._sceneManagerPrefab = SceneManagerPrefab();
@@ -18,6 +19,9 @@ public static partial class Scenes
         new GameObject("Startup").AddComponent<Startup>();
         new GameObject("BGM Control").AddComponent<BGMControl>();
         new GameObject("FacebookEventListener").AddComponent<IntegrationFacebookEventListener>();
+        new GameObject("IABPreloaderCallbacks").AddComponent<IABPreloaderCallbacks>();
+        new GameObject("VideoLoadingPreference").AddComponent<VideoLoadingPreference>();
+        new GameObject("IntegrationVungle").AddComponent<IntegrationVungle>();
     }
 
     // The SceneManager prefab that GameManager instantiates: the fade with its black sprite and camera.

@@ -1,0 +1,552 @@
+// The garage scene: the cars on show with their parts, paint and upgrades, the money bar, the
+// saleswoman, the consumables, and the GO button that leads to the stage list with its boss.
+using System;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// The garage's 16 cars, in the car index order the code uses: name, type, cash and MP price.
+	private static readonly object[][] garageCars = new object[][]
+	{
+		new object[] { "Car 1", CarType.REGULAR, 0, 0 },
+		new object[] { "Car 2", CarType.REGULAR, 4000, 0 },
+		new object[] { "Car 3", CarType.REGULAR, 9000, 0 },
+		new object[] { "Car 4", CarType.REGULAR, 16000, 5 },
+		new object[] { "Car 5", CarType.REGULAR, 25000, 10 },
+		new object[] { "Car 6", CarType.REGULAR, 36000, 20 },
+		new object[] { "Car 7", CarType.REGULAR, 50000, 40 },
+		new object[] { "Car 8", CarType.REGULAR, 70000, 60 },
+		new object[] { "Escalade", CarType.BOSS, 0, 0 },
+		new object[] { "Wraith", CarType.BOSS, 0, 0 },
+		new object[] { "Vindicator", CarType.BOSS, 0, 0 },
+		new object[] { "Car 10", CarType.REGULAR, 0, 250 },
+		new object[] { "Jacker", CarType.BOSS, 0, 0 },
+		new object[] { "Car Like", CarType.LIKE, 0, 0 },
+		new object[] { "Car 9", CarType.REGULAR, 90000, 100 },
+		new object[] { "Tesla", CarType.BOSS, 0, 0 },
+	};
+
+	private static readonly string[] garageWeapons = { "Machine Gun", "Flamethrower", "Harpoon", "Trojan Missile", "Shock Chaos", "Emp" };
+
+	public static void Garage()
+	{
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		new GameObject("HUDCamera").AddComponent<Camera>();
+
+		CarInstantiator carInstantiator = GarageCarInstantiator();
+
+		GameObject garage = Inactive("Garage");
+		GarageGUI gui = garage.AddComponent<GarageGUI>();
+		garage.AddComponent<GarageAndroidHardButtons>();
+		gui.carInstantiator = carInstantiator;
+		gui.engineSounds = new AudioClip[] { new AudioClip() };
+		gui.alertDialog = GarageDialogPrefab();
+
+		GameObject topList = Part(garage, "TopList");
+		topList.AddComponent<UIPanel>();
+		gui.topList = topList.AddComponent<UIScrollList>();
+		gui.weaponIcons = new GameObject[garageWeapons.Length];
+		for (int i = 0; i < gui.weaponIcons.Length; i++)
+			gui.weaponIcons[i] = GaragePartIcon("WeaponIcon");
+		gui.wheelIcons = new GameObject[10];
+		for (int i = 0; i < gui.wheelIcons.Length; i++)
+			gui.wheelIcons[i] = GaragePartIcon("WheelIcon");
+		gui.colorIcon = GaragePartIcon("ColorIcon");
+		gui.accessoryIcon = GaragePartIcon("AccessoryIcon");
+		gui.accessoryIconWithRed = GaragePartIcon("AccessoryIconWithRed");
+		gui.stripIcon = GaragePartIcon("StripIcon");
+		gui.stripIconWithRed = GaragePartIcon("StripIconWithRed");
+		gui.decalIcon = GaragePartIcon("DecalIcon");
+		gui.decalIconWithRed = GaragePartIcon("DecalIconWithRed");
+		gui.colorPicker = GarageColorPickerPrefab().GetComponent<ColorPicker>();
+
+		GameObject bottomList = Part(garage, "BottomList");
+		gui.bottomList = bottomList.AddComponent<UIPanel>();
+		string[] upgrades = { "Weapon", "Boost", "Armor", "Speed" };
+		gui.upgradeBars = new GameObject[upgrades.Length];
+		for (int i = 0; i < upgrades.Length; i++)
+		{
+			GameObject bar = Part(bottomList, upgrades[i]);
+			GarageButton(bar, null, null);
+			bar.AddComponent<Upgrades>();
+			Progress progress = Part(bar, "UpgradeProgress").AddComponent<Progress>();
+			progress.units = new ProgressBarUnit[10];
+			for (int u = 0; u < 10; u++)
+			{
+				ProgressBarUnit unit = Part(progress.gameObject, "Unit" + u).AddComponent<ProgressBarUnit>();
+				unit.units = new Transform[] { GarageSprite(unit.gameObject, "Off").transform, GarageSprite(unit.gameObject, "On").transform };
+				progress.units[u] = unit;
+			}
+			gui.upgradeBars[i] = bar;
+		}
+
+		gui.leftArrow = Part(garage, "LeftArrow").AddComponent<UIPanel>();
+		GarageButton(Part(gui.leftArrow.gameObject, "Button"), gui, "onLeftArrow");
+		gui.rightArrow = Part(garage, "RightArrow").AddComponent<UIPanel>();
+		GarageButton(Part(gui.rightArrow.gameObject, "Button"), gui, "onRightArrow");
+		gui.descriptionLabel = Part(garage, "Description").AddComponent<UIPanelTab>();
+
+		gui.unlock = Part(garage, "Unlock");
+		GarageButton(gui.unlock, gui, "onUnlock");
+		MPDisplayController price = gui.unlock.AddComponent<MPDisplayController>();
+		price.controltext = gui.unlock.GetComponent<UIButton>().spriteText;
+		price.mp = Part(gui.unlock, "MP").AddComponent<SpriteText>();
+		price.plus = Part(gui.unlock, "Plus").AddComponent<SpriteText>();
+		gui.prerequisite = Part(garage, "Prerequisite");
+		gui.prerequisite.AddComponent<UIPanelTab>();
+		GetLikeButton like = Part(garage, "GetLikeButton").AddComponent<GetLikeButton>();
+		like.garageGUI = gui;
+
+		GameObject stagePanel = Part(garage, "StagePanel");
+		stagePanel.AddComponent<UIPanel>();
+		GameObject stageList = Part(stagePanel, "StageList");
+		stageList.AddComponent<UIScrollList>();
+		gui.goButton = Part(bottomList, "GoButton");
+		GameProgression progression = GarageGameProgression(carInstantiator);
+		GoButton go = gui.goButton.AddComponent<GoButton>();
+		GarageButton(gui.goButton, go, "onClick");
+		go.garageGUI = gui;
+		go.gameProgression = progression;
+		go.stageList = stageList.GetComponent<UIScrollList>();
+		go.stagePanel = stagePanel.GetComponent<UIPanel>();
+		go.tournamentPanel = Part(garage, "TournamentPanel").AddComponent<UIPanel>();
+		GarageBossButton(stagePanel, progression);
+		GarageBossManager(progression);
+		LeaguePicture league = Part(stagePanel, "LeaguePicture").AddComponent<LeaguePicture>();
+		league.gameProgression = progression;
+		league.stageName = Part(league.gameObject, "StageName").AddComponent<SpriteText>();
+		league.specialRule = Part(league.gameObject, "SpecialRule").AddComponent<SpriteText>();
+		league.raceParametersBackground = Part(league.gameObject, "Background").AddComponent<MeshRenderer>();
+		foreach (string picture in new string[] { "Joker", "Boss1", "Boss2", "Boss3", "Boss4", "Boss5" })
+			Part(league.gameObject, picture).AddComponent<MeshRenderer>();
+		for (int i = 0; i < (int)Track.Number; i++)
+			Part(league.gameObject, "Stage" + i).AddComponent<MeshRenderer>();
+
+		GameObject statsBar = Part(garage, "PlayerStatsBar");
+		GameObject moneyBar = Part(statsBar, "MoneyBar");
+		Money money = Part(moneyBar, "Money").AddComponent<Money>();
+		money.moneyValue = Part(money.gameObject, "Cash").AddComponent<SpriteText>();
+		money.MPmoneyValue = Part(money.gameObject, "MP").AddComponent<SpriteText>();
+		money.topList = topList.transform;
+		money.stageList = stageList.transform;
+		money.playerStatsBar = statsBar.transform;
+		money.coinShop = GarageCoinShopPrefab();
+		GarageButton(Part(moneyBar, "BuyCoins"), money, "BuyCoins");
+		GarageButton(Part(moneyBar, "BuyMP"), money, "BuyMP");
+		Part(stagePanel, "CashLabel").AddComponent<SpriteText>().gameObject.AddComponent<MoneyLabel>();
+		Part(stagePanel, "MPLabel").AddComponent<SpriteText>().gameObject.AddComponent<MoneyLabel>().isMp = true;
+
+		GameObject consumables = Part(stagePanel, "Consumables");
+		foreach (ConsumableType type in Enum.GetValues(typeof(ConsumableType)))
+		{
+			GameObject c = Part(consumables, type.ToString());
+			GarageButton(c, null, null);
+			Consumable consumable = c.AddComponent<Consumable>();
+			consumable.type = type;
+			consumable.consumableCost = type == ConsumableType.Boost ? 5 : 10;
+		}
+
+		GameObject woman = Part(garage, "Woman");
+		Woman w = woman.AddComponent<Woman>();
+		w.panel = Part(woman, "Offer").AddComponent<UIPanel>();
+		w.offerText = Part(w.panel.gameObject, "Text").AddComponent<SpriteText>();
+		w.costText = Part(w.panel.gameObject, "Cost").AddComponent<SpriteText>();
+		GarageButton(Part(w.panel.gameObject, "Yes"), w, "Yes");
+		GarageButton(Part(w.panel.gameObject, "No"), w, "No");
+
+		garage.SetActiveRecursively(true);
+	}
+
+	// The story races are the bosses in the order they are met (three a gang, the gang's leader
+	// last); the boss races use the boss's car.
+	private static readonly string[] garageBosses = { "SubJacker1", "SubJacker2", "Jacker", "SubButcher1", "SubButcher2", "Escalade",
+		"SubWraith1", "SubWraith2", "Wraith", "SubVindicator1", "SubVindicator2", "Cobra", "SubThunder1", "SubThunder2", "Tesla" };
+	private static readonly int[] garageBossCars = { 12, 8, 9, 10, 15 };
+
+	// The career: the story and random races and the tracks they run on.
+	private static GameProgression GarageGameProgression(CarInstantiator carInstantiator)
+	{
+		GameProgression progression = Inactive("GameProgression").AddComponent<GameProgression>();
+		progression.carInstantiator = carInstantiator;
+		GameObject stageButton = HostLoop.NewPrefab("StageButton");
+		StageButton button = stageButton.AddComponent<StageButton>();
+		GarageButton(stageButton, null, null);
+		UnityEngine.Object.DestroyImmediate(stageButton.GetComponent<UIButton>());
+		UIListItem item = stageButton.AddComponent<UIListItem>();
+		item.spriteText = stageButton.transform.Find("control_text").GetComponent<SpriteText>();
+		item.scriptWithMethodToInvoke = button;
+		item.methodToInvoke = "onClick";
+		progression.tracks = new TrackInfo[(int)Track.Number];
+		for (int i = 0; i < progression.tracks.Length; i++)
+			progression.tracks[i] = new TrackInfo { name = ((Track)i).ToString(), sceneName = ((Track)i).ToString(), buttonPrefab = stageButton, groupNumber = i / 3 };
+		progression.storyRaces = new RaceDefinition[garageBosses.Length];
+		for (int i = 0; i < garageBosses.Length; i++)
+		{
+			RaceDefinition race = GarageRace(garageBosses[i], 3, 1 + i / 5);
+			race.racesWonRequired = 3;
+			race.specialRule = SpecialRule.BossRace;
+			race.levelIndex = i % (int)Track.Number;
+			race.enemies[2].isBoss = true;
+			race.enemies[2].useRandomCarConfig = false;
+			race.enemies[2].fixedConfig = new CarData();
+			race.enemies[2].fixedConfig.carIndex = garageBossCars[i / 3];
+			progression.storyRaces[i] = race;
+		}
+		progression.randomRaces = new RaceDefinition[5];
+		for (int i = 0; i < progression.randomRaces.Length; i++)
+			progression.randomRaces[i] = GarageRace("Race" + i, 4, 1 + i % 3);
+		progression.allBossesRace = GarageRace("AllBosses", 5, 3);
+		progression.gameObject.SetActiveRecursively(true);
+		return progression;
+	}
+
+	private static RaceDefinition GarageRace(string name, int enemies, int difficulty)
+	{
+		RaceDefinition race = new RaceDefinition();
+		race.name = name;
+		race.difficultyLevel = difficulty;
+		race.enemies = new EnemyCarConfig[enemies];
+		for (int i = 0; i < enemies; i++)
+			race.enemies[i] = new EnemyCarConfig { name = "Enemy" + i, startingAIProfile = new DriverProfile(), randomConfigPerformanceOffset = 10 * (i - 1) };
+		return race;
+	}
+
+	// The boss button on the stage list, with the picture of each boss and the wins still needed.
+	private static void GarageBossButton(GameObject stagePanel, GameProgression progression)
+	{
+		GameObject panel = Part(stagePanel, "BossPanel");
+		panel.AddComponent<UIPanel>();
+		GameObject bossButton = Part(panel, "BossButton");
+		BossUIManager boss = bossButton.AddComponent<BossUIManager>();
+		boss.gameProgression = progression;
+		boss.allBoss = Part(bossButton, "AllBoss");
+		boss.botao = Part(bossButton, "Button");
+		GarageButton(boss.botao, null, null);
+		boss.bossNameText = Part(bossButton, "BossName").AddComponent<SpriteText>();
+		string[] pictures = { "subJacker1", "subJacker2", "jacker", "subButcher1", "subButcher2", "butcher", "subWraith1", "subWraith2", "wraith",
+			"subVindicator1", "subVindicator2", "vindicator", "subTesla1", "subTesla2", "tesla" };
+		foreach (string picture in pictures)
+		{
+			PackedSprite sprite = GarageSprite(boss.allBoss, picture);
+			sprite.gameObject.AddComponent<Animation>();
+			typeof(BossUIManager).GetField(picture).SetValue(boss, sprite);
+		}
+		BossCountDownTextGUI countDown = Part(bossButton, "WinsLeft").AddComponent<BossCountDownTextGUI>();
+		countDown.gameObject.AddComponent<SpriteText>();
+		countDown.gp = progression;
+		countDown.raceNowBtn = Part(bossButton, "RaceNow");
+		countDown.ruido = Part(bossButton, "Noise");
+	}
+
+	// The boss manager with one popup per boss and the last one for the end of the gangs.
+	private static void GarageBossManager(GameProgression progression)
+	{
+		GameObject go = Inactive("BossManager");
+		BossManager manager = go.AddComponent<BossManager>();
+		manager.gameProgression = progression;
+		manager.bossPopupGUI = new System.Collections.Generic.List<BossPopupGUI>();
+		for (int i = 0; i <= garageBosses.Length; i++)
+			manager.bossPopupGUI.Add(GarageBossPopupPrefab(i < garageBosses.Length ? garageBosses[i] : "AllGangs"));
+		go.SetActiveRecursively(true);
+	}
+
+	private static BossPopupGUI GarageBossPopupPrefab(string name)
+	{
+		GameObject prefab = HostLoop.NewPrefab("BossPopup" + name);
+		BossPopupGUI popup = prefab.AddComponent<BossPopupGUI>();
+		popup._currentGang = Child(prefab, "CurrentGang");
+		popup._defeatedGang = Child(prefab, "DefeatedGang");
+		popup._hideBossAnimation = new Animation[3];
+		popup._noiseEffects = new GameObject[3];
+		popup._stamp = new GameObject[3];
+		popup._currentBossPortrait = new BossPopupGUI.Portrait[3];
+		popup._defeatedBossPortrait = new BossPopupGUI.Portrait[3];
+		GameObject portrait = HostLoop.NewPrefab("Portrait");
+		portrait.AddComponent<MeshRenderer>();
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject boss = Child(popup._currentGang, "Boss" + i);
+			popup._hideBossAnimation[i] = boss.AddComponent<Animation>();
+			popup._noiseEffects[i] = Child(boss, "Noise");
+			popup._stamp[i] = Child(boss, "Stamp");
+			popup._currentBossPortrait[i] = new BossPopupGUI.Portrait { _anchor = boss.transform, _prefab = portrait };
+			popup._defeatedBossPortrait[i] = new BossPopupGUI.Portrait { _anchor = Child(popup._defeatedGang, "Boss" + i).transform, _prefab = portrait };
+		}
+		popup._blackAndWhiteShader = new Shader { name = "BlackAndWhite" };
+		popup._gangName = Child(popup._currentGang, "GangName").AddComponent<SpriteText>();
+		popup._bossName = Child(popup._currentGang, "BossName").AddComponent<SpriteText>();
+		popup._introText = Child(popup._currentGang, "IntroText").AddComponent<SpriteText>();
+		popup._mainText = Child(popup._currentGang, "MainText").AddComponent<SpriteText>();
+		popup._mainText.gameObject.AddComponent<MeshRenderer>();
+		popup._mainText.gameObject.AddComponent<FontFade>()._fadeCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		popup._defeatedGangName = Child(popup._defeatedGang, "GangName").AddComponent<SpriteText>();
+		popup._tapToContinue = Child(prefab, "TapToContinue").AddComponent<SpriteText>();
+		popup._currentGangClose = GarageButton(Child(popup._currentGang, "Close"), null, null);
+		popup._defeatedGangClose = GarageButton(Child(popup._defeatedGang, "Close"), null, null);
+		return popup;
+	}
+
+	// The garage's car factory with each car, wheel and weapon the game sells.
+	private static CarInstantiator GarageCarInstantiator()
+	{
+		GameObject go = Inactive("CarInstantiator");
+		CarInstantiator ci = go.AddComponent<CarInstantiator>();
+		ci.accessoryCost = 1500;
+		ci.decalCost = 1000;
+		ci.stripCost = 1000;
+		ci.wheelCost = 2000;
+		ci.colorCost = 500;
+		ci.wheels = new Transform[10];
+		for (int i = 0; i < ci.wheels.Length; i++)
+		{
+			GameObject wheel = HostLoop.NewPrefab("Wheel");
+			Child(wheel, "Wheel");
+			ci.wheels[i] = wheel.transform;
+		}
+		ci.weapons = new WeaponData[garageWeapons.Length];
+		for (int i = 0; i < ci.weapons.Length; i++)
+		{
+			WeaponData weapon = new WeaponData();
+			weapon.description = garageWeapons[i];
+			weapon.weapon = GarageWeaponPrefab(garageWeapons[i]).GetComponent<WeaponFire>();
+			weapon.basePerformanceIndex = 10 * i;
+			weapon.baseAmmo = 10;
+			weapon.baseDamage = 2 + i;
+			weapon.purchaseCost = i == 0 ? 0 : 3000 * i;
+			weapon.upgradeCost = 1000 + 500 * i;
+			weapon.maxAmmoPerLevel = new int[0];
+			ci.weapons[i] = weapon;
+		}
+		ci.cars = new CarInstantiatorData[garageCars.Length];
+		for (int i = 0; i < garageCars.Length; i++)
+		{
+			CarInstantiatorData car = new CarInstantiatorData();
+			car.description = (string)garageCars[i][0];
+			car.type = (CarType)garageCars[i][1];
+			car.cashPriceAndroid = (int)garageCars[i][2];
+			car.mpPriceAndroid = (int)garageCars[i][3];
+			car.upgradeCashPriceAndroid = 1000 + 250 * i;
+			car.initialColor = new Color(0.1f * (i % 10), 0.4f, 0.2f);
+			car.basePerformanceIndex = 100 + 20 * i;
+			car.bestCarOrder = i;
+			car.speedUpgradeTable = new SpeedUpgradeEntry[6];
+			car.boostUpgradeTable = new BoostUpgradeEntry[6];
+			car.armorUpgradeTable = new HealthUpgradeEntry[6];
+			for (int l = 0; l < 6; l++)
+			{
+				car.speedUpgradeTable[l] = new SpeedUpgradeEntry { topSpeed = 20 + l, topSpeedFullTorque = 1, acceleration = 50 + l };
+				car.boostUpgradeTable[l] = new BoostUpgradeEntry { boostDuration = 1 + 0.1f * l, boostForce = 20 + l };
+				car.armorUpgradeTable[l] = new HealthUpgradeEntry { health = 10 + 2 * l };
+			}
+			bool boss = car.type == CarType.BOSS;
+			car.fullCar = GarageCarPrefab(car.description, boss);
+			if (!boss)
+				car.emptyCar = GarageCarPrefab(car.description + " Empty", false);
+			ci.cars[i] = car;
+		}
+		ci.moneyCars = new CarInstantiatorData[0];
+		go.SetActiveRecursively(true);
+		return ci;
+	}
+
+	// A car as the garage shows it: body, parts, wheels and the weapon mount on a driven body.
+	private static GameObject GarageCarPrefab(string name, bool boss)
+	{
+		GameObject car = HostLoop.NewPrefab(name);
+		car.AddComponent<Rigidbody>();
+		car.AddComponent<CarInput>();
+		car.AddComponent<Destructible>();
+		GameObject body = Child(car, "BodyGraphics");
+		GarageSprite(body, "Front");
+		GarageSprite(body, "Back");
+		int parts = boss ? 0 : 3;
+		CarUseMask accessories = Child(car, "Accessories").AddComponent<CarUseMask>();
+		accessories.options = GarageOptions(accessories.gameObject, "Accessory", parts);
+		CarUseOne decals = Child(car, "Decals").AddComponent<CarUseOne>();
+		decals.canUseNone = true;
+		decals.options = GarageOptions(decals.gameObject, "Decal", parts);
+		CarUseOne strips = Child(car, "Strips").AddComponent<CarUseOne>();
+		strips.canUseNone = true;
+		strips.options = GarageOptions(strips.gameObject, "Strip", parts);
+		GameObject weapon = Child(car, "Weapon");
+		if (boss)
+			GarageWeaponPrefab("Built-in").transform.parent = weapon.transform;
+		Child(weapon, "Missile");
+		GameObject wheels = Child(car, "Wheels");
+		CarSetupNoTorque setup = car.AddComponent<CarSetupNoTorque>();
+		setup.centerOfMass = Child(car, "CenterOfMass").transform;
+		setup.wheels = new SetupWheel[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject wheel = Child(wheels, "Wheel" + i);
+			Child(wheel, "Wheel");
+			wheel.transform.localPosition = new Vector3(i == 0 ? -1 : 1, -0.5f, 0);
+			setup.wheels[i] = new SetupWheel { wheelGraphic = wheel.transform, suspensionSpring = 100, suspensionDamping = 10, suspensionLenght = 0.2f, driveWheel = true };
+		}
+		CarControlNoTorque control = car.AddComponent<CarControlNoTorque>();
+		control.wheels = new RuntimeWheel[0];
+		GameObject particles = Child(car, "Particles");
+		control.boostParticleSystem = Child(particles, "Boost").AddComponent<ParticleEmitter>();
+		control.boostParticleSystem2 = Child(particles, "Boost2").AddComponent<ParticleEmitter>();
+		control.smokeParticleSystem = Child(particles, "Smoke").AddComponent<ParticleEmitter>();
+		return car;
+	}
+
+	// A scene object under the garage, switched on with the garage once its fields are set.
+	private static GameObject Part(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.active = false;
+		return go;
+	}
+
+	private static Transform[] GarageOptions(GameObject parent, string name, int count)
+	{
+		Transform[] options = new Transform[count];
+		for (int i = 0; i < count; i++)
+			options[i] = GarageSprite(parent, name + i).transform;
+		return options;
+	}
+
+	private static GameObject GarageWeaponPrefab(string name)
+	{
+		GameObject weapon = HostLoop.NewPrefab(name);
+		weapon.AddComponent<FireSpread>();
+		weapon.AddComponent<WeaponFire>();
+		return weapon;
+	}
+
+	// A part button of the garage's top list: its price text and the square shown when in use.
+	private static GameObject GaragePartIcon(string name)
+	{
+		GameObject icon = HostLoop.NewPrefab(name);
+		UIListItem item = icon.AddComponent<UIListItem>();
+		item.spriteText = Child(icon, "control_text").AddComponent<SpriteText>();
+		PartButton part = icon.AddComponent<PartButton>();
+		part.selected = GarageSprite(icon, "Selected");
+		item.scriptWithMethodToInvoke = part;
+		item.methodToInvoke = "onClick";
+		return icon;
+	}
+
+	private static GameObject GarageColorPickerPrefab()
+	{
+		GameObject picker = HostLoop.NewPrefab("ColorPicker");
+		ColorPicker cp = picker.AddComponent<ColorPicker>();
+		cp.hueScale = GarageSprite(picker, "H");
+		cp.hueScale.gameObject.AddComponent<BoxCollider>();
+		cp.hueSelector = GarageSprite(picker, "HueSelector");
+		GarageSprite(cp.hueSelector.gameObject, "Color");
+		cp.colorScale = GarageSprite(picker, "SV");
+		cp.colorScale.gameObject.AddComponent<BoxCollider>();
+		cp.svSelector = GarageSprite(cp.colorScale.gameObject, "SVSelector");
+		GarageSprite(cp.svSelector.gameObject, "Color");
+		cp.HueTexture = new Texture2D(64, 1);
+		return picker;
+	}
+
+	// The coin shop over the garage: a tab per CoinShopState (free MP, buy MP, MP to cash, more
+	// games) with the shop's items, and its close button.
+	private static GameObject GarageCoinShopPrefab()
+	{
+		GameObject shop = HostLoop.NewPrefab("CoinShop");
+		CoinShopManager manager = shop.AddComponent<CoinShopManager>();
+		string[] tabs = { "FreeMP", "BuyMP", "MPtoCash", "MoreGames" };
+		manager.panels = new UIPanel[tabs.Length];
+		for (int i = 0; i < tabs.Length; i++)
+			manager.panels[i] = Child(shop, tabs[i]).AddComponent<UIPanel>();
+
+		FreeStuffButtons free = manager.panels[0].gameObject.AddComponent<FreeStuffButtons>();
+		free.tapjoyButton = GarageButton(Child(free.gameObject, "Tapjoy"), free, "AddFree").gameObject;
+		free.flurryButton = GarageButton(Child(free.gameObject, "Flurry"), free, "AddFreeFlurry").gameObject;
+		free.videosButton = GarageButton(Child(free.gameObject, "Videos"), free, "AddVideos").gameObject;
+		GarageSprite(free.videosButton, "Icon");
+		free.WatchVideosText = free.videosButton.GetComponent<UIButton>().spriteText;
+		free.videoDialogPrefab = GarageVideoDialogPrefab();
+
+		Popup popup = GaragePopupPrefab();
+		AddCoins first = null;
+		for (int i = 0; i < Money.inappMpPackage.Length + 2; i++)
+		{
+			bool mp = i < Money.inappMpPackage.Length;
+			InappType type = mp ? InappType.MP : i == Money.inappMpPackage.Length ? InappType.PREMIUM_PACK : InappType.DOUBLE_CASH;
+			GameObject tab = manager.panels[type == InappType.DOUBLE_CASH ? 2 : 1].gameObject;
+			GameObject item = Child(tab, mp ? "MP" + (i + 1) : type.ToString());
+			AddCoins coins = item.AddComponent<AddCoins>();
+			coins.inappType = type;
+			coins.index = mp ? i : 0;
+			coins.popupPrefab = popup;
+			coins.coinShopManager = manager;
+			Child(item, "bonus").AddComponent<SpriteText>();
+			Child(item, "cost").AddComponent<SpriteText>();
+			Child(item, "loadingcost");
+			GarageButton(Child(item, "Buy"), coins, "BuyInapp");
+			if (first == null)
+				first = coins;
+		}
+		GarageButton(Child(shop, "Close"), first, "Close");
+		return shop;
+	}
+
+	// The "checking" popup of a purchase, with its OK and cancel buttons.
+	private static Popup GaragePopupPrefab()
+	{
+		GameObject prefab = HostLoop.NewPrefab("Popup");
+		Popup popup = prefab.AddComponent<Popup>();
+		popup.text = Child(prefab, "Text").AddComponent<SpriteText>();
+		popup.buttonOK = GarageButton(Child(prefab, "OK"), popup, "OnOK");
+		popup.buttonCancel = GarageButton(Child(prefab, "Cancel"), popup, "OnCancel");
+		return popup;
+	}
+
+	// The free video offer: its texts, the play button and the close button.
+	private static VideoDialog GarageVideoDialogPrefab()
+	{
+		GameObject prefab = HostLoop.NewPrefab("VideoDialog");
+		VideoDialog dialog = prefab.AddComponent<VideoDialog>();
+		GameObject texts = Child(prefab, "Texts");
+		dialog.textsTransform = texts.transform;
+		dialog.text = Child(texts, "Text").AddComponent<SpriteText>();
+		dialog.text2 = Child(texts, "Text2").AddComponent<SpriteText>();
+		dialog.text2Shadow = Child(texts, "Text2Shadow").AddComponent<SpriteText>();
+		dialog.playButton = GarageButton(Child(prefab, "Play"), dialog, "OnPlay").gameObject;
+		GarageButton(Child(prefab, "Close"), dialog, "OnClose");
+		return dialog;
+	}
+
+	// The modal dialog prefab: title, text, the share button and its pictures.
+	private static RoadWarriorDialog GarageDialogPrefab()
+	{
+		GameObject prefab = HostLoop.NewPrefab("RoadWarriorDialog");
+		RoadWarriorDialog dialog = prefab.AddComponent<RoadWarriorDialog>();
+		dialog.title = Child(prefab, "Title").AddComponent<SpriteText>();
+		dialog.text = Child(prefab, "Text").AddComponent<SpriteText>();
+		dialog.shareButton = Child(prefab, "Share");
+		GarageButton(dialog.shareButton, dialog, "Share");
+		GarageButton(Child(prefab, "Close"), dialog, "Close");
+		Array images = Enum.GetValues(typeof(RoadWarriorDialogImage));
+		dialog.images = new RoadWarriorDialogImageMapping[images.Length];
+		for (int i = 0; i < images.Length; i++)
+		{
+			RoadWarriorDialogImage image = (RoadWarriorDialogImage)images.GetValue(i);
+			dialog.images[i] = new RoadWarriorDialogImageMapping { image = image, go = GarageSprite(prefab, image.ToString()).gameObject };
+		}
+		return dialog;
+	}
+
+	private static UIButton GarageButton(GameObject go, MonoBehaviour script, string method)
+	{
+		UIButton button = go.AddComponent<UIButton>();
+		button.spriteText = Child(go, "control_text").AddComponent<SpriteText>();
+		button.scriptWithMethodToInvoke = script;
+		button.methodToInvoke = method;
+		return button;
+	}
+
+	private static PackedSprite GarageSprite(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<MeshRenderer>();
+		return go.AddComponent<PackedSprite>();
+	}
+}

@@ -265,6 +265,7 @@ namespace UnityEngine
                     if (c.stack.Count == 0)
                     {
                         Finish(c);
+                        ResumeWaiters(c);
                     }
                     continue;
                 }
@@ -273,6 +274,11 @@ namespace UnityEngine
                 if (nested != null)
                 {
                     c.stack.Push(nested);
+                    continue;
+                }
+                Coroutine ended = y as Coroutine;
+                if (ended != null && ended.done)
+                {
                     continue;
                 }
                 c.waitFor = y;
@@ -287,6 +293,18 @@ namespace UnityEngine
         {
             c.done = true;
             coroutines.Remove(c);
+        }
+
+        // A coroutine that waits for one that has just ended goes on at once, in the same frame.
+        private static void ResumeWaiters(Coroutine ended)
+        {
+            foreach (Coroutine c in coroutines.ToArray())
+            {
+                if (!c.done && c.waitFor == ended && c.owner && c.owner.go && c.owner.go.IsLive && c.owner.go.activeSelfFlag)
+                {
+                    Step(c);
+                }
+            }
         }
 
         private static bool Ready(Coroutine c, Type phase)

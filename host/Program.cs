@@ -10,7 +10,9 @@ public static class Program
         int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
         Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
         StandInServers.Start();
-        Console.WriteLine("Host: stand-in servers at " + StandInServers.Address);
+        ValterixSettings.rankServerAddress = "127.0.0.1";
+        ValterixSettings.rankServerPort = RankServer.Port;
+        Console.WriteLine("Host: stand-in servers at " + StandInServers.Address + ", rank server at port " + RankServer.Port);
         Scenes.PreLoader();
         HostLoop.RunUntil(() => false, frames);
         Console.WriteLine("Host: " + HostLoop.FrameCount + " frames, state " + GameManager.Instance.CurrentState + ", level " + Application.loadedLevelName);

@@ -25,8 +25,8 @@ public class ValterixRankResponse{
 	public List<ValterixRankEntry> rank=new List<ValterixRankEntry>();
 	NetworkStream stream;
 	
-	public string RankServerAddress="203.0.113.10";
-    public int RankServerPort = 36217;
+	public string RankServerAddress = ValterixSettings.rankServerAddress;
+    public int RankServerPort = ValterixSettings.rankServerPort;
 	
 	
 	public ValterixRankResponse(){

@@ -1,6 +1,7 @@
 /*
  * Static global settings that hold the chosen graphics vendor and app store for the whole process.
- * They start at RGBA16 and GooglePlay.
+ * They start at RGBA16 and GooglePlay. The rank server's address and port are settings too, so
+ * that a run can point them at another machine.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,6 +20,10 @@ public static class ValterixSettings
     };
 
     public static MarketVendor marketVendor = MarketVendor.GooglePlay;
+
+    // The rank server that ValterixRankResponse connects to.
+    public static string rankServerAddress = "203.0.113.10";
+    public static int rankServerPort = 36217;
 
     // Switches on the multiplayer debug overlays.
     public static bool useMultiplayerTester = false;

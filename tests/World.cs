@@ -80,6 +80,8 @@ public static class World
         }
         StandInServers.Start();
         StandInServers.Reset();
+        ValterixSettings.rankServerAddress = "127.0.0.1";
+        ValterixSettings.rankServerPort = RankServer.Port;
         AlertDialog.Reset();
         PhotonNetwork.Reset();
         NativePlayerPrefsStore.Reset();

@@ -1,6 +1,7 @@
 // Stand-ins for the game's servers: one loopback HTTP listener on 127.0.0.1 in this process, which
 // hands each request to the stand-in that serves its path. The host and the tests start it and
-// point GAME_SERVERS (every web request of the game) at it.
+// point GAME_SERVERS (every web request of the game) at it. Start starts the other stand-ins too,
+// the rank server on its own loopback port.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,6 +57,9 @@ public static class StandInServers
             Thread thread = new Thread(Serve);
             thread.IsBackground = true;
             thread.Start();
+            RankServer.Start();
+            ConfigServer.Start();
+            ProfileStore.Start();
         }
         Environment.SetEnvironmentVariable("GAME_SERVERS", Address);
     }

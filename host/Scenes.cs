@@ -17,6 +17,7 @@ public static partial class Scenes
         new GameObject("SettingsChecker").AddComponent<SettingsChecker>();
         new GameObject("Startup").AddComponent<Startup>();
         new GameObject("BGM Control").AddComponent<BGMControl>();
+        TournamentPreLoader();
     }
 
     // The SceneManager prefab that GameManager instantiates: the fade with its black sprite and camera.

@@ -1,0 +1,205 @@
+// What the scenes hold for the tournament: the main menu's tournament screens (the start screen
+// with the Facebook login, the account creation and the login by nickname), the garage's rank
+// panel, and the preloader's badge info popup.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    // The preloader's part: the badge info popup that RankInfoConnection shows when a season ends,
+    // and the Facebook event listener that ends IntegrationFacebook's login wait. Both outlive the
+    // scene.
+    public static void TournamentPreLoader()
+    {
+        GameObject holder = Inactive("BadgeInfoHolder");
+        GameObject popupObject = HiddenScreen(holder, "BadgeInfoPopup");
+        BadgeInfoPopup popup = popupObject.AddComponent<BadgeInfoPopup>();
+        popup.title = TextLabel(popupObject, "Title");
+        popup.text = TextLabel(popupObject, "Text");
+        popup.badgePosition = Child(popupObject, "BadgePosition").transform;
+        popup.badgeInstantiator = RankBadges(holder);
+        FlipButton(popupObject, "Close", popup, "Close");
+        holder.AddComponent<BadgeInfoHolder>().popup = popup;
+        holder.active = true;
+        new GameObject("IntegrationFacebookEventListener").AddComponent<IntegrationFacebookEventListener>();
+    }
+
+    // The main menu's tournament screens, which MenuButtons._tournamentScreen opens; the main menu
+    // gives its own parts that the screens use.
+    public static TournamentScreen TournamentScreens(MenuButtons mainMenu, UIPanel valteRixBar, CarInstantiator carInstantiator)
+    {
+        GameObject root = Inactive("TournamentScreen");
+        TournamentScreen screen = root.AddComponent<TournamentScreen>();
+        screen._mainMenu = mainMenu;
+        screen._valteRixBarMenu = valteRixBar;
+        screen.carInstantiator = carInstantiator;
+        screen.backSound = new AudioClip();
+        screen.commonScreen = HiddenScreen(root, "CommonScreen");
+        screen.blocker = FlipButton(root, "Blocker", null, null);
+
+        screen.StartScreen = HiddenScreen(root, "StartScreen");
+        screen.FBLoginBtn = FlipButton(screen.StartScreen, "FBLoginBtn", null, null).gameObject;
+        screen.CreateUserRWbtn = FlipButton(screen.StartScreen, "CreateUserRWbtn", null, null).gameObject;
+
+        screen.LoginCreateUserScreen = HiddenScreen(root, "LoginCreateUserScreen");
+        TournamentCreateUserPass create = screen.LoginCreateUserScreen.AddComponent<TournamentCreateUserPass>();
+        create.CreateBtn = FlipButton(screen.LoginCreateUserScreen, "CreateBtn", null, null).gameObject;
+        create.nickname = FramedField(screen.LoginCreateUserScreen, "Nickname");
+        create.pass = FramedField(screen.LoginCreateUserScreen, "Password");
+        create.passconf = FramedField(screen.LoginCreateUserScreen, "PasswordConfirmation");
+        create.loadingImg = new Rotate[] { Child(screen.LoginCreateUserScreen, "Loading").AddComponent<Rotate>() };
+        create.messageNick = TextLabel(screen.LoginCreateUserScreen, "MessageNick");
+        create.messagePass = TextLabel(screen.LoginCreateUserScreen, "MessagePass");
+        create.blocker = screen.blocker;
+        create.tournamentScreen = screen;
+
+        screen.LoginUserScreen = HiddenScreen(root, "LoginUserScreen");
+        TournamentLoginUserPass login = screen.LoginUserScreen.AddComponent<TournamentLoginUserPass>();
+        login.LoginBtn = FlipButton(screen.LoginUserScreen, "LoginBtn", null, null).gameObject;
+        login.nickname = FramedField(screen.LoginUserScreen, "Nickname");
+        login.pass = FramedField(screen.LoginUserScreen, "Password");
+        login.loadingImg = new Rotate[] { Child(screen.LoginUserScreen, "Loading").AddComponent<Rotate>() };
+        login.message = TextLabel(screen.LoginUserScreen, "Message");
+        login.messagepass = TextLabel(screen.LoginUserScreen, "MessagePass");
+
+        screen.FBUserNameScreen = HiddenScreen(root, "FBUserNameScreen");
+        TournamentFacebookLogin facebook = screen.FBUserNameScreen.AddComponent<TournamentFacebookLogin>();
+        facebook.CreateBtn = FlipButton(screen.FBUserNameScreen, "CreateBtn", null, null).gameObject;
+        facebook.nickname = FramedField(screen.FBUserNameScreen, "Nickname");
+        facebook.message = TextLabel(screen.FBUserNameScreen, "Message");
+        facebook.loadingImg = Child(screen.FBUserNameScreen, "Loading").AddComponent<Rotate>();
+        facebook.blocker = screen.blocker;
+        facebook.tournamentScreen = screen;
+
+        root.active = true;
+        return screen;
+    }
+
+    // The garage's rank panel on the tournament panel, which GoButton.rankStats starts: the stats,
+    // the badge board with its labels, the boss and league pictures, the league name, the bet label
+    // and the league info screen shown on the first visit.
+    public static RankStats RankPanel(GameObject tournamentPanel)
+    {
+        BadgeInstantiator badges = RankBadges(tournamentPanel);
+        GameObject leagueInfo = HostLoop.NewPrefab("LeagueInfo");
+        LeagueInfo info = leagueInfo.AddComponent<LeagueInfo>();
+        info.leagues = LeaguePictures(leagueInfo, "League");
+        info.leagueName = TextLabel(leagueInfo, "LeagueName");
+        FlipButton(leagueInfo, "Close", info, "Close");
+
+        GameObject bet = Child(tournamentPanel, "Bet");
+        BetCost betCost = bet.AddComponent<BetCost>();
+        betCost.betLabels = LeaguePictures(bet, "Bet");
+
+        RankStats stats = tournamentPanel.AddComponent<RankStats>();
+        stats.rankStats = TextLabel(tournamentPanel, "Rank");
+        stats.winsStats = TextLabel(tournamentPanel, "Wins");
+        stats.pointsStats = TextLabel(tournamentPanel, "Points");
+        stats.nextLeagueStats = TextLabel(tournamentPanel, "NextLeague");
+        stats.podiumRatioStats = TextLabel(tournamentPanel, "PodiumRatio");
+        stats.bestTimeStats = TextLabel(tournamentPanel, "BestTime");
+        stats.bestRankStats = TextLabel(tournamentPanel, "BestRank");
+        stats.killsStats = TextLabel(tournamentPanel, "Kills");
+        stats.alertDialog = RankDialogPrefab(badges);
+        stats.badgeInstantiator = badges;
+        stats.badgeBoard = Child(tournamentPanel, "BadgeBoard");
+        foreach (string label in new string[] { "WinsLabel", "WinStreakLabel", "KillsLabel", "LastSeasonLabel", "TopLabel", "RecordLabel" })
+        {
+            TextLabel(stats.badgeBoard, label);
+        }
+        stats.leagueInfoScreen = leagueInfo;
+        stats.bosses = LeaguePictures(tournamentPanel, "Boss");
+        stats.leagues = LeaguePictures(tournamentPanel, "League");
+        TextLabel(tournamentPanel, "League Name");
+        return stats;
+    }
+
+    // The game's dialog, with the badge image the rank dialogs fill and the Vanessa image.
+    public static RoadWarriorDialog RankDialogPrefab(BadgeInstantiator badges)
+    {
+        GameObject prefab = HostLoop.NewPrefab("RoadWarriorDialog");
+        RoadWarriorDialog dialog = prefab.AddComponent<RoadWarriorDialog>();
+        dialog.title = TextLabel(prefab, "Title");
+        dialog.text = TextLabel(prefab, "Text");
+        dialog.images = new RoadWarriorDialogImageMapping[2];
+        for (int i = 0; i < 2; i++)
+        {
+            dialog.images[i] = new RoadWarriorDialogImageMapping();
+            dialog.images[i].image = i == 0 ? RoadWarriorDialogImage.Vanessa : RoadWarriorDialogImage.Badge;
+            dialog.images[i].go = Child(prefab, dialog.images[i].image.ToString());
+        }
+        dialog.shareButton = FlipButton(prefab, "Share", dialog, "Share").gameObject;
+        FlipButton(prefab, "Close", dialog, "Close");
+        dialog.badgeInstantiator = badges;
+        dialog.badgeImageUrl = "http://games.example/Roadwarriorurl/Badges/IMG_NAME.png";
+        return dialog;
+    }
+
+    // The badge prefabs, one per level of each badge kind.
+    public static BadgeInstantiator RankBadges(GameObject parent)
+    {
+        BadgeInstantiator badges = Child(parent, "BadgeInstantiator").AddComponent<BadgeInstantiator>();
+        badges.winsBadges = BadgePrefabs("Wins", 5);
+        badges.killsBadges = BadgePrefabs("Kills", 5);
+        badges.winStreakBadges = BadgePrefabs("WinStreak", 5);
+        badges.lastSeasonBadges = BadgePrefabs("LastSeason", (int)League.Number);
+        badges.top8Badges = BadgePrefabs("Top8P", (int)League.Number);
+        badges.recordBadges = BadgePrefabs("Record", 4);
+        badges.leagueBadges = BadgePrefabs("League", (int)League.Number);
+        badges.top20Badges = BadgePrefabs("Top20", 1);
+        badges.emptyBadge = HostLoop.NewPrefab("Badge Empty");
+        return badges;
+    }
+
+    private static GameObject[] BadgePrefabs(string kind, int levels)
+    {
+        GameObject[] prefabs = new GameObject[levels];
+        for (int i = 0; i < levels; i++)
+        {
+            prefabs[i] = HostLoop.NewPrefab("Badge " + kind + " " + (i + 1));
+        }
+        return prefabs;
+    }
+
+    // One picture per league, Rookies first.
+    private static GameObject[] LeaguePictures(GameObject parent, string kind)
+    {
+        GameObject[] pictures = new GameObject[(int)League.Number];
+        for (int i = 0; i < pictures.Length; i++)
+        {
+            pictures[i] = Child(parent, kind + " " + (League)i);
+        }
+        return pictures;
+    }
+
+    // A screen, hidden until the code shows it.
+    private static GameObject HiddenScreen(GameObject parent, string name)
+    {
+        GameObject screen = Inactive(name);
+        screen.transform.parent = parent.transform;
+        return screen;
+    }
+
+    // A button whose first child is the graphic that the code flips while it is pressed.
+    private static UIButton FlipButton(GameObject parent, string name, MonoBehaviour target, string method)
+    {
+        UIButton button = Child(parent, name).AddComponent<UIButton>();
+        Child(button.gameObject, "Graphic");
+        button.scriptWithMethodToInvoke = target;
+        button.methodToInvoke = method;
+        return button;
+    }
+
+    // A text field whose first child is its frame, which the code hides while a message shows.
+    private static UITextField FramedField(GameObject parent, string name)
+    {
+        UITextField field = Child(parent, name).AddComponent<UITextField>();
+        Child(field.gameObject, "Frame");
+        field.spriteText = TextLabel(field.gameObject, "control_text");
+        return field;
+    }
+
+    private static SpriteText TextLabel(GameObject parent, string name)
+    {
+        return Child(parent, name).AddComponent<SpriteText>();
+    }
+}

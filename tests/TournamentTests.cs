@@ -1,0 +1,369 @@
+using System;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class TournamentTests
+{
+    private const string Salt = "RoadWarrior719652";
+    private const string FacebookAccount = "1234567;Dee Doe;dee@example.com";
+
+    // Runs frames until done; the rank client talks on its own threads, so each frame leaves them a
+    // moment.
+    private static bool Until(Func<bool> done, int frames = 2000)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+        {
+            HostLoop.Frame();
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    // The game started into the main menu, with the tournament screens. The menu with its dialog,
+    // the bar and the cars stand for the main menu's own parts until its builder gives them.
+    private static TournamentScreen MainMenu()
+    {
+        Scenes.PreLoader();
+        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
+        MenuButtons menu = Scenes.Inactive("MainMenu").AddComponent<MenuButtons>();
+        menu.rwdialog = Scenes.RankDialogPrefab(null);
+        CarInstantiator cars = new GameObject("CarInstantiator").AddComponent<CarInstantiator>();
+        cars.cars = new CarInstantiatorData[16];
+        for (int i = 0; i < cars.cars.Length; i++)
+        {
+            cars.cars[i] = new CarInstantiatorData();
+            cars.cars[i].bestCarOrder = i;
+        }
+        return Scenes.TournamentScreens(menu, new GameObject("ValteRixBar").AddComponent<UIPanel>(), cars);
+    }
+
+    // The main menu's tournament button.
+    private static void Play(TournamentScreen screen)
+    {
+        screen.StartCoroutine(screen.ShowTournamentStartScreen());
+    }
+
+    private static void Tap(GameObject button)
+    {
+        button.GetComponent<UIButton>().Tap();
+    }
+
+    private static RoadWarriorDialog Dialog()
+    {
+        return UnityEngine.Object.FindObjectOfType<RoadWarriorDialog>();
+    }
+
+    private static void Close(Component shown)
+    {
+        Tap(shown.transform.Find("Close").gameObject);
+        HostLoop.Frame();
+    }
+
+    // A request of the game's rank client, answered.
+    private static ValterixRankResponse Ask(System.Collections.IEnumerator request, ValterixRankEnums.RankRequestType type)
+    {
+        ValterixRankClientManager client = ValterixRankClientManager.Instance;
+        client.StartCoroutine(request);
+        Assert.True(Until(() => client.responseList.Count > 0));
+        return client.getResponse(type);
+    }
+
+    private static int Register(string nick, string password)
+    {
+        return Ask(ValterixRankClientManager.Instance.SetMyIDUserPass(nick, SHA1Hash.Hash(password + Salt), 0), ValterixRankEnums.RankRequestType.SetMyIDUserPass).MyID;
+    }
+
+    // Points from tournament races, as the multiplayer results send them.
+    private static ValterixRankResponse Race(int id, int points)
+    {
+        return Ask(ValterixRankClientManager.Instance.GetRankList(id, points, ValterixRankEnums.ScoreType.Normal), ValterixRankEnums.RankRequestType.GetRankList);
+    }
+
+    // The rank info is in: IsServerOnline alone is true for a moment during each attempt.
+    private static bool RankInfoIn()
+    {
+        return !RankInfoConnection.IsConnecting && RankInfoConnection.IsServerOnline;
+    }
+
+    private static bool InGarage()
+    {
+        return GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading;
+    }
+
+    [Fact]
+    public void PlayShowsServerUpdateWithoutTheRankServerThenTheLoginScreensAndWithAnAccountTheGarage()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        RankServer.Stop();
+        Play(screen);
+        Assert.True(Until(() => Dialog() != null));
+        Assert.Equal(Localization.get(Messages.ServerUpdate), Dialog().title.Text);
+        Assert.False(screen.StartScreen.active);
+        Close(Dialog());
+
+        RankServer.Start();
+        Play(screen);
+        Assert.True(Until(() => screen.LoginCreateUserScreen.active));
+        Assert.True(screen.StartScreen.active);
+        Assert.False(screen.CreateUserRWbtn.active);
+        Assert.Contains("/roadwarrior/MatchMakingConfig.txt", StandInServers.Served);
+
+        CredentialManager.ResolveNewRankId(Register("Ann", "secret").ToString());
+        Play(screen);
+        Assert.True(Until(InGarage));
+        Assert.Equal(GlobalVars.GameMode.Multiplayer, GlobalVars.gameMode);
+        Assert.True(Until(RankInfoIn));
+        Assert.Equal((int)League.Rookies, ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).league.Value);
+    }
+
+    [Fact]
+    public void PlayShowsOfflineWithoutTheConfigAndTheUpdateAlertForAnOldVersion()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        ConfigServer.Published = false;
+        Play(screen);
+        Assert.True(Until(() => Dialog() != null));
+        Assert.Equal(Localization.get(Messages.ConnectionFailure), Dialog().title.Text);
+        Close(Dialog());
+
+        ConfigServer.Published = true;
+        ConfigServer.Set("CURRENT_VERSION_ANDROID_GOOGLE_PLAY", "4.1");
+        Play(screen);
+        Assert.True(Until(() => AlertDialog.Current != null));
+        Assert.Equal("Update", AlertDialog.Current.title);
+        Assert.False(screen.StartScreen.active);
+    }
+
+    [Fact]
+    public void CreatingAnAccountRefusesATakenNicknameAndRegistersTheSaltedHash()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        Register("Ann", "other");
+        Play(screen);
+        Assert.True(Until(() => screen.LoginCreateUserScreen.active));
+        HostLoop.Frame();
+        TournamentCreateUserPass create = screen.LoginCreateUserScreen.GetComponent<TournamentCreateUserPass>();
+        create.nickname.Text = "ann";
+        create.pass.Text = "secret";
+        create.passconf.Text = "secret";
+        Tap(create.CreateBtn);
+        Assert.True(Until(() => create.messageNick.Text != ""));
+        Assert.Equal(Localization.get(Messages.NicknameAlreadyExists), create.messageNick.Text);
+        Assert.True(Until(() => create.messageNick.Text == ""));
+
+        create.nickname.Text = " Bob ";
+        Tap(create.CreateBtn);
+        Assert.True(Until(InGarage));
+        Assert.Equal(2, ValteRixPlayerPrefs.GetInt("rankid"));
+        Assert.Equal("Bob", ValteRixPlayerPrefs.GetString("rankuser"));
+        Assert.Equal(SHA1Hash.Hash("secret" + Salt), RankServer.PassHashOf("Bob"));
+        Assert.Equal(GlobalVars.GameMode.Multiplayer, GlobalVars.gameMode);
+    }
+
+    private static TournamentLoginUserPass ShowLogin(TournamentScreen screen, string nick, string password)
+    {
+        Play(screen);
+        Assert.True(Until(() => screen.StartScreen.active));
+        // What the start screen's login button shows in the scene: nothing in the code opens it.
+        screen.LoginUserScreen.SetActiveRecursively(true);
+        HostLoop.Frame();
+        TournamentLoginUserPass login = screen.LoginUserScreen.GetComponent<TournamentLoginUserPass>();
+        login.nickname.Text = nick;
+        login.pass.Text = password;
+        Tap(login.LoginBtn);
+        return login;
+    }
+
+    [Fact]
+    public void LoggingInFindsTheAccount()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        int id = Register("Cid", "secret");
+        ShowLogin(screen, "Cid", "secret");
+        Assert.True(Until(InGarage));
+        Assert.Equal(id, ValteRixPlayerPrefs.GetInt("rankid"));
+        Assert.Equal("Cid", ValteRixPlayerPrefs.GetString("rankuser"));
+    }
+
+    [Fact]
+    public void LoggingInWithAWrongPasswordIsRefused()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        Register("Cid", "secret");
+        TournamentLoginUserPass login = ShowLogin(screen, "Cid", "secrets");
+        Assert.True(Until(() => login.message.Text != ""));
+        Assert.Equal(Localization.get(Messages.WrongUserPass), login.message.Text);
+        Assert.False(ValteRixPlayerPrefs.HasIntKey("rankid"));
+        Assert.Equal(GameManager.State.MainMenu, GameManager.Instance.CurrentState);
+    }
+
+    private static TournamentFacebookLogin FacebookLogin(TournamentScreen screen)
+    {
+        Play(screen);
+        Assert.True(Until(() => screen.StartScreen.active));
+        HostLoop.Frame();
+        Tap(screen.FBLoginBtn);
+        Assert.True(screen.FBUserNameScreen.active);
+        return screen.FBUserNameScreen.GetComponent<TournamentFacebookLogin>();
+    }
+
+    [Fact]
+    public void FacebookLoginRegistersANewAccountUnderTheNicknameTyped()
+    {
+        World.Fresh();
+        Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, FacebookAccount);
+        try
+        {
+            TournamentScreen screen = MainMenu();
+            TournamentFacebookLogin facebook = FacebookLogin(screen);
+            Assert.True(Until(() => ValteRixPlayerPrefs.HasStringKey("facebookid") && !facebook.blocker.gameObject.active));
+            Assert.False(ValteRixPlayerPrefs.HasIntKey("rankid"));
+            facebook.nickname.Text = "Dee";
+            Tap(facebook.CreateBtn);
+            Assert.True(Until(InGarage));
+            Assert.Equal(1, ValteRixPlayerPrefs.GetInt("rankid"));
+            Assert.Equal("Dee", ValteRixPlayerPrefs.GetString("rankuser"));
+            Assert.Equal("1234567", ValteRixPlayerPrefs.GetString("facebookid"));
+            Assert.Equal(30, ValteRixPlayerPrefs.GetInt("MPMoney", 10));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, null);
+        }
+    }
+
+    [Fact]
+    public void FacebookLoginFindsTheAccountAndPostsTheProfile()
+    {
+        World.Fresh();
+        Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, FacebookAccount);
+        try
+        {
+            TournamentScreen screen = MainMenu();
+            int id = Ask(ValterixRankClientManager.Instance.SetMyIDFace(1234567, "Dee", 0), ValterixRankEnums.RankRequestType.SetMyIDFace).MyID;
+            FacebookLogin(screen);
+            Assert.True(Until(InGarage));
+            Assert.Equal(id, ValteRixPlayerPrefs.GetInt("rankid"));
+            Assert.Equal("Dee", ValteRixPlayerPrefs.GetString("rankuser"));
+            Assert.Equal(30, ValteRixPlayerPrefs.GetInt("MPMoney", 10));
+            string profile = ProfileStore.Profile("1234567");
+            Assert.Contains("\"rankuser\":\"Dee\"", profile);
+            Assert.Contains("\"email\":\"dee@example.com\"", profile);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, null);
+        }
+    }
+
+    // The garage's parts that the rank panel reads (the garage at its tournament screen and its HUD
+    // camera), until the garage builder gives them, and the rank panel.
+    private static RankStats Garage(CarInstantiator cars)
+    {
+        GameObject garage = Scenes.Inactive("Garage");
+        GarageGUI gui = garage.AddComponent<GarageGUI>();
+        gui.enabled = false;
+        gui.carInstantiator = cars;
+        gui.garageState = GarageState.TournamentSelection;
+        garage.active = true;
+        new GameObject("HUDCamera");
+        return Scenes.RankPanel(new GameObject("TournamentPanel"));
+    }
+
+    [Fact]
+    public void TheRankPanelShowsTheLeagueAndThePlaceInItAndANewSeasonsBadgesAndPromotion()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        int ann = Register("Ann", "secret");
+        Race(Register("Cid", "secret"), 200);
+        Race(ann, 150);
+        CredentialManager.ResolveNewRankId(ann.ToString());
+        RankStats stats = null;
+        HostLoop.SceneBuilders["Garage"] = () => stats = Garage(screen.carInstantiator);
+        Play(screen);
+        Assert.True(Until(() => InGarage() && RankInfoIn()));
+
+        stats.InitGetRankInfo();
+        LeagueInfo info = null;
+        Assert.True(Until(() => (info = UnityEngine.Object.FindObjectOfType<LeagueInfo>()) != null));
+        Assert.Equal("THUGS", info.leagueName.Text);
+        Assert.Equal("2", stats.rankStats.Text);
+        Assert.Equal("150", stats.pointsStats.Text);
+        Assert.Equal("150", stats.nextLeagueStats.Text);
+        Assert.Equal("THUGS", GameObject.Find("League Name").GetComponent<SpriteText>().Text);
+        Assert.True(GameObject.Find("Bet Thugs").active);
+        ValterixPlayer saved = ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague);
+        Assert.Equal(1, saved.seasonId);
+        Assert.Equal(RankServer.SeasonDays, saved.daysLeft);
+        Close(info);
+
+        // A new season, in which Ann climbs to the Mercenaries; ten minutes on, the garage asks again.
+        RankServer.EndSeason();
+        Race(ann, 250);
+        GlobalVars.leagueRankListTime = GlobalVars.randomRankListTime = DateTime.Now - GlobalVars.tenMinutes;
+        RankInfoConnection.GetRankInfo();
+        Assert.True(Until(() => !RankInfoConnection.IsConnecting));
+        stats.InitGetRankInfo();
+        Assert.True(Until(() => Dialog() != null));
+        BadgeInfoPopup popup = UnityEngine.Object.FindObjectOfType<BadgeInfoHolder>().popup;
+        Assert.True(popup.gameObject.active);
+        Assert.EndsWith("THUGS", popup.text.Text);
+        Assert.StartsWith(Localization.get(Messages.BadgeAwarded) + " " + BadgeInstantiator.GetName(Badge.LastSeason), Dialog().text.Text);
+        Close(Dialog());
+        // Then the other badge dialogs (a new install's saved rank reads as a lost Top 8 %), and the promotion.
+        for (int i = 0; i < 3 && Until(() => Dialog() != null) && Dialog().title.Text != Localization.get(Messages.LeaguePromotion); i++)
+        {
+            Close(Dialog());
+        }
+        Assert.Equal(Localization.get(Messages.LeaguePromotion), Dialog().title.Text);
+        Assert.Contains("MERCENARIES", Dialog().text.Text);
+        Assert.Equal("350", stats.pointsStats.Text);
+    }
+
+    [Fact]
+    public void WithTheRankServerDownTheRankInfoIsAskedAgainUntilItAnswers()
+    {
+        World.Fresh();
+        MainMenu();
+        CredentialManager.ResolveNewRankId(Register("Ann", "secret").ToString());
+        RankServer.Stop();
+        RankInfoConnection.GetRankInfo();
+        Until(() => false, 50);
+        Assert.True(RankInfoConnection.IsConnecting);
+        Assert.Equal(0, ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).seasonId);
+
+        RankServer.Start();
+        Assert.True(Until(RankInfoIn));
+        Assert.Equal(1, ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).seasonId);
+    }
+
+    [Fact]
+    public void BuyingACarTellsTheRankServerOnceThePlayerHasAnAccount()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        Inventory inventory = Inventory.GetInstance(screen.carInstantiator);
+        // A player who has bought coins, as the garage reads it on entry.
+        GlobalVars.totalMoneySpentInCents = 199;
+        inventory.UnlockCar(3);
+        HostLoop.Frame();
+        Assert.Equal(3, ValteRixPlayerPrefs.GetInt("LastCarBought"));
+
+        int ann = Register("Ann", "secret");
+        CredentialManager.ResolveNewRankId(ann.ToString());
+        RankInfoConnection.GetRankInfo();
+        Assert.True(Until(RankInfoIn));
+        Assert.Equal(3, RankServer.CarOf(ann));
+        Assert.Equal(-1, ValteRixPlayerPrefs.GetInt("LastCarBought"));
+
+        inventory.UnlockCar(5);
+        Assert.True(Until(() => RankServer.CarOf(ann) == 5));
+    }
+}

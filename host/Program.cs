@@ -12,6 +12,7 @@ public static class Program
         StandInServers.Start();
         ValterixSettings.rankServerAddress = "127.0.0.1";
         ValterixSettings.rankServerPort = RankServer.Port;
+        ValterixSettings.pingAddress = "127.0.0.1";
         Console.WriteLine("Host: stand-in servers at " + StandInServers.Address + ", rank server at port " + RankServer.Port);
         Scenes.PreLoader();
         HostLoop.RunUntil(() => false, frames);

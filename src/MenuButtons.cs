@@ -379,7 +379,7 @@ public class MenuButtons : MonoBehaviour {
 			// After the rank server fails, a ping waits one second to tell the cases apart. A
 			// reply (done with time ≥ 0) means the device is online and the server is being
 			// updated; no reply means the device is offline.
-			Ping ping = new Ping("8.8.8.8");
+			Ping ping = new Ping(ValterixSettings.pingAddress);
 			yield return new WaitForSeconds(1.0f);
 			Debug.Log("Pinged: " + ping.isDone + " in " + ping.time);
 			if(ping.isDone && ping.time >= 0) {

@@ -95,7 +95,7 @@ public class TournamentScreen : MonoBehaviour
 		if (resp.connectionState == ValterixRankEnums.RankStateEnum.failed)
 		{
 			// updating
-			Ping varPing = new Ping("8.8.8.8");
+			Ping varPing = new Ping(ValterixSettings.pingAddress);
 			yield return new WaitForSeconds(1);
 			Debug.Log ("Pinged: "+varPing.isDone + " in "+varPing.time);
 			

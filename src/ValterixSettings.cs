@@ -1,7 +1,7 @@
 /*
  * Static global settings that hold the chosen graphics vendor and app store for the whole process.
- * They start at RGBA16 and GooglePlay. The rank server's address and port are settings too, so
- * that a run can point them at another machine.
+ * They start at RGBA16 and GooglePlay. The rank server's address and port and the address
+ * pinged are settings too, so that a run can point them at another machine.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,6 +24,9 @@ public static class ValterixSettings
     // The rank server that ValterixRankResponse connects to.
     public static string rankServerAddress = "203.0.113.10";
     public static int rankServerPort = 36217;
+
+    // The address pinged to tell a server update from being offline.
+    public static string pingAddress = GlobalVars.pingTestIP;
 
     // Switches on the multiplayer debug overlays.
     public static bool useMultiplayerTester = false;

@@ -82,6 +82,7 @@ public static class World
         StandInServers.Reset();
         ValterixSettings.rankServerAddress = "127.0.0.1";
         ValterixSettings.rankServerPort = RankServer.Port;
+        ValterixSettings.pingAddress = "127.0.0.1";
         AlertDialog.Reset();
         PhotonNetwork.Reset();
         NativePlayerPrefsStore.Reset();

@@ -35,12 +35,21 @@ public static partial class Scenes
         screen.backSound = new AudioClip();
         screen.commonScreen = HiddenScreen(root, "CommonScreen");
         screen.blocker = FlipButton(root, "Blocker", null, null);
-
         screen.StartScreen = HiddenScreen(root, "StartScreen");
         screen.FBLoginBtn = FlipButton(screen.StartScreen, "FBLoginBtn", null, null).gameObject;
         screen.CreateUserRWbtn = FlipButton(screen.StartScreen, "CreateUserRWbtn", null, null).gameObject;
-
         screen.LoginCreateUserScreen = HiddenScreen(root, "LoginCreateUserScreen");
+        screen.LoginUserScreen = HiddenScreen(root, "LoginUserScreen");
+        screen.FBUserNameScreen = HiddenScreen(root, "FBUserNameScreen");
+        TournamentLogins(screen);
+        root.active = true;
+        return screen;
+    }
+
+    // The login parts of the tournament screens: the account creation, the login by nickname and
+    // the Facebook login, each on its screen.
+    public static void TournamentLogins(TournamentScreen screen)
+    {
         TournamentCreateUserPass create = screen.LoginCreateUserScreen.AddComponent<TournamentCreateUserPass>();
         create.CreateBtn = FlipButton(screen.LoginCreateUserScreen, "CreateBtn", null, null).gameObject;
         create.nickname = FramedField(screen.LoginCreateUserScreen, "Nickname");
@@ -52,7 +61,6 @@ public static partial class Scenes
         create.blocker = screen.blocker;
         create.tournamentScreen = screen;
 
-        screen.LoginUserScreen = HiddenScreen(root, "LoginUserScreen");
         TournamentLoginUserPass login = screen.LoginUserScreen.AddComponent<TournamentLoginUserPass>();
         login.LoginBtn = FlipButton(screen.LoginUserScreen, "LoginBtn", null, null).gameObject;
         login.nickname = FramedField(screen.LoginUserScreen, "Nickname");
@@ -61,7 +69,6 @@ public static partial class Scenes
         login.message = TextLabel(screen.LoginUserScreen, "Message");
         login.messagepass = TextLabel(screen.LoginUserScreen, "MessagePass");
 
-        screen.FBUserNameScreen = HiddenScreen(root, "FBUserNameScreen");
         TournamentFacebookLogin facebook = screen.FBUserNameScreen.AddComponent<TournamentFacebookLogin>();
         facebook.CreateBtn = FlipButton(screen.FBUserNameScreen, "CreateBtn", null, null).gameObject;
         facebook.nickname = FramedField(screen.FBUserNameScreen, "Nickname");
@@ -69,9 +76,6 @@ public static partial class Scenes
         facebook.loadingImg = Child(screen.FBUserNameScreen, "Loading").AddComponent<Rotate>();
         facebook.blocker = screen.blocker;
         facebook.tournamentScreen = screen;
-
-        root.active = true;
-        return screen;
     }
 
     // The garage's rank panel on the tournament panel, which GoButton.rankStats starts: the stats,

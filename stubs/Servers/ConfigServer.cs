@@ -23,7 +23,7 @@ public static class ConfigServer
     // Stand-in only: false takes the config file down (the server answers with an error).
     public static bool Published = true;
 
-    public static void Start()
+    public static void Register()
     {
         Defaults();
         StandInServers.Route("MatchMakingConfig.txt", Serve);

@@ -9,7 +9,7 @@ public static class ProfileStore
 {
     private static readonly Dictionary<string, string> profiles = new Dictionary<string, string>();
 
-    public static void Start()
+    public static void Register()
     {
         StandInServers.Route("ReceiveJSON", Receive);
         StandInServers.OnReset(() => { lock (profiles) { profiles.Clear(); } });

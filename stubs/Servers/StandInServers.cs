@@ -58,8 +58,8 @@ public static class StandInServers
             thread.IsBackground = true;
             thread.Start();
             RankServer.Start();
-            ConfigServer.Start();
-            ProfileStore.Start();
+            ConfigServer.Register();
+            ProfileStore.Register();
         }
         Environment.SetEnvironmentVariable("GAME_SERVERS", Address);
     }

@@ -10,9 +10,8 @@ public static class Program
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
         Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA") ?? "data";
-        StandInServers.Start();
-        Console.WriteLine("Host: stand-in servers at " + StandInServers.Address);
-        ValterixSettings.pushServerUrl = StandInServers.Address + "/push/new_device.php";
+        UseStandInServers();
+        Console.WriteLine("Host: stand-in servers at " + StandInServers.Address + ", rank server at port " + RankServer.Port);
         if (args.Length > 1 && args[1] == "Downloader")
         {
             Scenes.Downloader();
@@ -24,5 +23,16 @@ public static class Program
         HostLoop.RunUntil(() => false, frames);
         Console.WriteLine("Host: " + HostLoop.FrameCount + " frames, state " + GameManager.Instance.CurrentState + ", level " + Application.loadedLevelName);
         return 0;
+    }
+
+    // The stand-in servers run on 127.0.0.1, and the settings that replace the code's fixed
+    // addresses point at them.
+    public static void UseStandInServers()
+    {
+        StandInServers.Start();
+        ValterixSettings.pushServerUrl = StandInServers.Address + "/push/new_device.php";
+        ValterixSettings.rankServerAddress = "127.0.0.1";
+        ValterixSettings.rankServerPort = RankServer.Port;
+        ValterixSettings.pingAddress = "127.0.0.1";
     }
 }

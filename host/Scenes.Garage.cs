@@ -110,6 +110,7 @@ public static partial class Scenes
 		go.stageList = stageList.GetComponent<UIScrollList>();
 		go.stagePanel = stagePanel.GetComponent<UIPanel>();
 		go.tournamentPanel = Part(garage, "TournamentPanel").AddComponent<UIPanel>();
+		go.rankStats = RankPanel(go.tournamentPanel.gameObject);
 		GarageBossButton(stagePanel, progression);
 		GarageBossManager(progression);
 		LeaguePicture league = Part(stagePanel, "LeaguePicture").AddComponent<LeaguePicture>();

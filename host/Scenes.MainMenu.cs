@@ -123,6 +123,7 @@ public static partial class Scenes
         tournamentScreen.backSound = back;
         tournamentScreen.carInstantiator = carInstantiator;
         buttons._tournamentScreen = tournamentScreen;
+        TournamentLogins(tournamentScreen);
 
         // The phone's keys, and the referral coins: the checker and the object that awards them.
         GameObject keys = Inactive("MainMenuAndroidHardButtons");

@@ -22,6 +22,7 @@ public static partial class Scenes
         new GameObject("IABPreloaderCallbacks").AddComponent<IABPreloaderCallbacks>();
         new GameObject("VideoLoadingPreference").AddComponent<VideoLoadingPreference>();
         new GameObject("IntegrationVungle").AddComponent<IntegrationVungle>();
+        TournamentPreLoader();
     }
 
     // The SceneManager prefab that GameManager instantiates: the fade with its black sprite and camera.

@@ -20,6 +20,13 @@ public static class ValterixSettings
 
     public static MarketVendor marketVendor = MarketVendor.GooglePlay;
 
+    // The rank server that ValterixRankResponse connects to.
+    public static string rankServerAddress = "203.0.113.10";
+    public static int rankServerPort = 36217;
+
+    // The address pinged to tell a server update from being offline.
+    public static string pingAddress = GlobalVars.pingTestIP;
+
     // Switches on the multiplayer debug overlays.
     public static bool useMultiplayerTester = false;
 

@@ -82,8 +82,7 @@ public static class World
                 f.SetValue(null, pair.Value);
             }
         }
-        StandInServers.Start();
-        ValterixSettings.pushServerUrl = StandInServers.Address + "/push/new_device.php";
+        Program.UseStandInServers();
         AlertDialog.Reset();
         FacebookAndroid.Reset();
         Notifications.Reset();

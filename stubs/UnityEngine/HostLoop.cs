@@ -270,6 +270,7 @@ namespace UnityEngine
                     if (c.stack.Count == 0)
                     {
                         Finish(c);
+                        ResumeWaiters(c);
                     }
                     continue;
                 }
@@ -278,6 +279,11 @@ namespace UnityEngine
                 if (nested != null)
                 {
                     c.stack.Push(nested);
+                    continue;
+                }
+                Coroutine ended = y as Coroutine;
+                if (ended != null && ended.done)
+                {
                     continue;
                 }
                 c.waitFor = y;
@@ -292,6 +298,18 @@ namespace UnityEngine
         {
             c.done = true;
             coroutines.Remove(c);
+        }
+
+        // A coroutine that waits for one that has just ended goes on at once, in the same frame.
+        private static void ResumeWaiters(Coroutine ended)
+        {
+            foreach (Coroutine c in coroutines.ToArray())
+            {
+                if (!c.done && c.waitFor == ended && c.owner && c.owner.go && c.owner.go.IsLive && c.owner.go.activeSelfFlag)
+                {
+                    Step(c);
+                }
+            }
         }
 
         private static bool Ready(Coroutine c, Type phase)

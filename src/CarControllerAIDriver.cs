@@ -202,7 +202,7 @@ public class CarControllerAIDriver : CarControllerBase
 			if (driverProfile.targetPlayerOnly)
 			{
 				nearestCar = RaceControl.instance.GetPlayerCar();
-				dist = Vector3.Distance(input.transform.position, nearestCar.transform.position);
+				dist = (input.transform.position - nearestCar.transform.position).sqrMagnitude;
 			}
 			else
 			{

@@ -377,6 +377,7 @@ public class SingleplayerResult : MonoBehaviour
 			dummyScore.Add ("isFriend", friends);
 			dummyScore.Add ("formattedValue", "11:22:33");
 			dummyScore.Add ("date", "123456.0");
+			returnObject.Add (new LeaderboardScore (dummyScore));
 		}
 		
 		return returnObject;

@@ -52,6 +52,7 @@ public static class World
     {
         HostLoop.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        LeaderboardService.Reset();
         Restart();
     }
 

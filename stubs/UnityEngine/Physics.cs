@@ -152,7 +152,8 @@ namespace UnityEngine
         public Vector3 point { get; set; }
     }
 
-    // Nothing touches the ground: the wheel never turns and finds no ground hit.
+    // The wheel never turns and finds no ground hit; it stands on the ground only while a host or
+    // test says so (isGrounded, settable in the stand-in only).
     public class WheelCollider : Collider
     {
         public float radius { get; set; } = 1f;
@@ -168,10 +169,7 @@ namespace UnityEngine
             get { return 0f; }
         }
 
-        public bool isGrounded
-        {
-            get { return false; }
-        }
+        public bool isGrounded { get; set; }
 
         public bool GetGroundHit(out WheelHit hit)
         {
@@ -226,8 +224,9 @@ namespace UnityEngine
         }
     }
 
-    // Rays hit nothing; OverlapSphere returns the enabled colliders on the mask's layers whose
-    // object lies within the radius.
+    // Rays hit the nearest enabled box or sphere collider on the mask's layers that they cross
+    // within the distance (the Ray form: every layer but Ignore Raycast); OverlapSphere returns the
+    // enabled colliders on the mask's layers whose object lies within the radius.
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
@@ -235,13 +234,105 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
         {
             hitInfo = new RaycastHit();
-            return false;
+            direction = direction.normalized;
+            float nearest = distance;
+            bool found = false;
+            foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+            {
+                Collider c = (Collider)o;
+                float t;
+                Vector3 normal;
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && Cross(c, origin, direction, out t, out normal) && t <= nearest)
+                {
+                    nearest = t;
+                    found = true;
+                    hitInfo = new RaycastHit { point = origin + direction * t, normal = normal, distance = t, collider = c };
+                }
+            }
+            return found;
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Raycast(ray.origin, ray.direction, out hitInfo, distance, ~(1 << 2));
+        }
+
+        // Where the ray enters the collider's shape, worked out in the collider's own space.
+        private static bool Cross(Collider c, Vector3 origin, Vector3 direction, out float t, out Vector3 normal)
+        {
+            t = 0f;
+            normal = Vector3.zero;
+            Transform tr = c.transform;
+            Vector3 o = tr.InverseTransformPoint(origin);
+            Vector3 d = tr.InverseTransformPoint(origin + direction) - o;
+            Vector3 center;
+            Vector3 localNormal = Vector3.zero;
+            BoxCollider box = c as BoxCollider;
+            SphereCollider sphere = c as SphereCollider;
+            if (box != null)
+            {
+                center = box.center;
+                float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
+                for (int axis = 0; axis < 3; axis++)
+                {
+                    float oa = Axis(o, axis), da = Axis(d, axis), half = Axis(box.size, axis) / 2f;
+                    float lo = Axis(center, axis) - half, hi = Axis(center, axis) + half;
+                    if (Math.Abs(da) < 1e-9f)
+                    {
+                        if (oa < lo || oa > hi)
+                        {
+                            return false;
+                        }
+                        continue;
+                    }
+                    float t1 = (lo - oa) / da, t2 = (hi - oa) / da;
+                    if (t1 > t2)
+                    {
+                        float swap = t1; t1 = t2; t2 = swap;
+                    }
+                    if (t1 > tMin)
+                    {
+                        tMin = t1;
+                        localNormal = axis == 0 ? Vector3.right : axis == 1 ? Vector3.up : Vector3.forward;
+                        localNormal *= -Math.Sign(da);
+                    }
+                    tMax = Math.Min(tMax, t2);
+                }
+                if (tMin > tMax || tMax < 0f)
+                {
+                    return false;
+                }
+                t = Math.Max(tMin, 0f);
+            }
+            else if (sphere != null)
+            {
+                center = Vector3.zero;
+                Vector3 m = o - center;
+                float a = d.sqrMagnitude, b = m.x * d.x + m.y * d.y + m.z * d.z, k = m.sqrMagnitude - sphere.radius * sphere.radius;
+                float disc = b * b - a * k;
+                if (disc < 0f || a < 1e-12f)
+                {
+                    return false;
+                }
+                float tFar = (-b + (float)Math.Sqrt(disc)) / a;
+                if (tFar < 0f)
+                {
+                    return false;
+                }
+                t = Math.Max((-b - (float)Math.Sqrt(disc)) / a, 0f);
+                localNormal = o + d * t - center;
+            }
+            else
+            {
+                return false;
+            }
+            normal = (tr.TransformPoint(center + localNormal) - tr.TransformPoint(center)).normalized;
+            return true;
+        }
+
+        private static float Axis(Vector3 v, int axis)
+        {
+            return axis == 0 ? v.x : axis == 1 ? v.y : v.z;
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)

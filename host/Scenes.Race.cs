@@ -2,7 +2,6 @@
 // data the director moves the computer cars along, the car instantiator with the cars and weapons,
 // the cameras, the HUD, the music, and the prefabs their fields name (the controllers with the
 // touch and tilt controls, the result screen). Every track level loads such a scene.
-using System;
 using UnityEngine;
 
 public static partial class Scenes
@@ -15,17 +14,20 @@ public static partial class Scenes
         return ((Track)levelIndex).ToString();
     }
 
-    public static void RegisterTracks()
+    public static void RegisterRaceScenes()
     {
         for (int i = 0; i < (int)Track.Number; i++)
         {
             HostLoop.SceneBuilders[TrackScene(i)] = RaceTrack;
         }
+        HostLoop.SceneBuilders["Tutorial"] = Tutorial;
     }
 
     public static void RaceTrack()
     {
-        // Awake first: the HUD's scripts ask for RaceControl.instance when they wake.
+        // The HUD starts before the race control, which hands it the player's car; it wakes after
+        // it, as its scripts ask for RaceControl.instance.
+        GameObject hud = Hud();
         GameObject race = new GameObject("RaceControl");
         race.transform.position = new Vector3(FinishX, 0f, 0f);
         BoxCollider line = race.AddComponent<BoxCollider>();
@@ -41,6 +43,14 @@ public static partial class Scenes
         control.aiPlayerController = HostLoop.NewPrefab("AIController");
         control.aiPlayerController.AddComponent<CarControllerAIDriver>();
         control.resultsPrefab = Results(control.carInstantiator);
+        GameObject bridges = Inactive("Bridges");
+        control.bridgeList = bridges.AddComponent<BridgeList>();
+        control.bridgeList.bridges = new Bridge[] { TrackBridge(200f) };
+        bridges.SetActiveRecursively(true);
+        TrackBarrel(120f);
+        TrackCheckPoint(150f);
+        TrackSpikes(80f);
+        TrackItemBox(60f);
 
         GameObject mainCamera = Inactive("Main Camera");
         mainCamera.tag = "MainCamera";
@@ -52,12 +62,92 @@ public static partial class Scenes
         bgm.music = Clip("race music", 120f);
         bgm.racingEnd = Clip("race end", 5f);
 
-        GameObject hud = Hud();
         control.messages = hud.transform.Find("Messages").GetComponent<MessageDisplay>();
         foreach (GameObject go in new GameObject[] { control.carInstantiator.gameObject, control.director.gameObject, control.director.trackData.gameObject, control.finish[0].gameObject, control.finish[1].gameObject, mainCamera, music, hud })
         {
             go.SetActiveRecursively(true);
         }
+    }
+
+    // The things along the track: a bridge and a barrel that break, a checkpoint area, spikes that
+    // slow a car, an item box.
+    private static Bridge TrackBridge(float x)
+    {
+        GameObject go = Inactive("Bridge");
+        go.layer = 17;
+        go.transform.position = new Vector3(x, 0f, 0f);
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Destructible>().maxLife = 20;
+        Bridge bridge = go.AddComponent<Bridge>();
+        bridge.explosion = Effect("BridgeExplosion", 1f);
+        foreach (string side in new string[] { "LeftBridge", "RightBridge" })
+        {
+            GameObject part = Child(go, side);
+            part.transform.localPosition = side == "LeftBridge" ? new Vector3(-10f, 0f, 0f) : new Vector3(10f, 2f, 0f);
+            BridgePart bridgePart = part.AddComponent<BridgePart>();
+            bridgePart.options = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                MeshRenderer look = Child(part, "Look" + i).AddComponent<MeshRenderer>();
+                look.enabled = i >= 2;
+                bridgePart.options[i] = look.transform;
+            }
+        }
+        go.SetActiveRecursively(true);
+        return bridge;
+    }
+
+    private static void TrackBarrel(float x)
+    {
+        GameObject go = Inactive("Barrel");
+        go.layer = 17;
+        go.transform.position = new Vector3(x, 1f, 0f);
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Destructible>().maxLife = 10;
+        go.AddComponent<Barrel>();
+        foreach (string piece in new string[] { "whole", "top", "bottom" })
+        {
+            GameObject part = Child(go, piece);
+            part.AddComponent<MeshRenderer>().enabled = piece == "whole";
+            if (piece != "whole")
+            {
+                part.AddComponent<Rigidbody>().useGravity = false;
+            }
+        }
+        go.SetActiveRecursively(true);
+    }
+
+    private static void TrackCheckPoint(float x)
+    {
+        GameObject go = new GameObject("CheckPoint");
+        go.layer = 20;
+        go.transform.position = new Vector3(x, 1f, 0f);
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.AddComponent<CheckPointArea>().respawnPosition = new Vector3(x - 10f, 5f, 0f);
+    }
+
+    private static void TrackSpikes(float x)
+    {
+        GameObject go = new GameObject("Spikes");
+        go.transform.position = new Vector3(x, 0f, 0f);
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<SphereCollider>().isTrigger = true;
+        go.AddComponent<SpeedReducer>().appliedForce = 3000f;
+    }
+
+    private static void TrackItemBox(float x)
+    {
+        GameObject go = Inactive("ItemBox");
+        go.transform.position = new Vector3(x, 2f, 0f);
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        ItemBox box = go.AddComponent<ItemBox>();
+        box.randomizingSound = Clip("item spin", 2f);
+        box.moneySound = Clip("item money", 1f);
+        box.repairSound = Clip("item repair", 1f);
+        box.specialWeaponSound = Clip("item missile", 1f);
+        box.ammoSound = Clip("item ammo", 1f);
+        go.SetActiveRecursively(true);
     }
 
     // One recorded line from behind the start to past the finish, as fast cars drove it.
@@ -87,6 +177,13 @@ public static partial class Scenes
     public static CarInstantiator Cars(GameObject go)
     {
         CarInstantiator cars = go.AddComponent<CarInstantiator>();
+        CarExplosion = Effect("CarExplosion", 1.5f).transform;
+        CarExplosion.gameObject.AddComponent<AudioSource>();
+        CarExplosion.gameObject.AddComponent<RandomSound>().clips = new AudioClip[] { Clip("boom", 1f), Clip("bang", 1f) };
+        Wreck = HostLoop.NewPrefab("Wreck");
+        Wreck.AddComponent<Rigidbody>();
+        Shield = HostLoop.NewPrefab("Shield");
+        Shield.AddComponent<CarShieldCheck>();
         GameObject emptyCar = CarPrefab("EmptyCar", false);
         cars.cars = new CarInstantiatorData[16];
         for (int i = 0; i < cars.cars.Length; i++)
@@ -109,7 +206,7 @@ public static partial class Scenes
             cars.wheels[i] = wheel.transform;
         }
         cars.weapons = Weapons();
-        cars.specialWeapon = Weapon("Missile", Bullet<InstantBullet>("Missile bullet"), true);
+        cars.specialWeapon = Weapon("Missile", Missile<Missile2>("Missile"), true, 0.5f);
         cars.playerSoundPrefab = HostLoop.NewPrefab("PlayerSound").AddComponent<PlayerSoundController>();
         cars.playerSoundPrefab.engineStartSound = Clip("engine start", 1f);
         GameObject shadow = HostLoop.NewPrefab("Shadow");
@@ -179,8 +276,12 @@ public static partial class Scenes
         }
         if (full)
         {
-            Child(body, "Back").AddComponent<PackedSprite>();
-            Child(body, "Front").AddComponent<PackedSprite>();
+            foreach (string side in new string[] { "Back", "Front" })
+            {
+                GameObject sprite = Child(body, side);
+                sprite.AddComponent<MeshRenderer>();
+                sprite.AddComponent<PackedSprite>();
+            }
             accessories.AddComponent<CarUseMask>().options = new Transform[] { Child(accessories, "Spikes").transform };
             decals.AddComponent<CarUseOne>().options = new Transform[] { Child(decals, "Skull").transform };
             strips.AddComponent<CarUseOne>().options = new Transform[] { Child(strips, "Flames").transform };
@@ -189,6 +290,9 @@ public static partial class Scenes
         control.boostParticleSystem = Emitter(particles, "Boost");
         control.boostParticleSystem2 = Emitter(particles, "Boost2");
         control.smokeParticleSystem = Emitter(particles, "Smoke");
+        control.explosionPrefab = CarExplosion;
+        control.explodedPrefab = Wreck;
+        control.shieldPrefab = Shield;
         return car;
     }
 
@@ -199,32 +303,137 @@ public static partial class Scenes
         return go.AddComponent<ParticleEmitter>();
     }
 
-    // The six weapons the garage sells.
+    private static Transform CarExplosion;
+    private static GameObject Wreck;
+    private static GameObject Shield;
+
+    // An effect that ends by itself.
+    private static GameObject Effect(string name, float duration)
+    {
+        GameObject go = HostLoop.NewPrefab(name);
+        go.AddComponent<ExplosionPart>().duration = duration;
+        return go;
+    }
+
+    // The six weapons the garage sells: machine gun, flamethrower, harpoon, homing missiles, EMP
+    // and cannon.
     private static WeaponData[] Weapons()
     {
-        WeaponData[] weapons = new WeaponData[6];
+        WeaponFire[] kinds = new WeaponFire[] { Gun("Machine gun", 0.25f), Flamethrower(), Harpoon(), Weapon("Homing missiles", Missile<HomingMissile>("Homing missile"), false, 1f), Emp(), Gun("Cannon", 1f) };
+        WeaponData[] weapons = new WeaponData[kinds.Length];
         for (int i = 0; i < weapons.Length; i++)
         {
-            weapons[i] = new WeaponData { description = "Weapon " + i, basePerformanceIndex = 10 * i, baseAmmo = 20, baseDamage = 10 + 5 * i, purchaseCost = 2000 * i, upgradeCost = 500, maxAmmoPerLevel = new int[0] };
-            weapons[i].weapon = Weapon(weapons[i].description, Bullet<InstantBullet>("Bullet " + i), false);
+            weapons[i] = new WeaponData { description = kinds[i].name, weapon = kinds[i], basePerformanceIndex = 10 * i, baseAmmo = 20, baseDamage = 10 + 5 * i, purchaseCost = 2000 * i, upgradeCost = 500, maxAmmoPerLevel = new int[0] };
         }
         return weapons;
     }
 
-    private static WeaponFire Weapon(string name, Projectile bullet, bool special)
+    private static WeaponFire Gun(string name, float cooldown)
     {
-        GameObject go = HostLoop.NewPrefab(name);
+        InstantBullet bullet = Bullet<InstantBullet>(name + " bullet");
+        bullet.explosionPrefab = Effect("Hit", 0.3f);
+        bullet.carSound1 = Clip("hit 1", 0.2f);
+        bullet.carSound2 = Clip("hit 2", 0.2f);
+        return Weapon(name, bullet, false, cooldown);
+    }
+
+    private static T Missile<T>(string name) where T : Missile2
+    {
+        T missile = Bullet<T>(name);
+        missile.launchSpeed = new Vector3(20f, 0f, 0f);
+        missile.explosionPrefab = Effect("Explosion", 1f);
+        missile.particles = Emitter(missile.gameObject, "Trail");
+        HomingMissile homing = missile as HomingMissile;
+        if (homing != null)
+        {
+            homing.maxRadiansPerSecond = 3f;
+            homing.timeToActivate = 0.3f;
+            homing.speedBeforeActivation = 10f;
+            homing.speedAfterActivation = 25f;
+        }
+        return missile;
+    }
+
+    // The flame: a box in front of the weapon that burns what is inside while it is on.
+    private static WeaponFire Flamethrower()
+    {
+        FlameBullet bullet = Bullet<FlameBullet>("Flame");
+        bullet.duration = 1f;
+        bullet.doInstantDamage = true;
+        bullet.damageProportion = 10f;
+        WeaponFire weapon = Weapon("Flamethrower", bullet, false, 1f);
+        GameObject flame = Child(weapon.gameObject, "FlameBox");
+        BoxCollider box = flame.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.center = new Vector3(-5f, 0f, 0f);
+        box.size = new Vector3(8f, 2f, 2f);
+        FlameHelper helper = flame.AddComponent<FlameHelper>();
+        helper.AcidSource = flame.AddComponent<AudioSource>();
+        helper.AcidLoop = Clip("flame loop", 1f);
+        helper.particles = Emitter(flame, "Fire");
+        return weapon;
+    }
+
+    // The harpoon: its chain pulls the hooked car in; the saw turns while it is out.
+    private static WeaponFire Harpoon()
+    {
+        HarpoonBullet bullet = Bullet<HarpoonBullet>("Harpoon");
+        HarpoonHelper helper = HostLoop.NewPrefab("HarpoonLine").AddComponent<HarpoonHelper>();
+        helper.chain = Child(helper.gameObject, "Chain").transform;
+        helper.chain.localPosition = new Vector3(-1f, 0f, 0f);
+        helper.chain.gameObject.AddComponent<MeshRenderer>();
+        helper.straightChainMaterial = new Material((Shader)null);
+        helper.harpoonFull = Child(helper.gameObject, "HarpoonFull").AddComponent<MeshRenderer>();
+        helper.harpoonPart = Child(helper.gameObject, "HarpoonPart").AddComponent<MeshRenderer>();
+        bullet.harpoonHelperPrefab = helper;
+        WeaponFire weapon = Weapon("Harpoon", bullet, false, 1f);
+        HarpoonEffects effects = weapon.gameObject.AddComponent<HarpoonEffects>();
+        effects.bumper = Child(weapon.gameObject, "Bumper").AddComponent<Animation>();
+        effects.bumper.clip = Anim("Bump", 0.5f);
+        effects.saw = Child(weapon.gameObject, "Saw").AddComponent<Animation>();
+        effects.saw.clip = Anim("SerraLoop", 1f);
+        return weapon;
+    }
+
+    // The EMP: after a charge a blast around the car hits what is inside; then the weapon is ready.
+    private static WeaponFire Emp()
+    {
+        GameObject go = HostLoop.NewPrefab("EMP");
+        EmpBullet bullet = Child(go, "Charge").AddComponent<EmpBullet>();
+        bullet.duration = 0.5f;
+        bullet.damageProportion = 10f;
+        bullet.doInstantDamage = true;
+        bullet.animationDelayDmg = 0.2f;
+        GameObject blast = Child(go, "Blast");
+        EmpExplosionHelper helper = blast.AddComponent<EmpExplosionHelper>();
+        helper.ligando = blast.AddComponent<AudioSource>();
+        helper.ready = Clip("emp ready", 0.5f);
+        helper.expAnim = Child(blast, "Wave").AddComponent<Animation>();
+        helper.expAnim.clip = Anim("EMP", 0.5f);
+        helper.explosionSizeController = Child(blast, "Size");
+        helper.particles = blast.AddComponent<ParticleSystem>();
+        return Weapon(go, bullet, false, 10f);
+    }
+
+    private static WeaponFire Weapon(string name, Projectile bullet, bool special, float cooldown)
+    {
+        return Weapon(HostLoop.NewPrefab(name), bullet, special, cooldown);
+    }
+
+    // The weapon is mounted mirrored (CarInstantiator scales it by -1 in x): its tip lies at -x.
+    private static WeaponFire Weapon(GameObject go, Projectile bullet, bool special, float cooldown)
+    {
         go.AddComponent<AudioSource>();
         go.AddComponent<AutoAim>();
         FireSpread spread = go.AddComponent<FireSpread>();
         spread.bullet = bullet;
         spread.weaponTip = Child(go, "Tip").transform;
-        spread.weaponTip.localPosition = new Vector3(2.5f, 0f, 0f);
+        spread.weaponTip.localPosition = new Vector3(-2.5f, 0f, 0f);
         WeaponFire fire = go.AddComponent<WeaponFire>();
         fire.specialWeapon = special;
-        fire.cooldown = 0.25f;
-        fire.shootingClip = Clip(name + " shot", 0.2f);
-        fire.noAmmoClip = Clip(name + " empty", 0.2f);
+        fire.cooldown = cooldown;
+        fire.shootingClip = Clip(go.name + " shot", 0.2f);
+        fire.noAmmoClip = Clip(go.name + " empty", 0.2f);
         return fire;
     }
 
@@ -241,16 +450,42 @@ public static partial class Scenes
         CarControllerLocalPlayer controller = go.AddComponent<CarControllerLocalPlayer>();
         controller.KeyboardInputConfig = HostLoop.NewPrefab("KeyboardInput");
         controller.KeyboardInputConfig.AddComponent<KeyboardInput>();
-        controller.PlayerInputConfig1 = InputConfig<InputConfig1>("InputConfig1", "BreakButton", "ShootButton", "CCWArrow", "CWArrow");
-        controller.PlayerInputConfig2 = InputConfig<InputConfig2>("InputConfig2", "BreakButton", "ShootButton");
+        GameObject pause = PauseMenu();
+        controller.PlayerInputConfig1 = InputConfig<InputConfig1>("InputConfig1", pause, "BreakButton", "ShootButton", "CCWArrow", "CWArrow");
+        controller.PlayerInputConfig2 = InputConfig<InputConfig2>("InputConfig2", pause, "BreakButton", "ShootButton");
+        return go;
+    }
+
+    // The pause menu the back key opens: resume, restart, exit, the control (tilt) and names
+    // toggles, the sound slider.
+    private static GameObject PauseMenu()
+    {
+        GameObject go = HostLoop.NewPrefab("PauseMenu");
+        go.transform.position = new Vector3(0f, HudY, 0f);
+        PauseGUI pause = go.AddComponent<PauseGUI>();
+        pause.selectSound = Clip("select", 0.3f);
+        pause.sampleSound = Clip("sample", 0.3f);
+        foreach (string name in new string[] { "Resume", "Exit", "Restart" })
+        {
+            GameObject button = Child(go, name);
+            button.AddComponent<UIButton>();
+            Child(button, "BotFundo");
+        }
+        Child(Child(go, "AccelerometerPanel"), "AccelerometerSlider").AddComponent<UISlider>();
+        Child(Child(go, "ShowNames"), "Slider").AddComponent<UISlider>();
+        UISlider sound = Child(Child(go, "SoundEffectsPanel"), "Slider").AddComponent<UISlider>();
+        sound.scriptWithMethodToInvoke = pause;
+        sound.methodToInvoke = "OnSoundChanged";
+        Child(Child(go, "OffsetPanel"), "Slider").AddComponent<UISlider>();
         return go;
     }
 
     // The buttons lie in the HUD camera's view, side by side along its bottom.
-    private static GameObject InputConfig<T>(string name, params string[] buttonNames) where T : InputConfigBase
+    private static GameObject InputConfig<T>(string name, GameObject pause, params string[] buttonNames) where T : InputConfigBase
     {
         GameObject go = HostLoop.NewPrefab(name);
         T config = go.AddComponent<T>();
+        config.PauseMenu = pause;
         config.buttons = new SpriteRoot[buttonNames.Length];
         for (int i = 0; i < buttonNames.Length; i++)
         {
@@ -278,7 +513,7 @@ public static partial class Scenes
         GameObject progress = Child(hud, "ProgressBar");
         progress.AddComponent<UIProgressBar>();
         progress.AddComponent<ProgressBar>();
-        GameObject bar = Child(hud, "PlayersBar");
+        GameObject bar = Part(hud, "PlayersBar");
         Text(bar, "Place");
         Child(bar, "BolaAzul");
         PlayersBarPosition players = bar.AddComponent<PlayersBarPosition>();
@@ -287,6 +522,9 @@ public static partial class Scenes
         players.StartBar = Child(bar, "StartBar").transform;
         players.EndBar = Child(bar, "EndBar").transform;
         players.EndBar.localPosition = new Vector3(10f, 0f, 0f);
+        GameObject itemBox = Child(hud, "item_box_HUD");
+        itemBox.AddComponent<MeshRenderer>().enabled = false;
+        itemBox.AddComponent<ConstantRotation>().isRotating = false;
         MessageDisplay messages = Child(hud, "Messages").AddComponent<MessageDisplay>();
         messages.countdown = HostLoop.NewPrefab("Countdown");
         messages.placePrefabs = Prefabs("Place", 8);
@@ -298,6 +536,14 @@ public static partial class Scenes
         messages.finishWin = Clip("finish win", 2f);
         messages.finishNormal = Clip("finish", 2f);
         return hud;
+    }
+
+    // A child that wakes only when its whole object is switched on.
+    private static GameObject Part(GameObject parent, string name)
+    {
+        GameObject part = Child(parent, name);
+        part.active = false;
+        return part;
     }
 
     private static GameObject[] Prefabs(string name, int count)
@@ -394,6 +640,31 @@ public static partial class Scenes
     private static SpriteText Text(GameObject parent, string name)
     {
         return Child(parent, name).AddComponent<SpriteText>();
+    }
+
+    // The tutorial: a camera and the animations that it shows one after the other.
+    public static void Tutorial()
+    {
+        GameObject mainCamera = new GameObject("Main Camera");
+        mainCamera.tag = "MainCamera";
+        mainCamera.AddComponent<Camera>();
+        GameObject go = Inactive("Tutorial");
+        TutorialGUI tutorial = go.AddComponent<TutorialGUI>();
+        tutorial.tutorialAnimations = new Animation[3];
+        for (int i = 0; i < tutorial.tutorialAnimations.Length; i++)
+        {
+            tutorial.tutorialAnimations[i] = Child(go, "Page" + i).AddComponent<Animation>();
+            tutorial.tutorialAnimations[i].clip = Anim("Page" + i, 2f);
+        }
+        go.SetActiveRecursively(true);
+    }
+
+    private static AnimationClip Anim(string name, float length)
+    {
+        AnimationClip clip = new AnimationClip();
+        clip.name = name;
+        clip.length = length;
+        return clip;
     }
 
     private static AudioClip Clip(string name, float length)

@@ -9,7 +9,7 @@ public static partial class Scenes
     public static void PreLoader()
     {
         HostLoop.SceneBuilders["MainMenu"] = MainMenu;
-        RegisterTracks();
+        RegisterRaceScenes();
         new GameObject("DataManager").AddComponent<DataManager>();
         GameObject gameManager = Inactive("GameManager");
         gameManager.AddComponent<GameManager>()._sceneManagerPrefab = SceneManagerPrefab();

@@ -31,6 +31,13 @@ public class ItemBox : MonoBehaviour {
 	}
 	
 	
+	// A car drives through the box.
+	void OnTriggerEnter(Collider collider) {
+		if (collider.attachedRigidbody != null) {
+			SendMessage("OnCollect", collider.attachedRigidbody.transform);
+		}
+	}
+	
 	IEnumerator OnCollect(Transform car) {		
 		if (car.gameObject != RaceControl.instance.GetPlayerCar()) {
 			yield break;

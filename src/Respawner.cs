@@ -24,6 +24,8 @@ public class Respawner : MonoBehaviour {
 
         Destructible life = target.GetComponent<Destructible>();
         life.invincible = true;
+        // The car comes back whole.
+        life.ResetLife();
 
         renderers = target.GetComponentsInChildren<MeshRenderer>(true);
         rendererEnabled = new bool[renderers.Length];

@@ -1,6 +1,6 @@
 /*
  * Slows cars that enter this trigger, then fires OnDeath on this object. Contact in a normal
- * collision removes its mesh renderer and box collider.
+ * collision, other than with a flame, removes its mesh renderer and box collider.
  */
 using UnityEngine;
 
@@ -23,7 +23,7 @@ public class SpeedReducer : MonoBehaviour {
 	}
 	
 	void OnCollisionEnter(Collision collision) {
-		if (collider.GetComponent<FlameHelper>() != null) {
+		if (collision.collider.GetComponent<FlameHelper>() != null) {
 			return;
 		}
 		

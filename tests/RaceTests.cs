@@ -6,18 +6,22 @@ public class RaceTests
 {
     // The career sets the race up with the player's car, as a stage button does, and goes to the
     // track; the race runs once the camera has shown the grid and the countdown is over.
-    public static RaceControl StartRace(int level, DriverProfile ai)
+    public static RaceControl StartRace(int level, DriverProfile ai, SpecialRule rule = SpecialRule.None, int ruleIndex = -1, Action bought = null)
     {
         Scenes.PreLoader();
         Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
+        if (bought != null)
+        {
+            bought();
+        }
         CarInstantiator cars = Scenes.Cars(new GameObject("Cars"));
-        RaceDefinition race = new RaceDefinition { levelIndex = level, difficultyLevel = 1, enemies = new EnemyCarConfig[3] };
+        RaceDefinition race = new RaceDefinition { levelIndex = level, difficultyLevel = 1, specialRule = rule, specialRuleIndex = ruleIndex, enemies = new EnemyCarConfig[3] };
         for (int i = 0; i < race.enemies.Length; i++)
         {
             race.enemies[i] = new EnemyCarConfig { name = "Enemy " + i, startingAIProfile = ai };
         }
         CarDefinition player = new CarDefinition { name = "Player" };
-        player.carData = Inventory.GetInstance(cars).GetCarDataForRace(new RaceParameters(RaceParameters.RaceType.Singleplayer, level, SpecialRule.None, 0));
+        player.carData = Inventory.GetInstance(cars).GetCarDataForRace(new RaceParameters(RaceParameters.RaceType.Singleplayer, level, rule, ruleIndex));
         RaceSettings.Instance.SetRaceDefinition(player, race, cars);
         RaceSettings.Instance.levelName = ((Track)level).ToString();
         RaceSettings.Instance.internalBossName = "Boss0";
@@ -42,7 +46,7 @@ public class RaceTests
         }
     }
 
-    private static Touch Finger(string button)
+    public static Touch Finger(string button)
     {
         Camera hud = GameObject.Find("HUD").GetComponentInChildren<Camera>();
         return new Touch { position = hud.WorldToScreenPoint(GameObject.Find(button).transform.position), phase = TouchPhase.Began };

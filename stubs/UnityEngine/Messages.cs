@@ -44,7 +44,8 @@ namespace UnityEngine
                 ParameterInfo[] ps = m.GetParameters();
                 if (ps.Length == 0)
                 {
-                    none = m;
+                    // The most derived class's method, as the engine calls it.
+                    none = none ?? m;
                 }
                 else if (hasValue && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value)))
                 {
@@ -103,7 +104,12 @@ namespace UnityEngine
                     if (m != null)
                     {
                         received = true;
-                        Invoke(b, m, value);
+                        // A receiver that is a coroutine runs as one.
+                        System.Collections.IEnumerator routine = Invoke(b, m, value) as System.Collections.IEnumerator;
+                        if (routine != null)
+                        {
+                            HostLoop.StartCoroutine(b, routine, null);
+                        }
                     }
                 }
             }

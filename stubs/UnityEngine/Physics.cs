@@ -224,9 +224,10 @@ namespace UnityEngine
         }
     }
 
-    // Rays hit the nearest enabled box or sphere collider on the mask's layers that they cross
-    // within the distance (the Ray form: every layer but Ignore Raycast); OverlapSphere returns the
-    // enabled colliders on the mask's layers whose object lies within the radius.
+    // Rays hit the nearest enabled box or sphere collider on the mask's layers that they enter
+    // within the distance (the Ray form: every layer but Ignore Raycast), not one they start in;
+    // OverlapSphere returns the enabled colliders on the mask's layers whose object lies within the
+    // radius.
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
@@ -298,11 +299,11 @@ namespace UnityEngine
                     }
                     tMax = Math.Min(tMax, t2);
                 }
-                if (tMin > tMax || tMax < 0f)
+                if (tMin > tMax || tMin < 0f)
                 {
                     return false;
                 }
-                t = Math.Max(tMin, 0f);
+                t = tMin;
             }
             else if (sphere != null)
             {
@@ -314,12 +315,11 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                float tFar = (-b + (float)Math.Sqrt(disc)) / a;
-                if (tFar < 0f)
+                t = (-b - (float)Math.Sqrt(disc)) / a;
+                if (t < 0f)
                 {
                     return false;
                 }
-                t = Math.Max((-b - (float)Math.Sqrt(disc)) / a, 0f);
                 localNormal = o + d * t - center;
             }
             else

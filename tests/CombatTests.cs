@@ -96,7 +96,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void TheHomingMissileFindsTheCarAndExplodes()
+    public void TheHomingMissileFollowsTheCarAndExplodes()
     {
         World.Fresh();
         GameObject[] duel = Duel(3, 10f);
@@ -105,6 +105,7 @@ public class CombatTests
 
         Shoot(Weapon(duel[0]));
         Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(HomingMissile)));
+        duel[1].transform.position += new Vector3(0f, 4f, 0f);
         Assert.True(HostLoop.RunUntil(() => target.currentLife < life, 120));
         Assert.Equal(life - Weapon(duel[0]).GetComponent<FireSpread>().damage, target.currentLife);
         HostLoop.Frame();

@@ -394,14 +394,7 @@ public static partial class Scenes
 	}
 
 	// A scene object under the garage, switched on with the garage once its fields are set.
-	private static GameObject Part(GameObject parent, string name)
-	{
-		GameObject go = Child(parent, name);
-		go.active = false;
-		return go;
-	}
-
-	private static Transform[] GarageOptions(GameObject parent, string name, int count)
+private static Transform[] GarageOptions(GameObject parent, string name, int count)
 	{
 		Transform[] options = new Transform[count];
 		for (int i = 0; i < count; i++)

@@ -10,6 +10,7 @@ public static partial class Scenes
     {
         HostLoop.SceneBuilders["MainMenu"] = MainMenu;
         HostLoop.SceneBuilders["Garage"] = Garage;
+        RegisterRaceScenes();
         new GameObject("DataManager").AddComponent<DataManager>();
         GameObject gameManager = Inactive("GameManager");
         gameManager.AddComponent<GameManager>()._sceneManagerPrefab = SceneManagerPrefab();
@@ -70,5 +71,13 @@ public static partial class Scenes
     public static SpriteText Text(GameObject parent, string name)
     {
         return Child(parent, name).AddComponent<SpriteText>();
+    }
+
+    // A part of a screen, hidden until the game shows it.
+    public static GameObject Part(GameObject parent, string name)
+    {
+        GameObject part = Child(parent, name);
+        part.active = false;
+        return part;
     }
 }

@@ -78,9 +78,35 @@ namespace UnityEngine
 
         internal void SetActive(bool value)
         {
+            if (SetFlag(value))
+            {
+                WakeUp();
+            }
+        }
+
+        // The whole hierarchy takes the state first, then its scripts wake or sleep, parents first,
+        // so that a script waking finds its children already switched on.
+        public void SetActiveRecursively(bool state)
+        {
+            List<GameObject> changed = new List<GameObject>();
+            foreach (Transform t in GetComponentsInChildren<Transform>(true))
+            {
+                if (t.gameObject.SetFlag(state))
+                {
+                    changed.Add(t.gameObject);
+                }
+            }
+            foreach (GameObject go in changed)
+            {
+                go.WakeUp();
+            }
+        }
+
+        private bool SetFlag(bool value)
+        {
             if (activeSelfFlag == value)
             {
-                return;
+                return false;
             }
             activeSelfFlag = value;
             if (!value)
@@ -94,16 +120,7 @@ namespace UnityEngine
                     }
                 }
             }
-            WakeUp();
-        }
-
-        public void SetActiveRecursively(bool state)
-        {
-            SetActive(state);
-            foreach (Transform child in transform.ChildList())
-            {
-                child.gameObject.SetActiveRecursively(state);
-            }
+            return true;
         }
 
         internal void WakeUp()

@@ -34,5 +34,6 @@ public static class Program
         ValterixSettings.rankServerAddress = "127.0.0.1";
         ValterixSettings.rankServerPort = RankServer.Port;
         ValterixSettings.pingAddress = "127.0.0.1";
+        ValterixSettings.bestPlayersServerUrl = StandInServers.Address + "/roadwarrior/seasons_functions.php?op=user_info";
     }
 }

@@ -111,17 +111,11 @@ public static partial class Scenes
 		go.stagePanel = stagePanel.GetComponent<UIPanel>();
 		go.tournamentPanel = Part(garage, "TournamentPanel").AddComponent<UIPanel>();
 		go.rankStats = RankPanel(go.tournamentPanel.gameObject);
+		GarageButton(Part(go.tournamentPanel.gameObject, "Race"), go, "onRace");
+		GarageButton(go.tournamentPanel.transform.Find("Bet").gameObject, go, "onBet");
 		GarageBossButton(stagePanel, progression);
 		GarageBossManager(progression);
-		LeaguePicture league = Part(stagePanel, "LeaguePicture").AddComponent<LeaguePicture>();
-		league.gameProgression = progression;
-		league.stageName = Part(league.gameObject, "StageName").AddComponent<SpriteText>();
-		league.specialRule = Part(league.gameObject, "SpecialRule").AddComponent<SpriteText>();
-		league.raceParametersBackground = Part(league.gameObject, "Background").AddComponent<MeshRenderer>();
-		foreach (string picture in new string[] { "Joker", "Boss1", "Boss2", "Boss3", "Boss4", "Boss5" })
-			Part(league.gameObject, picture).AddComponent<MeshRenderer>();
-		for (int i = 0; i < (int)Track.Number; i++)
-			Part(league.gameObject, "Stage" + i).AddComponent<MeshRenderer>();
+		StagePicture(Part(stagePanel, "LeaguePicture"), progression);
 
 		GameObject statsBar = Part(garage, "PlayerStatsBar");
 		GameObject moneyBar = Part(statsBar, "MoneyBar");
@@ -199,6 +193,22 @@ public static partial class Scenes
 		progression.allBossesRace = GarageRace("AllBosses", 5, 3);
 		progression.gameObject.SetActiveRecursively(true);
 		return progression;
+	}
+
+	// The league's boss (or the joker) until a race is chosen, then the stage with its track name
+	// and rule.
+	private static LeaguePicture StagePicture(GameObject go, GameProgression progression)
+	{
+		LeaguePicture league = go.AddComponent<LeaguePicture>();
+		league.gameProgression = progression;
+		league.stageName = Part(go, "StageName").AddComponent<SpriteText>();
+		league.specialRule = Part(go, "SpecialRule").AddComponent<SpriteText>();
+		league.raceParametersBackground = Part(go, "Background").AddComponent<MeshRenderer>();
+		foreach (string picture in new string[] { "Joker", "Boss1", "Boss2", "Boss3", "Boss4", "Boss5" })
+			Part(go, picture).AddComponent<MeshRenderer>();
+		for (int i = 0; i < (int)Track.Number; i++)
+			Part(go, "Stage" + i).AddComponent<MeshRenderer>();
+		return league;
 	}
 
 	private static RaceDefinition GarageRace(string name, int enemies, int difficulty)
@@ -301,7 +311,7 @@ public static partial class Scenes
 		for (int i = 0; i < ci.wheels.Length; i++)
 		{
 			GameObject wheel = HostLoop.NewPrefab("Wheel");
-			Child(wheel, "Wheel");
+			GarageSprite(wheel, "Wheel");
 			ci.wheels[i] = wheel.transform;
 		}
 		ci.weapons = new WeaponData[garageWeapons.Length];
@@ -380,7 +390,7 @@ public static partial class Scenes
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject wheel = Child(wheels, "Wheel" + i);
-			Child(wheel, "Wheel");
+			GarageSprite(wheel, "Wheel");
 			wheel.transform.localPosition = new Vector3(i == 0 ? -1 : 1, -0.5f, 0);
 			setup.wheels[i] = new SetupWheel { wheelGraphic = wheel.transform, suspensionSpring = 100, suspensionDamping = 10, suspensionLenght = 0.2f, driveWheel = true };
 		}

@@ -43,6 +43,9 @@ public static partial class Scenes
         control.aiPlayerController = HostLoop.NewPrefab("AIController");
         control.aiPlayerController.AddComponent<CarControllerAIDriver>();
         control.resultsPrefab = Results(control.carInstantiator);
+        control.labelPrefab = HostLoop.NewPrefab("PlayerLabel");
+        control.labelPrefab.AddComponent<SpriteText>();
+        control.labelPrefab.AddComponent<PlayerLabelIngame>();
         GameObject bridges = Inactive("Bridges");
         control.bridgeList = bridges.AddComponent<BridgeList>();
         control.bridgeList.bridges = new Bridge[] { TrackBridge(200f) };
@@ -202,7 +205,9 @@ public static partial class Scenes
         for (int i = 0; i < cars.wheels.Length; i++)
         {
             GameObject wheel = HostLoop.NewPrefab("Wheels" + i);
-            Child(wheel, "Wheel").tag = "Rotate";
+            GameObject rim = Child(wheel, "Wheel");
+            rim.tag = "Rotate";
+            rim.AddComponent<PackedSprite>();
             cars.wheels[i] = wheel.transform;
         }
         cars.weapons = Weapons();
@@ -453,6 +458,10 @@ public static partial class Scenes
         GameObject pause = PauseMenu();
         controller.PlayerInputConfig1 = InputConfig<InputConfig1>("InputConfig1", pause, "BreakButton", "ShootButton", "CCWArrow", "CWArrow");
         controller.PlayerInputConfig2 = InputConfig<InputConfig2>("InputConfig2", pause, "BreakButton", "ShootButton");
+        controller.remotePlayerPrefab = HostLoop.NewPrefab("RemotePlayer");
+        controller.remotePlayerPrefab.AddComponent<PhotonView>();
+        controller.remotePlayerPrefab.AddComponent<CarControllerRemotePlayer>();
+        Resources.Add(controller.remotePlayerPrefab.name, controller.remotePlayerPrefab);
         return go;
     }
 
@@ -525,6 +534,8 @@ public static partial class Scenes
         GameObject itemBox = Child(hud, "item_box_HUD");
         itemBox.AddComponent<MeshRenderer>().enabled = false;
         itemBox.AddComponent<ConstantRotation>().isRotating = false;
+        WaitingForOtherPlayers waiting = Text(hud, "WaitingForOtherPlayers").gameObject.AddComponent<WaitingForOtherPlayers>();
+        waiting.renderersToHide = new Renderer[] { Child(bar, "Track").AddComponent<MeshRenderer>() };
         MessageDisplay messages = Child(hud, "Messages").AddComponent<MessageDisplay>();
         messages.countdown = HostLoop.NewPrefab("Countdown");
         messages.placePrefabs = Prefabs("Place", 8);
@@ -571,6 +582,7 @@ public static partial class Scenes
         screen.prefabRewardDescription = HostLoop.NewPrefab("RewardDescription");
         screen.prefabRewardDescription.AddComponent<SpriteText>();
         screen.singleplayerResult = SingleplayerResults();
+        screen.multiplayerResult = MultiplayerResults(cars);
 
         ResultSugestionManager suggestions = go.AddComponent<ResultSugestionManager>();
         suggestions.carInstantiator = cars;
@@ -627,6 +639,50 @@ public static partial class Scenes
         result.AllPlayersLabel = Child(go, "AllPlayersLabel");
         result.LoadingImage = Child(go, "LoadingImage");
         result.LoadingText = Text(go, "LoadingText").gameObject;
+        return go;
+    }
+
+    // The multiplayer results: the players' places, times and points with their cars and badges,
+    // the league table before and after the race, and the track records.
+    private static GameObject MultiplayerResults(CarInstantiator cars)
+    {
+        GameObject go = HostLoop.NewPrefab("MultiplayerResult");
+        MultiplayerResult result = go.AddComponent<MultiplayerResult>();
+        result.carInstantiator = cars;
+        result.badgeInstantiator = RankBadges(go);
+        result.itemsTransform = Child(go, "Items").transform;
+        result.itemsTransform.gameObject.AddComponent<UIPanel>();
+        result.gamecenterItemsTransform = Child(go, "GamecenterItems").transform;
+        result.resultsItemsTransform = Child(go, "ResultsItems").transform;
+        result.title = Text(go, "Title");
+        result.leagueTitles = Child(go, "LeagueTitles");
+        result.resultTitles = Child(go, "ResultTitles");
+
+        result.resultListItem = HostLoop.NewPrefab("ResultListItem");
+        ResultListItem resultItem = result.resultListItem.AddComponent<ResultListItem>();
+        resultItem.position = Text(result.resultListItem, "Position");
+        resultItem.playerName = Text(result.resultListItem, "Name");
+        resultItem.points = Text(result.resultListItem, "Points");
+        resultItem.time = Text(result.resultListItem, "Time");
+        resultItem.carIconPosition = Child(result.resultListItem, "CarIcon").transform;
+        resultItem.regularBack = Child(result.resultListItem, "RegularBack");
+        resultItem.regularBack.AddComponent<MeshRenderer>();
+        resultItem.highlightedBack = Child(result.resultListItem, "HighlightedBack");
+
+        result.leagueListItem = HostLoop.NewPrefab("LeagueListItem");
+        result.leagueListItem.AddComponent<UIPanel>();
+        LeagueListItem leagueItem = result.leagueListItem.AddComponent<LeagueListItem>();
+        leagueItem.position = Text(result.leagueListItem, "Position");
+        leagueItem.playerName = Text(result.leagueListItem, "Name");
+        leagueItem.points = Text(result.leagueListItem, "Points");
+        leagueItem.highlightedBack = Child(result.leagueListItem, "HighlightedBack");
+        foreach (string part in new string[] { "RegularBack", "ArrowUp", "ArrowDown" })
+        {
+            Child(result.leagueListItem, part).AddComponent<MeshRenderer>().enabled = part == "RegularBack";
+        }
+        leagueItem.regularBack = result.leagueListItem.transform.Find("RegularBack").gameObject;
+        leagueItem.arrowUp = result.leagueListItem.transform.Find("ArrowUp").gameObject;
+        leagueItem.arrowDown = result.leagueListItem.transform.Find("ArrowDown").gameObject;
         return go;
     }
 

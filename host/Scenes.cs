@@ -10,6 +10,7 @@ public static partial class Scenes
     {
         HostLoop.SceneBuilders["MainMenu"] = MainMenu;
         HostLoop.SceneBuilders["Garage"] = Garage;
+        HostLoop.SceneBuilders["MatchMaking"] = MatchMaking;
         RegisterRaceScenes();
         new GameObject("DataManager").AddComponent<DataManager>();
         GameObject gameManager = Inactive("GameManager");

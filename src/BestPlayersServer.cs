@@ -25,7 +25,6 @@ public class RaceRewards
 public static class BestPlayersServer
 {
     const int THRESHOLD_TO_INFORM_BADGES = 10;
-    const string url = "http://203.0.113.20/roadwarrior/seasons_functions.php?op=user_info";
 
     public static IEnumerator Inform(ValterixPlayer playerInfo)
     {
@@ -66,7 +65,7 @@ public static class BestPlayersServer
                 }
                     
 
-                WWW www = new WWW(url, form);
+                WWW www = new WWW(ValterixSettings.bestPlayersServerUrl, form);
                 yield return www;
                 if (www.error != null)
                 {

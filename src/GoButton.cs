@@ -2,7 +2,9 @@
  * The garage's GO button; its EZ GUI control invokes onClick. It leaves car selection for the
  * garage's second screen: in single player the stage list, filled with one StageButton per race
  * that GameProgression generates; in multiplayer the tournament panel, whose rank stats it starts.
- * GarageGUI calls GoToSecondState(false) to come back straight to that screen after a race.
+ * GarageGUI calls GoToSecondState(false) to come back straight to that screen after a race. The
+ * tournament panel's race and bet buttons invoke onRace and onBet: the game goes to the MatchMaking
+ * state, where the players of a race, betting or not, are found.
  */
 using UnityEngine;
 
@@ -64,6 +66,18 @@ public class GoButton : MonoBehaviour
 		// The rank stats run their coroutine on the panel, so it has to be shown first.
 		if (garageGUI.garageState == GarageState.TournamentSelection)
 			rankStats.InitGetRankInfo();
+	}
+	
+	void onRace()
+	{
+		GlobalVars.bet = false;
+		GameManager.Instance.GotoState(GameManager.State.MatchMaking);
+	}
+	
+	void onBet()
+	{
+		GlobalVars.bet = true;
+		GameManager.Instance.GotoState(GameManager.State.MatchMaking);
 	}
 	
 	void FillStageList()

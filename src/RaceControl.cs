@@ -1003,6 +1003,14 @@ public class RaceControl : MonoBehaviour
 	void OnDisconnectedFromPhoton(){Debug.Log("OnDisconnectedFromPhoton()");}
 	void OnFailedToConnectToPhoton(){Debug.Log("OnFailedToConnectToPhoton()");}
 	void OnJoinedRoom(){			Debug.Log("OnJoinedRoom()");}
+	void OnPhotonCustomEvent(object[] codeContentAndSender)
+	{
+		// Event 110 carries the start time that the master client sends (SendStartTime).
+		if ((byte)codeContentAndSender[0] == 110)
+		{
+			SetStartRaceTime((double)((System.Collections.Hashtable)codeContentAndSender[1])["Time"]);
+		}
+	}
     
 	public static void GoBackToGarage() {
 		GoBackToGarage(null, null);

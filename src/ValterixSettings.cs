@@ -30,6 +30,9 @@ public static class ValterixSettings
     // Switches on the multiplayer debug overlays.
     public static bool useMultiplayerTester = false;
 
+    // Where BestPlayersServer posts the season stats of the best players.
+    public static string bestPlayersServerUrl = "http://203.0.113.20/roadwarrior/seasons_functions.php?op=user_info";
+
     // The push server that the notifications plugin registers the device with.
     public static string pushServerUrl = "http://203.0.113.10/push/new_device.php";
 

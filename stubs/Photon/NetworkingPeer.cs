@@ -1,6 +1,9 @@
-// Stand-in for the Photon client library (ExitGames.Client.Photon) and PUN's NetworkingPeer. No
-// other client shares this process, so a raised event reaches no one: it is recorded in
-// raisedEvents, where a test can read it.
+// Stand-in for the Photon client library (ExitGames.Client.Photon) and PUN's NetworkingPeer. An
+// event this client raises goes to the other clients, which a test plays: it is recorded in
+// raisedEvents, where the test reads it. An event of another client reaches this one through
+// OnEvent. PUN of this era hands no custom event code to the game's scripts by itself: the peer
+// sends it, as PUN sends its other callbacks, by name to every script's object, as
+// OnPhotonCustomEvent with the parameters in one object[] { eventCode, content, senderId }.
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
@@ -22,6 +25,7 @@ namespace ExitGames.Client.Photon.Lite
 {
     public enum EventCaching : byte
     {
+        DoNotCache = 0,
         AddToRoomCacheGlobal = 5
     }
 
@@ -64,5 +68,11 @@ public class NetworkingPeer : PhotonPeer
         Hashtable content = customEventContent == null ? null : new Hashtable(customEventContent);
         raisedEvents.Add(new RaisedEvent(eventCode, content, cache, receivers));
         return true;
+    }
+
+    /// <summary>A custom event (code below 200) of another client arrives.</summary>
+    internal void OnEvent(byte eventCode, Hashtable content, int senderId)
+    {
+        PhotonNetwork.SendMonoMessage("OnPhotonCustomEvent", new object[] { eventCode, content, senderId });
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for Photon Unity Networking (classic PUN): PhotonNetwork, one local client in this
-// process. The stand-in server is this class: it keeps the rooms this process created, and each
-// request is answered on the next frame by the callbacks PUN sends by name to every script.
+// process. The stand-in server is this class: it keeps the rooms with their players and what each
+// room caches for players who join later, and each request is answered on the next frame by the
+// callbacks PUN sends by name to every script. The other clients are played by a test
+// (OtherClients.cs); what they do reaches this client as Photon would deliver it.
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class PhotonNetwork
+public static partial class PhotonNetwork
 {
     private const int MaxViewIds = 1000;
 
@@ -34,13 +36,12 @@ public static class PhotonNetwork
 
     public static PhotonPlayer[] playerList
     {
-        get { return currentRoom != null ? new PhotonPlayer[] { localPlayer } : new PhotonPlayer[0]; }
+        get { return currentRoom != null ? currentRoom.players.ToArray() : new PhotonPlayer[0]; }
     }
 
-    /// <summary>No other client shares this process, so no other player is ever in the room.</summary>
     public static PhotonPlayer[] otherPlayers
     {
-        get { return new PhotonPlayer[0]; }
+        get { return currentRoom != null ? currentRoom.players.FindAll(p => p != localPlayer).ToArray() : new PhotonPlayer[0]; }
     }
 
     public static Room room
@@ -48,10 +49,10 @@ public static class PhotonNetwork
         get { return currentRoom; }
     }
 
-    /// <summary>The local player is the only one in its room, so it is the master client there.</summary>
+    /// <summary>The master client is the player of the room with the lowest actor number.</summary>
     public static bool isMasterClient
     {
-        get { return currentRoom != null; }
+        get { return currentRoom != null && currentRoom.Master == localPlayer; }
     }
 
     public static bool connected
@@ -178,9 +179,7 @@ public static class PhotonNetwork
 
     /// <summary>
     /// Clones the prefab that Resources.Load finds under prefabName. Each PhotonView of the copy
-    /// gets a new view id owned by the local player; the data is kept under the first id. As PUN
-    /// does, the ids are put on the prefab's views while it is cloned, so the copy's Awake sees
-    /// them already. A prefab without a PhotonView is given one.
+    /// gets a new view id owned by the local player; the data is kept under the first id.
     /// </summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
     {
@@ -189,6 +188,22 @@ public static class PhotonNetwork
             Debug.LogError("PhotonNetwork.Instantiate(" + prefabName + ") failed. The client is not in a room.");
             return null;
         }
+        GameObject prefab = LoadPrefab(prefabName);
+        if (prefab == null)
+        {
+            return null;
+        }
+        int[] ids = new int[prefab.GetComponentsInChildren<PhotonView>().Length];
+        for (int i = 0; i < ids.Length; i++)
+        {
+            ids[i] = AllocateViewID(ids, i);
+        }
+        return Spawn(prefab, position, rotation, data, ids, localPlayer.ID);
+    }
+
+    /// <summary>The prefab in a Resources folder, given a PhotonView when it has none.</summary>
+    private static GameObject LoadPrefab(string prefabName)
+    {
         Object resource = Resources.Load(prefabName);
         GameObject prefab = resource as GameObject;
         if (prefab == null && resource is Component)
@@ -200,19 +215,21 @@ public static class PhotonNetwork
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder.");
             return null;
         }
-        PhotonView[] prefabViews = prefab.GetComponentsInChildren<PhotonView>();
-        if (prefabViews.Length == 0)
+        if (prefab.GetComponentsInChildren<PhotonView>().Length == 0)
         {
             prefab.AddComponent<PhotonView>();
-            prefabViews = prefab.GetComponentsInChildren<PhotonView>();
         }
-        int[] ids = new int[prefabViews.Length];
-        for (int i = 0; i < ids.Length; i++)
-        {
-            ids[i] = AllocateViewID(ids, i);
-        }
-        instantiationDataById[ids[0]] = data;
+        return prefab;
+    }
 
+    /// <summary>
+    /// This client's copy of a networked object. As PUN does, the ids are put on the prefab's views
+    /// while it is cloned, so the copy's Awake sees them already.
+    /// </summary>
+    private static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, object[] data, int[] ids, int ownerId)
+    {
+        PhotonView[] prefabViews = prefab.GetComponentsInChildren<PhotonView>();
+        instantiationDataById[ids[0]] = data;
         GameObject go;
         int[] saved = new int[prefabViews.Length * 3];
         for (int i = 0; i < prefabViews.Length; i++)
@@ -221,7 +238,7 @@ public static class PhotonNetwork
             saved[i * 3 + 1] = prefabViews[i].ownerId;
             saved[i * 3 + 2] = prefabViews[i].instantiationId;
             prefabViews[i].viewID = ids[i];
-            prefabViews[i].ownerId = localPlayer.ID;
+            prefabViews[i].ownerId = ownerId;
             prefabViews[i].instantiationId = ids[0];
         }
         try
@@ -291,11 +308,12 @@ public static class PhotonNetwork
         roomToJoin = null;
         lastViewSubId = 0;
         peer = new NetworkingPeer();
+        sentRPCs.Clear();
     }
 
     internal static PhotonPlayer FindPlayer(int id)
     {
-        return currentRoom != null && id == localPlayer.ID ? localPlayer : null;
+        return currentRoom != null ? currentRoom.players.Find(p => p.ID == id) : null;
     }
 
     internal static object[] GetInstantiationData(int instantiationId)
@@ -377,9 +395,9 @@ public static class PhotonNetwork
         {
             rooms.Add(target);
         }
-        target.playerCount++;
         target.lastActorNumber++;
         localPlayer.ID = target.lastActorNumber;
+        target.Add(localPlayer);
         currentRoom = target;
         state = PeerState.Joined;
         if (created)
@@ -390,9 +408,20 @@ public static class PhotonNetwork
         {
             SendWhile(PeerState.Joined, "OnJoinedRoom");
         }
+        // Then what the room cached for players who join later arrives, in the order it was sent.
+        foreach (System.Action cached in target.cache.ToArray())
+        {
+            if (currentRoom == target)
+            {
+                cached();
+            }
+        }
     }
 
-    /// <summary>Leaving a room destroys the objects made by Instantiate in it, as PUN does.</summary>
+    /// <summary>
+    /// Leaving a room destroys the networked objects of it, as PUN does; a room closes when its last
+    /// player has left.
+    /// </summary>
     private static void LeaveCurrentRoom()
     {
         if (currentRoom == null)
@@ -408,16 +437,25 @@ public static class PhotonNetwork
         }
         instantiated.Clear();
         instantiationDataById.Clear();
-        currentRoom.playerCount--;
+        currentRoom.Remove(localPlayer);
+        if (currentRoom.players.Count == 0)
+        {
+            rooms.Remove(currentRoom);
+        }
         currentRoom = null;
         localPlayer.ID = -1;
     }
 
     private static Room FindRoom(string roomName)
     {
+        return FindRoom(roomName, gameVersion);
+    }
+
+    private static Room FindRoom(string roomName, string version)
+    {
         foreach (Room r in rooms)
         {
-            if (r.name == roomName && r.version == gameVersion)
+            if (r.name == roomName && r.version == version)
             {
                 return r;
             }
@@ -464,14 +502,20 @@ public static class PhotonNetwork
             {
                 return;
             }
-            HashSet<GameObject> sent = new HashSet<GameObject>();
-            foreach (Object found in Object.FindObjectsOfType(typeof(UnityEngine.MonoBehaviour)))
+            SendMonoMessage(callback, null);
+        }
+    }
+
+    /// <summary>A callback by name to every live script's object, once an object, as PUN sends them.</summary>
+    internal static void SendMonoMessage(string callback, object parameter)
+    {
+        HashSet<GameObject> sent = new HashSet<GameObject>();
+        foreach (Object found in Object.FindObjectsOfType(typeof(UnityEngine.MonoBehaviour)))
+        {
+            UnityEngine.MonoBehaviour behaviour = found as UnityEngine.MonoBehaviour;
+            if (behaviour != null && sent.Add(behaviour.gameObject))
             {
-                UnityEngine.MonoBehaviour behaviour = found as UnityEngine.MonoBehaviour;
-                if (behaviour != null && sent.Add(behaviour.gameObject))
-                {
-                    behaviour.gameObject.SendMessage(callback, null, SendMessageOptions.DontRequireReceiver);
-                }
+                behaviour.gameObject.SendMessage(callback, parameter, SendMessageOptions.DontRequireReceiver);
             }
         }
     }

@@ -1,8 +1,11 @@
-// Stand-in for Photon Unity Networking (classic PUN): PhotonPlayer, the local player. Its ID is
-// its actor number in the room, -1 outside a room.
+// Stand-in for Photon Unity Networking (classic PUN): PhotonPlayer, the local player or another
+// client's player in the room. Its ID is its actor number in the room, -1 outside a room.
 public class PhotonPlayer
 {
     private int actorId;
+
+    /// <summary>The last view number this player's client gave out.</summary>
+    internal int lastViewSubId;
 
     internal PhotonPlayer(int actorId, string name)
     {

@@ -1,6 +1,6 @@
 // Stand-in for Photon Unity Networking (classic PUN): PhotonView and Photon.MonoBehaviour. An RPC
-// is delivered to the views in this process that share the view id: the calling view is the local
-// client's copy, any other view with that id stands for another client's copy.
+// that targets this client runs on its copy of the view; one sent to the other clients of the room
+// is kept in PhotonNetwork.sentRPCs, where the test that plays them reads it.
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -30,62 +30,81 @@ public class PhotonView : UnityEngine.MonoBehaviour
         get { return PhotonNetwork.GetInstantiationData(instantiationId); }
     }
 
+    /// <summary>The view with that id in this client, or null (PhotonView.Find).</summary>
+    public static PhotonView Find(int viewID)
+    {
+        foreach (Object found in Object.FindObjectsOfType(typeof(PhotonView)))
+        {
+            if (((PhotonView)found).viewID == viewID)
+            {
+                return (PhotonView)found;
+            }
+        }
+        return null;
+    }
+
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        bool toMaster = target == PhotonTargets.MasterClient;
-        bool toSelf = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (toMaster && PhotonNetwork.isMasterClient);
-        bool toOthers = !toMaster || !PhotonNetwork.isMasterClient;
-        Send(methodName, toSelf, toOthers, parameters);
-    }
-
-    /// <summary>Only the local player is in this process, so only it can be reached.</summary>
-    public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
-    {
-        if (targetPlayer == null || targetPlayer != PhotonNetwork.player)
+        if (!CanSend(methodName))
         {
-            Debug.LogWarning("RPC " + methodName + " dropped: player " + targetPlayer + " is not in this process.");
             return;
         }
-        Send(methodName, true, false, parameters);
+        bool toMaster = target == PhotonTargets.MasterClient;
+        bool toSelf = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (toMaster && PhotonNetwork.isMasterClient);
+        if (!toMaster || !PhotonNetwork.isMasterClient)
+        {
+            PhotonNetwork.sentRPCs.Add(new PhotonNetwork.SentRPC(viewID, methodName, target, null, parameters));
+        }
+        if (toSelf)
+        {
+            Execute(methodName, parameters, PhotonNetwork.player);
+        }
     }
 
-    private void Send(string methodName, bool toSelf, bool toOthers, object[] parameters)
+    /// <summary>An RPC to one player of the room: this client runs it, another client is sent it.</summary>
+    public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
+    {
+        if (!CanSend(methodName))
+        {
+            return;
+        }
+        if (targetPlayer == PhotonNetwork.player)
+        {
+            Execute(methodName, parameters, PhotonNetwork.player);
+        }
+        else if (System.Array.IndexOf(PhotonNetwork.otherPlayers, targetPlayer) >= 0)
+        {
+            PhotonNetwork.sentRPCs.Add(new PhotonNetwork.SentRPC(viewID, methodName, PhotonTargets.Others, targetPlayer, parameters));
+        }
+        else
+        {
+            Debug.LogWarning("RPC " + methodName + " dropped: player " + targetPlayer + " is not in the room.");
+        }
+    }
+
+    private bool CanSend(string methodName)
     {
         if (PhotonNetwork.room == null)
         {
             Debug.LogWarning("Cannot send RPCs in Lobby! RPC dropped: " + methodName);
-            return;
+            return false;
         }
         if (viewID == 0)
         {
             Debug.LogError("Illegal view ID:0 method: " + methodName);
-            return;
+            return false;
         }
-        if (toSelf)
-        {
-            Execute(methodName, parameters);
-        }
-        if (toOthers)
-        {
-            foreach (Object found in Object.FindObjectsOfType(typeof(PhotonView)))
-            {
-                PhotonView view = (PhotonView)found;
-                if (view != this && view.viewID == viewID)
-                {
-                    view.Execute(methodName, parameters);
-                }
-            }
-        }
+        return true;
     }
 
     /// <summary>
     /// Calls each [RPC] method of that name on this object's scripts whose parameters take the
     /// arguments, adding a PhotonMessageInfo when it is the method's extra last parameter.
     /// </summary>
-    private void Execute(string methodName, object[] parameters)
+    internal void Execute(string methodName, object[] parameters, PhotonPlayer sender)
     {
         object[] args = parameters ?? new object[0];
-        PhotonMessageInfo info = new PhotonMessageInfo(PhotonNetwork.player, (int)(PhotonNetwork.time * 1000), this);
+        PhotonMessageInfo info = new PhotonMessageInfo(sender, (int)(PhotonNetwork.time * 1000), this);
         bool found = false;
         foreach (UnityEngine.MonoBehaviour script in gameObject.GetComponents<UnityEngine.MonoBehaviour>())
         {

@@ -1,0 +1,65 @@
+// The MatchMaking scene, which the game enters from the garage's tournament panel: the scene's
+// manager with the matchmaking manager (and the offline one the scene can ask for instead), the
+// lobby list of the players found with their cars and badges, the stage picture that shows the
+// race's track and rule, the status line and the back button.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public static void MatchMaking()
+    {
+        MatchMaking(false);
+    }
+
+    public static void MatchMaking(bool useDummy)
+    {
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        CarInstantiator cars = GarageCarInstantiator();
+        GameProgression progression = GarageGameProgression(cars);
+
+        GameObject scene = Inactive("MatchMaking");
+        MatchmakingSceneManager manager = scene.AddComponent<MatchmakingSceneManager>();
+        manager.startAutomatically = true;
+        manager.useDummy = useDummy;
+        manager.carInstantiator = cars;
+        manager.gameProgression = progression;
+        manager.badgeInstantiator = RankBadges(scene);
+        manager.matchmakingManager = Child(scene, "MatchmakingManager").AddComponent<MatchmakingManager>();
+        manager.matchmakingManager.matchmakingPlayerPrefab = MatchmakingPlayerPrefab();
+        manager.dummyMatchmakingManager = Child(scene, "DummyMatchmakingManager").AddComponent<DummyMatchmakingManager>();
+        manager.statusText = Text(scene, "Status");
+        manager.playerList = LobbyList(scene, cars);
+        StagePicture(Child(scene, "LeaguePicture"), progression);
+        Button(scene, "Back", manager, "Close");
+        scene.SetActiveRecursively(true);
+    }
+
+    // Each client's player in the matchmaking room; it lies in a Resources folder, where
+    // PhotonNetwork.Instantiate loads it.
+    private static MatchmakingPlayer MatchmakingPlayerPrefab()
+    {
+        GameObject prefab = HostLoop.NewPrefab("MatchmakingPlayer");
+        prefab.AddComponent<PhotonView>();
+        Resources.Add(prefab.name, prefab);
+        return prefab.AddComponent<MatchmakingPlayer>();
+    }
+
+    // The eight rows: a player's name, points, car (or the dice in the random league) and badges,
+    // or an empty row.
+    private static PlayersList LobbyList(GameObject parent, CarInstantiator cars)
+    {
+        GameObject list = Child(parent, "PlayerList");
+        list.AddComponent<UIScrollList>();
+        PlayersList players = list.AddComponent<PlayersList>();
+        players.carInstantiator = cars;
+        players.playerListItem = HostLoop.NewPrefab("PlayerListItem");
+        players.playerListItem.AddComponent<UIListItem>();
+        Text(players.playerListItem, "Name");
+        Text(players.playerListItem, "Points");
+        players.playerListItem.AddComponent<PlayerListItem>().badgeInstantiator = RankBadges(players.playerListItem);
+        players.emptyPlayerListItem = HostLoop.NewPrefab("EmptyPlayerListItem");
+        players.emptyPlayerListItem.AddComponent<UIListItem>();
+        players.diceIcon = HostLoop.NewPrefab("DiceIcon");
+        return players;
+    }
+}

@@ -311,7 +311,7 @@ public static partial class Scenes
 		for (int i = 0; i < ci.wheels.Length; i++)
 		{
 			GameObject wheel = HostLoop.NewPrefab("Wheel");
-			GarageSprite(wheel, "Wheel");
+			Child(wheel, "Wheel");
 			ci.wheels[i] = wheel.transform;
 		}
 		ci.weapons = new WeaponData[garageWeapons.Length];

@@ -25,7 +25,7 @@ public static partial class Scenes
         manager.gameProgression = progression;
         manager.badgeInstantiator = RankBadges(scene);
         manager.matchmakingManager = Child(scene, "MatchmakingManager").AddComponent<MatchmakingManager>();
-        manager.matchmakingManager.matchmakingPlayerPrefab = MatchmakingPlayerPrefab();
+        manager.matchmakingManager.matchmakingPlayerPrefab = ((GameObject)Resources.Load("MatchmakingPlayer")).GetComponent<MatchmakingPlayer>();
         manager.dummyMatchmakingManager = Child(scene, "DummyMatchmakingManager").AddComponent<DummyMatchmakingManager>();
         manager.statusText = Text(scene, "Status");
         manager.playerList = LobbyList(scene, cars);
@@ -34,14 +34,19 @@ public static partial class Scenes
         scene.SetActiveRecursively(true);
     }
 
-    // Each client's player in the matchmaking room; it lies in a Resources folder, where
-    // PhotonNetwork.Instantiate loads it.
-    private static MatchmakingPlayer MatchmakingPlayerPrefab()
+    // The prefabs that PhotonNetwork.Instantiate loads from a Resources folder, the same for every
+    // client: each client's player in the matchmaking room, and each player's car controller in
+    // the race.
+    public static void NetworkPrefabs()
     {
-        GameObject prefab = HostLoop.NewPrefab("MatchmakingPlayer");
-        prefab.AddComponent<PhotonView>();
-        Resources.Add(prefab.name, prefab);
-        return prefab.AddComponent<MatchmakingPlayer>();
+        GameObject player = HostLoop.NewPrefab("MatchmakingPlayer");
+        player.AddComponent<PhotonView>();
+        player.AddComponent<MatchmakingPlayer>();
+        Resources.Add(player.name, player);
+        GameObject remote = HostLoop.NewPrefab("RemotePlayer");
+        remote.AddComponent<PhotonView>();
+        remote.AddComponent<CarControllerRemotePlayer>();
+        Resources.Add(remote.name, remote);
     }
 
     // The eight rows: a player's name, points, car (or the dice in the random league) and badges,

@@ -205,9 +205,7 @@ public static partial class Scenes
         for (int i = 0; i < cars.wheels.Length; i++)
         {
             GameObject wheel = HostLoop.NewPrefab("Wheels" + i);
-            GameObject rim = Child(wheel, "Wheel");
-            rim.tag = "Rotate";
-            rim.AddComponent<PackedSprite>();
+            Child(wheel, "Wheel").tag = "Rotate";
             cars.wheels[i] = wheel.transform;
         }
         cars.weapons = Weapons();
@@ -275,6 +273,7 @@ public static partial class Scenes
             if (full)
             {
                 Transform wheel = Child(wheels, "Wheel" + i).transform;
+                Child(wheel.gameObject, "Wheel").AddComponent<PackedSprite>();
                 wheel.localPosition = new Vector3(i == 0 ? 1.5f : -1.5f, -0.8f, 0f);
                 setup.wheels[i].wheelGraphic = wheel;
             }
@@ -458,10 +457,7 @@ public static partial class Scenes
         GameObject pause = PauseMenu();
         controller.PlayerInputConfig1 = InputConfig<InputConfig1>("InputConfig1", pause, "BreakButton", "ShootButton", "CCWArrow", "CWArrow");
         controller.PlayerInputConfig2 = InputConfig<InputConfig2>("InputConfig2", pause, "BreakButton", "ShootButton");
-        controller.remotePlayerPrefab = HostLoop.NewPrefab("RemotePlayer");
-        controller.remotePlayerPrefab.AddComponent<PhotonView>();
-        controller.remotePlayerPrefab.AddComponent<CarControllerRemotePlayer>();
-        Resources.Add(controller.remotePlayerPrefab.name, controller.remotePlayerPrefab);
+        controller.remotePlayerPrefab = (GameObject)Resources.Load("RemotePlayer");
         return go;
     }
 

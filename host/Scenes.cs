@@ -12,6 +12,7 @@ public static partial class Scenes
         HostLoop.SceneBuilders["Garage"] = Garage;
         HostLoop.SceneBuilders["MatchMaking"] = MatchMaking;
         RegisterRaceScenes();
+        NetworkPrefabs();
         new GameObject("DataManager").AddComponent<DataManager>();
         GameObject gameManager = Inactive("GameManager");
         gameManager.AddComponent<GameManager>()._sceneManagerPrefab = SceneManagerPrefab();

@@ -39,8 +39,8 @@ public class MultiplayerTests
         return client.getResponse(ValterixRankEnums.RankRequestType.SetMyIDUserPass).MyID;
     }
 
-    // Ann, who has an account, taps the tournament panel's race or bet button in the garage.
-    private static int ToMatchMaking(string button)
+    // Ann, who has an account, at the garage's tournament panel.
+    private static int TournamentPanel()
     {
         Scenes.PreLoader();
         Assert.True(Until(() => Loaded("MainMenu")));
@@ -49,9 +49,14 @@ public class MultiplayerTests
         Tap("TournamentButton");
         Assert.True(Until(() => Loaded("Garage") && !RankInfoConnection.IsConnecting && RankInfoConnection.IsServerOnline));
         Tap("GoButton");
+        return ann;
+    }
+
+    // Ann taps the tournament panel's race or bet button.
+    private static void ToMatchMaking(string button)
+    {
         Tap(button);
         Assert.True(Until(() => Loaded("MatchMaking")));
-        return ann;
     }
 
     // The lobby list's row of a player.
@@ -76,7 +81,7 @@ public class MultiplayerTests
     // Another player in a room, with his matchmaking player telling his data to all.
     private static PhotonPlayer Rival(string room, string name, int rating, string userData, out int view)
     {
-        PhotonPlayer rival = PhotonNetwork.OtherClientJoins(Version, room, name);
+        PhotonPlayer rival = PhotonNetwork.OtherClientJoins(Version, room, name, 100);
         view = PhotonNetwork.OtherClientInstantiates(rival, "MatchmakingPlayer", Vector3.zero, Quaternion.identity, null);
         PhotonNetwork.OtherClientRPC(rival, view, PhotonTargets.AllBuffered, "InformPlayerData", rating, name, userData);
         return rival;
@@ -84,23 +89,77 @@ public class MultiplayerTests
 
     // The other players of the match in the game room: each one's car controller enters as the
     // player of his index.
-    private static void EnterRace(string room, string[] names, Dictionary<string, PhotonPlayer> players)
+    private static Dictionary<string, int> EnterRace(string room, string[] names)
     {
+        Dictionary<string, int> views = new Dictionary<string, int>();
         for (int i = 0; i < names.Length; i++)
         {
             if (names[i] != GlobalVars.playerName)
             {
-                PhotonPlayer p = players[names[i]] = PhotonNetwork.OtherClientJoins(Version, room, names[i]);
-                int view = PhotonNetwork.OtherClientInstantiates(p, "RemotePlayer", Vector3.zero, Quaternion.identity, null);
+                PhotonPlayer p = PhotonNetwork.OtherClientJoins(Version, room, names[i]);
+                int view = views[names[i]] = PhotonNetwork.OtherClientInstantiates(p, "RemotePlayer", Vector3.zero, Quaternion.identity, null);
                 PhotonNetwork.OtherClientRPC(p, view, PhotonTargets.OthersBuffered, "RPCEnterAsPlayer", i);
             }
         }
+        return views;
+    }
+
+    // Bob's matchmaking room, with six others, is there when Ann comes. Bob asks her to his match
+    // and sets it up; the others enter the game room, and when Ann is in, Bob, its master, sends
+    // the start time.
+    private static Dictionary<string, int> GuestRace(string button, out PhotonPlayer bob)
+    {
+        string data = new CarAndBadges(new CarData(), ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague)).GetSerializedString();
+        int bobView, view;
+        bob = Rival("mm_bob", "Bob", 900, data, out bobView);
+        for (int i = 1; i <= 6; i++)
+        {
+            Rival("mm_bob", "Rival" + i, 1000 + i, data, out view);
+        }
+        ToMatchMaking(button);
+        Assert.True(Until(() => Row("Bob") != null));
+        Assert.Equal("mm_bob", PhotonNetwork.room.name);
+
+        string master = new RaceParameters(RaceParameters.RaceType.MultiplayerCareer, 4, SpecialRule.None, 0).GetSerializedString();
+        PhotonNetwork.OtherClientRPC(bob, bobView, PhotonNetwork.player, "AskToJoinMatch", "game_bob", "Bob", master);
+        PhotonNetwork.SentRPC answer = Sent("RespondJoinMatch")[0];
+        Assert.Same(bob, answer.target);
+        Assert.Equal(true, answer.parameters[1]);
+        string[] names = { "Bob", GlobalVars.playerName, "Rival1", "Rival2", "Rival3", "Rival4", "Rival5", "Rival6" };
+        string[] userData = { data, (string)answer.parameters[2], data, data, data, data, data, data };
+        PhotonNetwork.OtherClientRPC(bob, bobView, PhotonNetwork.player, "SetupMatch", PhotonNetwork.time + 2, "game_bob", names, new int[] { 900, 0, 1001, 1002, 1003, 1004, 1005, 1006 }, userData, master);
+        Dictionary<string, int> views = EnterRace("game_bob", names);
+        Assert.True(Until(() => RaceControl.instance != null && PhotonNetwork.room != null && RaceControl.instance.WaitingForPlayersCount == 0));
+        Assert.Equal("game_bob", PhotonNetwork.room.name);
+        bob = PhotonView.Find(views["Bob"]).owner;
+        Hashtable start = new Hashtable();
+        start["Time"] = PhotonNetwork.time + 2;
+        PhotonNetwork.OtherClientRaisesEvent(bob, 110, start, ExitGames.Client.Photon.Lite.EventCaching.AddToRoomCacheGlobal);
+        Assert.True(Until(() => RaceControl.instance.IsRunning()));
+        return views;
+    }
+
+    [Fact]
+    public void AGuestAnswersTheHostPaysTheBetAndStartsAtTheTimeTheMasterSends()
+    {
+        World.Fresh();
+        TournamentPanel();
+        int money = ValteRixPlayerPrefs.GetInt("Money", 2000);
+        PhotonPlayer bob;
+        GuestRace("Bet", out bob);
+        int bet = RewardAmounts.GetBetAmountForLeague(GlobalVars.myLeague);
+        Assert.Equal(money - bet, ValteRixPlayerPrefs.GetInt("Money", 2000));
+        Assert.Equal(8 * bet, RaceSettings.Instance.bettingPot);
+        Assert.Equal(Scenes.TrackScene(4), Application.loadedLevelName);
+        Assert.Equal(ControllerType.LocalPlayer, RaceSettings.Instance.cars[1].type);
+        Assert.Empty(HostLoop.Errors);
     }
 
     [Fact]
     public void TheHostFindsPlayersInvitesThemAndStartsTheRaceAsMaster()
     {
         World.Fresh();
+        TournamentPanel();
         ToMatchMaking("Race");
         Assert.True(Until(() => PhotonNetwork.room != null && UnityEngine.Object.FindObjectOfType<MatchmakingPlayer>() != null));
         string room = PhotonNetwork.room.name;
@@ -120,7 +179,6 @@ public class MultiplayerTests
         Assert.True(Until(() => Row("Rival15") != null));
         Assert.NotNull(Row("Rival15").Find("Badge Wins 5(Clone)"));
         Assert.True(Until(() => Sent("AskToJoinMatch").Count == 7));
-        Dictionary<string, PhotonPlayer> players = new Dictionary<string, PhotonPlayer>();
         foreach (PhotonNetwork.SentRPC ask in Sent("AskToJoinMatch"))
         {
             PhotonNetwork.OtherClientRPC(ask.target, ask.viewID, PhotonNetwork.player, "RespondJoinMatch", ask.target.name, true, userData);
@@ -139,10 +197,86 @@ public class MultiplayerTests
 
         // Ann creates the game room; when the others have entered, the master sends the start time.
         Assert.True(Until(() => PhotonNetwork.room != null));
-        EnterRace((string)setup[1], names, players);
+        EnterRace((string)setup[1], names);
         Assert.True(Until(() => RaceControl.instance.IsRunning()));
         NetworkingPeer.RaisedEvent start = PhotonNetwork.networkingPeer.raisedEvents.Find(e => e.eventCode == 110);
         Assert.True((double)start.content["Time"] <= PhotonNetwork.time);
         Assert.Empty(HostLoop.Errors);
+    }
+
+    private static T Item<T>(Func<T, bool> which) where T : Component
+    {
+        foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(T)))
+        {
+            if (which((T)o))
+            {
+                return (T)o;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void TheResultsShowThePlacesAndTheLeagueTablesSendTheScoreAndPayFromThePot()
+    {
+        World.Fresh();
+        int ann = TournamentPanel();
+        PhotonPlayer bob;
+        Dictionary<string, int> views = GuestRace("Bet", out bob);
+        int money = ValteRixPlayerPrefs.GetInt("Money", 2000);
+        PhotonNetwork.OtherClientRPC(bob, views["Bob"], PhotonTargets.OthersBuffered, "SendFinished", 0.5f);
+        RaceTests.CrossFinish(RaceControl.instance.GetPlayerCar());
+        Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MultiplayerResult>() != null));
+
+        // Ann came second: her share of the pot, her record and the places.
+        ResultInfo info = UnityEngine.Object.FindObjectOfType<ResultInfo>();
+        Assert.Equal(2, info.racePosition);
+        RaceRewards rewards = RewardAmounts.GetRewardsForMultiplayerBetRace(GlobalVars.myLeague, 1, RaceSettings.Instance.bettingPot);
+        Assert.Equal(rewards.cash, info.rewardsPosition.cash);
+        Assert.Equal(money + int.Parse(GameObject.Find("TotalCash").GetComponent<SpriteText>().Text), ValteRixPlayerPrefs.GetInt("Money", 2000));
+        Assert.Equal(info.raceTime, ValteRixPlayerPrefs.GetInt("LevelBestTime4"));
+        Assert.True(Until(() => Item<ResultListItem>(i => i.playerName.Text == "Bob" && i.position.Text == "1") != null));
+        Assert.Equal("2", Item<ResultListItem>(i => i.playerName.Text == GlobalVars.playerName).position.Text);
+        Assert.Equal("-", Item<ResultListItem>(i => i.playerName.Text == "Rival1").position.Text);
+
+        // The league table before the race, then after it, with the points sent to the rank server;
+        // her season stats go to the best players' server.
+        Assert.True(Until(() => Item<LeagueListItem>(i => i.name == "My old item" && i.playerName.Text == "Ann") != null));
+        Assert.Equal("0", Item<LeagueListItem>(i => i.name == "My old item").points.Text);
+        Assert.True(Until(() => Item<LeagueListItem>(i => i.name == "My new item" && i.playerName.Text == "Ann" && i.points.Text == rewards.points.ToString()) != null));
+        Dictionary<string, string> stats = SeasonStatsServer.StatsOf(ann, (int)GlobalVars.LeagueMode.CareerLeague);
+        Assert.Equal("1", stats["inforacecount"]);
+        Assert.Equal("1", stats["infopodiumcount"]);
+        Assert.Empty(HostLoop.Errors);
+    }
+
+    [Fact]
+    public void ALostConnectionInTheRaceGoesBackToTheGarageWithItsMessage()
+    {
+        World.Fresh();
+        TournamentPanel();
+        PhotonPlayer bob;
+        GuestRace("Race", out bob);
+        PhotonNetwork.LoseConnection();
+        Assert.True(Until(() => Loaded("Garage")));
+        RoadWarriorDialog dialog = null;
+        Assert.True(Until(() => (dialog = UnityEngine.Object.FindObjectOfType<RoadWarriorDialog>()) != null));
+        Assert.Equal(Localization.get(Messages.ConnectionFailure), dialog.title.Text);
+        Assert.Equal(Localization.get(Messages.Disconnection), dialog.text.Text);
+        Assert.Equal(GarageState.TournamentSelection, GameObject.Find("Garage").GetComponent<GarageGUI>().garageState);
+    }
+
+    [Fact]
+    public void TheSceneCanAskForTheOfflineMatchmakingWhichMakesUpAMatch()
+    {
+        World.Fresh();
+        TournamentPanel();
+        HostLoop.SceneBuilders["MatchMaking"] = () => Scenes.MatchMaking(true);
+        ToMatchMaking("Race");
+        Assert.True(Until(() => Row(GlobalVars.playerName) != null));
+        Assert.Equal(ConnectionState.Disconnected, PhotonNetwork.connectionState);
+        Assert.True(Until(() => GameManager.Instance.CurrentState == GameManager.State.Race));
+        Assert.Equal(Policies.PLAYERS_IN_MATCH, RaceSettings.Instance.cars.Length);
+        Assert.Equal(GlobalVars.playerName, RaceSettings.Instance.cars[0].name);
     }
 }

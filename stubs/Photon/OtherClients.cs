@@ -34,15 +34,15 @@ public static partial class PhotonNetwork
     public static readonly List<SentRPC> sentRPCs = new List<SentRPC>();
 
     /// <summary>
-    /// Another client joins the room of that name in that game version, creating it (open,
-    /// visible, without limit) when there is none.
+    /// Another client joins the room of that name in that game version, creating it (open and
+    /// visible, for maxPlayers, 0 for no limit) when there is none.
     /// </summary>
-    public static PhotonPlayer OtherClientJoins(string version, string roomName, string playerName)
+    public static PhotonPlayer OtherClientJoins(string version, string roomName, string playerName, int maxPlayers = 0)
     {
         Room room = FindRoom(roomName, version);
         if (room == null)
         {
-            room = new Room(roomName, 0, true, true, version);
+            room = new Room(roomName, maxPlayers, true, true, version);
             rooms.Add(room);
         }
         room.lastActorNumber++;

@@ -111,7 +111,9 @@ public class MultiplayerTests
     {
         string data = new CarAndBadges(new CarData(), ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague)).GetSerializedString();
         int bobView, view;
-        bob = Rival("mm_bob", "Bob", 900, data, out bobView);
+        CarAndBadges winner = new CarAndBadges(data);
+        winner.badges.wins = 100;
+        bob = Rival("mm_bob", "Bob", 900, winner.GetSerializedString(), out bobView);
         for (int i = 1; i <= 6; i++)
         {
             Rival("mm_bob", "Rival" + i, 1000 + i, data, out view);
@@ -126,7 +128,7 @@ public class MultiplayerTests
         Assert.Same(bob, answer.target);
         Assert.Equal(true, answer.parameters[1]);
         string[] names = { "Bob", GlobalVars.playerName, "Rival1", "Rival2", "Rival3", "Rival4", "Rival5", "Rival6" };
-        string[] userData = { data, (string)answer.parameters[2], data, data, data, data, data, data };
+        string[] userData = { winner.GetSerializedString(), (string)answer.parameters[2], data, data, data, data, data, data };
         PhotonNetwork.OtherClientRPC(bob, bobView, PhotonNetwork.player, "SetupMatch", PhotonNetwork.time + 2, "game_bob", names, new int[] { 900, 0, 1001, 1002, 1003, 1004, 1005, 1006 }, userData, master);
         Dictionary<string, int> views = EnterRace("game_bob", names);
         Assert.True(Until(() => RaceControl.instance != null && PhotonNetwork.room != null && RaceControl.instance.WaitingForPlayersCount == 0));
@@ -137,6 +139,48 @@ public class MultiplayerTests
         PhotonNetwork.OtherClientRaisesEvent(bob, 110, start, ExitGames.Client.Photon.Lite.EventCaching.AddToRoomCacheGlobal);
         Assert.True(Until(() => RaceControl.instance.IsRunning()));
         return views;
+    }
+
+    [Fact]
+    public void TheBackButtonStopsMatchmakingAndReturnsToTheTournamentPanel()
+    {
+        World.Fresh();
+        TournamentPanel();
+        ToMatchMaking("Race");
+        Assert.True(Until(() => PhotonNetwork.room != null));
+        Tap("Back");
+        Assert.True(Until(() => Loaded("Garage")));
+        Assert.Equal(ConnectionState.Disconnected, PhotonNetwork.connectionState);
+        Assert.Equal(GarageState.TournamentSelection, GameObject.Find("Garage").GetComponent<GarageGUI>().garageState);
+    }
+
+    [Fact]
+    public void WhenTooFewAcceptTheHostCancelsTheMatchWithThoseWhoDid()
+    {
+        World.Fresh();
+        TournamentPanel();
+        ToMatchMaking("Race");
+        Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MatchmakingPlayer>() != null));
+        string userData = UnityEngine.Object.FindObjectOfType<MatchmakingPlayer>().playerData.userData;
+        for (int i = 1; i <= 15; i++)
+        {
+            int view;
+            Rival(PhotonNetwork.room.name, "Rival" + i, 1000 + i, userData, out view);
+        }
+        // Two accept the first round's invitations; all the others invited in the three rounds decline.
+        int answered = 0;
+        Assert.True(Until(() =>
+        {
+            List<PhotonNetwork.SentRPC> asks = Sent("AskToJoinMatch");
+            for (; answered < asks.Count; answered++)
+            {
+                PhotonNetwork.OtherClientRPC(asks[answered].target, asks[answered].viewID, PhotonNetwork.player, "RespondJoinMatch", asks[answered].target.name, answered < 2, userData);
+            }
+            return Sent("CancelMatch").Count > 0;
+        }));
+        Assert.Equal(15, answered);
+        Assert.Equal(new PhotonPlayer[] { Sent("AskToJoinMatch")[0].target, Sent("AskToJoinMatch")[1].target }, Sent("CancelMatch").ConvertAll(r => r.target).ToArray());
+        Assert.Empty(Sent("SetupMatch"));
     }
 
     [Fact]
@@ -164,6 +208,8 @@ public class MultiplayerTests
         Assert.True(Until(() => PhotonNetwork.room != null && UnityEngine.Object.FindObjectOfType<MatchmakingPlayer>() != null));
         string room = PhotonNetwork.room.name;
         Assert.True(RoomName.IsMatchmakingRoom(room));
+        MatchmakingManager manager = UnityEngine.Object.FindObjectOfType<MatchmakingManager>();
+        Assert.Equal(MatchmakingPublicState.Working, manager.GetPublicState());
         string userData = UnityEngine.Object.FindObjectOfType<MatchmakingPlayer>().playerData.userData;
         Assert.True(Until(() => Row(GlobalVars.playerName) != null));
 
@@ -189,16 +235,22 @@ public class MultiplayerTests
         Assert.Equal(GlobalVars.playerName, names[0]);
         Assert.Equal(8, names.Length);
 
-        // The match data fills the race settings; the countdown leads to the track.
+        // The match data fills the race settings and shows the stage; the countdown leads to the track.
+        Assert.True(Until(() => manager.GetPublicState() == MatchmakingPublicState.InGame));
+        Assert.True(Until(() => GameObject.Find("StageName").GetComponent<SpriteText>().Text != ""));
+        Assert.Equal(RaceSettings.Instance.levelName.ToUpper(), GameObject.Find("StageName").GetComponent<SpriteText>().Text);
         Assert.True(Until(() => GameManager.Instance.CurrentState == GameManager.State.Race && !GameManager.Instance.IsLoading));
         Assert.Equal(ControllerType.LocalPlayer, RaceSettings.Instance.cars[0].type);
         Assert.Equal(ControllerType.RemotePlayer, RaceSettings.Instance.cars[7].type);
         Assert.Equal((string)setup[1], MatchmakingManager.roomToJoin);
 
         // Ann creates the game room; when the others have entered, the master sends the start time.
-        Assert.True(Until(() => PhotonNetwork.room != null));
+        SpriteText waiting = GameObject.Find("WaitingForOtherPlayers").GetComponent<SpriteText>();
+        Assert.True(Until(() => waiting.Text.StartsWith(Localization.get(Messages.WaitingForXPlayers).Replace("[x]", "7"))));
         EnterRace((string)setup[1], names);
         Assert.True(Until(() => RaceControl.instance.IsRunning()));
+        Assert.Null(GameObject.Find("WaitingForOtherPlayers"));
+        Assert.Equal(names[7], RaceControl.instance.cars[7].GetComponentInChildren<PlayerLabelIngame>().GetComponent<SpriteText>().Text);
         NetworkingPeer.RaisedEvent start = PhotonNetwork.networkingPeer.raisedEvents.Find(e => e.eventCode == 110);
         Assert.True((double)start.content["Time"] <= PhotonNetwork.time);
         Assert.Empty(HostLoop.Errors);
@@ -236,6 +288,7 @@ public class MultiplayerTests
         Assert.Equal(money + int.Parse(GameObject.Find("TotalCash").GetComponent<SpriteText>().Text), ValteRixPlayerPrefs.GetInt("Money", 2000));
         Assert.Equal(info.raceTime, ValteRixPlayerPrefs.GetInt("LevelBestTime4"));
         Assert.True(Until(() => Item<ResultListItem>(i => i.playerName.Text == "Bob" && i.position.Text == "1") != null));
+        Assert.NotNull(Item<ResultListItem>(i => i.playerName.Text == "Bob").transform.Find("Bob Badge - Wins, level 4"));
         Assert.Equal("2", Item<ResultListItem>(i => i.playerName.Text == GlobalVars.playerName).position.Text);
         Assert.Equal("-", Item<ResultListItem>(i => i.playerName.Text == "Rival1").position.Text);
 

@@ -10,7 +10,9 @@ public static partial class Scenes
     {
         HostLoop.SceneBuilders["MainMenu"] = MainMenu;
         HostLoop.SceneBuilders["Garage"] = Garage;
+        HostLoop.SceneBuilders["MatchMaking"] = MatchMaking;
         RegisterRaceScenes();
+        NetworkPrefabs();
         new GameObject("DataManager").AddComponent<DataManager>();
         GameObject gameManager = Inactive("GameManager");
         gameManager.AddComponent<GameManager>()._sceneManagerPrefab = SceneManagerPrefab();

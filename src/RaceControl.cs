@@ -77,10 +77,12 @@ public class RaceControl : MonoBehaviour
 			Debug.LogError("There are more than one RaceControl in the scene");
 		}
 		instance = this;
+		PhotonNetwork.OnEventCall += OnPhotonEvent;
 	}
 
 	private void OnDisable()
 	{
+		PhotonNetwork.OnEventCall -= OnPhotonEvent;
 		if (instance == this)
 		{
 			instance = null;
@@ -1003,12 +1005,12 @@ public class RaceControl : MonoBehaviour
 	void OnDisconnectedFromPhoton(){Debug.Log("OnDisconnectedFromPhoton()");}
 	void OnFailedToConnectToPhoton(){Debug.Log("OnFailedToConnectToPhoton()");}
 	void OnJoinedRoom(){			Debug.Log("OnJoinedRoom()");}
-	void OnPhotonCustomEvent(object[] codeContentAndSender)
+	void OnPhotonEvent(byte eventCode, object content, int senderId)
 	{
 		// Event 110 carries the start time that the master client sends (SendStartTime).
-		if ((byte)codeContentAndSender[0] == 110)
+		if (eventCode == 110)
 		{
-			SetStartRaceTime((double)((System.Collections.Hashtable)codeContentAndSender[1])["Time"]);
+			SetStartRaceTime((double)((System.Collections.Hashtable)content)["Time"]);
 		}
 	}
     

@@ -1,9 +1,7 @@
 // Stand-in for the Photon client library (ExitGames.Client.Photon) and PUN's NetworkingPeer. An
 // event this client raises goes to the other clients, which a test plays: it is recorded in
 // raisedEvents, where the test reads it. An event of another client reaches this one through
-// OnEvent. PUN of this era hands no custom event code to the game's scripts by itself: the peer
-// sends it, as PUN sends its other callbacks, by name to every script's object, as
-// OnPhotonCustomEvent with the parameters in one object[] { eventCode, content, senderId }.
+// OnEvent, which hands it to the scripts listening on PhotonNetwork.OnEventCall.
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
@@ -73,6 +71,9 @@ public class NetworkingPeer : PhotonPeer
     /// <summary>A custom event (code below 200) of another client arrives.</summary>
     internal void OnEvent(byte eventCode, Hashtable content, int senderId)
     {
-        PhotonNetwork.SendMonoMessage("OnPhotonCustomEvent", new object[] { eventCode, content, senderId });
+        if (PhotonNetwork.OnEventCall != null)
+        {
+            PhotonNetwork.OnEventCall(eventCode, content, senderId);
+        }
     }
 }

@@ -283,8 +283,14 @@ public static partial class PhotonNetwork
     /// Stand-in only (for tests): forgets the rooms, the connection, the local player and the
     /// recorded events, and destroys the objects made by Instantiate.
     /// </summary>
+    public delegate void EventCallback(byte eventCode, object content, int senderId);
+
+    // The scripts that listen for the custom events of other clients.
+    public static EventCallback OnEventCall;
+
     public static void Reset()
     {
+        OnEventCall = null;
         foreach (GameObject go in instantiated)
         {
             if (go != null)

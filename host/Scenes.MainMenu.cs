@@ -81,6 +81,7 @@ public static partial class Scenes
         redeemControl.btn = codeManager.redeemButton;
         redeemControl.message = Text(redeemCode, "Message");
         Button(redeemCode, "BackButton", codeManager, "doBackToMainMenu");
+        RedeemCodeShareButtons(redeemCode);
 
         // The account screens.
         AccountScreenController accountScreen = account.AddComponent<AccountScreenController>();

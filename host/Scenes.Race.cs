@@ -579,6 +579,7 @@ public static partial class Scenes
         screen.prefabRewardDescription.AddComponent<SpriteText>();
         screen.singleplayerResult = SingleplayerResults();
         screen.multiplayerResult = MultiplayerResults(cars);
+        ScoreShareButtons(go, screen);
 
         ResultSugestionManager suggestions = go.AddComponent<ResultSugestionManager>();
         suggestions.carInstantiator = cars;

@@ -5,25 +5,22 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    public static ScoreShareButtons ScoreShareButtons(ResultScreen result)
+    public static ScoreShareButtons ScoreShareButtons(GameObject resultScreen, ResultScreen result)
     {
-        GameObject panel = Inactive("ShareButtons");
+        GameObject panel = Child(resultScreen, "ShareButtons");
         ScoreShareButtons share = panel.AddComponent<ScoreShareButtons>();
         share.uibtn = ButtonClick();
         share.result = result;
         ShareButtons(panel, share);
-        panel.SetActiveRecursively(true);
         return share;
     }
 
     public static RedeemCodeShareButtons RedeemCodeShareButtons(GameObject redeemScreen)
     {
-        GameObject panel = Inactive("ShareButtons");
-        panel.transform.parent = redeemScreen.transform;
+        GameObject panel = Child(redeemScreen, "ShareButtons");
         RedeemCodeShareButtons share = panel.AddComponent<RedeemCodeShareButtons>();
         share.uibtn = ButtonClick();
         ShareButtons(panel, share);
-        panel.SetActiveRecursively(true);
         return share;
     }
 

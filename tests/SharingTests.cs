@@ -34,7 +34,7 @@ public class SharingTests
         ResultScreen result = Scenes.Inactive("Results").AddComponent<ResultScreen>();
         result.levelBestTime = 8345;
 
-        string log = TapAll(Scenes.ScoreShareButtons(result));
+        string log = TapAll(Scenes.ScoreShareButtons(new GameObject("ResultScreen"), result));
 
         Assert.Single(FacebookAndroid.Posted);
         Assert.Contains("My current time record is 01:23.45!", FacebookAndroid.Posted[0]["name"]);

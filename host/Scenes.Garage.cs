@@ -40,7 +40,7 @@ public static partial class Scenes
 		garage.AddComponent<GarageAndroidHardButtons>();
 		gui.carInstantiator = carInstantiator;
 		gui.engineSounds = new AudioClip[] { new AudioClip() };
-		gui.alertDialog = GarageDialogPrefab();
+		gui.alertDialog = DialogPrefab(null);
 
 		GameObject topList = Part(garage, "TopList");
 		topList.AddComponent<UIPanel>();
@@ -515,26 +515,6 @@ private static Transform[] GarageOptions(GameObject parent, string name, int cou
 		dialog.text2Shadow = Child(texts, "Text2Shadow").AddComponent<SpriteText>();
 		dialog.playButton = GarageButton(Child(prefab, "Play"), dialog, "OnPlay").gameObject;
 		GarageButton(Child(prefab, "Close"), dialog, "OnClose");
-		return dialog;
-	}
-
-	// The modal dialog prefab: title, text, the share button and its pictures.
-	private static RoadWarriorDialog GarageDialogPrefab()
-	{
-		GameObject prefab = HostLoop.NewPrefab("RoadWarriorDialog");
-		RoadWarriorDialog dialog = prefab.AddComponent<RoadWarriorDialog>();
-		dialog.title = Child(prefab, "Title").AddComponent<SpriteText>();
-		dialog.text = Child(prefab, "Text").AddComponent<SpriteText>();
-		dialog.shareButton = Child(prefab, "Share");
-		GarageButton(dialog.shareButton, dialog, "Share");
-		GarageButton(Child(prefab, "Close"), dialog, "Close");
-		Array images = Enum.GetValues(typeof(RoadWarriorDialogImage));
-		dialog.images = new RoadWarriorDialogImageMapping[images.Length];
-		for (int i = 0; i < images.Length; i++)
-		{
-			RoadWarriorDialogImage image = (RoadWarriorDialogImage)images.GetValue(i);
-			dialog.images[i] = new RoadWarriorDialogImageMapping { image = image, go = GarageSprite(prefab, image.ToString()).gameObject };
-		}
 		return dialog;
 	}
 

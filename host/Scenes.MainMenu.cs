@@ -11,7 +11,7 @@ public static partial class Scenes
     {
         AudioClip select = new AudioClip { name = "select", length = 0.3f };
         AudioClip back = new AudioClip { name = "back", length = 0.3f };
-        RoadWarriorDialog dialog = RoadWarriorDialogPrefab();
+        RoadWarriorDialog dialog = DialogPrefab(null);
         CarInstantiator carInstantiator = CarInstantiatorPrefab();
 
         GameObject menu = Inactive("MainMenu");
@@ -140,24 +140,6 @@ public static partial class Scenes
         }
         // The bar is out of sight until the menu brings it in.
         bar.active = false;
-    }
-
-    // The game's dialog: a title, a text, its images (one shown at a time), the share and close buttons.
-    public static RoadWarriorDialog RoadWarriorDialogPrefab()
-    {
-        GameObject prefab = HostLoop.NewPrefab("RoadWarriorDialog");
-        RoadWarriorDialog dialog = prefab.AddComponent<RoadWarriorDialog>();
-        dialog.title = Text(prefab, "Title");
-        dialog.text = Text(prefab, "Text");
-        dialog.images = new RoadWarriorDialogImageMapping[]
-        {
-            new RoadWarriorDialogImageMapping { image = RoadWarriorDialogImage.Vanessa, go = Child(prefab, "Vanessa") },
-            new RoadWarriorDialogImageMapping { image = RoadWarriorDialogImage.Badge, go = Child(prefab, "Badge") },
-        };
-        dialog.shareButton = Button(prefab, "ShareButton", dialog, "Share").gameObject;
-        Button(prefab, "CloseButton", dialog, "Close");
-        dialog.badgeImageUrl = "http://games.example/Roadwarriorurl/Badges/IMG_NAME.png";
-        return dialog;
     }
 
     // A message box with its text and its OK and Cancel buttons.

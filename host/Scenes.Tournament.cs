@@ -79,7 +79,7 @@ public static partial class Scenes
         stats.bestTimeStats = TextLabel(tournamentPanel, "BestTime");
         stats.bestRankStats = TextLabel(tournamentPanel, "BestRank");
         stats.killsStats = TextLabel(tournamentPanel, "Kills");
-        stats.alertDialog = RankDialogPrefab(badges);
+        stats.alertDialog = DialogPrefab(badges);
         stats.badgeInstantiator = badges;
         stats.badgeBoard = Child(tournamentPanel, "BadgeBoard");
         foreach (string label in new string[] { "WinsLabel", "WinStreakLabel", "KillsLabel", "LastSeasonLabel", "TopLabel", "RecordLabel" })
@@ -91,27 +91,6 @@ public static partial class Scenes
         stats.leagues = LeaguePictures(tournamentPanel, "League");
         TextLabel(tournamentPanel, "League Name");
         return stats;
-    }
-
-    // The game's dialog, with the badge image the rank dialogs fill and the Vanessa image.
-    public static RoadWarriorDialog RankDialogPrefab(BadgeInstantiator badges)
-    {
-        GameObject prefab = HostLoop.NewPrefab("RoadWarriorDialog");
-        RoadWarriorDialog dialog = prefab.AddComponent<RoadWarriorDialog>();
-        dialog.title = TextLabel(prefab, "Title");
-        dialog.text = TextLabel(prefab, "Text");
-        dialog.images = new RoadWarriorDialogImageMapping[2];
-        for (int i = 0; i < 2; i++)
-        {
-            dialog.images[i] = new RoadWarriorDialogImageMapping();
-            dialog.images[i].image = i == 0 ? RoadWarriorDialogImage.Vanessa : RoadWarriorDialogImage.Badge;
-            dialog.images[i].go = Child(prefab, dialog.images[i].image.ToString());
-        }
-        dialog.shareButton = FlipButton(prefab, "Share", dialog, "Share").gameObject;
-        FlipButton(prefab, "Close", dialog, "Close");
-        dialog.badgeInstantiator = badges;
-        dialog.badgeImageUrl = "http://games.example/Roadwarriorurl/Badges/IMG_NAME.png";
-        return dialog;
     }
 
     // The badge prefabs, one per level of each badge kind.

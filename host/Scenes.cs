@@ -82,4 +82,24 @@ public static partial class Scenes
         part.active = false;
         return part;
     }
+
+    // The game's dialog: a title, a text, its images (one shown at a time), the share and close
+    // buttons; the badge and league dialogs put their badge in the Badge image.
+    public static RoadWarriorDialog DialogPrefab(BadgeInstantiator badges)
+    {
+        GameObject prefab = HostLoop.NewPrefab("RoadWarriorDialog");
+        RoadWarriorDialog dialog = prefab.AddComponent<RoadWarriorDialog>();
+        dialog.title = Text(prefab, "Title");
+        dialog.text = Text(prefab, "Text");
+        dialog.images = new RoadWarriorDialogImageMapping[]
+        {
+            new RoadWarriorDialogImageMapping { image = RoadWarriorDialogImage.Vanessa, go = Child(prefab, "Vanessa") },
+            new RoadWarriorDialogImageMapping { image = RoadWarriorDialogImage.Badge, go = Child(prefab, "Badge") },
+        };
+        dialog.shareButton = Button(prefab, "ShareButton", dialog, "Share").gameObject;
+        Button(prefab, "CloseButton", dialog, "Close");
+        dialog.badgeInstantiator = badges;
+        dialog.badgeImageUrl = "http://games.example/badges/IMG_NAME.png";
+        return dialog;
+    }
 }

@@ -233,7 +233,7 @@ public class GarageTests
 
         RoadWarriorDialog dialog = GameObject.Find("RoadWarriorDialog(Clone)").GetComponent<RoadWarriorDialog>();
         Assert.Equal(Localization.get(Messages.ConnectionFailure), dialog.title.Text);
-        Tap("RoadWarriorDialog(Clone)/Close");
+        Tap("RoadWarriorDialog(Clone)/CloseButton");
         Assert.Null(GameObject.Find("RoadWarriorDialog(Clone)"));
         Assert.Null(GarageGUI.postRaceMessage);
     }

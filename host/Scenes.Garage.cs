@@ -5,35 +5,12 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	// The garage's 16 cars, in the car index order the code uses: name, type, cash and MP price.
-	private static readonly object[][] garageCars = new object[][]
-	{
-		new object[] { "Car 1", CarType.REGULAR, 0, 0 },
-		new object[] { "Car 2", CarType.REGULAR, 4000, 0 },
-		new object[] { "Car 3", CarType.REGULAR, 9000, 0 },
-		new object[] { "Car 4", CarType.REGULAR, 16000, 5 },
-		new object[] { "Car 5", CarType.REGULAR, 25000, 10 },
-		new object[] { "Car 6", CarType.REGULAR, 36000, 20 },
-		new object[] { "Car 7", CarType.REGULAR, 50000, 40 },
-		new object[] { "Car 8", CarType.REGULAR, 70000, 60 },
-		new object[] { "Escalade", CarType.BOSS, 0, 0 },
-		new object[] { "Wraith", CarType.BOSS, 0, 0 },
-		new object[] { "Vindicator", CarType.BOSS, 0, 0 },
-		new object[] { "Car 10", CarType.REGULAR, 0, 250 },
-		new object[] { "Jacker", CarType.BOSS, 0, 0 },
-		new object[] { "Car Like", CarType.LIKE, 0, 0 },
-		new object[] { "Car 9", CarType.REGULAR, 90000, 100 },
-		new object[] { "Tesla", CarType.BOSS, 0, 0 },
-	};
-
-	private static readonly string[] garageWeapons = { "Machine Gun", "Flamethrower", "Harpoon", "Trojan Missile", "Shock Chaos", "Emp" };
-
 	public static void Garage()
 	{
 		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		new GameObject("HUDCamera").AddComponent<Camera>();
 
-		CarInstantiator carInstantiator = GarageCarInstantiator();
+		CarInstantiator carInstantiator = CarInstantiatorPrefab();
 
 		GameObject garage = Inactive("Garage");
 		GarageGUI gui = garage.AddComponent<GarageGUI>();
@@ -45,10 +22,10 @@ public static partial class Scenes
 		GameObject topList = Part(garage, "TopList");
 		topList.AddComponent<UIPanel>();
 		gui.topList = topList.AddComponent<UIScrollList>();
-		gui.weaponIcons = new GameObject[garageWeapons.Length];
+		gui.weaponIcons = new GameObject[carInstantiator.weapons.Length];
 		for (int i = 0; i < gui.weaponIcons.Length; i++)
 			gui.weaponIcons[i] = GaragePartIcon("WeaponIcon");
-		gui.wheelIcons = new GameObject[10];
+		gui.wheelIcons = new GameObject[carInstantiator.wheels.Length];
 		for (int i = 0; i < gui.wheelIcons.Length; i++)
 			gui.wheelIcons[i] = GaragePartIcon("WheelIcon");
 		gui.colorIcon = GaragePartIcon("ColorIcon");
@@ -295,129 +272,6 @@ public static partial class Scenes
 		popup._currentGangClose = GarageButton(Child(popup._currentGang, "Close"), null, null);
 		popup._defeatedGangClose = GarageButton(Child(popup._defeatedGang, "Close"), null, null);
 		return popup;
-	}
-
-	// The garage's car factory with each car, wheel and weapon the game sells.
-	private static CarInstantiator GarageCarInstantiator()
-	{
-		GameObject go = Inactive("CarInstantiator");
-		CarInstantiator ci = go.AddComponent<CarInstantiator>();
-		ci.accessoryCost = 1500;
-		ci.decalCost = 1000;
-		ci.stripCost = 1000;
-		ci.wheelCost = 2000;
-		ci.colorCost = 500;
-		ci.wheels = new Transform[10];
-		for (int i = 0; i < ci.wheels.Length; i++)
-		{
-			GameObject wheel = HostLoop.NewPrefab("Wheel");
-			Child(wheel, "Wheel");
-			ci.wheels[i] = wheel.transform;
-		}
-		ci.weapons = new WeaponData[garageWeapons.Length];
-		for (int i = 0; i < ci.weapons.Length; i++)
-		{
-			WeaponData weapon = new WeaponData();
-			weapon.description = garageWeapons[i];
-			weapon.weapon = GarageWeaponPrefab(garageWeapons[i]).GetComponent<WeaponFire>();
-			weapon.basePerformanceIndex = 10 * i;
-			weapon.baseAmmo = 10;
-			weapon.baseDamage = 2 + i;
-			weapon.purchaseCost = i == 0 ? 0 : 3000 * i;
-			weapon.upgradeCost = 1000 + 500 * i;
-			weapon.maxAmmoPerLevel = new int[0];
-			ci.weapons[i] = weapon;
-		}
-		ci.cars = new CarInstantiatorData[garageCars.Length];
-		for (int i = 0; i < garageCars.Length; i++)
-		{
-			CarInstantiatorData car = new CarInstantiatorData();
-			car.description = (string)garageCars[i][0];
-			car.type = (CarType)garageCars[i][1];
-			car.cashPriceAndroid = (int)garageCars[i][2];
-			car.mpPriceAndroid = (int)garageCars[i][3];
-			car.upgradeCashPriceAndroid = 1000 + 250 * i;
-			car.initialColor = new Color(0.1f * (i % 10), 0.4f, 0.2f);
-			car.basePerformanceIndex = 100 + 20 * i;
-			car.bestCarOrder = i;
-			car.speedUpgradeTable = new SpeedUpgradeEntry[6];
-			car.boostUpgradeTable = new BoostUpgradeEntry[6];
-			car.armorUpgradeTable = new HealthUpgradeEntry[6];
-			for (int l = 0; l < 6; l++)
-			{
-				car.speedUpgradeTable[l] = new SpeedUpgradeEntry { topSpeed = 20 + l, topSpeedFullTorque = 1, acceleration = 50 + l };
-				car.boostUpgradeTable[l] = new BoostUpgradeEntry { boostDuration = 1 + 0.1f * l, boostForce = 20 + l };
-				car.armorUpgradeTable[l] = new HealthUpgradeEntry { health = 10 + 2 * l };
-			}
-			bool boss = car.type == CarType.BOSS;
-			car.fullCar = GarageCarPrefab(car.description, boss);
-			if (!boss)
-				car.emptyCar = GarageCarPrefab(car.description + " Empty", false);
-			ci.cars[i] = car;
-		}
-		ci.moneyCars = new CarInstantiatorData[0];
-		go.SetActiveRecursively(true);
-		return ci;
-	}
-
-	// A car as the garage shows it: body, parts, wheels and the weapon mount on a driven body.
-	private static GameObject GarageCarPrefab(string name, bool boss)
-	{
-		GameObject car = HostLoop.NewPrefab(name);
-		car.AddComponent<Rigidbody>();
-		car.AddComponent<CarInput>();
-		car.AddComponent<Destructible>();
-		GameObject body = Child(car, "BodyGraphics");
-		GarageSprite(body, "Front");
-		GarageSprite(body, "Back");
-		int parts = boss ? 0 : 3;
-		CarUseMask accessories = Child(car, "Accessories").AddComponent<CarUseMask>();
-		accessories.options = GarageOptions(accessories.gameObject, "Accessory", parts);
-		CarUseOne decals = Child(car, "Decals").AddComponent<CarUseOne>();
-		decals.canUseNone = true;
-		decals.options = GarageOptions(decals.gameObject, "Decal", parts);
-		CarUseOne strips = Child(car, "Strips").AddComponent<CarUseOne>();
-		strips.canUseNone = true;
-		strips.options = GarageOptions(strips.gameObject, "Strip", parts);
-		GameObject weapon = Child(car, "Weapon");
-		if (boss)
-			GarageWeaponPrefab("Built-in").transform.parent = weapon.transform;
-		Child(weapon, "Missile");
-		GameObject wheels = Child(car, "Wheels");
-		CarSetupNoTorque setup = car.AddComponent<CarSetupNoTorque>();
-		setup.centerOfMass = Child(car, "CenterOfMass").transform;
-		setup.wheels = new SetupWheel[2];
-		for (int i = 0; i < 2; i++)
-		{
-			GameObject wheel = Child(wheels, "Wheel" + i);
-			GarageSprite(wheel, "Wheel");
-			wheel.transform.localPosition = new Vector3(i == 0 ? -1 : 1, -0.5f, 0);
-			setup.wheels[i] = new SetupWheel { wheelGraphic = wheel.transform, suspensionSpring = 100, suspensionDamping = 10, suspensionLenght = 0.2f, driveWheel = true };
-		}
-		CarControlNoTorque control = car.AddComponent<CarControlNoTorque>();
-		control.wheels = new RuntimeWheel[0];
-		GameObject particles = Child(car, "Particles");
-		control.boostParticleSystem = Child(particles, "Boost").AddComponent<ParticleEmitter>();
-		control.boostParticleSystem2 = Child(particles, "Boost2").AddComponent<ParticleEmitter>();
-		control.smokeParticleSystem = Child(particles, "Smoke").AddComponent<ParticleEmitter>();
-		return car;
-	}
-
-	// A scene object under the garage, switched on with the garage once its fields are set.
-private static Transform[] GarageOptions(GameObject parent, string name, int count)
-	{
-		Transform[] options = new Transform[count];
-		for (int i = 0; i < count; i++)
-			options[i] = GarageSprite(parent, name + i).transform;
-		return options;
-	}
-
-	private static GameObject GarageWeaponPrefab(string name)
-	{
-		GameObject weapon = HostLoop.NewPrefab(name);
-		weapon.AddComponent<FireSpread>();
-		weapon.AddComponent<WeaponFire>();
-		return weapon;
 	}
 
 	// A part button of the garage's top list: its price text and the square shown when in use.

@@ -14,7 +14,7 @@ public static partial class Scenes
     public static void MatchMaking(bool useDummy)
     {
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        CarInstantiator cars = GarageCarInstantiator();
+        CarInstantiator cars = CarInstantiatorPrefab();
         GameProgression progression = GarageGameProgression(cars);
 
         GameObject scene = Inactive("MatchMaking");

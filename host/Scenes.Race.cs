@@ -35,7 +35,7 @@ public static partial class Scenes
         line.size = new Vector3(2f, 200f, 20f);
         race.AddComponent<RaceTime>();
         RaceControl control = race.AddComponent<RaceControl>();
-        control.carInstantiator = Cars(Inactive("CarInstantiator"));
+        control.carInstantiator = CarInstantiatorPrefab();
         control.director = Inactive("Director").AddComponent<Director>();
         control.director.trackData = TrackData();
         control.finish = new Finish[] { Fireworks(FinishX - 5f), Fireworks(FinishX + 5f) };
@@ -66,7 +66,7 @@ public static partial class Scenes
         bgm.racingEnd = Clip("race end", 5f);
 
         control.messages = hud.transform.Find("Messages").GetComponent<MessageDisplay>();
-        foreach (GameObject go in new GameObject[] { control.carInstantiator.gameObject, control.director.gameObject, control.director.trackData.gameObject, control.finish[0].gameObject, control.finish[1].gameObject, mainCamera, music, hud })
+        foreach (GameObject go in new GameObject[] { control.director.gameObject, control.director.trackData.gameObject, control.finish[0].gameObject, control.finish[1].gameObject, mainCamera, music, hud })
         {
             go.SetActiveRecursively(true);
         }
@@ -175,141 +175,12 @@ public static partial class Scenes
         return go.AddComponent<Finish>();
     }
 
-    // The car instantiator: the sixteen cars (the boss cars 8, 9, 10, 12 and 15), the three money
-    // cars, the wheels and the weapons.
-    public static CarInstantiator Cars(GameObject go)
-    {
-        CarInstantiator cars = go.AddComponent<CarInstantiator>();
-        CarExplosion = Effect("CarExplosion", 1.5f).transform;
-        CarExplosion.gameObject.AddComponent<AudioSource>();
-        CarExplosion.gameObject.AddComponent<RandomSound>().clips = new AudioClip[] { Clip("boom", 1f), Clip("bang", 1f) };
-        Wreck = HostLoop.NewPrefab("Wreck");
-        Wreck.AddComponent<Rigidbody>();
-        Shield = HostLoop.NewPrefab("Shield");
-        Shield.AddComponent<CarShieldCheck>();
-        GameObject emptyCar = CarPrefab("EmptyCar", false);
-        cars.cars = new CarInstantiatorData[16];
-        for (int i = 0; i < cars.cars.Length; i++)
-        {
-            bool boss = i == 8 || i == 9 || i == 10 || i == 12 || i == 15;
-            cars.cars[i] = CarData("Car " + i, emptyCar, CarPrefab("Car" + i, true), 20 + 10 * i, boss ? CarType.BOSS : CarType.REGULAR);
-        }
-        cars.moneyCars = new CarInstantiatorData[3];
-        for (int i = 0; i < cars.moneyCars.Length; i++)
-        {
-            GameObject moneyCar = CarPrefab("MoneyCar" + i, true);
-            moneyCar.GetComponent<Destructible>().type = DestructibleType.MoneyCarSmall + i;
-            cars.moneyCars[i] = CarData("Money car " + i, null, moneyCar, 20 + 20 * i, CarType.REGULAR);
-        }
-        cars.wheels = new Transform[3];
-        for (int i = 0; i < cars.wheels.Length; i++)
-        {
-            GameObject wheel = HostLoop.NewPrefab("Wheels" + i);
-            Child(wheel, "Wheel").tag = "Rotate";
-            cars.wheels[i] = wheel.transform;
-        }
-        cars.weapons = Weapons();
-        cars.specialWeapon = Weapon("Missile", Missile<Missile2>("Missile"), true, 0.5f);
-        cars.playerSoundPrefab = HostLoop.NewPrefab("PlayerSound").AddComponent<PlayerSoundController>();
-        cars.playerSoundPrefab.engineStartSound = Clip("engine start", 1f);
-        GameObject shadow = HostLoop.NewPrefab("Shadow");
-        shadow.AddComponent<MeshRenderer>();
-        shadow.AddComponent<PackedSprite>();
-        shadow.AddComponent<CarShadow>();
-        cars.shadowPrefab = shadow.transform;
-        return cars;
-    }
-
-    private static CarInstantiatorData CarData(string description, GameObject emptyCar, GameObject fullCar, int performance, CarType type)
-    {
-        CarInstantiatorData car = new CarInstantiatorData();
-        car.description = description;
-        car.emptyCar = emptyCar;
-        car.fullCar = fullCar;
-        car.initialColor = Color.red;
-        car.basePerformanceIndex = performance;
-        car.type = type;
-        car.cashPriceAndroid = 1000 * performance;
-        car.upgradeCashPriceAndroid = 50 * performance;
-        car.speedUpgradeTable = new SpeedUpgradeEntry[4];
-        car.boostUpgradeTable = new BoostUpgradeEntry[4];
-        car.armorUpgradeTable = new HealthUpgradeEntry[4];
-        for (int i = 0; i < 4; i++)
-        {
-            car.speedUpgradeTable[i] = new SpeedUpgradeEntry { topSpeed = 20f + 2f * i, topSpeedFullTorque = 5f, acceleration = 30f + 5f * i };
-            car.boostUpgradeTable[i] = new BoostUpgradeEntry { boostDuration = 1f + 0.25f * i, boostForce = 20f + 5f * i };
-            car.armorUpgradeTable[i] = new HealthUpgradeEntry { health = 100 + 25 * i };
-        }
-        return car;
-    }
-
-    // A car: the body CarInstantiator fills with the parts of a full car (graphics, accessories,
-    // decals, strips, wheels), or a full car with them.
-    private static GameObject CarPrefab(string name, bool full)
-    {
-        GameObject car = HostLoop.NewPrefab(name);
-        car.layer = 8;
-        car.AddComponent<Rigidbody>();
-        car.AddComponent<BoxCollider>().size = new Vector3(4f, 1.5f, 2f);
-        car.AddComponent<CarInput>();
-        car.AddComponent<Destructible>().maxLife = 100;
-        car.AddComponent<AudioSource>();
-        GameObject body = Child(car, "BodyGraphics");
-        GameObject accessories = Child(car, "Accessories");
-        GameObject decals = Child(car, "Decals");
-        GameObject strips = Child(car, "Strips");
-        GameObject wheels = Child(car, "Wheels");
-        Child(Child(car, "Weapon"), "Missile");
-        GameObject particles = Child(car, "Particles");
-        CarSetupNoTorque setup = car.AddComponent<CarSetupNoTorque>();
-        setup.centerOfMass = Child(car, "CenterOfMass").transform;
-        setup.wheels = new SetupWheel[] { new SetupWheel(), new SetupWheel() };
-        for (int i = 0; i < setup.wheels.Length; i++)
-        {
-            setup.wheels[i].driveWheel = true;
-            setup.wheels[i].brakeTorque = 100f;
-            setup.wheels[i].suspensionSpring = 5000f;
-            setup.wheels[i].suspensionLenght = 0.3f;
-            if (full)
-            {
-                Transform wheel = Child(wheels, "Wheel" + i).transform;
-                Child(wheel.gameObject, "Wheel").AddComponent<PackedSprite>();
-                wheel.localPosition = new Vector3(i == 0 ? 1.5f : -1.5f, -0.8f, 0f);
-                setup.wheels[i].wheelGraphic = wheel;
-            }
-        }
-        if (full)
-        {
-            foreach (string side in new string[] { "Back", "Front" })
-            {
-                GameObject sprite = Child(body, side);
-                sprite.AddComponent<MeshRenderer>();
-                sprite.AddComponent<PackedSprite>();
-            }
-            accessories.AddComponent<CarUseMask>().options = new Transform[] { Child(accessories, "Spikes").transform };
-            decals.AddComponent<CarUseOne>().options = new Transform[] { Child(decals, "Skull").transform };
-            strips.AddComponent<CarUseOne>().options = new Transform[] { Child(strips, "Flames").transform };
-        }
-        CarControlNoTorque control = car.AddComponent<CarControlNoTorque>();
-        control.boostParticleSystem = Emitter(particles, "Boost");
-        control.boostParticleSystem2 = Emitter(particles, "Boost2");
-        control.smokeParticleSystem = Emitter(particles, "Smoke");
-        control.explosionPrefab = CarExplosion;
-        control.explodedPrefab = Wreck;
-        control.shieldPrefab = Shield;
-        return car;
-    }
-
     private static ParticleEmitter Emitter(GameObject parent, string name)
     {
         GameObject go = Child(parent, name);
         go.AddComponent<ParticleAnimator>();
         return go.AddComponent<ParticleEmitter>();
     }
-
-    private static Transform CarExplosion;
-    private static GameObject Wreck;
-    private static GameObject Shield;
 
     // An effect that ends by itself.
     private static GameObject Effect(string name, float duration)
@@ -327,7 +198,7 @@ public static partial class Scenes
         WeaponData[] weapons = new WeaponData[kinds.Length];
         for (int i = 0; i < weapons.Length; i++)
         {
-            weapons[i] = new WeaponData { description = kinds[i].name, weapon = kinds[i], basePerformanceIndex = 10 * i, baseAmmo = 20, baseDamage = 10 + 5 * i, purchaseCost = 2000 * i, upgradeCost = 500, maxAmmoPerLevel = new int[0] };
+            weapons[i] = new WeaponData { description = kinds[i].name, weapon = kinds[i], basePerformanceIndex = 10 * i, baseAmmo = 20, baseDamage = 10 + 5 * i, purchaseCost = 3000 * i, upgradeCost = 1000 + 500 * i, maxAmmoPerLevel = new int[0] };
         }
         return weapons;
     }

@@ -14,7 +14,7 @@ public class RaceTests
         {
             bought();
         }
-        CarInstantiator cars = Scenes.Cars(new GameObject("Cars"));
+        CarInstantiator cars = Scenes.CarInstantiatorPrefab();
         RaceDefinition race = new RaceDefinition { levelIndex = level, difficultyLevel = 1, specialRule = rule, specialRuleIndex = ruleIndex, enemies = new EnemyCarConfig[3] };
         for (int i = 0; i < race.enemies.Length; i++)
         {

@@ -11,6 +11,7 @@ public static class SponsorPayPlugin
     public static void Init(string userId)
     {
         requestData.UserID = userId;
+        UnityEngine.Debug.Log("[SponsorPay] started for user " + userId);
     }
 
     public static bool IsReady()

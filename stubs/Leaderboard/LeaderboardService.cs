@@ -49,6 +49,7 @@ public static class LeaderboardService
         string[] account = ParseAccount();
         HostLoop.Later(delegate
         {
+            Debug.Log("[Leaderboard] sign-in " + (account == null ? "refused" : "as " + account[1]));
             if (account == null)
             {
                 signedIn = null;

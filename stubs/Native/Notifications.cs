@@ -25,6 +25,7 @@ public static class Notifications
     {
         PushServerUrl = url;
         PushAppName = app;
+        UnityEngine.Debug.Log("[Notifications] registered for push at " + url + " as " + app);
     }
 
     public static void UnregisterLocalNotifications()

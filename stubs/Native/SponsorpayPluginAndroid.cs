@@ -36,6 +36,7 @@ public static class SponsorpayPluginAndroid
         {
             case "setAppId":
                 appId = (string)args[0];
+                UnityEngine.Debug.Log("[SponsorPay] offer polling set up for app " + appId);
                 return null;
             case "requestNewCoins":
                 RequestNewCoins((string)args[0]);

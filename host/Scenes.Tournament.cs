@@ -13,8 +13,8 @@ public static partial class Scenes
         GameObject holder = Inactive("BadgeInfoHolder");
         GameObject popupObject = HiddenScreen(holder, "BadgeInfoPopup");
         BadgeInfoPopup popup = popupObject.AddComponent<BadgeInfoPopup>();
-        popup.title = TextLabel(popupObject, "Title");
-        popup.text = TextLabel(popupObject, "Text");
+        popup.title = Text(popupObject, "Title");
+        popup.text = Text(popupObject, "Text");
         popup.badgePosition = Child(popupObject, "BadgePosition").transform;
         popup.badgeInstantiator = RankBadges(holder);
         FlipButton(popupObject, "Close", popup, "Close");
@@ -32,8 +32,8 @@ public static partial class Scenes
         create.pass = FramedField(screen.LoginCreateUserScreen, "Password");
         create.passconf = FramedField(screen.LoginCreateUserScreen, "PasswordConfirmation");
         create.loadingImg = new Rotate[] { Child(screen.LoginCreateUserScreen, "Loading").AddComponent<Rotate>() };
-        create.messageNick = TextLabel(screen.LoginCreateUserScreen, "MessageNick");
-        create.messagePass = TextLabel(screen.LoginCreateUserScreen, "MessagePass");
+        create.messageNick = Text(screen.LoginCreateUserScreen, "MessageNick");
+        create.messagePass = Text(screen.LoginCreateUserScreen, "MessagePass");
         create.blocker = screen.blocker;
         create.tournamentScreen = screen;
 
@@ -42,13 +42,13 @@ public static partial class Scenes
         login.nickname = FramedField(screen.LoginUserScreen, "Nickname");
         login.pass = FramedField(screen.LoginUserScreen, "Password");
         login.loadingImg = new Rotate[] { Child(screen.LoginUserScreen, "Loading").AddComponent<Rotate>() };
-        login.message = TextLabel(screen.LoginUserScreen, "Message");
-        login.messagepass = TextLabel(screen.LoginUserScreen, "MessagePass");
+        login.message = Text(screen.LoginUserScreen, "Message");
+        login.messagepass = Text(screen.LoginUserScreen, "MessagePass");
 
         TournamentFacebookLogin facebook = screen.FBUserNameScreen.AddComponent<TournamentFacebookLogin>();
         facebook.CreateBtn = FlipButton(screen.FBUserNameScreen, "CreateBtn", null, null).gameObject;
         facebook.nickname = FramedField(screen.FBUserNameScreen, "Nickname");
-        facebook.message = TextLabel(screen.FBUserNameScreen, "Message");
+        facebook.message = Text(screen.FBUserNameScreen, "Message");
         facebook.loadingImg = Child(screen.FBUserNameScreen, "Loading").AddComponent<Rotate>();
         facebook.blocker = screen.blocker;
         facebook.tournamentScreen = screen;
@@ -63,7 +63,7 @@ public static partial class Scenes
         GameObject leagueInfo = HostLoop.NewPrefab("LeagueInfo");
         LeagueInfo info = leagueInfo.AddComponent<LeagueInfo>();
         info.leagues = LeaguePictures(leagueInfo, "League");
-        info.leagueName = TextLabel(leagueInfo, "LeagueName");
+        info.leagueName = Text(leagueInfo, "LeagueName");
         FlipButton(leagueInfo, "Close", info, "Close");
 
         GameObject bet = Child(tournamentPanel, "Bet");
@@ -71,25 +71,25 @@ public static partial class Scenes
         betCost.betLabels = LeaguePictures(bet, "Bet");
 
         RankStats stats = tournamentPanel.AddComponent<RankStats>();
-        stats.rankStats = TextLabel(tournamentPanel, "Rank");
-        stats.winsStats = TextLabel(tournamentPanel, "Wins");
-        stats.pointsStats = TextLabel(tournamentPanel, "Points");
-        stats.nextLeagueStats = TextLabel(tournamentPanel, "NextLeague");
-        stats.podiumRatioStats = TextLabel(tournamentPanel, "PodiumRatio");
-        stats.bestTimeStats = TextLabel(tournamentPanel, "BestTime");
-        stats.bestRankStats = TextLabel(tournamentPanel, "BestRank");
-        stats.killsStats = TextLabel(tournamentPanel, "Kills");
+        stats.rankStats = Text(tournamentPanel, "Rank");
+        stats.winsStats = Text(tournamentPanel, "Wins");
+        stats.pointsStats = Text(tournamentPanel, "Points");
+        stats.nextLeagueStats = Text(tournamentPanel, "NextLeague");
+        stats.podiumRatioStats = Text(tournamentPanel, "PodiumRatio");
+        stats.bestTimeStats = Text(tournamentPanel, "BestTime");
+        stats.bestRankStats = Text(tournamentPanel, "BestRank");
+        stats.killsStats = Text(tournamentPanel, "Kills");
         stats.alertDialog = DialogPrefab(badges);
         stats.badgeInstantiator = badges;
         stats.badgeBoard = Child(tournamentPanel, "BadgeBoard");
         foreach (string label in new string[] { "WinsLabel", "WinStreakLabel", "KillsLabel", "LastSeasonLabel", "TopLabel", "RecordLabel" })
         {
-            TextLabel(stats.badgeBoard, label);
+            Text(stats.badgeBoard, label);
         }
         stats.leagueInfoScreen = leagueInfo;
         stats.bosses = LeaguePictures(tournamentPanel, "Boss");
         stats.leagues = LeaguePictures(tournamentPanel, "League");
-        TextLabel(tournamentPanel, "League Name");
+        Text(tournamentPanel, "League Name");
         return stats;
     }
 
@@ -141,10 +141,8 @@ public static partial class Scenes
     // A button whose first child is the graphic that the code flips while it is pressed.
     private static UIButton FlipButton(GameObject parent, string name, MonoBehaviour target, string method)
     {
-        UIButton button = Child(parent, name).AddComponent<UIButton>();
+        UIButton button = Button(parent, name, target, method);
         Child(button.gameObject, "Graphic");
-        button.scriptWithMethodToInvoke = target;
-        button.methodToInvoke = method;
         return button;
     }
 
@@ -153,12 +151,7 @@ public static partial class Scenes
     {
         UITextField field = Child(parent, name).AddComponent<UITextField>();
         Child(field.gameObject, "Frame");
-        field.spriteText = TextLabel(field.gameObject, "control_text");
+        field.spriteText = Text(field.gameObject, "control_text");
         return field;
-    }
-
-    private static SpriteText TextLabel(GameObject parent, string name)
-    {
-        return Child(parent, name).AddComponent<SpriteText>();
     }
 }

@@ -127,6 +127,9 @@ public static partial class Scenes
 		GarageButton(Part(w.panel.gameObject, "No"), w, "No");
 
 		garage.SetActiveRecursively(true);
+		// The bet labels are off until BetCost shows the one of the player's league.
+		foreach (GameObject label in go.tournamentPanel.GetComponentInChildren<BetCost>().betLabels)
+			label.active = false;
 	}
 
 	// The story races are the bosses in the order they are met (three a gang, the gang's leader

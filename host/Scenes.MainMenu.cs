@@ -49,6 +49,7 @@ public static partial class Scenes
         buttons.accountButton = Button(small, "AccountButton", null, null).transform;
         Child(buttons.accountButton.gameObject, "Graphic");
         buttons._accountButtonBadge = Child(menu, "AccountButtonBadge");
+        buttons._accountButtonBadge.AddComponent<AccountBadgeController>();
         buttons.selectSound = select;
         buttons.Credits = credits;
         buttons.ValteRixBar = bar;

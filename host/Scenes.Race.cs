@@ -491,6 +491,7 @@ public static partial class Scenes
     {
         GameObject go = HostLoop.NewPrefab("SingleplayerResult");
         SingleplayerResult result = go.AddComponent<SingleplayerResult>();
+        go.AddComponent<Rating>();
         result.ScoreTop = Child(go, "ScoreTop");
         result.ScoreBot = Child(go, "ScoreBot");
         result.leagueListItem = HostLoop.NewPrefab("LeagueListItem");

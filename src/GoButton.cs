@@ -58,9 +58,11 @@ public class GoButton : MonoBehaviour
 		}
 		else
 		{
+			// As the transitions leave them: the panels alone switch, not their children, so the GO
+			// button (which the tournament panel's buttons call) stays on and hidden labels stay off.
 			foreach (UIPanel panel in carSelectionPanels)
-				panel.gameObject.SetActiveRecursively(false);
-			secondPanel.gameObject.SetActiveRecursively(true);
+				panel.gameObject.active = false;
+			secondPanel.gameObject.active = true;
 		}
 		
 		// The rank stats run their coroutine on the panel, so it has to be shown first.

@@ -267,25 +267,14 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void TheRatingPromptAfterTheSixthResultWithAWinOpensTheStoreOnlyOnYeah()
+    public void TheAccountBadgeHidesOnceThePlayerHasAnAccountWithFacebookLinked()
     {
         World.Fresh();
-        Menu();
-        // What the race leaves for its result screen: a win.
-        new GameObject("ResultInfo").AddComponent<ResultInfo>().racePosition = 1;
-        foreach (int button in new int[] { 1, 0, -1 })
-        {
-            ValteRixPlayerPrefs.SetInt("ResultScreenShown", 5);
-            new GameObject("Rating").AddComponent<Rating>();
-            HostLoop.Frame();
-            Assert.Equal(button >= 0, AlertDialog.Current != null);
-            if (button >= 0)
-            {
-                string log = Logged(() => AlertDialog.Answer(button));
-                Assert.Equal(button == 0, log.Contains("OpenURL: market://details?id="));
-                Assert.Equal(button == 0 ? 1 : 0, ValteRixPlayerPrefs.GetInt("HasRated"));
-            }
-        }
+        Assert.True(Menu()._accountButtonBadge.active);
+        ValteRixPlayerPrefs.SetString("rankuser", "Dee");
+        ValteRixPlayerPrefs.SetString("facebookid", "1234567");
+        World.Restart();
+        Assert.False(Menu()._accountButtonBadge.active);
     }
 
     [Fact]

@@ -142,7 +142,7 @@ public class MultiplayerTests
     }
 
     [Fact]
-    public void TheBackButtonStopsMatchmakingAndReturnsToTheTournamentPanel()
+    public void TheBackButtonStopsMatchmakingAndReturnsToTheTournamentPanelWhoseRaceWorksAgain()
     {
         World.Fresh();
         TournamentPanel();
@@ -152,6 +152,9 @@ public class MultiplayerTests
         Assert.True(Until(() => Loaded("Garage")));
         Assert.Equal(ConnectionState.Disconnected, PhotonNetwork.connectionState);
         Assert.Equal(GarageState.TournamentSelection, GameObject.Find("Garage").GetComponent<GarageGUI>().garageState);
+        Assert.Single(GameObject.Find("Bet").GetComponent<BetCost>().betLabels, label => label.active);
+        ToMatchMaking("Race");
+        Assert.Equal(GameManager.State.MatchMaking, GameManager.Instance.CurrentState);
     }
 
     [Fact]

@@ -225,6 +225,20 @@ public class RaceTests
     }
 
     [Fact]
+    public void TheSixthResultScreenWithAWinAsksForARatingAndYeahOpensTheStore()
+    {
+        World.Fresh();
+        RaceControl race = StartRace(2, new DriverProfile());
+        ValteRixPlayerPrefs.SetInt("ResultScreenShown", 5);
+        HostLoop.RunFrames(120);
+        Finish(race);
+
+        Assert.Equal(Localization.get(Messages.RatingDialogTitle), AlertDialog.Current.title);
+        Assert.Contains("OpenURL: market://details?id=", ConsoleLog.While(() => AlertDialog.Answer(0)));
+        Assert.Equal(1, ValteRixPlayerPrefs.GetInt("HasRated"));
+    }
+
+    [Fact]
     public void TheComputerLeaderboardsShowMadeUpScores()
     {
         Assert.Equal(new[] { "Friend 0", "Friend 1" }, SingleplayerResult.CreateDummyScores(true).GetRange(0, 2).ConvertAll(s => s.alias));

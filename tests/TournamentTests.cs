@@ -274,7 +274,7 @@ public class TournamentTests
         Assert.Equal("150", stats.pointsStats.Text);
         Assert.Equal("150", stats.nextLeagueStats.Text);
         Assert.Equal("THUGS", GameObject.Find("League Name").GetComponent<SpriteText>().Text);
-        Assert.True(GameObject.Find("Bet Thugs").active);
+        Assert.Equal("Bet Thugs", Assert.Single(GameObject.Find("Bet").GetComponent<BetCost>().betLabels, label => label.active).name);
         ValterixPlayer saved = ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague);
         Assert.Equal(1, saved.seasonId);
         Assert.Equal(RankServer.SeasonDays, saved.daysLeft);

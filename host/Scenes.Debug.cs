@@ -44,12 +44,15 @@ public static partial class Scenes
         return caller.GetComponent<pauseCallerScript>();
     }
 
-    // The matchmaking test client with the manager it drives.
+    // The matchmaking test client with the manager it drives, which instantiates the matchmaking
+    // player prefab from Resources in the matchmaking room.
     public static ClientExample MatchmakingClient()
     {
+        NetworkPrefabs();
         GameObject client = Inactive("ClientExample");
         ClientExample example = client.AddComponent<ClientExample>();
         example.manager = Child(client, "MatchmakingManager").AddComponent<MatchmakingManager>();
+        example.manager.matchmakingPlayerPrefab = ((GameObject)Resources.Load("MatchmakingPlayer")).GetComponent<MatchmakingPlayer>();
         client.SetActiveRecursively(true);
         return example;
     }

@@ -1,4 +1,5 @@
-// The downloader build's first scene: the content download with its progress bar; it loads the
+// The downloader build's first scene: the data manager, which opens the save store that the
+// services started there read, and the content download with its progress bar; it loads the
 // PreLoader scene when the bundle is in.
 using UnityEngine;
 
@@ -7,6 +8,7 @@ public static partial class Scenes
     public static void Downloader()
     {
         HostLoop.SceneBuilders["PreLoader"] = PreLoader;
+        new GameObject("DataManager").AddComponent<DataManager>();
         GameObject downloader = Inactive("Downloader");
         downloader.AddComponent<Downloader>().bar = DownloadBar(downloader);
         downloader.SetActiveRecursively(true);

@@ -14,11 +14,16 @@ public static partial class Scenes
         return ((Track)levelIndex).ToString();
     }
 
+    // The same thirteen track scenes under the level names the multiplayer test tool loads, in
+    // the same order.
+    private static readonly string[] LevelNames = { "LD_City1", "LD_City2", "LD_City3", "LD_Canyon1", "LD_Canyon2", "LD_Canyon3", "LD_Desert1", "LD_Desert2", "LD_Desert3", "LD_Snow1", "LD_Snow2", "LD_Snow3", "LD_Snow4" };
+
     public static void RegisterRaceScenes()
     {
         for (int i = 0; i < (int)Track.Number; i++)
         {
             HostLoop.SceneBuilders[TrackScene(i)] = RaceTrack;
+            HostLoop.SceneBuilders[LevelNames[i]] = RaceTrack;
         }
         HostLoop.SceneBuilders["Tutorial"] = Tutorial;
     }

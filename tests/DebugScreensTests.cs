@@ -50,6 +50,8 @@ public class DebugScreensTests
     public void TheMultiplayerTestStartsTheChosenTrackWithTheChosenSlots()
     {
         World.Fresh();
+        Scenes.PreLoader();
+        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu, 600));
         RaceSettings settings = RaceSettings.Instance; // the race settings the game keeps across scenes
         Scenes.MultiplayerTest();
         HostLoop.Frame();
@@ -68,6 +70,9 @@ public class DebugScreensTests
         Assert.Equal(ControllerType.LocalPlayer, settings.cars[1].type);
         Assert.True(settings.cars[1].hasMissilesConsumable);
         Assert.Equal(ControllerType.RemotePlayer, settings.cars[3].type);
+        Assert.True(HostLoop.RunUntil(() => RaceControl.instance != null && RaceControl.instance.cars != null, 60));
+        Assert.Equal(4, RaceControl.instance.cars.Length);
+        Assert.Same(RaceControl.instance.cars[1], RaceControl.instance.GetPlayerCar());
     }
 
     [Fact]
@@ -94,9 +99,10 @@ public class DebugScreensTests
         World.Fresh();
         ClientExample client = Scenes.MatchmakingClient();
         GUI.Click("START");
-        HostLoop.Frame();
+        Assert.True(HostLoop.RunUntil(() => client.manager.state == MatchmakingState.InMatchmakingRoom, 60));
         Assert.Equal(MatchmakingPublicState.Working, client.manager.GetPublicState());
         Assert.StartsWith("Player", PhotonNetwork.playerName);
+        Assert.NotNull(Object.FindObjectOfType(typeof(MatchmakingPlayer)));
 
         GUI.Click("STOP");
         Assert.True(HostLoop.RunUntil(() => client.manager.GetPublicState() == MatchmakingPublicState.Disabled, 10));
@@ -106,11 +112,13 @@ public class DebugScreensTests
     public void TheFlurryDebuggerFetchesOffersAndOpensTheCatalog()
     {
         World.Fresh();
+        FlurryPlugin.Offers.Add(new FlurryOffer { imageWidth = 2, imageHeight = 1, imageData = new byte[] { 1, 2, 3 } });
         FlurryDebugger debugger = Scenes.FlurryDebugger();
         GUI.Click("GetOffers");
         GUI.Click("Catalog");
         Assert.Contains("[Flurry] offer catalog shown blank", ConsoleLog.While(HostLoop.Frame));
-        Assert.NotNull(debugger.offers);
+        Assert.Equal(2, Assert.Single(debugger.offers).imageWidth);
+        Assert.Equal(new byte[] { 1, 2, 3 }, debugger.offers[0].imageData);
     }
 
     [Fact]

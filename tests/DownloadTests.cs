@@ -12,12 +12,16 @@ public class DownloadTests
         DownloadBar bar = Object.FindObjectOfType<DownloadBar>();
         List<float> widths = new List<float>();
         List<string> texts = new List<string>();
-        Assert.True(HostLoop.RunUntil(delegate
+        string log = ConsoleLog.While(() => Assert.True(HostLoop.RunUntil(delegate
         {
             widths.Add(bar.fill.width);
             texts.Add(bar.statusText.Text + " " + bar.progressText.Text);
             return Application.loadedLevelName == "PreLoader";
-        }, 300));
+        }, 300)));
+
+        Assert.Contains("[SponsorPay] started for user " + UniqueId.Id, log);
+        Assert.Contains("[Tapjoy] connected", log);
+        Assert.Equal(3, ValteRixPlayerPrefs.GetInt("SaveVersion"));
 
         Assert.Contains("/Amazon/filesize.php?file=rwscenes_android_etc.unity3d", StandInServers.Served);
         Assert.Contains("/Amazon/rw_1_4_5_amazon/rwscenes_android_etc.unity3d", StandInServers.Served);

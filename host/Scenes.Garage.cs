@@ -222,7 +222,7 @@ public static partial class Scenes
 		BossCountDownTextGUI countDown = Part(bossButton, "WinsLeft").AddComponent<BossCountDownTextGUI>();
 		countDown.gameObject.AddComponent<SpriteText>();
 		countDown.gp = progression;
-		countDown.raceNowBtn = Part(bossButton, "RaceNow");
+		countDown.raceNowBtn = boss.botao;
 		countDown.ruido = Part(bossButton, "Noise");
 	}
 

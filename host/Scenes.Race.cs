@@ -295,13 +295,15 @@ public static partial class Scenes
         return Weapon(HostLoop.NewPrefab(name), bullet, special, cooldown);
     }
 
-    // The weapon is mounted mirrored (CarInstantiator scales it by -1 in x): its tip lies at -x.
+    // The weapon is mounted mirrored (CarInstantiator scales it by -1 in x): its tip lies at -x. The
+    // special missile and the bosses' guns keep its damage; CarInstantiator sets the weapon table's.
     private static WeaponFire Weapon(GameObject go, Projectile bullet, bool special, float cooldown)
     {
         go.AddComponent<AudioSource>();
         go.AddComponent<AutoAim>();
         FireSpread spread = go.AddComponent<FireSpread>();
         spread.bullet = bullet;
+        spread.damage = 30;
         spread.weaponTip = Child(go, "Tip").transform;
         spread.weaponTip.localPosition = new Vector3(-2.5f, 0f, 0f);
         WeaponFire fire = go.AddComponent<WeaponFire>();

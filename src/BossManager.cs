@@ -174,7 +174,7 @@ public class BossManager : MonoBehaviour
             else if (gameProgression.PlayerDefeatedAllBosses() && GameManager.Instance.HasPresentedFinalBossesDefeated() == false)
             {
                 BossPopupGUI bossPopup = (BossPopupGUI)UnityEngine.Object.Instantiate(this.bossPopupGUI[gameProgression.GetNumberOfBosses()]);
-                string gangName = this.GetGangNameFromBossIndex(gameProgression.GetNumberOfBosses() - 1);
+                string gangName = this.GetGangNameFromBossIndex(gameProgression.GetNumberOfBosses());
                 bossPopup.SetDefeatedGangName(gangName);
 
                 bossPopup.Setup(BossPopupGUI.BossPopupState.FinalGangDefeated, gameProgression.GetNumberOfBosses() - 1);

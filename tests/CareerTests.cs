@@ -74,21 +74,26 @@ public class CareerTests
     }
 
     [Fact]
-    public void TheBossButtonShowsTheCurrentBossAndItsRaceGoesThroughThePopup()
+    public void TheBossButtonShowsTheCurrentBossAndOnceNoWinsAreLeftItsRaceGoesThroughThePopup()
     {
-        World.Fresh();
-        EnterCareer(() =>
+        Action<int> enter = won =>
         {
-            ValteRixPlayerPrefs.SetInt("DefeatedBossSubJacker1", 1);
-            ValteRixPlayerPrefs.SetInt("RacesWonForSubJacker2", 1);
-        });
-        Tap("BottomList/GoButton");
-
+            World.Fresh();
+            EnterCareer(() =>
+            {
+                ValteRixPlayerPrefs.SetInt("DefeatedBossSubJacker1", 1);
+                ValteRixPlayerPrefs.SetInt("RacesWonForSubJacker2", won);
+            });
+            Tap("BottomList/GoButton");
+        };
+        enter(1);
         Assert.Equal(Localization.get(Messages.BossNameSubJacker2), GameObject.Find("BossButton/BossName").GetComponent<SpriteText>().Text);
         Assert.True(GameObject.Find("AllBoss/subJacker2").active);
         Assert.Null(GameObject.Find("AllBoss/subJacker1"));
         Assert.Equal("2 WINS LEFT", GameObject.Find("BossButton/WinsLeft").GetComponent<SpriteText>().Text);
+        Assert.Null(GameObject.Find("BossButton/Button"));
 
+        enter(3);
         Tap("BossButton/Button");
         BossPopupGUI popup = GameObject.Find("BossPopupSubJacker2(Clone)").GetComponent<BossPopupGUI>();
         Assert.Equal(Localization.get(Messages.BossNameSubJacker2), popup._bossName.Text);
@@ -113,7 +118,7 @@ public class CareerTests
 
         World.Fresh();
         EnterCareer(() => ValteRixPlayerPrefs.SetInt("DefeatedBossTesla", 1));
-        Assert.NotNull(GameObject.Find("BossPopupAllGangs(Clone)"));
+        Assert.Equal(Localization.get(Messages.GangName5), GameObject.Find("BossPopupAllGangs(Clone)/DefeatedGang/GangName").GetComponent<SpriteText>().Text);
         Assert.Null(GameObject.Find("BossButton"));
         Assert.True(GameManager.Instance.HasPresentedFinalBossesDefeated());
 

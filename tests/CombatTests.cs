@@ -6,9 +6,9 @@ public class CombatTests
 {
     // A race with the player's car carrying the given weapon (the fixed-weapon rule) and a
     // computer car that does not shoot, placed in front of the player.
-    private static GameObject[] Duel(int weapon, float distance)
+    private static GameObject[] Duel(int weapon, float distance, Action bought = null)
     {
-        RaceControl race = RaceTests.StartRace(2, new DriverProfile { aimAbility = 0f }, SpecialRule.FixedWeapon, weapon);
+        RaceControl race = RaceTests.StartRace(2, new DriverProfile { aimAbility = 0f }, SpecialRule.FixedWeapon, weapon, bought);
         GameObject player = race.GetPlayerCar(), target = race.cars[1];
         player.transform.position = new Vector3(50f, 1f, 0f);
         target.transform.position = new Vector3(50f + distance, 1f, 0f);
@@ -111,6 +111,22 @@ public class CombatTests
         HostLoop.Frame();
         Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(HomingMissile)));
         Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+        Assert.Empty(HostLoop.Errors);
+    }
+
+    [Fact]
+    public void TheBoughtMissileHitsAndTakesLife()
+    {
+        World.Fresh();
+        GameObject[] duel = Duel(0, 10f, () => ValteRixPlayerPrefs.SetInt("ConsumableMissiles", 1));
+        WeaponFire missile = Weapon(duel[0]);
+        Destructible target = duel[1].GetComponent<Destructible>();
+        int life = target.currentLife;
+
+        Assert.True(missile.specialWeapon);
+        Shoot(missile);
+        Assert.True(HostLoop.RunUntil(() => target.currentLife < life, 120));
+        Assert.Equal(life - 30, target.currentLife);
         Assert.Empty(HostLoop.Errors);
     }
 

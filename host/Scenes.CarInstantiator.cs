@@ -30,6 +30,11 @@ public static partial class Scenes
 
     public static CarInstantiator CarInstantiatorPrefab()
     {
+        return Kept("CarInstantiator", NewCarInstantiatorPrefab);
+    }
+
+    private static CarInstantiator NewCarInstantiatorPrefab()
+    {
         CarInstantiator cars = HostLoop.NewPrefab("CarInstantiator").AddComponent<CarInstantiator>();
         cars.accessoryCost = 1500;
         cars.decalCost = 1000;

@@ -17,25 +17,25 @@ public static partial class Scenes
 		garage.AddComponent<GarageAndroidHardButtons>();
 		gui.carInstantiator = carInstantiator;
 		gui.engineSounds = new AudioClip[] { new AudioClip() };
-		gui.alertDialog = DialogPrefab(null);
+		gui.alertDialog = Kept("Dialog", () => DialogPrefab(null));
 
 		GameObject topList = Part(garage, "TopList");
 		topList.AddComponent<UIPanel>();
 		gui.topList = topList.AddComponent<UIScrollList>();
 		gui.weaponIcons = new GameObject[carInstantiator.weapons.Length];
 		for (int i = 0; i < gui.weaponIcons.Length; i++)
-			gui.weaponIcons[i] = GaragePartIcon("WeaponIcon");
+			gui.weaponIcons[i] = Kept("WeaponIcon" + i, () => GaragePartIcon("WeaponIcon"));
 		gui.wheelIcons = new GameObject[carInstantiator.wheels.Length];
 		for (int i = 0; i < gui.wheelIcons.Length; i++)
-			gui.wheelIcons[i] = GaragePartIcon("WheelIcon");
-		gui.colorIcon = GaragePartIcon("ColorIcon");
-		gui.accessoryIcon = GaragePartIcon("AccessoryIcon");
-		gui.accessoryIconWithRed = GaragePartIcon("AccessoryIconWithRed");
-		gui.stripIcon = GaragePartIcon("StripIcon");
-		gui.stripIconWithRed = GaragePartIcon("StripIconWithRed");
-		gui.decalIcon = GaragePartIcon("DecalIcon");
-		gui.decalIconWithRed = GaragePartIcon("DecalIconWithRed");
-		gui.colorPicker = GarageColorPickerPrefab().GetComponent<ColorPicker>();
+			gui.wheelIcons[i] = Kept("WheelIcon" + i, () => GaragePartIcon("WheelIcon"));
+		gui.colorIcon = Kept("ColorIcon", () => GaragePartIcon("ColorIcon"));
+		gui.accessoryIcon = Kept("AccessoryIcon", () => GaragePartIcon("AccessoryIcon"));
+		gui.accessoryIconWithRed = Kept("AccessoryIconWithRed", () => GaragePartIcon("AccessoryIconWithRed"));
+		gui.stripIcon = Kept("StripIcon", () => GaragePartIcon("StripIcon"));
+		gui.stripIconWithRed = Kept("StripIconWithRed", () => GaragePartIcon("StripIconWithRed"));
+		gui.decalIcon = Kept("DecalIcon", () => GaragePartIcon("DecalIcon"));
+		gui.decalIconWithRed = Kept("DecalIconWithRed", () => GaragePartIcon("DecalIconWithRed"));
+		gui.colorPicker = Kept("ColorPicker", GarageColorPickerPrefab).GetComponent<ColorPicker>();
 
 		GameObject bottomList = Part(garage, "BottomList");
 		gui.bottomList = bottomList.AddComponent<UIPanel>();
@@ -102,7 +102,7 @@ public static partial class Scenes
 		money.topList = topList.transform;
 		money.stageList = stageList.transform;
 		money.playerStatsBar = statsBar.transform;
-		money.coinShop = GarageCoinShopPrefab();
+		money.coinShop = Kept("CoinShop", GarageCoinShopPrefab);
 		GarageButton(Part(moneyBar, "BuyCoins"), money, "BuyCoins");
 		GarageButton(Part(moneyBar, "BuyMP"), money, "BuyMP");
 		Part(stagePanel, "CashLabel").AddComponent<SpriteText>().gameObject.AddComponent<MoneyLabel>();
@@ -140,14 +140,7 @@ public static partial class Scenes
 	{
 		GameProgression progression = Inactive("GameProgression").AddComponent<GameProgression>();
 		progression.carInstantiator = carInstantiator;
-		GameObject stageButton = HostLoop.NewPrefab("StageButton");
-		StageButton button = stageButton.AddComponent<StageButton>();
-		GarageButton(stageButton, null, null);
-		UnityEngine.Object.DestroyImmediate(stageButton.GetComponent<UIButton>());
-		UIListItem item = stageButton.AddComponent<UIListItem>();
-		item.spriteText = stageButton.transform.Find("control_text").GetComponent<SpriteText>();
-		item.scriptWithMethodToInvoke = button;
-		item.methodToInvoke = "onClick";
+		GameObject stageButton = Kept("StageButton", GarageStageButtonPrefab);
 		progression.tracks = new TrackInfo[(int)Track.Number];
 		for (int i = 0; i < progression.tracks.Length; i++)
 			progression.tracks[i] = new TrackInfo { name = ((Track)i).ToString(), sceneName = ((Track)i).ToString(), buttonPrefab = stageButton, groupNumber = i / 3 };
@@ -170,6 +163,19 @@ public static partial class Scenes
 		progression.allBossesRace = GarageRace("AllBosses", 5, 3);
 		progression.gameObject.SetActiveRecursively(true);
 		return progression;
+	}
+
+	private static GameObject GarageStageButtonPrefab()
+	{
+		GameObject stageButton = HostLoop.NewPrefab("StageButton");
+		StageButton button = stageButton.AddComponent<StageButton>();
+		GarageButton(stageButton, null, null);
+		UnityEngine.Object.DestroyImmediate(stageButton.GetComponent<UIButton>());
+		UIListItem item = stageButton.AddComponent<UIListItem>();
+		item.spriteText = stageButton.transform.Find("control_text").GetComponent<SpriteText>();
+		item.scriptWithMethodToInvoke = button;
+		item.methodToInvoke = "onClick";
+		return stageButton;
 	}
 
 	// The league's boss (or the joker) until a race is chosen, then the stage with its track name
@@ -234,7 +240,7 @@ public static partial class Scenes
 		manager.gameProgression = progression;
 		manager.bossPopupGUI = new System.Collections.Generic.List<BossPopupGUI>();
 		for (int i = 0; i <= garageBosses.Length; i++)
-			manager.bossPopupGUI.Add(GarageBossPopupPrefab(i < garageBosses.Length ? garageBosses[i] : "AllGangs"));
+			manager.bossPopupGUI.Add(Kept("BossPopup" + i, () => GarageBossPopupPrefab(i < garageBosses.Length ? garageBosses[i] : "AllGangs")));
 		go.SetActiveRecursively(true);
 	}
 

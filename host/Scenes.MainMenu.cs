@@ -11,7 +11,7 @@ public static partial class Scenes
     {
         AudioClip select = new AudioClip { name = "select", length = 0.3f };
         AudioClip back = new AudioClip { name = "back", length = 0.3f };
-        RoadWarriorDialog dialog = DialogPrefab(null);
+        RoadWarriorDialog dialog = Kept("Dialog", () => DialogPrefab(null));
         CarInstantiator carInstantiator = CarInstantiatorPrefab();
 
         GameObject menu = Inactive("MainMenu");
@@ -54,7 +54,7 @@ public static partial class Scenes
         buttons.ValteRixBar = bar;
         buttons.RedeemCode = redeemCode;
         buttons.rwdialog = dialog;
-        buttons.multiplayerExplanation = MultiplayerExplanationPrefab(carInstantiator);
+        buttons.multiplayerExplanation = Kept("MultiplayerExplanation", () => MultiplayerExplanationPrefab(carInstantiator));
 
         // The credits: a panel of text for each part and its names, and the close button.
         CreditsGUI creditsGUI = credits.AddComponent<CreditsGUI>();
@@ -74,8 +74,8 @@ public static partial class Scenes
         codeManager.ValteRixMenu = bar;
         codeManager.backSound = back;
         codeManager.myCode = Text(redeemCode, "MyCode");
-        codeManager.popupPrefab = PopupPrefab();
-        codeManager.redeemCodePopupPrefab = HostLoop.NewPrefab("RedeemCodePopup").AddComponent<RedeemCodePopup>();
+        codeManager.popupPrefab = Kept("Popup", PopupPrefab);
+        codeManager.redeemCodePopupPrefab = KeptPrefab("RedeemCodePopup", typeof(RedeemCodePopup)).GetComponent<RedeemCodePopup>();
         codeManager.redeemButton = Button(redeemCode, "ButtonRedeemCode", codeManager, "doRedeemCode");
         RedeemCodeControl redeemControl = codeManager.redeemButton.gameObject.AddComponent<RedeemCodeControl>();
         redeemControl.btn = codeManager.redeemButton;

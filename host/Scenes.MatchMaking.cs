@@ -57,14 +57,19 @@ public static partial class Scenes
         list.AddComponent<UIScrollList>();
         PlayersList players = list.AddComponent<PlayersList>();
         players.carInstantiator = cars;
-        players.playerListItem = HostLoop.NewPrefab("PlayerListItem");
-        players.playerListItem.AddComponent<UIListItem>();
-        Text(players.playerListItem, "Name");
-        Text(players.playerListItem, "Points");
-        players.playerListItem.AddComponent<PlayerListItem>().badgeInstantiator = RankBadges(players.playerListItem);
-        players.emptyPlayerListItem = HostLoop.NewPrefab("EmptyPlayerListItem");
-        players.emptyPlayerListItem.AddComponent<UIListItem>();
-        players.diceIcon = HostLoop.NewPrefab("DiceIcon");
+        players.playerListItem = Kept("PlayerListItem", PlayerListItemPrefab);
+        players.emptyPlayerListItem = KeptPrefab("EmptyPlayerListItem", typeof(UIListItem));
+        players.diceIcon = KeptPrefab("DiceIcon");
         return players;
+    }
+
+    private static GameObject PlayerListItemPrefab()
+    {
+        GameObject item = HostLoop.NewPrefab("PlayerListItem");
+        item.AddComponent<UIListItem>();
+        Text(item, "Name");
+        Text(item, "Points");
+        item.AddComponent<PlayerListItem>().badgeInstantiator = RankBadges(item);
+        return item;
     }
 }

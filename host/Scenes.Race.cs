@@ -39,13 +39,10 @@ public static partial class Scenes
         control.director = Inactive("Director").AddComponent<Director>();
         control.director.trackData = TrackData();
         control.finish = new Finish[] { Fireworks(FinishX - 5f), Fireworks(FinishX + 5f) };
-        control.localPlayerController = LocalPlayerController();
-        control.aiPlayerController = HostLoop.NewPrefab("AIController");
-        control.aiPlayerController.AddComponent<CarControllerAIDriver>();
-        control.resultsPrefab = Results(control.carInstantiator);
-        control.labelPrefab = HostLoop.NewPrefab("PlayerLabel");
-        control.labelPrefab.AddComponent<SpriteText>();
-        control.labelPrefab.AddComponent<PlayerLabelIngame>();
+        control.localPlayerController = Kept("LocalPlayerController", LocalPlayerController);
+        control.aiPlayerController = KeptPrefab("AIController", typeof(CarControllerAIDriver));
+        control.resultsPrefab = Kept("Results", () => Results(control.carInstantiator));
+        control.labelPrefab = KeptPrefab("PlayerLabel", typeof(SpriteText), typeof(PlayerLabelIngame));
         GameObject bridges = Inactive("Bridges");
         control.bridgeList = bridges.AddComponent<BridgeList>();
         control.bridgeList.bridges = new Bridge[] { TrackBridge(200f) };
@@ -82,7 +79,7 @@ public static partial class Scenes
         go.AddComponent<BoxCollider>();
         go.AddComponent<Destructible>().maxLife = 20;
         Bridge bridge = go.AddComponent<Bridge>();
-        bridge.explosion = Effect("BridgeExplosion", 1f);
+        bridge.explosion = Kept("BridgeExplosion", () => Effect("BridgeExplosion", 1f));
         foreach (string side in new string[] { "LeftBridge", "RightBridge" })
         {
             GameObject part = Child(go, side);
@@ -395,8 +392,8 @@ public static partial class Scenes
         Text(bar, "Place");
         Child(bar, "BolaAzul");
         PlayersBarPosition players = bar.AddComponent<PlayersBarPosition>();
-        players.BolaAmarela = HostLoop.NewPrefab("BolaAmarela");
-        players.BolaVermelha = HostLoop.NewPrefab("BolaVermelha");
+        players.BolaAmarela = KeptPrefab("BolaAmarela");
+        players.BolaVermelha = KeptPrefab("BolaVermelha");
         players.StartBar = Child(bar, "StartBar").transform;
         players.EndBar = Child(bar, "EndBar").transform;
         players.EndBar.localPosition = new Vector3(10f, 0f, 0f);
@@ -406,13 +403,13 @@ public static partial class Scenes
         WaitingForOtherPlayers waiting = Text(hud, "WaitingForOtherPlayers").gameObject.AddComponent<WaitingForOtherPlayers>();
         waiting.renderersToHide = new Renderer[] { Child(bar, "Track").AddComponent<MeshRenderer>() };
         MessageDisplay messages = Child(hud, "Messages").AddComponent<MessageDisplay>();
-        messages.countdown = HostLoop.NewPrefab("Countdown");
+        messages.countdown = KeptPrefab("Countdown");
         messages.placePrefabs = Prefabs("Place", 8);
         messages.flipPrefabs = Prefabs("Flip", 4);
         messages.deathPrefabs = Prefabs("Death", 2);
         messages.badLandPrefabs = Prefabs("BadLand", 2);
         messages.killPrefabs = Prefabs("Kill", 3);
-        messages.multikillPrefab = HostLoop.NewPrefab("Multikill");
+        messages.multikillPrefab = KeptPrefab("Multikill");
         messages.finishWin = Clip("finish win", 2f);
         messages.finishNormal = Clip("finish", 2f);
         return hud;
@@ -424,7 +421,7 @@ public static partial class Scenes
         GameObject[] prefabs = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            prefabs[i] = HostLoop.NewPrefab(name + (i + 1));
+            prefabs[i] = KeptPrefab(name + (i + 1));
         }
         return prefabs;
     }

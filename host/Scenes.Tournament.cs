@@ -60,11 +60,7 @@ public static partial class Scenes
     public static RankStats RankPanel(GameObject tournamentPanel)
     {
         BadgeInstantiator badges = RankBadges(tournamentPanel);
-        GameObject leagueInfo = HostLoop.NewPrefab("LeagueInfo");
-        LeagueInfo info = leagueInfo.AddComponent<LeagueInfo>();
-        info.leagues = LeaguePictures(leagueInfo, "League");
-        info.leagueName = Text(leagueInfo, "LeagueName");
-        FlipButton(leagueInfo, "Close", info, "Close");
+        GameObject leagueInfo = Kept("LeagueInfo", LeagueInfoPrefab);
 
         GameObject bet = Child(tournamentPanel, "Bet");
         BetCost betCost = bet.AddComponent<BetCost>();
@@ -79,7 +75,8 @@ public static partial class Scenes
         stats.bestTimeStats = Text(tournamentPanel, "BestTime");
         stats.bestRankStats = Text(tournamentPanel, "BestRank");
         stats.killsStats = Text(tournamentPanel, "Kills");
-        stats.alertDialog = DialogPrefab(badges);
+        stats.alertDialog = Kept("RankDialog", () => DialogPrefab(badges));
+        stats.alertDialog.badgeInstantiator = badges;
         stats.badgeInstantiator = badges;
         stats.badgeBoard = Child(tournamentPanel, "BadgeBoard");
         foreach (string label in new string[] { "WinsLabel", "WinStreakLabel", "KillsLabel", "LastSeasonLabel", "TopLabel", "RecordLabel" })
@@ -91,6 +88,17 @@ public static partial class Scenes
         stats.leagues = LeaguePictures(tournamentPanel, "League");
         Text(tournamentPanel, "League Name");
         return stats;
+    }
+
+    // The league info screen shown on the first visit.
+    private static GameObject LeagueInfoPrefab()
+    {
+        GameObject leagueInfo = HostLoop.NewPrefab("LeagueInfo");
+        LeagueInfo info = leagueInfo.AddComponent<LeagueInfo>();
+        info.leagues = LeaguePictures(leagueInfo, "League");
+        info.leagueName = Text(leagueInfo, "LeagueName");
+        FlipButton(leagueInfo, "Close", info, "Close");
+        return leagueInfo;
     }
 
     // The badge prefabs, one per level of each badge kind.
@@ -105,7 +113,7 @@ public static partial class Scenes
         badges.recordBadges = BadgePrefabs("Record", 4);
         badges.leagueBadges = BadgePrefabs("League", (int)League.Number);
         badges.top20Badges = BadgePrefabs("Top20", 1);
-        badges.emptyBadge = HostLoop.NewPrefab("Badge Empty");
+        badges.emptyBadge = KeptPrefab("Badge Empty");
         return badges;
     }
 
@@ -114,7 +122,7 @@ public static partial class Scenes
         GameObject[] prefabs = new GameObject[levels];
         for (int i = 0; i < levels; i++)
         {
-            prefabs[i] = HostLoop.NewPrefab("Badge " + kind + " " + (i + 1));
+            prefabs[i] = KeptPrefab("Badge " + kind + " " + (i + 1));
         }
         return prefabs;
     }

@@ -1,6 +1,7 @@
 // What the game's scenes would hold, built by code (the scenes themselves are not written): the
 // objects and the public fields that the scene would have set. The host and the tests share it.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
@@ -41,6 +42,34 @@ public static partial class Scenes
         sceneManager._fadeController = fadeController;
         sceneManager._fadeCamera = Child(prefab, "FadeCamera").AddComponent<Camera>();
         return prefab;
+    }
+
+    // The prefabs are built once and kept, as the engine keeps a project's prefabs: a later scene load
+    // uses them again. A world reset destroys them, and the next load builds them anew.
+    private static readonly Dictionary<string, UnityEngine.Object> keptPrefabs = new Dictionary<string, UnityEngine.Object>();
+
+    public static T Kept<T>(string key, Func<T> build) where T : UnityEngine.Object
+    {
+        UnityEngine.Object prefab;
+        if (!keptPrefabs.TryGetValue(key, out prefab) || !prefab)
+        {
+            keptPrefabs[key] = prefab = build();
+        }
+        return (T)prefab;
+    }
+
+    // A kept prefab that holds only the given components.
+    public static GameObject KeptPrefab(string name, params Type[] components)
+    {
+        return Kept(name, () =>
+        {
+            GameObject prefab = HostLoop.NewPrefab(name);
+            foreach (Type component in components)
+            {
+                prefab.AddComponent(component);
+            }
+            return prefab;
+        });
     }
 
     // An object whose scripts wake only when it is switched on, once its fields are set as the

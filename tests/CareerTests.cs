@@ -131,4 +131,22 @@ public class CareerTests
         Assert.Null(GameObject.Find("BossPopupAllGangs(Clone)"));
         Assert.Empty(HostLoop.Errors);
     }
+
+    [Fact]
+    public void RacesAndTheGarageLoadedAgainUseTheKeptPrefabs()
+    {
+        World.Fresh();
+        RaceTests.StartRace(2, new DriverProfile());
+        int[] counts = new int[2];
+        for (int i = 0; i < counts.Length; i++)
+        {
+            GameManager.Instance.GotoState(GameManager.State.Garage);
+            Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
+            counts[i] = Resources.FindObjectsOfTypeAll(typeof(GameObject)).Length;
+            GameManager.Instance.GotoRace(Scenes.TrackScene(2));
+            Assert.True(HostLoop.RunUntil(InRace, 600));
+        }
+        Assert.Equal(counts[0], counts[1]);
+        Assert.Empty(HostLoop.Errors);
+    }
 }

@@ -110,7 +110,7 @@ public static partial class Scenes
 
     // A car: the body CarInstantiator fills with the parts of a full car, or a full car with them as
     // the garage shows them (graphics, three accessories, decals and strips, wheels); a boss's car
-    // has no parts to choose but a built-in weapon.
+    // has no parts to choose but a built-in weapon. The roof tells a bad landing on the ground.
     private static GameObject CarPrefab(string name, bool full, bool boss)
     {
         GameObject car = HostLoop.NewPrefab(name);
@@ -132,6 +132,10 @@ public static partial class Scenes
         }
         Child(weapon, "Missile");
         GameObject particles = Child(car, "Particles");
+        GameObject roof = Child(car, "Roof");
+        roof.transform.localPosition = new Vector3(0f, 0.75f, 0f);
+        roof.AddComponent<BoxCollider>().size = new Vector3(3f, 0.5f, 2f);
+        roof.AddComponent<DestroyOnTouch>();
         CarSetupNoTorque setup = car.AddComponent<CarSetupNoTorque>();
         setup.centerOfMass = Child(car, "CenterOfMass").transform;
         setup.wheels = new SetupWheel[] { new SetupWheel(), new SetupWheel() };

@@ -51,6 +51,7 @@ public static partial class Scenes
         TrackCheckPoint(150f);
         TrackSpikes(80f);
         TrackItemBox(60f);
+        TrackParts();
 
         GameObject mainCamera = Inactive("Main Camera");
         mainCamera.tag = "MainCamera";
@@ -148,6 +149,39 @@ public static partial class Scenes
         box.specialWeaponSound = Clip("item missile", 1f);
         box.ammoSound = Clip("item ammo", 1f);
         go.SetActiveRecursively(true);
+    }
+
+    // The parts that act on a car reaching them: a path point where the computer drivers brake, an
+    // invisible boost, the crows that a passing player scares up, a door that breaks, and under the
+    // ground the tunnel avoidance, which catches a car that falls through it.
+    private static void TrackParts()
+    {
+        PathPoint point = TrackTrigger("PathPoint", 220f, 1f, 19).AddComponent<PathPoint>();
+        point.action = PathPointAction.Brake;
+        point.goodSpeed = 10f;
+        point.speedGap = 2f;
+        InvisibleBoost boost = TrackTrigger("InvisibleBoost", 230f, 1f, 21).AddComponent<InvisibleBoost>();
+        boost.boostPower = 20f;
+        boost.minSpeed = 15f;
+        GameObject crows = TrackTrigger("Crows", 240f, 1f, 0);
+        GameObject flock = Child(crows, "Corvos");
+        flock.AddComponent<ParticleEmitter>();
+        crows.AddComponent<CrowCollision>().Corvos = flock;
+        GameObject door = new GameObject("Door");
+        door.transform.position = new Vector3(250f, 1f, 0f);
+        door.AddComponent<MeshRenderer>();
+        door.AddComponent<BoxCollider>();
+        door.AddComponent<DoorCollision>().explosion = Kept("DoorExplosion", () => Effect("DoorExplosion", 1f));
+        TrackTrigger("TunnelAvoidance", 260f, -5f, 10).AddComponent<TunnelAvoidance>();
+    }
+
+    private static GameObject TrackTrigger(string name, float x, float y, int layer)
+    {
+        GameObject go = new GameObject(name);
+        go.layer = layer;
+        go.transform.position = new Vector3(x, y, 0f);
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        return go;
     }
 
     // One recorded line from behind the start to past the finish, as fast cars drove it.

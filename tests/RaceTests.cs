@@ -165,6 +165,45 @@ public class RaceTests
         Assert.Empty(HostLoop.Errors);
     }
 
+    [Fact]
+    public void TheTrackPartsActOnTheCarsThatReachThem()
+    {
+        World.Fresh();
+        RaceControl race = StartRace(2, new DriverProfile());
+        GameObject player = race.GetPlayerCar(), enemy = race.cars[0];
+        Collider body = player.GetComponent<BoxCollider>();
+
+        // A computer car on the path point brakes while it is too fast; the invisible boost pushes a slow car.
+        player.transform.position = new Vector3(215f, 1f, 0f);
+        enemy.transform.position = GameObject.Find("PathPoint").transform.position;
+        HostLoop.RunFrames(2);
+        enemy.rigidbody.velocity = new Vector3(20f, 0f, 0f);
+        player.rigidbody.velocity = Vector3.zero;
+        player.SendMessage("OnTriggerStay", GameObject.Find("InvisibleBoost").collider);
+        HostLoop.Frame();
+        Assert.Equal(0f, enemy.GetComponent<CarInput>().accelerate);
+        Assert.True(player.rigidbody.velocity.x > 0f);
+
+        // The player scares the crows up; a car breaks the door.
+        Assert.False(GameObject.Find("Crows/Corvos").particleEmitter.enabled);
+        GameObject.Find("Crows").SendMessage("OnTriggerEnter", body);
+        Assert.True(GameObject.Find("Crows/Corvos").particleEmitter.enabled);
+        GameObject door = GameObject.Find("Door");
+        door.SendMessage("OnCollisionEnter", new Collision(body));
+        HostLoop.Frame();
+        Assert.Null(door.GetComponent<BoxCollider>());
+        Assert.NotNull(GameObject.Find("DoorExplosion(Clone)"));
+
+        // A landing on the roof is a bad landing; a car that falls through the ground is put back on the track.
+        player.transform.Find("Roof").SendMessage("OnTriggerEnter", GameObject.Find("TunnelAvoidance").collider);
+        Assert.Contains(race.messages.messagesQueue, m => Array.IndexOf(race.messages.badLandPrefabs, m) >= 0);
+        HostLoop.Frame();
+        player.transform.position = new Vector3(260f, -4f, 0f);
+        GameObject.Find("TunnelAvoidance").SendMessage("OnTriggerEnter", body);
+        Assert.Equal(new Vector3(260f, 1f, 0f), player.transform.position);
+        Assert.Empty(HostLoop.Errors);
+    }
+
     private static ResultInfo Finish(RaceControl race)
     {
         CrossFinish(race.GetPlayerCar());

@@ -44,13 +44,10 @@ public static partial class Scenes
         control.director = Inactive("Director").AddComponent<Director>();
         control.director.trackData = TrackData();
         control.finish = new Finish[] { Fireworks(FinishX - 5f), Fireworks(FinishX + 5f) };
-        control.localPlayerController = LocalPlayerController();
-        control.aiPlayerController = HostLoop.NewPrefab("AIController");
-        control.aiPlayerController.AddComponent<CarControllerAIDriver>();
-        control.resultsPrefab = Results(control.carInstantiator);
-        control.labelPrefab = HostLoop.NewPrefab("PlayerLabel");
-        control.labelPrefab.AddComponent<SpriteText>();
-        control.labelPrefab.AddComponent<PlayerLabelIngame>();
+        control.localPlayerController = Kept("LocalPlayerController", LocalPlayerController);
+        control.aiPlayerController = KeptPrefab("AIController", typeof(CarControllerAIDriver));
+        control.resultsPrefab = Kept("Results", () => Results(control.carInstantiator));
+        control.labelPrefab = KeptPrefab("PlayerLabel", typeof(SpriteText), typeof(PlayerLabelIngame));
         GameObject bridges = Inactive("Bridges");
         control.bridgeList = bridges.AddComponent<BridgeList>();
         control.bridgeList.bridges = new Bridge[] { TrackBridge(200f) };
@@ -59,6 +56,7 @@ public static partial class Scenes
         TrackCheckPoint(150f);
         TrackSpikes(80f);
         TrackItemBox(60f);
+        TrackParts();
 
         GameObject mainCamera = Inactive("Main Camera");
         mainCamera.tag = "MainCamera";
@@ -87,7 +85,7 @@ public static partial class Scenes
         go.AddComponent<BoxCollider>();
         go.AddComponent<Destructible>().maxLife = 20;
         Bridge bridge = go.AddComponent<Bridge>();
-        bridge.explosion = Effect("BridgeExplosion", 1f);
+        bridge.explosion = Kept("BridgeExplosion", () => Effect("BridgeExplosion", 1f));
         foreach (string side in new string[] { "LeftBridge", "RightBridge" })
         {
             GameObject part = Child(go, side);
@@ -156,6 +154,39 @@ public static partial class Scenes
         box.specialWeaponSound = Clip("item missile", 1f);
         box.ammoSound = Clip("item ammo", 1f);
         go.SetActiveRecursively(true);
+    }
+
+    // The parts that act on a car reaching them: a path point where the computer drivers brake, an
+    // invisible boost, the crows that a passing player scares up, a door that breaks, and under the
+    // ground the tunnel avoidance, which catches a car that falls through it.
+    private static void TrackParts()
+    {
+        PathPoint point = TrackTrigger("PathPoint", 220f, 1f, 19).AddComponent<PathPoint>();
+        point.action = PathPointAction.Brake;
+        point.goodSpeed = 10f;
+        point.speedGap = 2f;
+        InvisibleBoost boost = TrackTrigger("InvisibleBoost", 230f, 1f, 21).AddComponent<InvisibleBoost>();
+        boost.boostPower = 20f;
+        boost.minSpeed = 15f;
+        GameObject crows = TrackTrigger("Crows", 240f, 1f, 0);
+        GameObject flock = Child(crows, "Corvos");
+        flock.AddComponent<ParticleEmitter>();
+        crows.AddComponent<CrowCollision>().Corvos = flock;
+        GameObject door = new GameObject("Door");
+        door.transform.position = new Vector3(250f, 1f, 0f);
+        door.AddComponent<MeshRenderer>();
+        door.AddComponent<BoxCollider>();
+        door.AddComponent<DoorCollision>().explosion = Kept("DoorExplosion", () => Effect("DoorExplosion", 1f));
+        TrackTrigger("TunnelAvoidance", 260f, -5f, 10).AddComponent<TunnelAvoidance>();
+    }
+
+    private static GameObject TrackTrigger(string name, float x, float y, int layer)
+    {
+        GameObject go = new GameObject(name);
+        go.layer = layer;
+        go.transform.position = new Vector3(x, y, 0f);
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        return go;
     }
 
     // One recorded line from behind the start to past the finish, as fast cars drove it.
@@ -300,13 +331,15 @@ public static partial class Scenes
         return Weapon(HostLoop.NewPrefab(name), bullet, special, cooldown);
     }
 
-    // The weapon is mounted mirrored (CarInstantiator scales it by -1 in x): its tip lies at -x.
+    // The weapon is mounted mirrored (CarInstantiator scales it by -1 in x): its tip lies at -x. The
+    // special missile and the bosses' guns keep its damage; CarInstantiator sets the weapon table's.
     private static WeaponFire Weapon(GameObject go, Projectile bullet, bool special, float cooldown)
     {
         go.AddComponent<AudioSource>();
         go.AddComponent<AutoAim>();
         FireSpread spread = go.AddComponent<FireSpread>();
         spread.bullet = bullet;
+        spread.damage = 30;
         spread.weaponTip = Child(go, "Tip").transform;
         spread.weaponTip.localPosition = new Vector3(-2.5f, 0f, 0f);
         WeaponFire fire = go.AddComponent<WeaponFire>();
@@ -398,8 +431,8 @@ public static partial class Scenes
         Text(bar, "Place");
         Child(bar, "BolaAzul");
         PlayersBarPosition players = bar.AddComponent<PlayersBarPosition>();
-        players.BolaAmarela = HostLoop.NewPrefab("BolaAmarela");
-        players.BolaVermelha = HostLoop.NewPrefab("BolaVermelha");
+        players.BolaAmarela = KeptPrefab("BolaAmarela");
+        players.BolaVermelha = KeptPrefab("BolaVermelha");
         players.StartBar = Child(bar, "StartBar").transform;
         players.EndBar = Child(bar, "EndBar").transform;
         players.EndBar.localPosition = new Vector3(10f, 0f, 0f);
@@ -409,13 +442,13 @@ public static partial class Scenes
         WaitingForOtherPlayers waiting = Text(hud, "WaitingForOtherPlayers").gameObject.AddComponent<WaitingForOtherPlayers>();
         waiting.renderersToHide = new Renderer[] { Child(bar, "Track").AddComponent<MeshRenderer>() };
         MessageDisplay messages = Child(hud, "Messages").AddComponent<MessageDisplay>();
-        messages.countdown = HostLoop.NewPrefab("Countdown");
+        messages.countdown = KeptPrefab("Countdown");
         messages.placePrefabs = Prefabs("Place", 8);
         messages.flipPrefabs = Prefabs("Flip", 4);
         messages.deathPrefabs = Prefabs("Death", 2);
         messages.badLandPrefabs = Prefabs("BadLand", 2);
         messages.killPrefabs = Prefabs("Kill", 3);
-        messages.multikillPrefab = HostLoop.NewPrefab("Multikill");
+        messages.multikillPrefab = KeptPrefab("Multikill");
         messages.finishWin = Clip("finish win", 2f);
         messages.finishNormal = Clip("finish", 2f);
         return hud;
@@ -427,7 +460,7 @@ public static partial class Scenes
         GameObject[] prefabs = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            prefabs[i] = HostLoop.NewPrefab(name + (i + 1));
+            prefabs[i] = KeptPrefab(name + (i + 1));
         }
         return prefabs;
     }

@@ -74,21 +74,26 @@ public class CareerTests
     }
 
     [Fact]
-    public void TheBossButtonShowsTheCurrentBossAndItsRaceGoesThroughThePopup()
+    public void TheBossButtonShowsTheCurrentBossAndOnceNoWinsAreLeftItsRaceGoesThroughThePopup()
     {
-        World.Fresh();
-        EnterCareer(() =>
+        Action<int> enter = won =>
         {
-            ValteRixPlayerPrefs.SetInt("DefeatedBossSubJacker1", 1);
-            ValteRixPlayerPrefs.SetInt("RacesWonForSubJacker2", 1);
-        });
-        Tap("BottomList/GoButton");
-
+            World.Fresh();
+            EnterCareer(() =>
+            {
+                ValteRixPlayerPrefs.SetInt("DefeatedBossSubJacker1", 1);
+                ValteRixPlayerPrefs.SetInt("RacesWonForSubJacker2", won);
+            });
+            Tap("BottomList/GoButton");
+        };
+        enter(1);
         Assert.Equal(Localization.get(Messages.BossNameSubJacker2), GameObject.Find("BossButton/BossName").GetComponent<SpriteText>().Text);
         Assert.True(GameObject.Find("AllBoss/subJacker2").active);
         Assert.Null(GameObject.Find("AllBoss/subJacker1"));
         Assert.Equal("2 WINS LEFT", GameObject.Find("BossButton/WinsLeft").GetComponent<SpriteText>().Text);
+        Assert.Null(GameObject.Find("BossButton/Button"));
 
+        enter(3);
         Tap("BossButton/Button");
         BossPopupGUI popup = GameObject.Find("BossPopupSubJacker2(Clone)").GetComponent<BossPopupGUI>();
         Assert.Equal(Localization.get(Messages.BossNameSubJacker2), popup._bossName.Text);
@@ -113,7 +118,7 @@ public class CareerTests
 
         World.Fresh();
         EnterCareer(() => ValteRixPlayerPrefs.SetInt("DefeatedBossTesla", 1));
-        Assert.NotNull(GameObject.Find("BossPopupAllGangs(Clone)"));
+        Assert.Equal(Localization.get(Messages.GangName5), GameObject.Find("BossPopupAllGangs(Clone)/DefeatedGang/GangName").GetComponent<SpriteText>().Text);
         Assert.Null(GameObject.Find("BossButton"));
         Assert.True(GameManager.Instance.HasPresentedFinalBossesDefeated());
 
@@ -124,6 +129,24 @@ public class CareerTests
         Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
         HostLoop.RunFrames(2);
         Assert.Null(GameObject.Find("BossPopupAllGangs(Clone)"));
+        Assert.Empty(HostLoop.Errors);
+    }
+
+    [Fact]
+    public void RacesAndTheGarageLoadedAgainUseTheKeptPrefabs()
+    {
+        World.Fresh();
+        RaceTests.StartRace(2, new DriverProfile());
+        int[] counts = new int[2];
+        for (int i = 0; i < counts.Length; i++)
+        {
+            GameManager.Instance.GotoState(GameManager.State.Garage);
+            Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
+            counts[i] = Resources.FindObjectsOfTypeAll(typeof(GameObject)).Length;
+            GameManager.Instance.GotoRace(Scenes.TrackScene(2));
+            Assert.True(HostLoop.RunUntil(InRace, 600));
+        }
+        Assert.Equal(counts[0], counts[1]);
         Assert.Empty(HostLoop.Errors);
     }
 }

@@ -97,6 +97,8 @@ public class GarageGUI : MonoBehaviour
 		inventory.currentCar = carInstantiator.MapGarageIndex(currentCarPos);
 		inventory.usedWeaponIndex = ValteRixPlayerPrefs.GetInt("CurrentWeapon");
 		inventory.usedWeaponLevel = ValteRixPlayerPrefs.GetInt("WeaponLevel" + inventory.usedWeaponIndex); 
+		// A premium pack paid while no garage was open is applied now that the money bar and upgrades are up.
+		inventory.CheckPremiumPack();
 
 		Input.multiTouchEnabled = false;
 

@@ -28,7 +28,6 @@ public class Inventory : MonoBehaviour
 		if (_instance) {
 			_instance.LoadOwnedParts();
 			_instance.LoadUsedParts();
-            _instance.CheckPremiumPack();
 		}
 	}
 	
@@ -38,7 +37,6 @@ public class Inventory : MonoBehaviour
 		this.LoadOwnedParts();
 		this.LoadUsedParts();
 		DontDestroyOnLoad(gameObject);
-        this.CheckPremiumPack();
 	}
 
 	private void LoadOwnedParts() 

@@ -182,23 +182,14 @@ public class GarageTests
     }
 
     [Fact]
-    public void ThePremiumPackUnlocksEverythingOnceAndIsNotLostOutsideTheGarage()
+    public void APremiumPackPaidBeforeTheGarageIsAppliedOnceOnTheFirstVisit()
     {
         World.Fresh();
-        GarageGUI garage = Enter();
-        ValteRixPlayerPrefs.SetInt("PremiumPack", 1);
-        ValteRixPlayerPrefs.SetInt("PremiumPackNotSet", 1);
-        Input.SetKey(KeyCode.Escape, true);
-        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
-        Input.SetKey(KeyCode.Escape, false);
-        HostLoop.RunFrames(2);
-        Assert.Equal(1, Saved("PremiumPackNotSet"));
-        HostLoop.Errors.Clear();
-
-        GameManager.Instance.GotoState(GameManager.State.Garage);
-        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
-        Inventory.GetInstanceNullable().CheckPremiumPack();
-        Inventory.GetInstanceNullable().CheckPremiumPack();
+        Enter(() =>
+        {
+            ValteRixPlayerPrefs.SetInt("PremiumPack", 1);
+            ValteRixPlayerPrefs.SetInt("PremiumPackNotSet", 1);
+        });
 
         Assert.Equal(310, Saved("MPMoney"));
         Assert.Equal(0, Saved("PremiumPackNotSet"));
@@ -206,6 +197,15 @@ public class GarageTests
         Assert.False(Serialization.LoadCarOwnedData()[12].isCarOwned);
         Assert.Equal(5, Serialization.LoadCarData()[3].armorUpgradeLevel);
         Assert.Equal(16777215, Saved("OwnedWheels"));
+
+        Input.SetKey(KeyCode.Escape, true);
+        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
+        Input.SetKey(KeyCode.Escape, false);
+        GameManager.Instance.GotoState(GameManager.State.Garage);
+        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
+        HostLoop.RunFrames(2);
+        Assert.Equal(310, Saved("MPMoney"));
+        Assert.Empty(HostLoop.Errors);
     }
 
     [Fact]

@@ -73,6 +73,8 @@ public static partial class Scenes
 		gui.prerequisite.AddComponent<UIPanelTab>();
 		GetLikeButton like = Part(garage, "GetLikeButton").AddComponent<GetLikeButton>();
 		like.garageGUI = gui;
+		like.pageId = "100000000000001";
+		like.pageUrl = "http://facebook.example/pages/" + like.pageId;
 
 		GameObject stagePanel = Part(garage, "StagePanel");
 		stagePanel.AddComponent<UIPanel>();

@@ -209,6 +209,25 @@ public class GarageTests
     }
 
     [Fact]
+    public void TheLikeCarOpensThePageUntilTheAccountLikesItThenIsUnlocked()
+    {
+        World.Fresh();
+        Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, "1001;Road Tester;tester@example.org");
+        GarageGUI garage = Enter();
+        Tap("RightArrow/Button");
+        GetLikeButton like = GameObject.Find("GetLikeButton").GetComponent<GetLikeButton>();
+
+        Assert.Contains("Application.OpenURL: " + like.pageUrl, ConsoleLog.While(() => Tap("Unlock")));
+        Assert.False(Serialization.LoadCarOwnedData()[13].isCarOwned);
+
+        Environment.SetEnvironmentVariable(FacebookAndroid.LikesSetting, like.pageId);
+        Tap("Unlock");
+        Assert.True(Serialization.LoadCarOwnedData()[13].isCarOwned);
+        Assert.False(garage.unlock.active);
+        Assert.Empty(HostLoop.Errors);
+    }
+
+    [Fact]
     public void TheMultiplayerGarageFindsNoPlaceForABossCar()
     {
         World.Fresh();

@@ -53,6 +53,7 @@ public static class World
         HostLoop.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, null);
+        Environment.SetEnvironmentVariable(FacebookAndroid.LikesSetting, null);
         Restart();
         StandInServers.Reset();
         LeaderboardService.Reset();

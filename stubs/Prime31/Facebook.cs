@@ -1,6 +1,7 @@
 // Stand-in for the Prime31 Facebook plugin for Android (FacebookAndroid, FacebookManager, and the
 // Graph API helper Prime31.Facebook). Login succeeds only for the account that the environment
 // setting GAME_FACEBOOK_ACCOUNT gives as "id;name;email" (id in digits); otherwise it is refused.
+// The pages the account likes are those GAME_FACEBOOK_LIKES lists as "page;page" (none by default).
 // Answers arrive on a later frame, as the native plugin's do.
 using System;
 using System.Collections.Generic;
@@ -33,6 +34,9 @@ public static class FacebookAndroid
 {
     // Stand-in only: the environment setting naming the one account that can log in.
     public const string AccountSetting = "GAME_FACEBOOK_ACCOUNT";
+
+    // Stand-in only: the environment setting listing the pages the account likes.
+    public const string LikesSetting = "GAME_FACEBOOK_LIKES";
 
     // The open session: the account's id, name and email, its token and permissions (null when closed).
     internal static string[] sessionAccount;
@@ -224,7 +228,8 @@ namespace Prime31
 
         public string appAccessToken { get; set; }
 
-        // Answers "me" (GET) with the logged-in account, when the request carries the session's token.
+        // Answers "me" (GET) with the logged-in account and "me/likes/<page>" with the page when the
+        // account likes it (else no page), when the request carries the session's token.
         public void graphRequest(string path, HTTPVerb verb, Action<string, object> completionHandler)
         {
             string token = accessToken;
@@ -235,6 +240,17 @@ namespace Prime31
                 if (string.IsNullOrEmpty(token) || token != FacebookAndroid.sessionToken)
                 {
                     error = "OAuthException: An active access token must be used";
+                }
+                else if (path.TrimStart('/').StartsWith("me/likes/") && verb == HTTPVerb.GET)
+                {
+                    string page = path.TrimStart('/').Substring("me/likes/".Length);
+                    string likes = Environment.GetEnvironmentVariable(FacebookAndroid.LikesSetting) ?? string.Empty;
+                    List<object> pages = new List<object>();
+                    if (page.Length > 0 && Array.IndexOf(likes.Split(';'), page) >= 0)
+                    {
+                        pages.Add(new Dictionary<string, object> { { "id", page } });
+                    }
+                    result = new Dictionary<string, object> { { "data", pages } };
                 }
                 else if (path.TrimStart('/') != "me" || verb != HTTPVerb.GET)
                 {

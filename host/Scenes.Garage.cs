@@ -293,8 +293,10 @@ public static partial class Scenes
 	{
 		GameObject picker = HostLoop.NewPrefab("ColorPicker");
 		ColorPicker cp = picker.AddComponent<ColorPicker>();
+		// The hue scale is a strip below the saturation/value square.
 		cp.hueScale = GarageSprite(picker, "H");
-		cp.hueScale.gameObject.AddComponent<BoxCollider>();
+		cp.hueScale.transform.localPosition = new Vector3(0, -0.75f, 0);
+		cp.hueScale.gameObject.AddComponent<BoxCollider>().size = new Vector3(1, 0.25f, 1);
 		cp.hueSelector = GarageSprite(picker, "HueSelector");
 		GarageSprite(cp.hueSelector.gameObject, "Color");
 		cp.colorScale = GarageSprite(picker, "SV");
@@ -302,6 +304,11 @@ public static partial class Scenes
 		cp.svSelector = GarageSprite(cp.colorScale.gameObject, "SVSelector");
 		GarageSprite(cp.svSelector.gameObject, "Color");
 		cp.HueTexture = new Texture2D(64, 1);
+		for (int x = 0; x < cp.HueTexture.width; x++)
+		{
+			float h = 6f * x / cp.HueTexture.width;
+			cp.HueTexture.SetPixel(x, 0, new Color(Mathf.Clamp01(Mathf.Abs(h - 3) - 1), Mathf.Clamp01(2 - Mathf.Abs(h - 2)), Mathf.Clamp01(2 - Mathf.Abs(h - 4))));
+		}
 		return picker;
 	}
 

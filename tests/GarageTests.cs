@@ -123,13 +123,21 @@ public class GarageTests
 
         Tap("Color 0");
         HostLoop.RunFrames(40);
-        ColorPicker picker = GameObject.Find("ColorPicker").GetComponent<ColorPicker>();
-        picker.hsv = new Color(0.6f, 0.3f, 0.2f);
+        // A finger on the hue scale a quarter along (hue 0.25), then on the middle of the square.
+        Camera hud = GameObject.Find("HUDCamera").GetComponent<Camera>();
+        Input.SetTouches(new Touch { position = hud.WorldToScreenPoint(GameObject.Find("ColorPicker/H").transform.position + new Vector3(-0.25f, 0, 0)) });
+        HostLoop.RunFrames(1);
+        Input.SetTouches(new Touch { position = hud.WorldToScreenPoint(GameObject.Find("ColorPicker/SV").transform.position) });
+        HostLoop.RunFrames(1);
+        Input.SetTouches();
         Tap("Yes");
 
         Assert.Equal(1500, Saved("Money"));
         Assert.Equal(500, Saved("MoneySpentInPaintings"));
-        Assert.Equal(new Color(0.6f, 0.3f, 0.2f), Serialization.LoadCarData()[0].color);
+        Color saved = Serialization.LoadCarData()[0].color;
+        Assert.Equal(1 - 0.25f - 0.44444445f, saved.r, 3);
+        Assert.Equal(0.25f, saved.g, 3);
+        Assert.Equal(0.2f, saved.b, 3);
         Assert.Null(GameObject.Find("ColorPicker"));
         Assert.True(garage.bottomList.gameObject.active);
     }

@@ -312,16 +312,20 @@ public static partial class Scenes
 		return picker;
 	}
 
-	// The coin shop over the garage: a tab per CoinShopState (free MP, buy MP, MP to cash, more
-	// games) with the shop's items, and its close button.
+	// The coin shop over the garage: a panel per CoinShopState (free MP, buy MP, MP to cash, more
+	// games) with the shop's items, the tab control that brings each panel in, and the close button.
 	private static GameObject GarageCoinShopPrefab()
 	{
 		GameObject shop = HostLoop.NewPrefab("CoinShop");
 		CoinShopManager manager = shop.AddComponent<CoinShopManager>();
 		string[] tabs = { "FreeMP", "BuyMP", "MPtoCash", "MoreGames" };
 		manager.panels = new UIPanel[tabs.Length];
+		GameObject tabControls = Child(shop, "Tabs");
 		for (int i = 0; i < tabs.Length; i++)
+		{
 			manager.panels[i] = Child(shop, tabs[i]).AddComponent<UIPanel>();
+			Child(tabControls, tabs[i]).AddComponent<UIPanelTab>().panel = manager.panels[i];
+		}
 
 		FreeStuffButtons free = manager.panels[0].gameObject.AddComponent<FreeStuffButtons>();
 		free.tapjoyButton = GarageButton(Child(free.gameObject, "Tapjoy"), free, "AddFree").gameObject;

@@ -146,10 +146,7 @@ public class CoinShopTests
     private static void OpenFreeStuff()
     {
         Tap("MoneyBar/BuyMP");
-        // The shop's free MP tab brings its panel in.
-        GameObject shop = GameObject.Find("CoinShop(Clone)");
-        shop.GetComponent<CoinShopManager>().StartUsingState(CoinShopState.FreeMP);
-        HostLoop.RunFrames(5);
+        Tap("CoinShop(Clone)/Tabs/FreeMP");
     }
 
     [Fact]
@@ -158,6 +155,7 @@ public class CoinShopTests
         World.Fresh();
         GarageTests.Enter();
         OpenFreeStuff();
+        Assert.False(Shop("BuyMP").active);
 
         Assert.Contains("[Tapjoy] offer wall shown blank", Logged(() => Tap("CoinShop(Clone)/FreeMP/Tapjoy")));
         Assert.False(Shop("FreeMP/Flurry").active);

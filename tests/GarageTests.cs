@@ -23,7 +23,7 @@ public class GarageTests
 
     public static void Tap(string name)
     {
-        GameObject.Find(name).GetComponent<UIButton>().Tap();
+        GameObject.Find(name).GetComponent<AutoSpriteControlBase>().Tap();
         HostLoop.RunFrames(5);
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the EZ GUI library (Unity UI plugin): controls, their input delegates and the method a control invokes.
+// Stand-in for the EZ GUI library (Unity UI plugin): controls, their input delegates and the method a control invokes; a panel tab brings its panel in.
 using UnityEngine;
 
 public struct POINTER_INFO
@@ -151,6 +151,25 @@ public class UIListItem : UIButton, IUIListObject
 
 public class UIPanelTab : AutoSpriteControlBase
 {
+    // The panel a tap brings in; the tabs beside this one (its radio group) dismiss theirs.
+    public UIPanel panel;
+
+    protected override void OnTapped()
+    {
+        if (panel != null)
+        {
+            foreach (Transform sibling in transform.parent)
+            {
+                UIPanelTab tab = sibling.GetComponent<UIPanelTab>();
+                if (tab != null && tab != this && tab.panel != null)
+                {
+                    tab.panel.StartTransition(UIPanelManager.SHOW_MODE.DismissForward);
+                }
+            }
+            panel.StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
+        }
+        base.OnTapped();
+    }
 }
 
 public class UIProgressBar : AutoSpriteControlBase

@@ -4,6 +4,7 @@ public class IABPreloaderCallbacks : MonoBehaviour
 {
 	void Start()
 	{
+		IntegrationGoogleIAB.Init();
 		IABAndroidManager.billingSupportedEvent += AndroidBillingSupportedPreloader;
 		IABAndroidManager.purchaseSucceededEvent += AndroidPurchaseSuccessPreloader;
 		IABAndroidManager.purchaseFailedEvent += AndroidPurchaseFailedPreloader;

@@ -1,6 +1,7 @@
 /*
  * Google Play in-app billing through the IABAndroid plugin. IABPreloaderCallbacks starts the
- * billing service in the preloader; this wrapper learns from the plugin whether billing works, starts
+ * billing service in the preloader, after Init has registered this wrapper's callbacks, so the
+ * preloader's billing check reaches it; this wrapper learns from the plugin whether billing works, starts
  * purchases, and ends AddCoins' transaction when the store answers: the item is granted on success,
  * and the shop's popup (if one is open) shows the outcome, as on the Amazon path.
  */
@@ -15,15 +16,12 @@ public static class IntegrationGoogleIAB
     public static bool CanPerformPurchases { get { return canPerformPurchases; } }
     public static bool BillingSupported { get { return billingSupported; } }
 
-    static IntegrationGoogleIAB()
+    public static void Init()
     {
         IABAndroidManager.billingSupportedEvent += BillingSupportedEvent;
         IABAndroidManager.purchaseSucceededEvent += PurchaseSucceededEvent;
         IABAndroidManager.purchaseFailedEvent += PurchaseFailedEvent;
         IABAndroidManager.purchaseCancelledEvent += PurchaseCancelledEvent;
-
-        // The preloader asked before the shop first used this class, so ask again for the answer.
-        IABAndroid.startCheckBillingAvailableRequest();
     }
 
     public static void PurchaseProduct(string sku)

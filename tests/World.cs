@@ -86,6 +86,7 @@ public static class World
         Program.UseStandInServers();
         AlertDialog.Reset();
         FacebookAndroid.Reset();
+        IABAndroid.Reset();
         Notifications.Reset();
         PhotonNetwork.Reset();
         NativePlayerPrefsStore.Reset();

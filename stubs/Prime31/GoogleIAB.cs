@@ -65,11 +65,16 @@ public static class IABAndroid
         });
     }
 
-    // Stand-in only: service stopped, the stand-in's own purchase answer back.
+    // Stand-in only: service stopped, the stand-in's own purchase answer back, no handlers on the
+    // events (as when the game starts).
     public static void Reset()
     {
         serviceStarted = false;
         purchaseAnswer = answerCancelled;
+        IABAndroidManager.billingSupportedEvent = null;
+        IABAndroidManager.purchaseSucceededEvent = null;
+        IABAndroidManager.purchaseFailedEvent = null;
+        IABAndroidManager.purchaseCancelledEvent = null;
     }
 
     private static void answerCancelled(string sku)

@@ -129,6 +129,8 @@ public static partial class Scenes
 		GarageButton(Part(w.panel.gameObject, "No"), w, "No");
 
 		garage.SetActiveRecursively(true);
+		// The stage panel comes in with GO; car selection does not show it.
+		stagePanel.active = false;
 	}
 
 	// The story races are the bosses in the order they are met (three a gang, the gang's leader

@@ -178,6 +178,8 @@ public class GarageTests
     {
         World.Fresh();
         Enter();
+        Assert.Null(GameObject.Find("StagePanel"));
+        Tap("BottomList/GoButton");
 
         Tap("Consumables/Shield");
         Tap("Yes");

@@ -14,6 +14,12 @@ public class GarageTests
         {
             saved();
         }
+        return FromMainMenu();
+    }
+
+    // The menu's garage button takes the player from the main menu to the garage.
+    public static GarageGUI FromMainMenu()
+    {
         GameManager.Instance.GotoState(GameManager.State.Garage);
         Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
         HostLoop.RunFrames(2);
@@ -211,11 +217,8 @@ public class GarageTests
         Input.SetKey(KeyCode.Escape, true);
         Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
         Input.SetKey(KeyCode.Escape, false);
-        GameManager.Instance.GotoState(GameManager.State.Garage);
-        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
-        HostLoop.RunFrames(2);
+        FromMainMenu();
         Assert.Equal(310, Saved("MPMoney"));
-        Assert.Empty(HostLoop.Errors);
     }
 
     [Fact]

@@ -305,6 +305,7 @@ public static partial class Scenes
 		cp.colorScale.gameObject.AddComponent<BoxCollider>();
 		cp.svSelector = GarageSprite(cp.colorScale.gameObject, "SVSelector");
 		GarageSprite(cp.svSelector.gameObject, "Color");
+		// The hue scale's image runs through the hues from left to right.
 		cp.HueTexture = new Texture2D(64, 1);
 		for (int x = 0; x < cp.HueTexture.width; x++)
 		{

@@ -73,6 +73,8 @@ public static partial class Scenes
 		gui.prerequisite.AddComponent<UIPanelTab>();
 		GetLikeButton like = Part(garage, "GetLikeButton").AddComponent<GetLikeButton>();
 		like.garageGUI = gui;
+		like.pageId = "100000000000001";
+		like.pageUrl = "http://facebook.example/pages/" + like.pageId;
 
 		GameObject stagePanel = Part(garage, "StagePanel");
 		stagePanel.AddComponent<UIPanel>();
@@ -130,6 +132,8 @@ public static partial class Scenes
 		// The bet labels are off until BetCost shows the one of the player's league.
 		foreach (GameObject label in go.tournamentPanel.GetComponentInChildren<BetCost>().betLabels)
 			label.active = false;
+		// The stage panel comes in with GO; car selection does not show it.
+		stagePanel.active = false;
 	}
 
 	// The story races are the bosses in the order they are met (three a gang, the gang's leader
@@ -300,28 +304,40 @@ public static partial class Scenes
 	{
 		GameObject picker = HostLoop.NewPrefab("ColorPicker");
 		ColorPicker cp = picker.AddComponent<ColorPicker>();
+		// The hue scale is a strip below the saturation/value square.
 		cp.hueScale = GarageSprite(picker, "H");
-		cp.hueScale.gameObject.AddComponent<BoxCollider>();
+		cp.hueScale.transform.localPosition = new Vector3(0, -0.75f, 0);
+		cp.hueScale.gameObject.AddComponent<BoxCollider>().size = new Vector3(1, 0.25f, 1);
 		cp.hueSelector = GarageSprite(picker, "HueSelector");
 		GarageSprite(cp.hueSelector.gameObject, "Color");
 		cp.colorScale = GarageSprite(picker, "SV");
 		cp.colorScale.gameObject.AddComponent<BoxCollider>();
 		cp.svSelector = GarageSprite(cp.colorScale.gameObject, "SVSelector");
 		GarageSprite(cp.svSelector.gameObject, "Color");
+		// The hue scale's image runs through the hues from left to right.
 		cp.HueTexture = new Texture2D(64, 1);
+		for (int x = 0; x < cp.HueTexture.width; x++)
+		{
+			float h = 6f * x / cp.HueTexture.width;
+			cp.HueTexture.SetPixel(x, 0, new Color(Mathf.Clamp01(Mathf.Abs(h - 3) - 1), Mathf.Clamp01(2 - Mathf.Abs(h - 2)), Mathf.Clamp01(2 - Mathf.Abs(h - 4))));
+		}
 		return picker;
 	}
 
-	// The coin shop over the garage: a tab per CoinShopState (free MP, buy MP, MP to cash, more
-	// games) with the shop's items, and its close button.
+	// The coin shop over the garage: a panel per CoinShopState (free MP, buy MP, MP to cash, more
+	// games) with the shop's items, the tab control that brings each panel in, and the close button.
 	private static GameObject GarageCoinShopPrefab()
 	{
 		GameObject shop = HostLoop.NewPrefab("CoinShop");
 		CoinShopManager manager = shop.AddComponent<CoinShopManager>();
 		string[] tabs = { "FreeMP", "BuyMP", "MPtoCash", "MoreGames" };
 		manager.panels = new UIPanel[tabs.Length];
+		GameObject tabControls = Child(shop, "Tabs");
 		for (int i = 0; i < tabs.Length; i++)
+		{
 			manager.panels[i] = Child(shop, tabs[i]).AddComponent<UIPanel>();
+			Child(tabControls, tabs[i]).AddComponent<UIPanelTab>().panel = manager.panels[i];
+		}
 
 		FreeStuffButtons free = manager.panels[0].gameObject.AddComponent<FreeStuffButtons>();
 		free.tapjoyButton = GarageButton(Child(free.gameObject, "Tapjoy"), free, "AddFree").gameObject;

@@ -14,6 +14,12 @@ public class GarageTests
         {
             saved();
         }
+        return FromMainMenu();
+    }
+
+    // The menu's garage button takes the player from the main menu to the garage.
+    public static GarageGUI FromMainMenu()
+    {
         GameManager.Instance.GotoState(GameManager.State.Garage);
         Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
         HostLoop.RunFrames(2);
@@ -23,7 +29,7 @@ public class GarageTests
 
     public static void Tap(string name)
     {
-        GameObject.Find(name).GetComponent<UIButton>().Tap();
+        GameObject.Find(name).GetComponent<AutoSpriteControlBase>().Tap();
         HostLoop.RunFrames(5);
     }
 
@@ -123,13 +129,21 @@ public class GarageTests
 
         Tap("Color 0");
         HostLoop.RunFrames(40);
-        ColorPicker picker = GameObject.Find("ColorPicker").GetComponent<ColorPicker>();
-        picker.hsv = new Color(0.6f, 0.3f, 0.2f);
+        // A finger on the hue scale a quarter along (hue 0.25), then on the middle of the square.
+        Camera hud = GameObject.Find("HUDCamera").GetComponent<Camera>();
+        Input.SetTouches(new Touch { position = hud.WorldToScreenPoint(GameObject.Find("ColorPicker/H").transform.position + new Vector3(-0.25f, 0, 0)) });
+        HostLoop.RunFrames(1);
+        Input.SetTouches(new Touch { position = hud.WorldToScreenPoint(GameObject.Find("ColorPicker/SV").transform.position) });
+        HostLoop.RunFrames(1);
+        Input.SetTouches();
         Tap("Yes");
 
         Assert.Equal(1500, Saved("Money"));
         Assert.Equal(500, Saved("MoneySpentInPaintings"));
-        Assert.Equal(new Color(0.6f, 0.3f, 0.2f), Serialization.LoadCarData()[0].color);
+        Color saved = Serialization.LoadCarData()[0].color;
+        Assert.Equal(1 - 0.25f - 0.44444445f, saved.r, 3);
+        Assert.Equal(0.25f, saved.g, 3);
+        Assert.Equal(0.2f, saved.b, 3);
         Assert.Null(GameObject.Find("ColorPicker"));
         Assert.True(garage.bottomList.gameObject.active);
     }
@@ -170,6 +184,8 @@ public class GarageTests
     {
         World.Fresh();
         Enter();
+        Assert.Null(GameObject.Find("StagePanel"));
+        Tap("BottomList/GoButton");
 
         Tap("Consumables/Shield");
         Tap("Yes");
@@ -182,23 +198,14 @@ public class GarageTests
     }
 
     [Fact]
-    public void ThePremiumPackUnlocksEverythingOnceAndIsNotLostOutsideTheGarage()
+    public void APremiumPackPaidBeforeTheGarageIsAppliedOnceOnTheFirstVisit()
     {
         World.Fresh();
-        GarageGUI garage = Enter();
-        ValteRixPlayerPrefs.SetInt("PremiumPack", 1);
-        ValteRixPlayerPrefs.SetInt("PremiumPackNotSet", 1);
-        Input.SetKey(KeyCode.Escape, true);
-        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
-        Input.SetKey(KeyCode.Escape, false);
-        HostLoop.RunFrames(2);
-        Assert.Equal(1, Saved("PremiumPackNotSet"));
-        HostLoop.Errors.Clear();
-
-        GameManager.Instance.GotoState(GameManager.State.Garage);
-        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
-        Inventory.GetInstanceNullable().CheckPremiumPack();
-        Inventory.GetInstanceNullable().CheckPremiumPack();
+        Enter(() =>
+        {
+            ValteRixPlayerPrefs.SetInt("PremiumPack", 1);
+            ValteRixPlayerPrefs.SetInt("PremiumPackNotSet", 1);
+        });
 
         Assert.Equal(310, Saved("MPMoney"));
         Assert.Equal(0, Saved("PremiumPackNotSet"));
@@ -206,6 +213,31 @@ public class GarageTests
         Assert.False(Serialization.LoadCarOwnedData()[12].isCarOwned);
         Assert.Equal(5, Serialization.LoadCarData()[3].armorUpgradeLevel);
         Assert.Equal(16777215, Saved("OwnedWheels"));
+
+        Input.SetKey(KeyCode.Escape, true);
+        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu && !GameManager.Instance.IsLoading, 600));
+        Input.SetKey(KeyCode.Escape, false);
+        FromMainMenu();
+        Assert.Equal(310, Saved("MPMoney"));
+    }
+
+    [Fact]
+    public void TheLikeCarOpensThePageUntilTheAccountLikesItThenIsUnlocked()
+    {
+        World.Fresh();
+        Environment.SetEnvironmentVariable(FacebookAndroid.AccountSetting, "1001;Road Tester;tester@example.org");
+        GarageGUI garage = Enter();
+        Tap("RightArrow/Button");
+        GetLikeButton like = GameObject.Find("GetLikeButton").GetComponent<GetLikeButton>();
+
+        Assert.Contains("Application.OpenURL: " + like.pageUrl, ConsoleLog.While(() => Tap("Unlock")));
+        Assert.False(Serialization.LoadCarOwnedData()[13].isCarOwned);
+
+        Environment.SetEnvironmentVariable(FacebookAndroid.LikesSetting, like.pageId);
+        Tap("Unlock");
+        Assert.True(Serialization.LoadCarOwnedData()[13].isCarOwned);
+        Assert.False(garage.unlock.active);
+        Assert.Empty(HostLoop.Errors);
     }
 
     [Fact]

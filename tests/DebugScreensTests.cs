@@ -26,7 +26,10 @@ public class DebugScreensTests
         Assert.Contains("Found 1 GameManager(s) using 0B", ConsoleLog.While(HostLoop.Frame));
 
         GUI.Click("Back to Garage");
-        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage, 600));
+        Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
+        GUI.SetTextField("Component", "Texture2D");
+        GUI.Click("Print");
+        Assert.Matches(@"Found [1-9]\d* Texture2D\(s\)", ConsoleLog.While(HostLoop.Frame));
 
         GUI.Click("Go To Empty Scene");
         HostLoop.RunFrames(2);

@@ -317,6 +317,7 @@ public class MultiplayerTests
         Assert.Equal(Localization.get(Messages.ConnectionFailure), dialog.title.Text);
         Assert.Equal(Localization.get(Messages.Disconnection), dialog.text.Text);
         Assert.Equal(GarageState.TournamentSelection, GameObject.Find("Garage").GetComponent<GarageGUI>().garageState);
+        Assert.Empty(HostLoop.Errors);
     }
 
     [Fact]

@@ -23,4 +23,16 @@ public class StartTests
         Start();
         Assert.Equal("MainMenu", Application.loadedLevelName);
     }
+
+    [Fact]
+    public void EachFirstStartSavesItsOwnUniqueId()
+    {
+        World.Fresh();
+        Start();
+        string first = ValteRixPlayerPrefs.GetString("UniqueId");
+        World.Fresh();
+        Start();
+        Assert.Equal(32, first.Length);
+        Assert.NotEqual(first, ValteRixPlayerPrefs.GetString("UniqueId"));
+    }
 }

@@ -110,6 +110,25 @@ public class TournamentTests
     }
 
     [Fact]
+    public void PlayShowsOfflineWithoutTheRankServerWhenThePingGetsNoAnswer()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        RankServer.Stop();
+        ValterixSettings.pingAddress = "nohost.invalid";
+        try
+        {
+            Play(screen);
+            Assert.True(Until(() => Dialog() != null));
+            Assert.Equal(Localization.get(Messages.ConnectionFailure), Dialog().title.Text);
+        }
+        finally
+        {
+            RankServer.Start();
+        }
+    }
+
+    [Fact]
     public void PlayShowsOfflineWithoutTheConfigAndTheUpdateAlertForAnOldVersion()
     {
         World.Fresh();

@@ -93,11 +93,6 @@ namespace UnityEngine
             return objects.FindAll(go => go.IsLive).ToArray();
         }
 
-        internal static List<GameObject> AllObjects()
-        {
-            return objects;
-        }
-
         private static List<MonoBehaviour> Running()
         {
             List<MonoBehaviour> list = new List<MonoBehaviour>();
@@ -234,7 +229,7 @@ namespace UnityEngine
             Application.ResetLevel();
             Resources.Reset();
             Input.Reset();
-            Random.seed = Random.DefaultSeed;
+            Object.ForgetAll();
         }
 
         // ---- coroutines ----
@@ -436,11 +431,20 @@ namespace UnityEngine
                 {
                     DestroyNow(child.gameObject);
                 }
+                // Every behaviour hears OnDisable and OnDestroy before the components are removed.
+                foreach (Component c in go.components.ToArray())
+                {
+                    if (c is MonoBehaviour && !c.destroyed)
+                    {
+                        EndBehaviour((MonoBehaviour)c);
+                    }
+                }
                 foreach (Component c in go.components.ToArray())
                 {
                     if (!(c is Transform))
                     {
-                        DestroyNow(c);
+                        c.destroyed = true;
+                        go.components.Remove(c);
                     }
                 }
                 go.transform.destroyed = true;
@@ -450,20 +454,9 @@ namespace UnityEngine
             }
             else if (component != null && !(component is Transform))
             {
-                MonoBehaviour b = component as MonoBehaviour;
-                if (b != null)
+                if (component is MonoBehaviour)
                 {
-                    if (b.onEnableCalled)
-                    {
-                        b.onEnableCalled = false;
-                        Messages.Call(b, "OnDisable");
-                    }
-                    if (b.awakened)
-                    {
-                        Messages.Call(b, "OnDestroy");
-                    }
-                    StopCoroutines(b, null);
-                    CancelInvoke(b, null);
+                    EndBehaviour((MonoBehaviour)component);
                 }
                 component.destroyed = true;
                 component.go.components.Remove(component);
@@ -472,6 +465,21 @@ namespace UnityEngine
             {
                 target.destroyed = true;
             }
+        }
+
+        private static void EndBehaviour(MonoBehaviour b)
+        {
+            if (b.onEnableCalled)
+            {
+                b.onEnableCalled = false;
+                Messages.Call(b, "OnDisable");
+            }
+            if (b.awakened)
+            {
+                Messages.Call(b, "OnDestroy");
+            }
+            StopCoroutines(b, null);
+            CancelInvoke(b, null);
         }
 
         // ---- scenes and the application ----

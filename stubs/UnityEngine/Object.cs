@@ -13,6 +13,43 @@ namespace UnityEngine
         internal bool destroyed;
         private static int nextId = 1;
         private readonly int instanceId = nextId++;
+        private static readonly List<WeakReference<Object>> created = new List<WeakReference<Object>>();
+
+        public Object()
+        {
+            lock (created)
+            {
+                created.Add(new WeakReference<Object>(this));
+            }
+        }
+
+        // Every engine object not destroyed that is still held: assets, game objects, components.
+        internal static List<Object> AllLive()
+        {
+            List<Object> live = new List<Object>();
+            lock (created)
+            {
+                foreach (WeakReference<Object> reference in created)
+                {
+                    Object o;
+                    if (reference.TryGetTarget(out o) && !o.destroyed)
+                    {
+                        live.Add(o);
+                    }
+                }
+                created.RemoveAll(reference => { Object o; return !reference.TryGetTarget(out o) || o.destroyed; });
+            }
+            return live;
+        }
+
+        // A new world holds none of the old world's objects.
+        internal static void ForgetAll()
+        {
+            lock (created)
+            {
+                created.Clear();
+            }
+        }
 
         public virtual string name
         {

@@ -1,14 +1,12 @@
-// Stand-in for the Unity engine: Random, one seeded generator so that runs repeat; set seed to start a new sequence.
+// Stand-in for the Unity engine: Random, one generator seeded differently on each start, as the engine's is; set seed to start a known sequence.
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        public const int DefaultSeed = 12345;
-
-        private static int currentSeed = DefaultSeed;
-        private static System.Random generator = new System.Random(DefaultSeed);
+        private static int currentSeed = new System.Random().Next();
+        private static System.Random generator = new System.Random(currentSeed);
 
         public static int seed
         {

@@ -93,23 +93,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
-            List<Object> found = new List<Object>();
-            foreach (GameObject go in HostLoop.AllObjects())
-            {
-                if (type.IsInstanceOfType(go))
-                {
-                    found.Add(go);
-                }
-                found.AddRange(go.components.FindAll(c => type.IsInstanceOfType(c)));
-            }
-            foreach (Object asset in loaded.Values)
-            {
-                if (asset && type.IsInstanceOfType(asset) && !found.Contains(asset))
-                {
-                    found.Add(asset);
-                }
-            }
-            return found.ToArray();
+            return Object.AllLive().FindAll(o => type.IsInstanceOfType(o)).ToArray();
         }
 
         public static AsyncOperation UnloadUnusedAssets()

@@ -1,10 +1,11 @@
-// Stand-in for the Unity engine's web access: WWW and WWWForm do real HTTP through HttpClient; Ping sends nothing; AssetBundle is a named holder.
+// Stand-in for the Unity engine's web access: WWW and WWWForm do real HTTP through HttpClient; Ping sends a real echo request; AssetBundle is a named holder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Net;
 using System.Net.Http;
+using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -19,7 +20,7 @@ namespace UnityEngine
     {
         private static readonly HttpClient client = new HttpClient();
         private static readonly Dictionary<string, byte[]> cache = new Dictionary<string, byte[]>();
-        private static readonly List<Task> pending = new List<Task>();
+        internal static readonly List<Task> pending = new List<Task>();
 
         // A download through LoadFromCacheOrDownload arrives at this many bytes a frame of
         // simulated time, so its progress rises as a download's does.
@@ -298,21 +299,48 @@ namespace UnityEngine
         }
     }
 
-    // Sends no packet: done at once, with time 0.
+    // One echo request to the address, sent in the background (System.Net.NetworkInformation.Ping,
+    // one second to answer); HostLoop waits for it before the next frame, as for a WWW. Done with
+    // the round trip in milliseconds when the address answers; not done, time -1, while there is
+    // no answer.
     public sealed class Ping
     {
+        private volatile int roundTrip = -1;
+
         public Ping(string address)
         {
+            Task sent = Task.Run(async () =>
+            {
+                try
+                {
+                    using (System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping())
+                    {
+                        PingReply reply = await ping.SendPingAsync(address, 1000).ConfigureAwait(false);
+                        if (reply.Status == IPStatus.Success)
+                        {
+                            roundTrip = (int)reply.RoundtripTime;
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // No answer: the name does not resolve or the echo cannot be sent.
+                }
+            });
+            lock (WWW.pending)
+            {
+                WWW.pending.Add(sent);
+            }
         }
 
         public bool isDone
         {
-            get { return true; }
+            get { return roundTrip >= 0; }
         }
 
         public int time
         {
-            get { return 0; }
+            get { return roundTrip; }
         }
     }
 

@@ -119,6 +119,8 @@ public class CareerTests
         World.Fresh();
         EnterCareer(() => ValteRixPlayerPrefs.SetInt("DefeatedBossTesla", 1));
         Assert.Equal(Localization.get(Messages.GangName5), GameObject.Find("BossPopupAllGangs(Clone)/DefeatedGang/GangName").GetComponent<SpriteText>().Text);
+        Tap("BottomList/GoButton");
+        Assert.NotNull(GameObject.Find("StagePanel"));
         Assert.Null(GameObject.Find("BossButton"));
         Assert.True(GameManager.Instance.HasPresentedFinalBossesDefeated());
 

@@ -125,11 +125,7 @@ public static partial class Scenes
 
     private static void TrackCheckPoint(float x)
     {
-        GameObject go = new GameObject("CheckPoint");
-        go.layer = 20;
-        go.transform.position = new Vector3(x, 1f, 0f);
-        go.AddComponent<BoxCollider>().isTrigger = true;
-        go.AddComponent<CheckPointArea>().respawnPosition = new Vector3(x - 10f, 5f, 0f);
+        TrackTrigger("CheckPoint", x, 1f, 20).AddComponent<CheckPointArea>().respawnPosition = new Vector3(x - 10f, 5f, 0f);
     }
 
     private static void TrackSpikes(float x)

@@ -20,7 +20,7 @@ namespace UnityEngine
     {
         private static readonly HttpClient client = new HttpClient();
         private static readonly Dictionary<string, byte[]> cache = new Dictionary<string, byte[]>();
-        internal static readonly List<Task> pending = new List<Task>();
+        private static readonly List<Task> pending = new List<Task>();
 
         // A download through LoadFromCacheOrDownload arrives at this many bytes a frame of
         // simulated time, so its progress rises as a download's does.
@@ -201,6 +201,12 @@ namespace UnityEngine
                     request.Dispose();
                 }
             });
+            Await(sent);
+        }
+
+        // A request (or a ping) on its way, which HostLoop waits for before the next frame.
+        internal static void Await(Task sent)
+        {
             lock (pending)
             {
                 pending.Add(sent);
@@ -327,10 +333,7 @@ namespace UnityEngine
                     // No answer: the name does not resolve or the echo cannot be sent.
                 }
             });
-            lock (WWW.pending)
-            {
-                WWW.pending.Add(sent);
-            }
+            WWW.Await(sent);
         }
 
         public bool isDone

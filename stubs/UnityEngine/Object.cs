@@ -29,15 +29,17 @@ namespace UnityEngine
             List<Object> live = new List<Object>();
             lock (created)
             {
-                foreach (WeakReference<Object> reference in created)
+                // One pass: the live ones are listed, the rest forgotten.
+                created.RemoveAll(reference =>
                 {
                     Object o;
-                    if (reference.TryGetTarget(out o) && !o.destroyed)
+                    if (!reference.TryGetTarget(out o) || o.destroyed)
                     {
-                        live.Add(o);
+                        return true;
                     }
-                }
-                created.RemoveAll(reference => { Object o; return !reference.TryGetTarget(out o) || o.destroyed; });
+                    live.Add(o);
+                    return false;
+                });
             }
             return live;
         }

@@ -169,7 +169,8 @@ public class RaceTests
     public void TheTrackPartsActOnTheCarsThatReachThem()
     {
         World.Fresh();
-        RaceControl race = StartRace(2, new DriverProfile());
+        // Drivers whose pathing ability stays above every roll, however the director scales it.
+        RaceControl race = StartRace(2, new DriverProfile { pathingAbility = 2f });
         GameObject player = race.GetPlayerCar(), enemy = race.cars[0];
         Collider body = player.GetComponent<BoxCollider>();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class ColorPicker : MonoBehaviour
@@ -155,13 +156,13 @@ public class ColorPicker : MonoBehaviour
 			Debug.LogError("ParseColor trying to parse " + s);
 			return Color.black;
 		}
-		return new Color(float.Parse(a[0]), float.Parse(a[1]), float.Parse(a[2]));
+		return new Color(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture), float.Parse(a[2], CultureInfo.InvariantCulture));
 	}
 
 	public static string SerializeColor(Color c)
 	{
 		c = ConstrainColorIfWrong(c);
-		return "" + c.r + "," + c.g + "," + c.b;
+		return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", c.r, c.g, c.b);
 	}
 
 	public void SetColor()

@@ -64,7 +64,7 @@ public class GarageGUI : MonoBehaviour
 		string s = carInstantiator.GetCar(carIndex).description.ToUpper();
 		if (s == string.Empty) {
 			string temp = carInstantiator.GetCar(carIndex).fullCar.name;
-			descriptionLabel.Text = temp.Substring(0, temp.Length-4);
+			s = temp.Substring(0, temp.Length-4);
 		}
 		return s; 
 	}

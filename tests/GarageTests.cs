@@ -59,6 +59,21 @@ public class GarageTests
     }
 
     [Fact]
+    public void ACarWithoutDescriptionIsNamedAfterItsModelInTheLabelAndTheNextCarsPrerequisite()
+    {
+        World.Fresh();
+        GarageGUI garage = Enter();
+        garage.carInstantiator.GetCar(1).description = string.Empty;
+        garage.carInstantiator.GetCar(1).fullCar.name = "RhinoFull";
+
+        Tap("RightArrow/Button");
+        Tap("RightArrow/Button");
+        Assert.Equal("Rhino", garage.descriptionLabel.Text);
+        Tap("RightArrow/Button");
+        Assert.Equal(Localization.get(Messages.UnlockXFirst).Replace("[x]", "Rhino"), garage.prerequisite.GetComponent<UIPanelTab>().Text);
+    }
+
+    [Fact]
     public void BuyingACarTakesTheMoneyAndSavesTheCarOwned()
     {
         World.Fresh();

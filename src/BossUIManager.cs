@@ -175,7 +175,7 @@ public class BossUIManager : StageButton
 		{
 			raceDefinition = gameProgression.GetCurrentBossLevel();
 			this.onClick();
-			botao.transform.GetChild(0).rotation = new Quaternion(0,0,0,0);			
+			botao.transform.GetChild(0).rotation = Quaternion.identity;			
 		}
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.PRESS)
 		{
@@ -183,7 +183,7 @@ public class BossUIManager : StageButton
 		}
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
 		{
-			botao.transform.GetChild(0).rotation = new Quaternion(0,0,0,0);
+			botao.transform.GetChild(0).rotation = Quaternion.identity;
 		}
 	}
 	

@@ -144,7 +144,7 @@ public class Money : MonoBehaviour
 
         _money += money;
         variation = Mathf.RoundToInt(Mathf.Max(minDelta, Mathf.Abs((_money - currentShownMoney) / maxTime)));
-        if (money > 0)
+        if (_money > 0)
             moneyValue.SetColor(GlobalVars.greenColor);
         else
             moneyValue.SetColor(GlobalVars.redColor);

@@ -40,7 +40,7 @@ public class MoneyLabel : MonoBehaviour
 		{
 			if(isMp)
 			{
-				if(currentShownValue != Money.Instance.currentMPMoney)
+				if(currentShownValue != Money.Instance.currentShownMPMoney)
 				{
 					currentShownValue = Money.Instance.currentShownMPMoney;
 					text.Text = Money.FormattedMPMoney(currentShownValue);

@@ -27,6 +27,11 @@ public class DataManager : DataManagerVoid
 		{
 			_instance = this;
 		}
+		else if(_instance != this)
+		{
+			Destroy(this.gameObject);
+			return;
+		}
 		DontDestroyOnLoad(this.gameObject);
 		PrintType();
 		StartCoroutine(Init());

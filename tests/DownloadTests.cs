@@ -30,5 +30,7 @@ public class DownloadTests
         Assert.Contains(texts, t => t.StartsWith("Downloading artwork... ") && t.Contains("/1.65 MB ("));
         Assert.Equal("Loading... 1.65/1.65 MB (100.00%)", texts[texts.Count - 1]);
         Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.MainMenu, 600));
+        // The PreLoader's data manager gives way to the one the downloader kept.
+        Assert.Single(Object.FindObjectsOfType(typeof(DataManager)));
     }
 }

@@ -56,14 +56,17 @@ public class Policies : MonoBehaviour {
 	/// </summary>
 	private static float randomPatience = UnityEngine.Random.Range(MIN_PATIENCE,MAX_PATIENCE);
 	/// <summary>
-	/// Starts the download coroutine and waits for it, then copies each key from the parsed
-	/// integer, float and string tables into the static fields. The version key depends on the
-	/// store vendor.
+	/// Starts the download coroutine and waits for it, then, when a file parsed, copies each key
+	/// from the parsed integer, float and string tables into the static fields. The version key
+	/// depends on the store vendor.
 	/// </summary>
 	public static IEnumerator LoadParameters(MonoBehaviour mb) {
 		ValterixPlayerPrefsFormatParser parsedParams = new ValterixPlayerPrefsFormatParser();
 
 		yield return mb.StartCoroutine(DownloadAndParseMatchMakingConfigFile(mb, parsedParams));
+		if(!parsedParams.Parsed) {
+			yield break;
+		}
 
 		PLAYERS_IN_MATCH = parsedParams.integers["PLAYERS_IN_MATCH"];
 		BARE_MINIMUM_TO_START = parsedParams.integers["BARE_MINIMUM_TO_START"];

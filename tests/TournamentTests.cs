@@ -137,6 +137,7 @@ public class TournamentTests
         Play(screen);
         Assert.True(Until(() => Dialog() != null));
         Assert.Equal(Localization.get(Messages.ConnectionFailure), Dialog().title.Text);
+        Assert.Empty(HostLoop.Errors);
         Close(Dialog());
 
         ConfigServer.Published = true;
@@ -171,6 +172,7 @@ public class TournamentTests
         Assert.Equal(2, ValteRixPlayerPrefs.GetInt("rankid"));
         Assert.Equal("Bob", ValteRixPlayerPrefs.GetString("rankuser"));
         Assert.Equal(SHA1Hash.Hash("secret" + Salt), RankServer.PassHashOf("Bob"));
+        Assert.Equal(SHA1Hash.Hash("Bob" + "secret" + Salt), ValteRixPlayerPrefs.GetString("rankhashedpass"));
         Assert.Equal(GlobalVars.GameMode.Multiplayer, GlobalVars.gameMode);
     }
 
@@ -198,6 +200,7 @@ public class TournamentTests
         Assert.True(Until(InGarage));
         Assert.Equal(id, ValteRixPlayerPrefs.GetInt("rankid"));
         Assert.Equal("Cid", ValteRixPlayerPrefs.GetString("rankuser"));
+        Assert.Equal(SHA1Hash.Hash("Cid" + "secret" + Salt), ValteRixPlayerPrefs.GetString("rankhashedpass"));
     }
 
     [Fact]

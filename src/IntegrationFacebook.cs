@@ -342,7 +342,7 @@ public class IntegrationFacebook : MonoBehaviour
 			Debug.Log("GetUserInfo finished: " + dictionary.toJson());
 			facebookUserName = ((string)dictionary["name"]);
 			facebookUserID = ((string)dictionary["id"]);
-			facebookUserEmail = ((string)dictionary["email"]);
+			facebookUserEmail = dictionary.ContainsKey("email") ? (string)dictionary["email"] : "";
 
 			_getUserInfoResult = GetUserInfoResult.SUCCEEDED;
 			Debug.Log("Facebook GetUserInfo Succeeded");

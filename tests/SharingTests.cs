@@ -57,6 +57,17 @@ public class SharingTests
     }
 
     [Fact]
+    public void ABadgeIsSharedFromAProfileWithoutAnEmail()
+    {
+        Start("1001;Road Tester;");
+        RoadWarriorDialog dialog = Scenes.DialogPrefab(null).CreateInstance("", "", true, RoadWarriorDialogImage.Badge);
+        dialog.shareButton.GetComponent<UIButton>().Tap();
+        HostLoop.RunFrames(5);
+
+        Assert.StartsWith("Road Tester's racer", Assert.Single(FacebookAndroid.Posted)["name"]);
+    }
+
+    [Fact]
     public void ARefusedFacebookLoginEndsTheWaitAndPostsNothing()
     {
         Start(null);

@@ -1,6 +1,7 @@
 // Stand-in for the Prime31 Facebook plugin for Android (FacebookAndroid, FacebookManager, and the
 // Graph API helper Prime31.Facebook). Login succeeds only for the account that the environment
 // setting GAME_FACEBOOK_ACCOUNT gives as "id;name;email" (id in digits); otherwise it is refused.
+// An empty email stands for a profile that shows none: the profile then has no email field.
 // The pages the account likes are those GAME_FACEBOOK_LIKES lists as "page;page" (none by default).
 // Answers arrive on a later frame, as the native plugin's do.
 using System;
@@ -262,7 +263,10 @@ namespace Prime31
                     Dictionary<string, object> me = new Dictionary<string, object>();
                     me["id"] = account[0];
                     me["name"] = account[1];
-                    me["email"] = account[2];
+                    if (account[2].Length > 0)
+                    {
+                        me["email"] = account[2];
+                    }
                     result = me;
                 }
                 if (completionHandler != null)

@@ -183,7 +183,7 @@ public class TournamentFacebookLogin : MonoBehaviour
 
     private IEnumerator GetRankID()
     {
-        CreateBtn.transform.rotation = new Quaternion(0, 0, 0, 0);
+        CreateBtn.transform.rotation = Quaternion.identity;
         if (nickname.Text.Length < 2)
         {
             message.Text = Localization.get(Messages.UseMoreThan1Char);
@@ -316,7 +316,7 @@ public class TournamentFacebookLogin : MonoBehaviour
             ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF ||
             ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
         {
-            CreateBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            CreateBtn.transform.GetChild(0).rotation = Quaternion.identity;
         }
     }
 
@@ -324,7 +324,7 @@ public class TournamentFacebookLogin : MonoBehaviour
     {
         backButton.rotation = new Quaternion(0, 0, 1, 0);
         yield return(new WaitForSeconds(0.25f));
-        backButton.rotation = new Quaternion(0, 0, 0, 0);
+        backButton.rotation = Quaternion.identity;
     }
 
     #region facebook

@@ -45,7 +45,7 @@ public class TournamentLoginUserPass : MonoBehaviour
 
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
         {
-            LoginBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            LoginBtn.transform.GetChild(0).rotation = Quaternion.identity;
             if (!ValteRixPlayerPrefs.HasIntKey("rankid"))
                 StartCoroutine(GetRankID());
             else
@@ -68,7 +68,7 @@ public class TournamentLoginUserPass : MonoBehaviour
             ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF ||
             ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
         {
-            LoginBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            LoginBtn.transform.GetChild(0).rotation = Quaternion.identity;
         }
 
     }
@@ -96,7 +96,7 @@ public class TournamentLoginUserPass : MonoBehaviour
             messagepass.Text = Localization.get(Messages.WrongPassSize);
             yield return (new WaitForSeconds(3));
             pass.transform.GetChild(0).gameObject.SetActiveRecursively(true);
-            pass.Text = string.Empty;
+            messagepass.Text = string.Empty;
             yield break;
         }
 
@@ -122,7 +122,7 @@ public class TournamentLoginUserPass : MonoBehaviour
         }
         if (resp.MyID > 0)
         {
-            ValteRixPlayerPrefs.SetString("rankhashedpass", SHA1Hash.Hash(pass.Text));
+            ValteRixPlayerPrefs.SetString("rankhashedpass", SHA1Hash.Hash(nickname.Text + pass.Text + "RoadWarrior719652"));
             CredentialManager.ResolveNewRankId(resp.MyID.ToString());
             ValteRixPlayerPrefs.SetString("rankuser", nickname.Text);
             ValteRixPlayerPrefs.Save(true);

@@ -125,6 +125,7 @@ public class DataManagerMobcloud : IDataManager
         StopAllCoroutines();
         _dataSynchronized = false;
         _processingMobCloud = false;
+        _processingRankServer = false;
         _valterixCloudInitializing = false;
         _valterixCloudInitialized = false;
     }
@@ -488,7 +489,8 @@ public class DataManagerMobcloud : IDataManager
 
     IEnumerator UploadDataToNewAccount ( Dictionary<string,object> credential, string key)
     {
-        _valterixCloudDataVersion = 0;
+        // the version UpdateMobCloudData stores
+        _valterixCloudDataVersion = 1;
 
         _valterixCloudData = new Dictionary<string, object>();
         _valterixCloudData[INTEGERS_DICTIONARY] = new Dictionary<string, object>();
@@ -595,6 +597,8 @@ public class DataManagerMobcloud : IDataManager
                     {
                         yield return StartCoroutine( UploadDataToNewAccount( singleCredential, key ) );
 
+                        yield return StartCoroutine( ListMobCloudCredentials( _requestedId ) );
+
                         Log( "Resolving Same Credential Conflict" );
 
                         yield return StartCoroutine( ShowAccountConflictScreen( singleCredential, _valterixCloudData[STRINGS_DICTIONARY] as Dictionary<string, object> ) );
@@ -690,7 +694,10 @@ public class DataManagerMobcloud : IDataManager
                 error = true;
             }
 
-            CredentialManager.RemoveNewCredential( key );
+            if ( !error )
+            {
+                CredentialManager.RemoveNewCredential( key );
+            }
         }
 
         string errorMessage;

@@ -187,7 +187,7 @@ public class TournamentCreateUserPass : MonoBehaviour
         if (resp.MyID > 0)
         {
             // saving user credentials and rank id
-            ValteRixPlayerPrefs.SetString("rankhashedpass", SHA1Hash.Hash(nickname.Text + pass.Text + "RoadWarrior719652"));
+            ValteRixPlayerPrefs.SetString("rankhashedpass", SHA1Hash.SaltedHash(pass.Text));
             CredentialManager.ResolveNewRankId(resp.MyID.ToString());
             ValteRixPlayerPrefs.SetString("rankuser", nickname.Text);
             ValteRixPlayerPrefs.Save(true);

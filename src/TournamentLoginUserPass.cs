@@ -122,7 +122,7 @@ public class TournamentLoginUserPass : MonoBehaviour
         }
         if (resp.MyID > 0)
         {
-            ValteRixPlayerPrefs.SetString("rankhashedpass", SHA1Hash.Hash(nickname.Text + pass.Text + "RoadWarrior719652"));
+            ValteRixPlayerPrefs.SetString("rankhashedpass", SHA1Hash.SaltedHash(pass.Text));
             CredentialManager.ResolveNewRankId(resp.MyID.ToString());
             ValteRixPlayerPrefs.SetString("rankuser", nickname.Text);
             ValteRixPlayerPrefs.Save(true);

@@ -172,8 +172,16 @@ public class TournamentTests
         Assert.Equal(2, ValteRixPlayerPrefs.GetInt("rankid"));
         Assert.Equal("Bob", ValteRixPlayerPrefs.GetString("rankuser"));
         Assert.Equal(SHA1Hash.Hash("secret" + Salt), RankServer.PassHashOf("Bob"));
-        Assert.Equal(SHA1Hash.Hash("Bob" + "secret" + Salt), ValteRixPlayerPrefs.GetString("rankhashedpass"));
+        Assert.True(KeptIsSaltedHashOf("secret"));
         Assert.Equal(GlobalVars.GameMode.Multiplayer, GlobalVars.gameMode);
+    }
+
+    // The password is kept only as a salted, slow hash, not as a plain SHA-1 that lookup tables reverse.
+    private static bool KeptIsSaltedHashOf(string password)
+    {
+        string[] kept = ValteRixPlayerPrefs.GetString("rankhashedpass").Split(':');
+        byte[] hash = System.Security.Cryptography.Rfc2898DeriveBytes.Pbkdf2(password, Convert.FromHexString(kept[0]), 100000, System.Security.Cryptography.HashAlgorithmName.SHA256, 32);
+        return kept.Length == 2 && kept[1] == Convert.ToHexString(hash).ToLower();
     }
 
     private static TournamentLoginUserPass ShowLogin(TournamentScreen screen, string nick, string password)
@@ -200,7 +208,7 @@ public class TournamentTests
         Assert.True(Until(InGarage));
         Assert.Equal(id, ValteRixPlayerPrefs.GetInt("rankid"));
         Assert.Equal("Cid", ValteRixPlayerPrefs.GetString("rankuser"));
-        Assert.Equal(SHA1Hash.Hash("Cid" + "secret" + Salt), ValteRixPlayerPrefs.GetString("rankhashedpass"));
+        Assert.True(KeptIsSaltedHashOf("secret"));
     }
 
     [Fact]

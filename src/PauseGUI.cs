@@ -106,6 +106,7 @@ public class PauseGUI : MonoBehaviour {
     private void Close() {
         Time.timeScale = 1;
         isPaused = false; 
+        Input.multiTouchEnabled = true;
         ValteRixPlayerPrefs.SetFloat("SFXVolume", AudioListener.volume);
         ValteRixPlayerPrefs.Save(false);
     }
@@ -145,7 +146,7 @@ public class PauseGUI : MonoBehaviour {
 
         if(ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF
        || ptr.evt == POINTER_INFO.INPUT_EVENT.CANCEL) {
-            transform.FindChild("Restart").FindChild("BotFundo").transform.rotation = new Quaternion(0, 0, 0, 0);
+            transform.FindChild("Restart").FindChild("BotFundo").transform.rotation = Quaternion.identity;
 
         }
     }
@@ -163,7 +164,7 @@ public class PauseGUI : MonoBehaviour {
 
         if(ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF
        || ptr.evt == POINTER_INFO.INPUT_EVENT.CANCEL) {
-            transform.FindChild("Exit").FindChild("BotFundo").transform.rotation = new Quaternion(0, 0, 0, 0);
+            transform.FindChild("Exit").FindChild("BotFundo").transform.rotation = Quaternion.identity;
 
         }
     }
@@ -188,7 +189,7 @@ public class PauseGUI : MonoBehaviour {
 
         if(ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF
        || ptr.evt == POINTER_INFO.INPUT_EVENT.CANCEL) {
-            transform.FindChild("Resume").FindChild("BotFundo").transform.rotation = new Quaternion(0, 0, 0, 0);
+            transform.FindChild("Resume").FindChild("BotFundo").transform.rotation = Quaternion.identity;
 
         }
     }
@@ -203,7 +204,7 @@ public class PauseGUI : MonoBehaviour {
 
         if(ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF
        || ptr.evt == POINTER_INFO.INPUT_EVENT.CANCEL) {
-            transform.FindChild("Welrolin").FindChild("BotFundo").transform.rotation = new Quaternion(0, 0, 0, 0);
+            transform.FindChild("Welrolin").FindChild("BotFundo").transform.rotation = Quaternion.identity;
 
         }
     }

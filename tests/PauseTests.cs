@@ -51,6 +51,18 @@ public class PauseTests
     }
 
     [Fact]
+    public void TheBackKeyClosesThePauseAndGivesBackMultiTouch()
+    {
+        World.Fresh();
+        RaceTests.StartRace(2, new DriverProfile());
+        Pause();
+        Assert.False(Input.multiTouchEnabled);
+        Assert.Null(Pause());
+        Assert.False(PauseGUI.isPaused);
+        Assert.True(Input.multiTouchEnabled);
+    }
+
+    [Fact]
     public void RestartRunsTheRaceAgainAndExitGoesBackToTheGarage()
     {
         World.Fresh();

@@ -252,7 +252,8 @@ public class MenuButtons : MonoBehaviour {
 
 	private void doTournament(ref POINTER_INFO ptr)
 	{
-		GlobalVars.gameMode = GlobalVars.GameMode.Multiplayer;
+		if (!isLoading)
+			GlobalVars.gameMode = GlobalVars.GameMode.Multiplayer;
 		doPlay(ref ptr, tournamentBtn, true);
 	}
 
@@ -406,6 +407,7 @@ public class MenuButtons : MonoBehaviour {
 					IntegrationFlurry.LogEventWithParameters("MobCloudTrack", pair, false);
 				} else {
 					yield return StartCoroutine(rwdialog.ShowOffline());
+					_connecting = false;
 					yield break;
 				}
 			}

@@ -75,6 +75,7 @@ public class Popup : MonoBehaviour
     public IEnumerator DisplayAndWait(string newText)
     {
         Display(newText);
+        waiting = true;
 
         while (waiting)
         {
@@ -87,6 +88,7 @@ public class Popup : MonoBehaviour
     {
         Display(newText);
         SetOKButtonHidden(false, false);
+        StartCoroutine(WaitForOK());
         StartCoroutine(WaitForTime(time));
         yield return null;
         while (waiting)

@@ -138,7 +138,7 @@ public class ResultScreen : MonoBehaviour
         yield return mb.StartCoroutine(LeaderboardManager.WaitToBeIdle());
         LeaderboardManager.ExitBusy();
         LeaderboardRequestResult<System.Collections.Generic.List<LeaderboardScore>> topRequest = LeaderboardManager.RetrieveScores(false, LeaderboardSettings.GetLeaderboardID(raceNumber),
-                         timeScope, 1, 1);
+                         timeScope, 1, 8);
         yield return mb.StartCoroutine(topRequest.WaitForCompletion());
         System.Collections.Generic.List<LeaderboardScore> top = topRequest.result;
         if (top != null)
@@ -295,7 +295,7 @@ public class ResultScreen : MonoBehaviour
 			}
 			else
 			{
-				SetPercentageAndDescription(totalTemporaryBonus, Localization.get(Messages.DoubleCash));
+				SetPercentageAndDescription(totalTemporaryBonus, Localization.get(Messages.TemporaryBonus));
 			}
 		}
 		else if(ValteRixPlayerPrefs.GetInt("CounterfeitMachine") == 1)

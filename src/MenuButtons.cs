@@ -184,14 +184,14 @@ public class MenuButtons : MonoBehaviour {
             // every visit.
             RedeemCode.transform.FindChild("CodeManager").gameObject.GetComponent<CodeManager>().Start();
             ValteRixBar.GetComponent<UIPanel>().StartTransition(UIPanelManager.SHOW_MODE.DismissForward);
-            codeBtn.transform.rotation = new Quaternion(0, 0, 0, 0);
+            codeBtn.transform.rotation = Quaternion.identity;
         }
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.PRESS) {
 			// A quaternion of (0,0,1,0) turns the button 180° about z as pressed feedback.
 			codeBtn.transform.rotation = new Quaternion(0, 0, 1, 0);
 		}
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF) {
-			codeBtn.transform.rotation = new Quaternion(0, 0, 0, 0);
+			codeBtn.transform.rotation = Quaternion.identity;
 		}
 
 	}
@@ -209,7 +209,7 @@ public class MenuButtons : MonoBehaviour {
 			forumBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 1, 0);
 		}
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF) {
-			forumBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+			forumBtn.transform.GetChild(0).rotation = Quaternion.identity;
 		}
 	}
     
@@ -230,7 +230,7 @@ public class MenuButtons : MonoBehaviour {
             {
                 _accountScreenController.Show();
             }
-            accountButton.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            accountButton.transform.GetChild(0).rotation = Quaternion.identity;
         }
 
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.PRESS)
@@ -240,7 +240,7 @@ public class MenuButtons : MonoBehaviour {
 
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
         {
-            accountButton.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            accountButton.transform.GetChild(0).rotation = Quaternion.identity;
         }
     }
 	
@@ -274,7 +274,7 @@ public class MenuButtons : MonoBehaviour {
 			source.volume = 0.5f;
 			source.Play();
 			GameObject.Destroy(go, selectSound.length);
-			button.transform.rotation = new Quaternion(0, 0, 0, 0);
+			button.transform.rotation = Quaternion.identity;
 			// Only the career branch sets isLoading; the tournament branch just opens the
 			// tournament start screen, so it can be tapped again.
 			if (!multiplayer)
@@ -298,7 +298,7 @@ public class MenuButtons : MonoBehaviour {
 		}
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
 		{
-			button.transform.rotation = new Quaternion(0, 0, 0, 0);
+			button.transform.rotation = Quaternion.identity;
 		}
 	}
 

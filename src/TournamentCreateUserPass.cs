@@ -83,14 +83,14 @@ public class TournamentCreateUserPass : MonoBehaviour
         else if ( ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE
             || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF
             || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
-            CreateBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            CreateBtn.transform.GetChild(0).rotation = Quaternion.identity;
     }
 
     IEnumerator rotate(Transform backButton)
     {
         backButton.rotation = new Quaternion(0, 0, 1, 0);
         yield return new WaitForSeconds(0.25f);
-        backButton.rotation = new Quaternion(0, 0, 0, 0);
+        backButton.rotation = Quaternion.identity;
     }
 
     IEnumerator SetRankID()

@@ -41,8 +41,8 @@ public class TournamentScreen : MonoBehaviour
 	
     void Awake()
     {
-        CreateUserRWbtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
-        FBLoginBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+        CreateUserRWbtn.transform.GetChild(0).rotation = Quaternion.identity;
+        FBLoginBtn.transform.GetChild(0).rotation = Quaternion.identity;
 
         blocker.gameObject.SetActiveRecursively(false);
     }
@@ -199,7 +199,7 @@ public class TournamentScreen : MonoBehaviour
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE
             || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF
             || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
-            FBLoginBtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            FBLoginBtn.transform.GetChild(0).rotation = Quaternion.identity;
     }
 
     private void ShowCreateUserRW()
@@ -227,7 +227,7 @@ public class TournamentScreen : MonoBehaviour
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE
             || ptr.evt == POINTER_INFO.INPUT_EVENT.MOVE_OFF
             || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF)
-            CreateUserRWbtn.transform.GetChild(0).rotation = new Quaternion(0, 0, 0, 0);
+            CreateUserRWbtn.transform.GetChild(0).rotation = Quaternion.identity;
     }
 
 }

@@ -932,7 +932,10 @@ public static class ValteRixPlayerPrefs {
 	public static void DBConvertVersion()
 	{
 		DBToDictionaries();
-		UpdateSaveVersion();
+		//no dictionary from the store, or nothing in it (a new install): there is no old save to convert
+		if (integers != null && floats != null && strings != null
+		    && integers.Count + floats.Count + strings.Count > 0)
+			UpdateSaveVersion();
 	}
 	
 	private static void UpdateAndroidSave()

@@ -92,7 +92,7 @@ public class ValterixPlayer {
                 } else {
                     int[] newArray = array;
                     array = new int[newArray.Length + 1];
-                    Array.Copy(newArray, array, newArray.Length - 1);
+                    Array.Copy(newArray, array, newArray.Length);
                     array[array.Length - 1] = i;
                 }
             }
@@ -209,7 +209,7 @@ public class ValterixPlayer {
             ValteRixPlayerPrefs.SetInt(LeagueModeString(BADGE_LEVEL_WIN_STREAK_KEY, mode), 1);
         }
 
-        int lastRankInLeague = ValteRixPlayerPrefs.GetInt(LeagueModeString(RANK_IN_LEAGUE_KEY, mode), 0);
+        int lastRankInLeague = ValteRixPlayerPrefs.GetInt(LeagueModeString(RANK_IN_LEAGUE_KEY, mode), int.MaxValue);
         if ((player.rankInLeague <= 20 || lastRankInLeague <= 20) && player.league == (int) League.Warriors) { //global rank, whole global league
             if ((lastRankInLeague <= 20) && (player.rankInLeague > 20)) { //You lost your position in the top list! You regret.
                 ValteRixPlayerPrefs.SetInt(LeagueModeString(BADGE_LEVEL_TOP_0_0_8_KEY, mode), -2);
@@ -247,7 +247,7 @@ public class ValterixPlayer {
             }
         }
 
-        player.bestLeague = player.league > leagueMemory ? player.bestLeague.Value : leagueMemory;
+        player.bestLeague = Mathf.Max(player.bestLeague, player.league);
         if (player.league > leagueMemory || ValteRixPlayerPrefs.GetInt(LeagueModeString(BEST_RANK_IN_BEST_LEAGUE_KEY, mode)) == 0
             || (player.league == player.bestLeague && player.rankInLeague < ValteRixPlayerPrefs.GetInt(LeagueModeString(BEST_RANK_IN_BEST_LEAGUE_KEY, mode)))) {
             player.bestRankInBestLeague = player.rankInLeague;

@@ -292,6 +292,7 @@ public class TournamentTests
         Assert.Equal("2", stats.rankStats.Text);
         Assert.Equal("150", stats.pointsStats.Text);
         Assert.Equal("150", stats.nextLeagueStats.Text);
+        Assert.Equal("#2 " + LeagueUtil.GetName(League.Thugs), stats.bestRankStats.Text);
         Assert.Equal("THUGS", GameObject.Find("League Name").GetComponent<SpriteText>().Text);
         Assert.Equal("Bet Thugs", Assert.Single(GameObject.Find("Bet").GetComponent<BetCost>().betLabels, label => label.active).name);
         ValterixPlayer saved = ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague);
@@ -312,11 +313,8 @@ public class TournamentTests
         Assert.EndsWith("THUGS", popup.text.Text);
         Assert.StartsWith(Localization.get(Messages.BadgeAwarded) + " " + BadgeInstantiator.GetName(Badge.LastSeason), Dialog().text.Text);
         Close(Dialog());
-        // Then the other badge dialogs (a new install's saved rank reads as a lost Top 8 %), and the promotion.
-        for (int i = 0; i < 3 && Until(() => Dialog() != null) && Dialog().title.Text != Localization.get(Messages.LeaguePromotion); i++)
-        {
-            Close(Dialog());
-        }
+        // Then the promotion: a new install saved no rank that could read as a lost Top 8 %.
+        Assert.True(Until(() => Dialog() != null));
         Assert.Equal(Localization.get(Messages.LeaguePromotion), Dialog().title.Text);
         Assert.Contains("MERCENARIES", Dialog().text.Text);
         Assert.Equal("350", stats.pointsStats.Text);

@@ -94,7 +94,7 @@ public class RankInfoConnection : MonoBehaviour
 					ValterixPlayer playerInfo = ValterixPlayer.GetSavedValterixPlayer( GlobalVars.LeagueMode.CareerLeague );
 					
 					Instance.StartCoroutine( testSeasonId( leagueResponse.seasonid,
-						ValteRixPlayerPrefs.GetInt( ValterixPlayer.LeagueModeString( ValterixPlayer.SEASON_ID_KEY, (int)GlobalVars.leagueMode ), leagueResponse.seasonid ),
+						ValteRixPlayerPrefs.GetInt( ValterixPlayer.LeagueModeString( ValterixPlayer.SEASON_ID_KEY, (int)GlobalVars.LeagueMode.CareerLeague ), leagueResponse.seasonid ),
 						GlobalVars.LeagueMode.CareerLeague ) );
 					
 					playerInfo.UpdateWithResponse( leagueResponse, playerInfo.myId, GlobalVars.LeagueMode.CareerLeague );
@@ -146,9 +146,12 @@ public class RankInfoConnection : MonoBehaviour
 			&& GlobalVars.randomRankListTime + GlobalVars.tenMinutes > System.DateTime.Now );
 		tryingConnection = false;
 		
-		//current car could not be updated, attempt again
+		//current car could not be updated, attempt again a little later (meanwhile the server reads as offline)
 		if ( !connectionSuccessful )
+		{
+			yield return new WaitForSeconds( 10 );
 			Instance.StartCoroutine( TellRankServerThatCarWasBought( carBought ) );
+		}
 	}
 	
 	public static IEnumerator testSeasonId( int seasonIdNew, int seasonIdOld, GlobalVars.LeagueMode mode )

@@ -329,12 +329,35 @@ public class TournamentTests
         RankServer.Stop();
         RankInfoConnection.GetRankInfo();
         Until(() => false, 50);
-        Assert.True(RankInfoConnection.IsConnecting);
+        Assert.False(RankInfoIn());
         Assert.Equal(0, ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).seasonId);
 
         RankServer.Start();
         Assert.True(Until(RankInfoIn));
         Assert.Equal(1, ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).seasonId);
+    }
+
+    [Fact]
+    public void WhenTheRankServerGoesDownTheRankPanelShowsOffline()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        CredentialManager.ResolveNewRankId(Register("Ann", "secret").ToString());
+        Play(screen);
+        Assert.True(Until(() => InGarage() && RankInfoIn()));
+        RankServer.Stop();
+        try
+        {
+            GlobalVars.leagueRankListTime = GlobalVars.randomRankListTime = DateTime.Now - GlobalVars.tenMinutes;
+            RankInfoConnection.GetRankInfo();
+            Tap(GameObject.Find("GoButton"));
+            Assert.True(Until(() => Dialog() != null));
+            Assert.Equal(Localization.get(Messages.ConnectionFailure), Dialog().title.Text);
+        }
+        finally
+        {
+            RankServer.Start();
+        }
     }
 
     [Fact]

@@ -826,7 +826,7 @@ public static class ValteRixPlayerPrefs {
 			foreach(string s in ret.Keys)
 			{
 				float i = 0;
-				float.TryParse((string)ret[s], out i);
+				float.TryParse((string)ret[s], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out i);
 				ans[s] = i;
 			}
 			return ans;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,26 @@ public class StartTests
         Assert.Equal(1, ValteRixPlayerPrefs.GetInt("PlayedIntroFromYoutube"));
         Start();
         Assert.Equal("MainMenu", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TheSavedSoundVolumeIsReadBackOnAPhoneWithACommaDecimalSeparator()
+    {
+        World.Fresh();
+        Start();
+        ValteRixPlayerPrefs.SetFloat("SFXVolume", 0.3f);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            World.Restart();
+            Start();
+            Assert.Equal(0.3f, AudioListener.volume);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

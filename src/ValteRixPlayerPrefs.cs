@@ -261,6 +261,7 @@ public static class ValteRixPlayerPrefs {
 
 	public static void SetIntList(Dictionary<string, int> dict)
 	{
+		PrepareDictionaries();
 		foreach(KeyValuePair<string, int> kvp in dict)
 			integers[kvp.Key] = kvp.Value;
 		DBSetIntList(dict);
@@ -277,6 +278,7 @@ public static class ValteRixPlayerPrefs {
 
 	public static void SetFloatList(Dictionary<string, float> dict)
 	{
+		PrepareDictionaries();
 		foreach(KeyValuePair<string, float> kvp in dict)
 			floats[kvp.Key] = kvp.Value;
 		DBSetFloatList(dict);
@@ -293,6 +295,7 @@ public static class ValteRixPlayerPrefs {
 
 	public static void SetStringList(Dictionary<string, string> dict)
 	{
+		PrepareDictionaries();
 		foreach(KeyValuePair<string, string> kvp in dict)
 			strings[kvp.Key] = kvp.Value;
 		DBSetStringList(dict);

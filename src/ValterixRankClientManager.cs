@@ -30,7 +30,7 @@ public class ValterixRankClientManager : MonoBehaviour
 	}
 	private bool hasResponse(ValterixRankEnums.RankRequestType type){
 		try {
-			foreach(ValterixRankResponse r in responseList)
+			foreach(ValterixRankResponse r in responseList.ToArray())
 			{
                 if(r.type == type)
 				{
@@ -46,7 +46,7 @@ public class ValterixRankClientManager : MonoBehaviour
 	
 	public ValterixRankResponse getResponse(ValterixRankEnums.RankRequestType type){
 		try {
-			foreach(ValterixRankResponse r in responseList)
+			foreach(ValterixRankResponse r in responseList.ToArray())
 			{
                 if(r.type == type)
 				{

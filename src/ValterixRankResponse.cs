@@ -145,7 +145,10 @@ public class ValterixRankResponse{
 		stream.WriteByte(b);
 	}
 	public byte ReadByte(){
-		return (byte)stream.ReadByte();
+		int b = stream.ReadByte();
+		if(b < 0)
+			throw new System.IO.EndOfStreamException();
+		return (byte)b;
 	}
 	
 	public void sendBigString(string s){

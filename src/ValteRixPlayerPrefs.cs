@@ -261,6 +261,7 @@ public static class ValteRixPlayerPrefs {
 
 	public static void SetIntList(Dictionary<string, int> dict)
 	{
+		PrepareDictionaries();
 		foreach(KeyValuePair<string, int> kvp in dict)
 			integers[kvp.Key] = kvp.Value;
 		DBSetIntList(dict);
@@ -277,6 +278,7 @@ public static class ValteRixPlayerPrefs {
 
 	public static void SetFloatList(Dictionary<string, float> dict)
 	{
+		PrepareDictionaries();
 		foreach(KeyValuePair<string, float> kvp in dict)
 			floats[kvp.Key] = kvp.Value;
 		DBSetFloatList(dict);
@@ -293,6 +295,7 @@ public static class ValteRixPlayerPrefs {
 
 	public static void SetStringList(Dictionary<string, string> dict)
 	{
+		PrepareDictionaries();
 		foreach(KeyValuePair<string, string> kvp in dict)
 			strings[kvp.Key] = kvp.Value;
 		DBSetStringList(dict);
@@ -826,7 +829,7 @@ public static class ValteRixPlayerPrefs {
 			foreach(string s in ret.Keys)
 			{
 				float i = 0;
-				float.TryParse((string)ret[s], out i);
+				float.TryParse((string)ret[s], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out i);
 				ans[s] = i;
 			}
 			return ans;
@@ -932,7 +935,10 @@ public static class ValteRixPlayerPrefs {
 	public static void DBConvertVersion()
 	{
 		DBToDictionaries();
-		UpdateSaveVersion();
+		//no dictionary from the store, or nothing in it (a new install): there is no old save to convert
+		if (integers != null && floats != null && strings != null
+		    && integers.Count + floats.Count + strings.Count > 0)
+			UpdateSaveVersion();
 	}
 	
 	private static void UpdateAndroidSave()

@@ -303,6 +303,7 @@ public class TournamentTests
         Assert.Equal("2", stats.rankStats.Text);
         Assert.Equal("150", stats.pointsStats.Text);
         Assert.Equal("150", stats.nextLeagueStats.Text);
+        Assert.Equal("#2 " + LeagueUtil.GetName(League.Thugs), stats.bestRankStats.Text);
         Assert.Equal("THUGS", GameObject.Find("League Name").GetComponent<SpriteText>().Text);
         Assert.Equal("Bet Thugs", Assert.Single(GameObject.Find("Bet").GetComponent<BetCost>().betLabels, label => label.active).name);
         ValterixPlayer saved = ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague);
@@ -323,11 +324,8 @@ public class TournamentTests
         Assert.EndsWith("THUGS", popup.text.Text);
         Assert.StartsWith(Localization.get(Messages.BadgeAwarded) + " " + BadgeInstantiator.GetName(Badge.LastSeason), Dialog().text.Text);
         Close(Dialog());
-        // Then the other badge dialogs (a new install's saved rank reads as a lost Top 8 %), and the promotion.
-        for (int i = 0; i < 3 && Until(() => Dialog() != null) && Dialog().title.Text != Localization.get(Messages.LeaguePromotion); i++)
-        {
-            Close(Dialog());
-        }
+        // Then the promotion: a new install saved no rank that could read as a lost Top 8 %.
+        Assert.True(Until(() => Dialog() != null));
         Assert.Equal(Localization.get(Messages.LeaguePromotion), Dialog().title.Text);
         Assert.Contains("MERCENARIES", Dialog().text.Text);
         Assert.Equal("350", stats.pointsStats.Text);
@@ -342,12 +340,35 @@ public class TournamentTests
         RankServer.Stop();
         RankInfoConnection.GetRankInfo();
         Until(() => false, 50);
-        Assert.True(RankInfoConnection.IsConnecting);
+        Assert.False(RankInfoIn());
         Assert.Equal(0, ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).seasonId);
 
         RankServer.Start();
         Assert.True(Until(RankInfoIn));
         Assert.Equal(1, ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).seasonId);
+    }
+
+    [Fact]
+    public void WhenTheRankServerGoesDownTheRankPanelShowsOffline()
+    {
+        World.Fresh();
+        TournamentScreen screen = MainMenu();
+        CredentialManager.ResolveNewRankId(Register("Ann", "secret").ToString());
+        Play(screen);
+        Assert.True(Until(() => InGarage() && RankInfoIn()));
+        RankServer.Stop();
+        try
+        {
+            GlobalVars.leagueRankListTime = GlobalVars.randomRankListTime = DateTime.Now - GlobalVars.tenMinutes;
+            RankInfoConnection.GetRankInfo();
+            Tap(GameObject.Find("GoButton"));
+            Assert.True(Until(() => Dialog() != null));
+            Assert.Equal(Localization.get(Messages.ConnectionFailure), Dialog().title.Text);
+        }
+        finally
+        {
+            RankServer.Start();
+        }
     }
 
     [Fact]

@@ -158,6 +158,7 @@ public class CameraControl : MonoBehaviour {
 			if(currentLaggingTime < cameraLaggingTime) {
 
 				float time = currentLaggingTime / cameraLaggingTime;
+				shakeOffset = Vector3.zero;
 
 				storedCameraSize = Mathf.Lerp(cameraSize, storedCameraSize, time);
 				camera.orthographicSize = storedCameraSize;
@@ -211,6 +212,6 @@ public class CameraControl : MonoBehaviour {
 	public void StartLag() {
 		currentLaggingTime = cameraWaitTime + cameraLaggingTime;
 		storedCameraPosition = transform.position - offset - shakeOffset;
-		storedCameraSize = camera.orthographicSize;
+		storedCameraSize = camera.orthographicSize / (baseRatio / camera.pixelWidth * camera.pixelHeight);
 	}
 }

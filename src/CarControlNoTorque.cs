@@ -291,8 +291,8 @@ public class CarControlNoTorque : MonoBehaviour {
             CarStatsInRace aggStats = RaceControl.instance.cars[aggressor].GetComponent<CarStatsInRace>();
             if (aggStats) {
                 aggStats.AddKill(GetComponent<Destructible>().type);
+                aggStats.SendMessage("OnKill", SendMessageOptions.DontRequireReceiver);
             }
-            aggStats.SendMessage("OnKill", SendMessageOptions.DontRequireReceiver);
         }
         if (stats != null) {
             stats.deathCount++;	

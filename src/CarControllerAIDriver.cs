@@ -332,7 +332,7 @@ public class CarControllerAIDriver : CarControllerBase
 					// No ability roll gates this shot. The allowed error is the angle whose sine
 					// is 2·(1 + aimAbility) over the distance, so it shrinks with distance:
 					// ability 1 at 40 units gives asin(0.1) ≈ 5.7 degrees.
-					float maxShootDeltaAngle = Mathf.Asin(2 * (1 + currentAimAbility) / targetDirection.magnitude) * Mathf.Rad2Deg;
+					float maxShootDeltaAngle = Mathf.Asin(Mathf.Min(1f, 2 * (1 + currentAimAbility) / targetDirection.magnitude)) * Mathf.Rad2Deg;
 					if (deltaShootAngle < maxShootDeltaAngle)
 					{
 						input.shoot = 1f;

@@ -66,7 +66,7 @@ public class CarControllerRemotePlayer : CarControllerBase {
 	
 	[RPC]
 	void RPCInitialize(bool useMissilesConsumable, bool useBoostConsumable, bool useShieldConsumable) {
-		if(!shouldBeDestroyed) {
+		if(!_shouldBeDestroyed) {
 			StartCoroutine(InitializeCoroutine(useMissilesConsumable, useBoostConsumable, useShieldConsumable));
 		}
 	}
@@ -189,7 +189,7 @@ public class CarControllerRemotePlayer : CarControllerBase {
 
 	void StorePosition() {
 		if(RaceControl.instance.IsRunning()) {
-			for(int i = Mathf.Min(storedPositionsCount, storedPositionsBufferSize) - 1; i > 0; --i) {
+			for(int i = Mathf.Min(storedPositionsCount, storedPositionsBufferSize - 1); i > 0; --i) {
 				storedPositions[i] = storedPositions[i - 1];
 			}
 			
@@ -434,7 +434,7 @@ public class CarControllerRemotePlayer : CarControllerBase {
 						positionCorrection = (Vector3)calculatedPosition - targetRigidbody.worldCenterOfMass;
 						velocityCorrection = (Vector3)calculatedVelocity - targetRigidbody.velocity;
 
-						float calculatedRotation = rotation + angularVelocity * (RaceControl.instance.currentTick - tick) * Time.fixedDeltaTime;
+						float calculatedRotation = rotation + angularVelocity * Mathf.Rad2Deg * (RaceControl.instance.currentTick - tick) * Time.fixedDeltaTime;
 						rotationCorrection = Mathf.DeltaAngle(target.rotation.eulerAngles.z, calculatedRotation);
 
 						if(positionCorrection.sqrMagnitude > positionErrorLimitSqr) {

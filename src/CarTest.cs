@@ -33,6 +33,7 @@ public class CarTest : MonoBehaviour {
 		front = car.FindChild("BodyGraphics").FindChild("Front").GetComponent<PackedSprite>();
 		
 		color = front.color;
+		color.r = (color.r + 0.44444444444444444444444444444444f) % 1f;
 		color.a = 1;
 	}
 	

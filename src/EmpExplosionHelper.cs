@@ -200,7 +200,7 @@ public class EmpExplosionHelper : MonoBehaviour
 	}
 	
 	void HandleDestructibleInsideExplosion(Destructible destructible, float dmg) {
-		if(destructible.type != DestructibleType.Normal && source.GetComponent<Destructible>().type != DestructibleType.Normal) {
+		if(destructible.type != DestructibleType.Normal && source && source.GetComponent<Destructible>().type != DestructibleType.Normal) {
 			print("nothing to do here!");
 			return;
 		}

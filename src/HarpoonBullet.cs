@@ -30,6 +30,8 @@ public class HarpoonBullet : Projectile {
 						source.transform, pos,
 						collider.attachedRigidbody.transform, targetPosition,
 						weaponTipPosition.z, damage, true);
+				} else {
+					Destroy(harpoonHelper.gameObject);
 				}
 			} else {
 				harpoonHelper.Setup(weaponFire, 

@@ -148,7 +148,7 @@ public class HarpoonHelper : MonoBehaviour {
 		if (target != null) {
 			var targetDestructible = target.GetComponent<Destructible>();
 			// An invincible or inactive target is dropped, and the harpoon then reels back empty.
-			if(targetDestructible.invincible || !target.gameObject.active) {
+			if((targetDestructible != null && targetDestructible.invincible) || !target.gameObject.active) {
 				target = null; // Target may have died
 				hitSomething = false;
 				harpoonFull.enabled = true;

@@ -137,7 +137,7 @@ public class InputConfig2 : InputConfigBase
 		if (input != null)
 		{
 			// workaround to keep old sensititvity ( not tested on real mobile tho )
-			if (Mathf.Sign (input.rotate) != Mathf.Sign(ang)) rotate = 0;
+			if (Mathf.Sign (input.rotate) != Mathf.Sign(lastValidOrientation == DeviceOrientation.LandscapeRight ? -ang : ang)) input.rotate = 0;
 			// i have know idea why was i limiting moveTowards range, its transition between different angles not between directions!
 			if (lastValidOrientation == DeviceOrientation.LandscapeRight)
 				rotate = Mathf.MoveTowards (input.rotate, -ang, sensitivity * Time.deltaTime);

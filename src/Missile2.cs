@@ -38,7 +38,7 @@ public class Missile2 : Projectile {
 			return;
 		}
 		BulletUpdate();
-		if(HOMING && CurrentlySynchronized && !SynchronizedAndIsMine && explodeASAPTarget >= 0) {
+		if(CurrentlySynchronized && !SynchronizedAndIsMine && explodeASAPTarget >= 0) {
 			SearchAndDestroy(explodeASAPTarget);
 			CheckIfCloseEnoughToTarget();
 		}

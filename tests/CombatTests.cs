@@ -179,6 +179,18 @@ public class CombatTests
     }
 
     [Fact]
+    public void ThePlayersDeathHoldsTheCameraAtItsSize()
+    {
+        World.Fresh();
+        GameObject player = RaceTests.StartRace(2, new DriverProfile { aimAbility = 0f }).GetPlayerCar();
+        float size = Camera.main.orthographicSize;
+        player.GetComponent<Destructible>().ChangeLife(-1000, true, -1);
+        HostLoop.Frame();
+        Assert.Equal(size, Camera.main.orthographicSize, 3);
+        Assert.Empty(HostLoop.Errors);
+    }
+
+    [Fact]
     public void ADestroyedMoneyCarIsGoneAndPaysAtTheResults()
     {
         World.Fresh();

@@ -88,6 +88,7 @@ public class DebugScreensTests
         HostLoop.Frame();
         Assert.Null(GameObject.Find("Car0(Clone)"));
         Transform car = GameObject.Find("Car1(Clone)").transform;
+        Assert.Equal(0.2f, test.instantiator.GetCar(1).initialColor.r, 4);
 
         GUI.SetSlider(new Rect(0.03f * Screen.width, 0.23f * Screen.height, 0.3f * Screen.width, 0.03f * Screen.height), 0.75f);
         HostLoop.Frame();

@@ -331,7 +331,8 @@ public class CarControllerAIDriver : CarControllerBase
 					float deltaShootAngle = Mathf.Abs(Mathf.DeltaAngle(carControl.transform.eulerAngles.z, targetAngle));
 					// No ability roll gates this shot. The allowed error is the angle whose sine
 					// is 2·(1 + aimAbility) over the distance, so it shrinks with distance:
-					// ability 1 at 40 units gives asin(0.1) ≈ 5.7 degrees.
+					// ability 1 at 40 units gives asin(0.1) ≈ 5.7 degrees; closer than 2·(1 + aimAbility)
+					// the sine is capped at 1, so any angle up to 90 degrees fires.
 					float maxShootDeltaAngle = Mathf.Asin(Mathf.Min(1f, 2 * (1 + currentAimAbility) / targetDirection.magnitude)) * Mathf.Rad2Deg;
 					if (deltaShootAngle < maxShootDeltaAngle)
 					{

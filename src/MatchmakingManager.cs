@@ -4,7 +4,7 @@
  * creates a matchmaking room, and spawns a networked MatchmakingPlayer that broadcasts this
  * player's data. When a match is arranged, GoToMatch waits for the shared Photon start time,
  * disconnects, and stores the game room name in roomToJoin. Once fully disconnected in InGameRoom,
- * it hands the peer list and master data to the client exactly once. Photon callbacks and public
+ * it hands the peer list and master data to the client exactly once per match. Photon callbacks and public
  * Prepare/Cancel calls move the state, and a shared stateTimer measures every timeout.
  */
 using UnityEngine;
@@ -88,7 +88,7 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
     private IMatchmakingClient client;
     private MatchmakingPlayerData[] peerList;
     /// <summary>
-    /// Guards UpdateMatchmakingStateInGameRoom so OnReceivedMatchData runs once.
+    /// Guards UpdateMatchmakingStateInGameRoom so OnReceivedMatchData runs once per match.
     /// </summary>
     private bool ranCallback;
     private string masterData;
@@ -234,6 +234,7 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
     public void GoToMatch(double startTime, string roomName, bool responsibleForCreation, string[] nameArray, int[] ratingArray, string[] usedDataArray, string masterData) {
         peerList = new MatchmakingPlayerData[nameArray.Length];
         this.masterData = masterData;
+        ranCallback = false;
         for (int peerNumber = 0; peerNumber < nameArray.Length; peerNumber++) {
             peerList[peerNumber] = new MatchmakingPlayerData(nameArray[peerNumber], ratingArray[peerNumber], usedDataArray[peerNumber]);
         }
@@ -246,9 +247,10 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
     }
 
     /// <summary>
-    /// Returns at once unless PrepareToCreateMatch ran first. Waiting until PhotonNetwork.time
-    /// reaches startTime makes every peer leave at the shared moment. Preparing and InGameRoom both
-    /// make ShouldBeConnected false, so Update does not reconnect during the disconnect.
+    /// Returns at once unless PrepareToCreateMatch ran first, and stops if the preparing ends before
+    /// startTime. Waiting until PhotonNetwork.time reaches startTime makes every peer leave at the
+    /// shared moment. Preparing and InGameRoom both make ShouldBeConnected false, so Update does
+    /// not reconnect during the disconnect.
     /// </summary>
     IEnumerator CreateGameCoroutine(double startTime, string roomName) {
         if (state != MatchmakingState.PreparingToCreateGameRoom) {
@@ -256,6 +258,10 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
             yield break;
         }
         while (PhotonNetwork.time < startTime) {
+            // A timeout or cancel while waiting ends the preparing, and with it this match.
+            if (state != MatchmakingState.PreparingToCreateGameRoom) {
+                yield break;
+            }
             //we have to wait to hear from Photon to prevent our watch from going backwards :)
             yield return null;
         }
@@ -282,6 +288,10 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
             yield break;
         }
         while (PhotonNetwork.time < startTime) {
+            // A timeout or cancel while waiting ends the preparing, and with it this match.
+            if (state != MatchmakingState.PreparingToJoinGameRoom) {
+                yield break;
+            }
             //we have to wait to hear from Photon to prevent our watch from going backwards :)
             yield return null;
         }

@@ -141,6 +141,37 @@ public class MultiplayerTests
         return views;
     }
 
+    // Bob, in the matchmaking client's room, asks it to his match and sets it up to start later.
+    private static void BobsMatch(PhotonPlayer bob, int bobView, string game, double delay)
+    {
+        PhotonNetwork.OtherClientRPC(bob, bobView, PhotonNetwork.player, "AskToJoinMatch", game, "Bob", "12");
+        string[] names = { "Bob", PhotonNetwork.playerName };
+        PhotonNetwork.OtherClientRPC(bob, bobView, PhotonNetwork.player, "SetupMatch", PhotonNetwork.time + delay, game, names, new int[] { 900, 1 }, new string[] { "", "" }, "12");
+    }
+
+    [Fact]
+    public void AGuestWhoseInviteTimedOutStaysAndGetsTheDataOfEachLaterMatch()
+    {
+        World.Fresh();
+        int bobView;
+        ClientExample client = Scenes.MatchmakingClient();
+        PhotonPlayer bob = Rival("mm_bob", "Bob", 900, "", out bobView);
+        GUI.Click("START");
+        Assert.True(Until(() => client.manager.state == MatchmakingState.InMatchmakingRoom));
+        // Bob's first match starts after the guest's invite has timed out: the guest stays.
+        BobsMatch(bob, bobView, "game_1", 30);
+        HostLoop.RunFrames(31 * 60);
+        Assert.Equal(MatchmakingPublicState.Working, client.manager.GetPublicState());
+        // Two matches follow, the client going back to matchmaking after each: it gets the data of both.
+        for (int i = 2; i <= 3; i++)
+        {
+            Assert.True(Until(() => client.manager.state == MatchmakingState.InMatchmakingRoom));
+            BobsMatch(bob, bobView, "game_" + i, 2);
+            Assert.Contains("ClientExample.OnReceivedMatchData()", ConsoleLog.While(() => { Until(() => client.manager.GetPublicState() == MatchmakingPublicState.InGame, 200); HostLoop.Frame(); }));
+            client.manager.GoBackToMatchmaking();
+        }
+    }
+
     [Fact]
     public void TheBackButtonStopsMatchmakingAndReturnsToTheTournamentPanelWhoseRaceWorksAgain()
     {

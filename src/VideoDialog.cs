@@ -182,14 +182,17 @@ public class VideoDialog : MonoBehaviour
             }
 
             BoolContainer videoPlayed = new BoolContainer();
+            bool first = state == State.OFFERING_FIRST;
 
             yield return StartCoroutine(promotionalVideo.Play(videoPlayed));
 
             int i = currentVideoPriority + 1;
-            //If this video didn't work, try the next one down the chain
+            //If this video didn't work, try the next one down the chain (no reward was earned on the way)
             for (; !videoPlayed.Value && i < 5; i++)
             {
-                LoadVideoAndChangeState(false, i);
+                LoadVideoAndChangeState(first, i);
+                if (promotionalVideo == null)
+                    yield break;
 
                 yield return StartCoroutine(promotionalVideo.Play(videoPlayed));
             }                     
@@ -221,14 +224,17 @@ public class VideoDialog : MonoBehaviour
             }
 
             BoolContainer videoPlayed = new BoolContainer();
+            bool first = state == State.OFFERING_FIRST;
 
             yield return StartCoroutine(promotionalVideo.Play(videoPlayed));
 
             int i = currentVideoPriority + 1;
-            //If this video didn't work, try the next one down the chain
+            //If this video didn't work, try the next one down the chain (no reward was earned on the way)
             for (; !videoPlayed.Value && i < 5; i++)
             {
-                LoadVideoAndChangeState(false, i);
+                LoadVideoAndChangeState(first, i);
+                if (promotionalVideo == null)
+                    yield break;
 
                 yield return StartCoroutine(promotionalVideo.Play(videoPlayed));
             }                     

@@ -115,10 +115,11 @@ public class VideoLoadingPreference : MonoBehaviour
                     }
                 }
 
-                //Swap
-                int temp = sorted[i];
-                sorted[i] = sorted[min];
-                sorted[min] = temp;
+                //Move the minimum to i, shifting the ones before it up a place to keep their order
+                int temp = sorted[min];
+                for (int j = min; j > i; j--)
+                    sorted[j] = sorted[j - 1];
+                sorted[i] = temp;
             }
 
             for (int i = 0; i < _systemPriority.Count; i++)

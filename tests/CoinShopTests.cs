@@ -188,6 +188,37 @@ public class CoinShopTests
     }
 
     [Fact]
+    public void SuppliersOfEqualRankKeepTheirOrder()
+    {
+        World.Fresh();
+        // Vungle first; AdColony and AppCircle share rank 4 with the two the file leaves out.
+        VideoPreferencesServer.SetRanks(4, 4, 1);
+        GarageTests.Enter();
+        HostLoop.RunFrames(10);
+        Assert.Equal(new[] { 2, 3, 1, 4, 5 }, Array.ConvertAll(new[] { 0, 1, 2, 3, 4 }, i => Saved("VideoSupplierCache" + i)));
+    }
+
+    [Fact]
+    public void AVideoThatCannotPlayWithNoOtherSupplierLeftClosesTheDialogUnpaid()
+    {
+        World.Fresh();
+        GarageTests.Enter();
+        VungleAndroid.Reset();
+        OpenFreeStuff();
+        Assert.True(HostLoop.RunUntil(IntegrationFlurry.IsVideoAvailable, 600));
+        Tap("CoinShop(Clone)/FreeMP/Videos");
+        Assert.Equal(VideoSupplier.AppCircle, GameObject.Find("VideoDialog(Clone)").GetComponent<VideoDialog>().promotionalVideo.GetSupplier());
+        // The offered video is gone when Play is tapped, and no supplier after it has one.
+        FlurryAndroidManager.adNotAvailableForSpaceEvent("RW_VIDEO_AD");
+        Tap("VideoDialog(Clone)/Play");
+        HostLoop.RunFrames(10);
+
+        Assert.Null(GameObject.Find("VideoDialog(Clone)"));
+        Assert.Equal(0, Saved("MPMoney"));
+        Assert.Empty(HostLoop.Errors);
+    }
+
+    [Fact]
     public void TheVideoButtonDimsWhenNoVideoIsAvailable()
     {
         World.Fresh();

@@ -18,6 +18,7 @@ public class FriendsRedeemedChecker : MonoBehaviour
 		if(Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 			Destroy(gameObject);
+			yield break;
 		}
 		
 		if(running)

@@ -95,7 +95,7 @@ public class IntegrationFlurry
 
     public static void ShowAds()
     {
-        FlurryAndroid.displayAd(ADS_PLACEMENT, FlurryAdPlacement.FullScreen, 5);
+        FlurryAndroid.displayAd(ADS_PLACEMENT, FlurryAdPlacement.FullScreen, 5000L);
     }
 
     public static bool IsVideoPlaying()
@@ -110,7 +110,9 @@ public class IntegrationFlurry
         if (acVidObj == null)
             acVidObj = new GameObject("AppCircleVideo");
         
-        promotionalVideo = acVidObj.AddComponent<PromotionalVideoAppCircle>();
+        promotionalVideo = acVidObj.GetComponent<PromotionalVideoAppCircle>();
+        if (promotionalVideo == null)
+            promotionalVideo = acVidObj.AddComponent<PromotionalVideoAppCircle>();
 
         return promotionalVideo;
     }
@@ -202,7 +204,7 @@ public class IntegrationFlurry
                     promotionalVideo.VideoDidNotFinish();
                 }
             }
-            else
+            else if (!isPlaying)
             {
                 Money.Instance.UpdateMPMoney(10);
             }

@@ -59,6 +59,8 @@ public class RedeemCodePopup : MonoBehaviour
 			friendCode = "I53MH4E7";
 			
 			yield return StartCoroutine(popup.DisplayAndWait("Keyboard could not be opened.".ToUpper(), 2.0f));
+			
+			yield break;
 		}
 		else
 		{
@@ -94,6 +96,13 @@ public class RedeemCodePopup : MonoBehaviour
 		yield return StartCoroutine(GetMyCode());
 		
 		string myCode = outGetMyCode;
+		
+		if(myCode.Length == 0)
+		{
+			yield return StartCoroutine(popup.DisplayAndWait("Connection to server could not be estabilished.".ToUpper(), 2f));
+			
+			yield break;
+		}
 		
 		string url = URL + "redeem_code.php?mine=" + myCode + "&friend=" + friendCode;
 		WWW www = new WWW(url);

@@ -96,11 +96,11 @@ public class ValterixRankClientManager : MonoBehaviour
 			byte rcount= response.ReadByte();
 			for(int i=0; i<rcount; i++)
 			{
-				int carid=response.recieveInt();
-				int score=response.recieveInt();
+				int playerId=response.recieveInt();
+				int position=response.recieveInt();
 				string nick=response.recieveSmallString();
-				int rank=response.recieveInt();
-				response.rank.Add(new ValterixRankEntry(score, nick, rank, carid));
+				int points=response.recieveInt();
+				response.rank.Add(new ValterixRankEntry(position, nick, points, playerId));
 			}
 			
 			response.state=ValterixRankEnums.RankStateEnum.fetched;
@@ -152,11 +152,11 @@ public class ValterixRankClientManager : MonoBehaviour
             byte rcount = response.ReadByte();
             for (int i = 0; i < rcount; i++)
             {
-                int carid = response.recieveInt();
-                int score = response.recieveInt();
+                int playerId = response.recieveInt();
+                int position = response.recieveInt();
                 string nick = response.recieveSmallString();
-                int rank = response.recieveInt();
-                response.rank.Add(new ValterixRankEntry(score, nick, rank, carid));
+                int points = response.recieveInt();
+                response.rank.Add(new ValterixRankEntry(position, nick, points, playerId));
             }
 
             response.state = ValterixRankEnums.RankStateEnum.fetched;

@@ -7,8 +7,8 @@ public class ValterixRankEntry {
 	public int points;
 	public string name;
 	
-	public ValterixRankEntry(int Position, string name, int points, int id){
-		position = Position;
+	public ValterixRankEntry(int position, string name, int points, int id){
+		this.position = position;
 		this.name = name;
 		this.points = points;
 		this.id = id;

@@ -131,12 +131,12 @@ public class ValterixRankResponse{
 	public static string Md5Hex(string data) {
 		System.Security.Cryptography.MD5CryptoServiceProvider md5Hasher = new System.Security.Cryptography.MD5CryptoServiceProvider();
 		
-		byte[] hashedDataBytes = ((System.Security.Cryptography.HashAlgorithm) md5Hasher).ComputeHash(System.Text.Encoding.UTF8.GetBytes(data));
+		byte[] hashedDataBytes = md5Hasher.ComputeHash(System.Text.Encoding.UTF8.GetBytes(data));
 		
 		System.Text.StringBuilder hashedDataStringBuilder = new System.Text.StringBuilder ();
 		
 		foreach (byte hashByte in hashedDataBytes) {
-			hashedDataStringBuilder.Append (hashByte.ToString("x2").ToLower());
+			hashedDataStringBuilder.Append (hashByte.ToString("x2"));
 		}
 
 		return hashedDataStringBuilder.ToString ();
@@ -238,10 +238,9 @@ public class ValterixRankResponse{
 	
 	public ValterixRankEntry GetMyEntry(){
 		
-		ValterixRankEntry mre= rank.Find(delegate(ValterixRankEntry s){
+		return rank.Find(delegate(ValterixRankEntry s){
 			return s.id==ValteRixPlayerPrefs.GetInt("rankid"); 
 			
 		});
-		return mre;
 	}
 }

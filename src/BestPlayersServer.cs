@@ -55,7 +55,7 @@ public static class BestPlayersServer
                 form.AddField("infowinstreakcount", playerInfo.winStreakCount);
                 form.AddField("inforecordbadge", playerInfo.RecordBadge);
                 
-                int recordCount = playerInfo.leagueMode == 1? 13 : 0;
+                int recordCount = playerInfo.leagueMode == (int)GlobalVars.LeagueMode.CareerLeague ? 13 : 0;
                 form.AddField("tracknumber", recordCount);
                 
                 for(int track = 0; track < recordCount; ++track)

@@ -69,7 +69,7 @@ public class IntegrationFacebook : MonoBehaviour
 		opportunity = SharingOpportunity.DialogLeague;
 		ValterixPlayer savedValterixPlayer = ValterixPlayer.GetSavedValterixPlayer(GlobalVars.leagueMode);
 		iconUrl = "http://games.example/Roadwarriorurl/Badges/IMG_NAME.png";
-		iconUrl = iconUrl.Replace("IMG_NAME", "league_" + (savedValterixPlayer.leagueMode == 1 ? savedValterixPlayer.league.Value + 1 : 6));
+		iconUrl = iconUrl.Replace("IMG_NAME", "league_" + (savedValterixPlayer.leagueMode == (int)GlobalVars.LeagueMode.CareerLeague ? savedValterixPlayer.league.Value + 1 : 6));
 		mb.StartCoroutine(ShowDialog(mb));
 	}
 	

@@ -192,7 +192,7 @@ public class ValterixPlayer {
     }
 
     public static string LeagueModeString(string key, int mode) {
-        return mode == 0 ? key + RANDOM_KEY : key;
+        return mode == (int)GlobalVars.LeagueMode.RandomLeague ? key + RANDOM_KEY : key;
     }
 
     public static int GetLevelBadge(string key, int mode) {
@@ -369,14 +369,12 @@ public class ValterixPlayer {
     }
 
     public void UpdateWithResponse(ValterixRankResponse response, int ID, GlobalVars.LeagueMode leagueMode) {
-        int mode = (int) leagueMode;
-
         pointsToNextLeague = response.poitsNextLeague;
         league = (int) LeagueUtil.GetLeagueFromName(response.LeagueName);
         daysLeft = response.daysLeft;
         seasonId = response.seasonid;
 
-        if (mode == 0) {
+        if (leagueMode == GlobalVars.LeagueMode.RandomLeague) {
             GlobalVars.randomRankList = response.rank;
         } else {
             GlobalVars.leagueRankList = response.rank;

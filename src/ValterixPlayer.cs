@@ -114,28 +114,28 @@ public class ValterixPlayer {
         leagueMode = int.Parse(arr[19]);
         InitRecordArray((GlobalVars.LeagueMode) leagueMode);
 
-        wins = (HideInteger) int.Parse(arr[0]);
-        winStreak = (HideInteger) int.Parse(arr[1]);
-		kills = (HideInteger) int.Parse(arr[2]);
-		rankLastSeason = (HideInteger) int.Parse(arr[3]);
-		top50 = (HideInteger) int.Parse(arr[4]);
-		league = (HideInteger) int.Parse(arr[5]);
-		rankInLeague = (HideInteger) int.Parse(arr[6]);
-		score = (HideInteger) int.Parse(arr[7]);
-		pointsToNextLeague = (HideInteger) int.Parse(arr[8]);
-		runs = (HideInteger) int.Parse(arr[9]);
-        podiumRuns = (HideInteger) int.Parse(arr[10]);
-        bestTime = (HideInteger) int.Parse(arr[11]);
-        bestRankInBestLeague = (HideInteger) int.Parse(arr[12]);
-        bestLeague = (HideInteger) int.Parse(arr[13]);
+        wins = int.Parse(arr[0]);
+        winStreak = int.Parse(arr[1]);
+		kills = int.Parse(arr[2]);
+		rankLastSeason = int.Parse(arr[3]);
+		top50 = int.Parse(arr[4]);
+		league = int.Parse(arr[5]);
+		rankInLeague = int.Parse(arr[6]);
+		score = int.Parse(arr[7]);
+		pointsToNextLeague = int.Parse(arr[8]);
+		runs = int.Parse(arr[9]);
+        podiumRuns = int.Parse(arr[10]);
+        bestTime = int.Parse(arr[11]);
+        bestRankInBestLeague = int.Parse(arr[12]);
+        bestLeague = int.Parse(arr[13]);
         seasonId = int.Parse(arr[14]);
         daysLeft = int.Parse(arr[15]);
         string[] arrRecordInLevel = arr[16].Split(new char[] { '$' });
         for (int i = 0; i < hasRecordInLevel.Length; i++) {
             hasRecordInLevel[i] = int.Parse(arrRecordInLevel[i]);
         }
-        rankRelative = (HideInteger) int.Parse(arr[17]);
-        lastLeague = (HideInteger) int.Parse(arr[18]);
+        rankRelative = int.Parse(arr[17]);
+        lastLeague = int.Parse(arr[18]);
 	}
 
     private void InitRecordArray(GlobalVars.LeagueMode lm) {
@@ -162,18 +162,18 @@ public class ValterixPlayer {
     }
 
     public void InitRandomDebug() {
-        runs = (HideInteger) GenerateRandomMetric(DebugMetricType.Medium);
-        wins = (HideInteger) Mathf.FloorToInt(runs * UnityEngine.Random.Range(0.05f, 0.35f));
-        podiumRuns = (HideInteger) Mathf.CeilToInt(wins * UnityEngine.Random.Range(1.5f, 4.5f));
-        winStreak = (HideInteger) (int) Mathf.Floor(Mathf.Pow(UnityEngine.Random.value * wins, 0.3f));
-        kills = (HideInteger) GenerateRandomMetric(DebugMetricType.Medium);
-        rankLastSeason = (HideInteger) UnityEngine.Random.Range(1, 1000000);
-        top50 = (HideInteger) (UnityEngine.Random.value < 0.3f ? 1 : 0);
-        league = (HideInteger) UnityEngine.Random.Range(0, 5);
-        rankInLeague = (HideInteger) UnityEngine.Random.Range(1, 1000000);
-        score = (HideInteger) GenerateRandomMetric(DebugMetricType.High);
-        pointsToNextLeague = (HideInteger) (GenerateRandomMetric(DebugMetricType.High) / 4);
-        bestTime = (HideInteger) 0;
+        runs = GenerateRandomMetric(DebugMetricType.Medium);
+        wins = Mathf.FloorToInt(runs * UnityEngine.Random.Range(0.05f, 0.35f));
+        podiumRuns = Mathf.CeilToInt(wins * UnityEngine.Random.Range(1.5f, 4.5f));
+        winStreak = (int) Mathf.Floor(Mathf.Pow(UnityEngine.Random.value * wins, 0.3f));
+        kills = GenerateRandomMetric(DebugMetricType.Medium);
+        rankLastSeason = UnityEngine.Random.Range(1, 1000000);
+        top50 = UnityEngine.Random.value < 0.3f ? 1 : 0;
+        league = UnityEngine.Random.Range(0, 5);
+        rankInLeague = UnityEngine.Random.Range(1, 1000000);
+        score = GenerateRandomMetric(DebugMetricType.High);
+        pointsToNextLeague = GenerateRandomMetric(DebugMetricType.High) / 4;
+        bestTime = 0;
         bestRankInBestLeague = (UnityEngine.Random.value < 0.3f ? -1 : UnityEngine.Random.Range(1, 10000));
         bestLeague = Mathf.Min(UnityEngine.Random.Range(0, 5), league);
     }
@@ -229,7 +229,7 @@ public class ValterixPlayer {
         int lastSeasonId = ValteRixPlayerPrefs.GetInt(LeagueModeString(SEASON_ID_KEY, mode));
         if (lastSeasonId > 0 && lastSeasonId != player.seasonId) {
             int lastSeasonLeague = ValteRixPlayerPrefs.GetInt(LeagueModeString(LEAGUE_KEY, mode));
-            player.lastLeague = (HideInteger) lastSeasonLeague;
+            player.lastLeague = lastSeasonLeague;
             if (lastSeasonLeague != player.league) {
                 if (lastSeasonLeague < player.league) {
                     ValteRixPlayerPrefs.SetInt(LeagueModeString(BADGE_LEVEL_LAST_SEASON_KEY, mode), 1);

@@ -65,7 +65,7 @@ public class BadgeInstantiator : MonoBehaviour
 			return slot;
 		if (IsTop20(player))
 			return Badge.Top20;
-		return (int)player.rankRelative > 8 ? Badge.League : Badge.Top8P;
+		return player.rankRelative > 8 ? Badge.League : Badge.Top8P;
 	}
 
 	/// <summary>
@@ -105,19 +105,19 @@ public class BadgeInstantiator : MonoBehaviour
 		switch (badge)
 		{
 		case Badge.Wins:
-			return GetLevel(winsLimits, (int)player.wins);
+			return GetLevel(winsLimits, player.wins);
 		case Badge.Kills:
-			return GetLevel(killsLimits, (int)player.kills);
+			return GetLevel(killsLimits, player.kills);
 		case Badge.WinStreak:
-			return GetLevel(winStreakLimits, (int)player.winStreak);
+			return GetLevel(winStreakLimits, player.winStreak);
 		case Badge.LastSeason:
-			return GetLeagueLevel((int)player.lastLeague);
+			return GetLeagueLevel(player.lastLeague);
 		case Badge.Record:
 			return player.RecordBadge - 1;
 		case Badge.Top8P:
-			return (int)player.rankRelative <= 8 ? GetLeagueLevel((int)player.league) : -1;
+			return player.rankRelative <= 8 ? GetLeagueLevel(player.league) : -1;
 		case Badge.League:
-			return GetLeagueLevel((int)player.league);
+			return GetLeagueLevel(player.league);
 		case Badge.Top20:
 			return IsTop20(player) ? 0 : -1;
 		default:
@@ -158,7 +158,7 @@ public class BadgeInstantiator : MonoBehaviour
 
 	private bool IsTop20(ValterixPlayer player)
 	{
-		return (int)player.rankInLeague <= 20 && (int)player.league == (int)League.Warriors
+		return player.rankInLeague <= 20 && player.league == (int)League.Warriors
 			&& player.leagueMode == (int)GlobalVars.LeagueMode.RandomLeague;
 	}
 

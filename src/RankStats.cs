@@ -59,12 +59,12 @@ public class RankStats : MonoBehaviour
 
         if (GlobalVars.leagueMode == GlobalVars.LeagueMode.CareerLeague)
         {
-            SetBossImage((int)playerInfo.league);
+            SetBossImage(playerInfo.league);
             GameObject.Find("Bet").GetComponent<BetCost>().UpdateLeague((League) playerInfo.league.Value);
         }
         else
         {
-            SetBossImage((int) ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).league);
+            SetBossImage(ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).league);
         }
 
         if (!showBadgeDialogs)
@@ -78,14 +78,14 @@ public class RankStats : MonoBehaviour
         int v;
 
         savedLevel = ValteRixPlayerPrefs.GetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_WINS_KEY, (int)GlobalVars.leagueMode));
-        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Wins, (int)playerInfo.wins);
+        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Wins, playerInfo.wins);
         if(actualLevel>savedLevel) {
             ValteRixPlayerPrefs.SetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_WINS_KEY, (int)GlobalVars.leagueMode), actualLevel);
             yield return StartCoroutine(alertDialog.ShowWinBadge(Badge.Wins, playerInfo));
         }
 
         savedLevel = ValteRixPlayerPrefs.GetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_KILLS_KEY, (int)GlobalVars.leagueMode));
-        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Kills, (int)playerInfo.kills);
+        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Kills, playerInfo.kills);
         if (actualLevel > savedLevel)
         {
             ValteRixPlayerPrefs.SetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_KILLS_KEY, (int)GlobalVars.leagueMode), actualLevel);
@@ -183,7 +183,7 @@ public class RankStats : MonoBehaviour
         {
             ValteRixPlayerPrefs.SetInt("SetLeagueFirstTime", 1);
             GameObject leagueScreen = Instantiate( leagueInfoScreen) as GameObject;
-            leagueScreen.GetComponent<LeagueInfo>().SetInfo((int)playerInfo.league);
+            leagueScreen.GetComponent<LeagueInfo>().SetInfo(playerInfo.league);
             Vector3 camPos = GameObject.Find("HUDCamera").transform.position;
             leagueScreen.transform.position = new Vector3(camPos.x, camPos.y, camPos.z + 3.0f);
             while (leagueScreen != null)
@@ -225,13 +225,13 @@ public class RankStats : MonoBehaviour
         {
             SpriteText non = nextLeagueStats.gameObject.GetComponent<SpriteText>();
             non.gameObject.SetActiveRecursively(false);
-            bestRankStats.Text = (int)player.bestRankInBestLeague > 0 ?
+            bestRankStats.Text = player.bestRankInBestLeague > 0 ?
                 "#" + player.bestRankInBestLeague + " Random" :
                 "#";
         }
 
         podiumRatioStats.Text = "" + player.podiumRuns + "%";
-        bestTimeStats.Text = ResultScreen.FormatTime((int)player.bestTime);
+        bestTimeStats.Text = ResultScreen.FormatTime(player.bestTime);
         killsStats.Text = "" + player.kills;
     }
 

@@ -10,9 +10,8 @@ public class AccountBadgeController : MonoBehaviour
 		// Until credentials initialize, the active state is left as it was.
 		if (CredentialManager.Initialized)
 		{
-			bool flag = CredentialManager.HasFacebookId();
-			flag = (flag || CredentialManager.HasGreeId());
-			base.gameObject.SetActiveRecursively(!ValteRixPlayerPrefs.HasKey("rankuser") || !flag);
+			bool linked = CredentialManager.HasFacebookId() || CredentialManager.HasGreeId();
+			gameObject.SetActiveRecursively(!ValteRixPlayerPrefs.HasKey("rankuser") || !linked);
 		}
 	}
 }

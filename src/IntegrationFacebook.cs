@@ -133,8 +133,7 @@ public class IntegrationFacebook : MonoBehaviour
 	public static bool IsLoggedIn()
 	{
 		Init();
-		bool result = isSessionValid();
-		return result;
+		return isSessionValid();
 	}
 	
 	// callbacks for sharing

@@ -19,8 +19,7 @@ public class Localization {
         if (dict == null) {
             Debug.LogError("U r doin't wrong dude!");
         }
-        string v = dict[key.ToString()].Replace("\\n", "\n");
-        return v;
+        return dict[key].Replace("\\n", "\n");
     }
 
     private static void initializeDictionary() {

@@ -290,7 +290,7 @@ public static class ValteRixPlayerPrefs {
 		List<string> ret = new List<string>();
 		for(int i = 0; i < list.Count; i++)
 			ret.Add(GetString(list[i]));
-		return ret;;
+		return ret;
 	}
 
 	public static void SetStringList(Dictionary<string, string> dict)
@@ -450,7 +450,7 @@ public static class ValteRixPlayerPrefs {
 			return;
 
 		string ss = PlayerPrefsToString();
-		byte[] se = Encode(ss.ToString());
+		byte[] se = Encode(ss);
 
 		try {
 			FileStream file = new FileStream(backupPath, FileMode.Create, FileAccess.Write);

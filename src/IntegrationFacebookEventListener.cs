@@ -3,32 +3,25 @@
  * events into a simple success or failure result recorded through IntegrationFacebook, logging
  * each one.
  */
-using System;
 using UnityEngine;
 
 public class IntegrationFacebookEventListener : MonoBehaviour
 {
-	public IntegrationFacebookEventListener()
-	{
-	}
-
 	private void Awake()
 	{
-		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+		DontDestroyOnLoad(gameObject);
 	}
 
 	private void OnEnable()
 	{
-		FacebookManager.sessionOpenedEvent += new Action(this.sessionOpenedEvent);
-		FacebookManager.loginFailedEvent += new Action<Prime31.P31Error>(this.loginFailedEvent);
+		FacebookManager.sessionOpenedEvent += sessionOpenedEvent;
+		FacebookManager.loginFailedEvent += loginFailedEvent;
 	}
 
 	private void OnDisable()
 	{
-		// Removing a new delegate still detaches the handler added in OnEnable, because delegates
-		// for the same instance method compare equal.
-		FacebookManager.sessionOpenedEvent -= new Action(this.sessionOpenedEvent);
-		FacebookManager.loginFailedEvent -= new Action<Prime31.P31Error>(this.loginFailedEvent);
+		FacebookManager.sessionOpenedEvent -= sessionOpenedEvent;
+		FacebookManager.loginFailedEvent -= loginFailedEvent;
 	}
 
 	private void sessionOpenedEvent()

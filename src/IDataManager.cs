@@ -73,24 +73,24 @@ public abstract class IDataManager : MonoBehaviour
 			{
 				int decals = 0;
 				int strips = 0;
-				int acces = 0;
+				int accessories = 0;
 				int armor = 0;
 				int boost = 0;
 				int speed = 0;
 				decalMask.TryGetElement(i, ref decals);
 				stripMask.TryGetElement(i, ref strips);
-				accessoriesMask.TryGetElement(i, ref acces);
+				accessoriesMask.TryGetElement(i, ref accessories);
 				armorUpgradeLevels.TryGetElement(i, ref armor);
 				boostUpgradeLevels.TryGetElement(i, ref boost);
 				speedUpgradeLevels.TryGetElement(i, ref speed);
-				sum += _carInstantiator.GetCarFullValue(i, decals, strips, acces, armor, boost, speed);
+				sum += _carInstantiator.GetCarFullValue(i, decals, strips, accessories, armor, boost, speed);
 			}
 		}
 		int ownedWeapons;
 		integerDictionary.TryGetValue("OwnedWeapons", out ownedWeapons);
-		string weaponLeves;
-		stringDictionary.TryGetValue("WeaponLevel", out weaponLeves);
-		int[] weaponLevelArray = ValteRixPlayerPrefs.StringToIntArray(weaponLeves);
+		string weaponLevels;
+		stringDictionary.TryGetValue("WeaponLevel", out weaponLevels);
+		int[] weaponLevelArray = ValteRixPlayerPrefs.StringToIntArray(weaponLevels);
 		for(int i=0; i<weaponLevelArray.Length; i++)
 		{
 			int level = weaponLevelArray[i];

@@ -214,8 +214,8 @@ public class RankStats : MonoBehaviour
 
         if (GlobalVars.leagueMode == GlobalVars.LeagueMode.CareerLeague)
         {
-            SpriteText non = nextLeagueStats.gameObject.GetComponent<SpriteText>();
-            non.gameObject.SetActiveRecursively(true);
+            SpriteText nextLeagueText = nextLeagueStats.gameObject.GetComponent<SpriteText>();
+            nextLeagueText.gameObject.SetActiveRecursively(true);
             nextLeagueStats.Text = "" + (player.league.Value == (int) League.Warriors ? 0 : player.pointsToNextLeague.Value);
             bestRankStats.Text = player.bestRankInBestLeague.Value > 0 ? 
                 "#" + player.bestRankInBestLeague.Value + " " + LeagueUtil.GetName((League)player.bestLeague.Value) : 
@@ -223,8 +223,8 @@ public class RankStats : MonoBehaviour
         }
         else
         {
-            SpriteText non = nextLeagueStats.gameObject.GetComponent<SpriteText>();
-            non.gameObject.SetActiveRecursively(false);
+            SpriteText nextLeagueText = nextLeagueStats.gameObject.GetComponent<SpriteText>();
+            nextLeagueText.gameObject.SetActiveRecursively(false);
             bestRankStats.Text = player.bestRankInBestLeague > 0 ?
                 "#" + player.bestRankInBestLeague + " Random" :
                 "#";

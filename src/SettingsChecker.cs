@@ -57,11 +57,11 @@ public class SettingsChecker : MonoBehaviour {
 		Application.Quit();
 	}
 
-	private void AlertBtnClicked(string BtnName)
+	private void AlertBtnClicked(string buttonName)
 	{
 		// Only the localized yes label opens the market URL picked by marketVendor; any other
 		// button just quits.
-		if (BtnName == Localization.get(Messages.YesExclamation))
+		if (buttonName == Localization.get(Messages.YesExclamation))
 			Application.OpenURL(ValterixSettings.MarketURL[(int)ValterixSettings.marketVendor]);
 		Application.Quit();
 	}

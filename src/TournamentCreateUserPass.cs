@@ -86,11 +86,11 @@ public class TournamentCreateUserPass : MonoBehaviour
             CreateBtn.transform.GetChild(0).rotation = Quaternion.identity;
     }
 
-    IEnumerator rotate(Transform backButton)
+    IEnumerator rotate(Transform button)
     {
-        backButton.rotation = new Quaternion(0, 0, 1, 0);
+        button.rotation = new Quaternion(0, 0, 1, 0);
         yield return new WaitForSeconds(0.25f);
-        backButton.rotation = Quaternion.identity;
+        button.rotation = Quaternion.identity;
     }
 
     IEnumerator SetRankID()

@@ -32,8 +32,8 @@ public class TournamentFacebookLogin : MonoBehaviour
 
         message.Text = string.Empty;
         loadingImg.gameObject.active = false;
-        IUIObject CreateBtn_ = (IUIObject)CreateBtn.GetComponent(typeof(IUIObject));
-        CreateBtn_.AddInputDelegate(new EZInputDelegate(Create));
+        IUIObject createButton = (IUIObject)CreateBtn.GetComponent(typeof(IUIObject));
+        createButton.AddInputDelegate(new EZInputDelegate(Create));
 
 
         if (ValteRixPlayerPrefs.HasIntKey("rankid"))
@@ -165,9 +165,9 @@ public class TournamentFacebookLogin : MonoBehaviour
     }
 
 
-    private void GetFacebookInfo(string msn, object obj)
+    private void GetFacebookInfo(string error, object obj)
     {
-        print("DEVLOG MSN = " + msn);
+        print("DEVLOG MSN = " + error);
         response = obj;
         graphRequestArrived = true;
     }
@@ -320,11 +320,11 @@ public class TournamentFacebookLogin : MonoBehaviour
         }
     }
 
-    private IEnumerator rotate(Transform backButton)
+    private IEnumerator rotate(Transform button)
     {
-        backButton.rotation = new Quaternion(0, 0, 1, 0);
+        button.rotation = new Quaternion(0, 0, 1, 0);
         yield return(new WaitForSeconds(0.25f));
-        backButton.rotation = Quaternion.identity;
+        button.rotation = Quaternion.identity;
     }
 
     #region facebook

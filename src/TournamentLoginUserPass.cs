@@ -21,8 +21,8 @@ public class TournamentLoginUserPass : MonoBehaviour
         {
             img.gameObject.active = false;
         }
-        IUIObject LoginButton = (IUIObject)LoginBtn.GetComponent(typeof(IUIObject));
-        LoginButton.AddInputDelegate(new EZInputDelegate(Login));
+        IUIObject loginButton = (IUIObject)LoginBtn.GetComponent(typeof(IUIObject));
+        loginButton.AddInputDelegate(new EZInputDelegate(Login));
 
         if (ValteRixPlayerPrefs.HasIntKey("rankid"))
         {

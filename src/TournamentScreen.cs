@@ -95,11 +95,11 @@ public class TournamentScreen : MonoBehaviour
 		if (resp.connectionState == ValterixRankEnums.RankStateEnum.failed)
 		{
 			// updating
-			Ping varPing = new Ping(ValterixSettings.pingAddress);
+			Ping ping = new Ping(ValterixSettings.pingAddress);
 			yield return new WaitForSeconds(1);
-			Debug.Log ("Pinged: "+varPing.isDone + " in "+varPing.time);
+			Debug.Log ("Pinged: "+ping.isDone + " in "+ping.time);
 			
-			if(varPing.isDone && varPing.time >= 0) 
+			if(ping.isDone && ping.time >= 0) 
 				StartCoroutine(_mainMenu.rwdialog.ShowServerUpdate());
 			else
 				StartCoroutine(_mainMenu.rwdialog.ShowOffline());

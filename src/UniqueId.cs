@@ -15,11 +15,11 @@ public static class UniqueId
         {
             if (id == null)
             {
-                string id_ = ValteRixPlayerPrefs.GetString("UniqueId");
+                string stored = ValteRixPlayerPrefs.GetString("UniqueId");
                 // A stored value of any other length is replaced with a newly generated one.
-                if (id_.Length == 32)
+                if (stored.Length == 32)
                 {
-                    id = id_;
+                    id = stored;
                 }
                 else
                 {

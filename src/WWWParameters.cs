@@ -65,12 +65,12 @@ public static class WWWParameters
 			yield break;
 		}
 		
-		Dictionary<string, object> dicfed = Prime31.JsonExtensions.dictionaryFromJson(answer);
-		if(dicfed!=null){
-			foreach(string s in dicfed.Keys){
+		Dictionary<string, object> values = Prime31.JsonExtensions.dictionaryFromJson(answer);
+		if(values!=null){
+			foreach(string s in values.Keys){
 				// Existing keys are overwritten and other entries kept; a non-numeric value throws
 				// here, leaving fetched false.
-				result[s]=Convert.ToInt32(dicfed[s]);
+				result[s]=Convert.ToInt32(values[s]);
 			}
 		}
 		fetched=true;

@@ -4,7 +4,8 @@
  */
 using System;
 using UnityEngine;
-using System.Collections;using System.Collections.Generic;
+using System.Collections;
+using System.Collections.Generic;
 
 public static class WWWParameters
 {

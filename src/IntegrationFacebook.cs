@@ -36,12 +36,12 @@ public class IntegrationFacebook : MonoBehaviour
 	public static string facebookUserEmail = "";
 	public static bool loggingIn = false;
 	
-	private static string iconUrl = "http://games.example/images/games/road_warrior/Icon.png";
+	private static string iconUrl = GlobalVars.ICON_URL;
 	
 	public static void SendCode(MonoBehaviour mb)
 	{
 		opportunity = SharingOpportunity.Code;
-		iconUrl = "http://games.example/images/games/road_warrior/Icon.png";
+		iconUrl = GlobalVars.ICON_URL;
 		mb.StartCoroutine(ShowDialog(mb));
 	}
 	
@@ -49,7 +49,7 @@ public class IntegrationFacebook : MonoBehaviour
 	{
 		IntegrationFacebook.time = time;
 		opportunity = SharingOpportunity.Race;
-		iconUrl = "http://games.example/images/games/road_warrior/Icon.png";
+		iconUrl = GlobalVars.ICON_URL;
 		mb.StartCoroutine(ShowDialog(mb));
 	}
 	
@@ -106,7 +106,7 @@ public class IntegrationFacebook : MonoBehaviour
 			{
 				string text = GetSharingText();
 				Dictionary<string, string> parameters = new Dictionary<string, string> {
-					{ "link", "http://games.example/game.php?id=7" },
+					{ "link", GlobalVars.VALTERIX_ROADWARRIOR_URL },
 					{ "name", text },
 					{ "picture", iconUrl }
 				};

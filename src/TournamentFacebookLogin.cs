@@ -378,7 +378,7 @@ public class TournamentFacebookLogin : MonoBehaviour
 
         if (giveReward)
         {
-            int cashTemp = ValteRixPlayerPrefs.GetInt("MPMoney", 10);
+            int cashTemp = ValteRixPlayerPrefs.GetInt("MPMoney", GlobalVars.initialMP);
             cashTemp += 20;
             ValteRixPlayerPrefs.SetInt("MPMoney", cashTemp);
             ValteRixPlayerPrefs.Save(true);

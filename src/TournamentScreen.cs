@@ -96,7 +96,7 @@ public class TournamentScreen : MonoBehaviour
 		{
 			// updating
 			Ping ping = new Ping(ValterixSettings.pingAddress);
-			yield return new WaitForSeconds(1);
+			yield return new WaitForSeconds(GlobalVars.pingTestTimeout);
 			Debug.Log ("Pinged: "+ping.isDone + " in "+ping.time);
 			
 			if(ping.isDone && ping.time >= 0) 

@@ -59,12 +59,12 @@ public class RankStats : MonoBehaviour
 
         if (GlobalVars.leagueMode == GlobalVars.LeagueMode.CareerLeague)
         {
-            SetBossImage((int)playerInfo.league);
+            SetBossImage(playerInfo.league);
             GameObject.Find("Bet").GetComponent<BetCost>().UpdateLeague((League) playerInfo.league.Value);
         }
         else
         {
-            SetBossImage((int) ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).league);
+            SetBossImage(ValterixPlayer.GetSavedValterixPlayer(GlobalVars.LeagueMode.CareerLeague).league);
         }
 
         if (!showBadgeDialogs)
@@ -78,14 +78,14 @@ public class RankStats : MonoBehaviour
         int v;
 
         savedLevel = ValteRixPlayerPrefs.GetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_WINS_KEY, (int)GlobalVars.leagueMode));
-        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Wins, (int)playerInfo.wins);
+        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Wins, playerInfo.wins);
         if(actualLevel>savedLevel) {
             ValteRixPlayerPrefs.SetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_WINS_KEY, (int)GlobalVars.leagueMode), actualLevel);
             yield return StartCoroutine(alertDialog.ShowWinBadge(Badge.Wins, playerInfo));
         }
 
         savedLevel = ValteRixPlayerPrefs.GetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_KILLS_KEY, (int)GlobalVars.leagueMode));
-        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Kills, (int)playerInfo.kills);
+        actualLevel = badgeInstantiator.GetCurrentLimit(Badge.Kills, playerInfo.kills);
         if (actualLevel > savedLevel)
         {
             ValteRixPlayerPrefs.SetInt(ValterixPlayer.LeagueModeString(ValterixPlayer.BADGE_LEVEL_KILLS_KEY, (int)GlobalVars.leagueMode), actualLevel);
@@ -183,7 +183,7 @@ public class RankStats : MonoBehaviour
         {
             ValteRixPlayerPrefs.SetInt("SetLeagueFirstTime", 1);
             GameObject leagueScreen = Instantiate( leagueInfoScreen) as GameObject;
-            leagueScreen.GetComponent<LeagueInfo>().SetInfo((int)playerInfo.league);
+            leagueScreen.GetComponent<LeagueInfo>().SetInfo(playerInfo.league);
             Vector3 camPos = GameObject.Find("HUDCamera").transform.position;
             leagueScreen.transform.position = new Vector3(camPos.x, camPos.y, camPos.z + 3.0f);
             while (leagueScreen != null)
@@ -214,8 +214,8 @@ public class RankStats : MonoBehaviour
 
         if (GlobalVars.leagueMode == GlobalVars.LeagueMode.CareerLeague)
         {
-            SpriteText non = nextLeagueStats.gameObject.GetComponent<SpriteText>();
-            non.gameObject.SetActiveRecursively(true);
+            SpriteText nextLeagueText = nextLeagueStats.gameObject.GetComponent<SpriteText>();
+            nextLeagueText.gameObject.SetActiveRecursively(true);
             nextLeagueStats.Text = "" + (player.league.Value == (int) League.Warriors ? 0 : player.pointsToNextLeague.Value);
             bestRankStats.Text = player.bestRankInBestLeague.Value > 0 ? 
                 "#" + player.bestRankInBestLeague.Value + " " + LeagueUtil.GetName((League)player.bestLeague.Value) : 
@@ -223,15 +223,15 @@ public class RankStats : MonoBehaviour
         }
         else
         {
-            SpriteText non = nextLeagueStats.gameObject.GetComponent<SpriteText>();
-            non.gameObject.SetActiveRecursively(false);
-            bestRankStats.Text = (int)player.bestRankInBestLeague > 0 ?
+            SpriteText nextLeagueText = nextLeagueStats.gameObject.GetComponent<SpriteText>();
+            nextLeagueText.gameObject.SetActiveRecursively(false);
+            bestRankStats.Text = player.bestRankInBestLeague > 0 ?
                 "#" + player.bestRankInBestLeague + " Random" :
                 "#";
         }
 
         podiumRatioStats.Text = "" + player.podiumRuns + "%";
-        bestTimeStats.Text = ResultScreen.FormatTime((int)player.bestTime);
+        bestTimeStats.Text = ResultScreen.FormatTime(player.bestTime);
         killsStats.Text = "" + player.kills;
     }
 

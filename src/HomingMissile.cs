@@ -88,7 +88,7 @@ public class HomingMissile : Missile2 {
 			Vector3 direction = (target.transform.position-transform.position).normalized*speedAfterActivation;
 			speed = Vector3.RotateTowards(speed, direction, fact*Time.deltaTime, 60*Time.deltaTime);
 			speedMagnitude = speed.magnitude;
-			transform.rotation = Quaternion.Euler(0, 0, 57.29578f*Mathf.Atan2(speed.y, speed.x));
+			transform.rotation = Quaternion.Euler(0, 0, Mathf.Rad2Deg*Mathf.Atan2(speed.y, speed.x));
 		}
 	}
 

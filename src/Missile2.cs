@@ -81,7 +81,7 @@ public class Missile2 : Projectile {
 			Vector3 direction = (target.transform.position-transform.position).normalized*launchSpeed.magnitude;
 			speed = direction;
 			speedMagnitude = speed.magnitude;
-			transform.rotation = Quaternion.Euler(0, 0, 57.29578f*Mathf.Atan2(speed.y, speed.x));
+			transform.rotation = Quaternion.Euler(0, 0, Mathf.Rad2Deg*Mathf.Atan2(speed.y, speed.x));
 		}
 	}
 

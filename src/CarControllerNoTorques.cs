@@ -225,7 +225,7 @@ public static class TrackUtils
 	/// <returns>Used to retrieve the new track</returns>
 	public static int GetRandomTrack()
 	{
-		return Random.Range(0, 13);
+		return Random.Range(0, (int)Track.Number);
 	}
 
 	public static int GetRandomTrackForAllNitro()
@@ -235,7 +235,7 @@ public static class TrackUtils
 
 		do
 		{
-			r = Random.Range(0, 13);
+			r = Random.Range(0, (int)Track.Number);
 			t = (Track)r;
 
 		} while (t == Track.DoomedDistrict || t == Track.WinterHazard);

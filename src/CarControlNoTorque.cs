@@ -338,7 +338,7 @@ public class CarControlNoTorque : MonoBehaviour {
                 RaycastHit hit;
                 if (Physics.Raycast(currentPosition + Vector3.up * 0.5f, Vector3.down, out hit, float.PositiveInfinity, groundLayerMask)) {
                     if (hit.collider.gameObject.name.Equals("TunnelAvoidance")) { // Original name, keep it like this to support old trails
-                        transform.position = (Vector3) RaceControl.instance.ClosestCheckPoint(currentPosition);
+                        transform.position = RaceControl.instance.ClosestCheckPoint(currentPosition);
                         transform.rotation = Quaternion.identity;
                     } else {
                         transform.position = hit.point + hit.normal;

@@ -415,7 +415,7 @@ public class CarControllerRemotePlayer : CarControllerBase {
 			Vector2 calculatedPosition = Vector2.zero;
 			Vector2 calculatedVelocity = Vector2.zero;
 
-			float distanceToCameraSqr = ((Vector2)position - (Vector2)Camera.mainCamera.transform.position).sqrMagnitude;
+			float distanceToCameraSqr = (position - (Vector2)Camera.mainCamera.transform.position).sqrMagnitude;
 			if(distanceToCameraSqr < simulationDistanceSqr) {
 				ccnt.SetSimulationEnabled();
 

@@ -13,7 +13,7 @@ public class HUDFPS : MonoBehaviour
 	
 	void Start()
 		{
-			if (!(bool)guiText)
+			if (!guiText)
 			{
 				Debug.Log("UtilityFramesPerSecond needs a GUIText component!");
 				enabled = false;

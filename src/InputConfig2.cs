@@ -80,7 +80,7 @@ public class InputConfig2 : InputConfigBase
 				RaycastHit hit;
 				bool is_raycast = Physics.Raycast(r, out hit, 10);
 				if (is_raycast) {
-					colliders.Add((Collider)hit.collider);
+					colliders.Add(hit.collider);
 				}
 			}
 		}

@@ -68,7 +68,7 @@ public class PauseGUI : MonoBehaviour {
         accelerometerSlider.Value = 2 - ValteRixPlayerPrefs.GetInt("InputConfig", 1);
         accelerometerSlider.defaultValue = accelerometerSlider.Value;
 
-        namesSlider = (UISlider) transform.FindChild("ShowNames").FindChild("Slider").GetComponent<UISlider>();
+        namesSlider = transform.FindChild("ShowNames").FindChild("Slider").GetComponent<UISlider>();
         namesSlider.AddInputDelegate(this.OnNamesReleased);
         namesSlider.SetValueChangedDelegate(this.OnNamesChanged);
         namesSlider.Value = ValteRixPlayerPrefs.GetInt("DisplayOpponentNames", 1) - 1;
@@ -212,7 +212,7 @@ public class PauseGUI : MonoBehaviour {
 
     private void OnAccelerometerChanged(IUIObject obj) {
         int val = localPlayerInstance.PlayerInputConfig;
-        int newVal = (int) 2 - Mathf.RoundToInt((obj as UISlider).Value);
+        int newVal = 2 - Mathf.RoundToInt((obj as UISlider).Value);
         if(val != newVal) {
             localPlayerInstance.PlayerInputConfig = newVal;
         }
@@ -245,7 +245,7 @@ public class PauseGUI : MonoBehaviour {
 
     private void ToggleNames() {
         GlobalVars.displayOpponentNames = !GlobalVars.displayOpponentNames;
-        int val = (int)(2 - Mathf.RoundToInt(namesSlider.Value));
+        int val = 2 - Mathf.RoundToInt(namesSlider.Value);
         namesSlider.Value = val - 1;
     }
 

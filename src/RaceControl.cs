@@ -130,7 +130,7 @@ public class RaceControl : MonoBehaviour
 	private void PlayStartEngineSound()
 	{
 		PlayerSoundController psc = GetPlayerCar().GetComponent<CarControlNoTorque>().playerSound;
-		if ((bool) psc) {
+		if (psc) {
 			psc.OnEngineStart ();
 		}
 	}
@@ -531,7 +531,7 @@ public class RaceControl : MonoBehaviour
 
 		//Stop Engine Sound for focused car
 		PlayerSoundController psc = GetPlayerCar().GetComponent<CarControlNoTorque>().playerSound;
-		if ((bool) psc) {
+		if (psc) {
 			psc.OnEngineStop ();
 		}
 		
@@ -648,7 +648,7 @@ public class RaceControl : MonoBehaviour
 			ValteRixPlayerPrefs.SetInt("StartCountdown", n - 1);
 			if (n == 1)
 			{
-				ValteRixPlayerPrefs.SetInt("HasBossToShow", (int)1);
+				ValteRixPlayerPrefs.SetInt("HasBossToShow", 1);
 			}
 		}
 		else
@@ -657,7 +657,7 @@ public class RaceControl : MonoBehaviour
 			{
 				if (RaceSettings.Instance.specialRule == SpecialRule.BossRace)
 				{
-					ValteRixPlayerPrefs.SetInt("DefeatedBoss" + RaceSettings.Instance.internalBossName, (int)1);
+					ValteRixPlayerPrefs.SetInt("DefeatedBoss" + RaceSettings.Instance.internalBossName, 1);
 
 					// DefeatedBoss = 1 means boss was defeated
 					// RacesDoneFor = 1, previously the boss was activated ( on low score )
@@ -670,7 +670,7 @@ public class RaceControl : MonoBehaviour
 
 					if (nextTrackIndex < 15)
 					{
-						ValteRixPlayerPrefs.SetInt("HasBossToShow", (int)1); // HasBossToShow = 1 , will show the next boss in the boss menu screen
+						ValteRixPlayerPrefs.SetInt("HasBossToShow", 1); // HasBossToShow = 1 , will show the next boss in the boss menu screen
 					}
 				}
 				else if (RaceSettings.Instance.specialRule != SpecialRule.BonusTrack)

@@ -3,14 +3,11 @@ using System.Collections;
 
 public class Finish : MonoBehaviour
 {
-    public Finish()
-    {
-    }
     public IEnumerator OnFinish()
     {
-        this.particleEmitter.emit = true;
+        particleEmitter.emit = true;
         yield return new WaitForSeconds(1f);
-        this.particleEmitter.emit = false;
+        particleEmitter.emit = false;
     }
 
 }

@@ -2,9 +2,6 @@ using UnityEngine;
 
 public class TunnelAvoidance : MonoBehaviour
 {
-    public TunnelAvoidance()
-    {
-    }
     void OnTriggerEnter(Collider collision)
     {
         CarControlNoTorque carControlNoTorque = RaceControl.instance.GetPlayerCar().GetComponent<CarControlNoTorque>();

@@ -13,13 +13,13 @@ public class KeyboardInput : MonoBehaviour
 
 	private void SetInput(CarInput carInput)
 	{
-		this.input = carInput;
+		input = carInput;
 		carInput.Reset();
 	}
 
 	private void Update()
 	{
-		if (this.input == null)
+		if (input == null)
 		{
 			return;
 		}
@@ -27,46 +27,43 @@ public class KeyboardInput : MonoBehaviour
 		// reverses it.
 		if (Input.GetAxis("Vertical") > 0f)
 		{
-			base.StartCoroutine(this.SetAccel(1f));
+			StartCoroutine(SetAccel(1f));
 		}
 		else if (Input.GetAxis("Vertical") < 0f)
 		{
-			base.StartCoroutine(this.SetAccel(-1f));
+			StartCoroutine(SetAccel(-1f));
 		}
 		else
 		{
-			base.StartCoroutine(this.SetAccel(1f));
+			StartCoroutine(SetAccel(1f));
 		}
 		if (Input.GetButton("Fire1"))
 		{
-			base.StartCoroutine(this.SetShoot(1f));
+			StartCoroutine(SetShoot(1f));
 		}
 		else
 		{
-			base.StartCoroutine(this.SetShoot(0f));
+			StartCoroutine(SetShoot(0f));
 		}
 		// Horizontal is negated, so pressing right (+1) gives rotate -1.
-		base.StartCoroutine(this.SetRotate(-Input.GetAxis("Horizontal")));
+		StartCoroutine(SetRotate(-Input.GetAxis("Horizontal")));
 	}
 
 	private IEnumerator SetAccel(float accelerate)
 	{
-		this.input.accelerate = accelerate;
+		input.accelerate = accelerate;
 		yield return null;
-		yield break;
 	}
 
 	private IEnumerator SetShoot(float shoot)
 	{
-		this.input.shoot = shoot;
+		input.shoot = shoot;
 		yield return null;
-		yield break;
 	}
 
 	private IEnumerator SetRotate(float rotate)
 	{
-		this.input.rotate = rotate;
+		input.rotate = rotate;
 		yield return null;
-		yield break;
 	}
 }

@@ -46,14 +46,14 @@ public class CarShadow : MonoBehaviour
 			transformRef.position = raycastPointRefPos;
 			transformRef.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(-raycastHit.normal.x, raycastHit.normal.y) * Mathf.Rad2Deg);
 			
-			float tmp1 = parentTransform.rotation.eulerAngles.z * Mathf.Deg2Rad;
-			float tmp2 = diagonal * Mathf.Max(Mathf.Abs(Mathf.Cos(tmp1 + variation)),Mathf.Abs(Mathf.Cos(tmp1 - variation)));
+			float carAngle = parentTransform.rotation.eulerAngles.z * Mathf.Deg2Rad;
+			float halfWidth = diagonal * Mathf.Max(Mathf.Abs(Mathf.Cos(carAngle + variation)),Mathf.Abs(Mathf.Cos(carAngle - variation)));
 			
-			transformRef.localScale = new Vector3(tmp2/raycastHit.normal.y, 1, 1);
+			transformRef.localScale = new Vector3(halfWidth/raycastHit.normal.y, 1, 1);
 			
-			float tmp4 = Mathf.Min(1, 10/raycastHit.distance);
+			float distanceFade = Mathf.Min(1, 10/raycastHit.distance);
 			
-			sprite.SetColor(new Color(1, 1, 1, raycastHit.normal.y*raycastHit.normal.y*tmp4));
+			sprite.SetColor(new Color(1, 1, 1, raycastHit.normal.y*raycastHit.normal.y*distanceFade));
 		} else {
 			renderer.enabled = false;
 		}

@@ -182,8 +182,8 @@ public class HarpoonHelper : MonoBehaviour {
 					target.rigidbody.MovePosition(target.rigidbody.position - diffVector.normalized * Time.deltaTime * velocityApplied);
 					
 					// Apply damage if very close. Do this before changing diffVector.
-					var conditionValue = (targetPosition - sourcePosition).sqrMagnitude;
-					if (conditionValue < explosionRadiusSqr) {
+					var gapSqr = (targetPosition - sourcePosition).sqrMagnitude;
+					if (gapSqr < explosionRadiusSqr) {
 						var targetDestructible = target.GetComponent<Destructible>();
 						if (targetDestructible != null) {
 							targetDestructible.ChangeLife(-damage, false, 
@@ -196,12 +196,12 @@ public class HarpoonHelper : MonoBehaviour {
 					
 					// If the gap grew by more than relativeSpeedToBreak times the step (0.2 at 10
 					// and 0.02 s), the line snaps.
-					var newConditionValue = distance + Time.fixedDeltaTime * relativeSpeedToBreak;
-					if (conditionValue > newConditionValue * newConditionValue) {
+					var breakingGap = distance + Time.fixedDeltaTime * relativeSpeedToBreak;
+					if (gapSqr > breakingGap * breakingGap) {
 						SelfDestruct();
 						return;
 					}
-					distance = Mathf.Sqrt(conditionValue);
+					distance = Mathf.Sqrt(gapSqr);
 				} else {
 					harpoonFull.enabled = true;
 					harpoonPart.enabled = false;

@@ -343,9 +343,9 @@ public class CarControllerRemotePlayer : CarControllerBase {
 				
 				int carIndex = -1;
 				if(autoAim != null && autoAim.currentTarget != null) {
-					CarControlNoTorque ccnt = autoAim.currentTarget.gameObject.GetComponent<CarControlNoTorque>();
-					if(ccnt != null) {
-						carIndex = ccnt.index;
+					CarControlNoTorque targetCar = autoAim.currentTarget.gameObject.GetComponent<CarControlNoTorque>();
+					if(targetCar != null) {
+						carIndex = targetCar.index;
 					}
 				}
 				
@@ -459,9 +459,9 @@ public class CarControllerRemotePlayer : CarControllerBase {
 						remainingFramesToApply = RaceControl.instance.currentTick - tick;
 						
 						Vector3 localPositionError = Quaternion.Inverse(storedRotation) * (Vector3)(position - storedPosition);
-						Quaternion inverseRotationFromReceivedData = Quaternion.Euler(0, 0, rotation);
+						Quaternion receivedRotation = Quaternion.Euler(0, 0, rotation);
 
-						velocityCorrection = (Quaternion.Inverse(inverseRotationFromReceivedData) * (Vector3)velocity 
+						velocityCorrection = (Quaternion.Inverse(receivedRotation) * (Vector3)velocity 
 						                      - Quaternion.Inverse(storedRotation) * (Vector3)storedVelocity);
 						velocityCorrection.y = 0;
 
@@ -473,7 +473,7 @@ public class CarControllerRemotePlayer : CarControllerBase {
 						if(velocity.sqrMagnitude < 1) {
 							remainingFramesToApply = 0;
 
-							target.rotation = inverseRotationFromReceivedData;
+							target.rotation = receivedRotation;
 							Vector3 centerOfMassToTransformOffset = targetRigidbody.worldCenterOfMass - target.position;
 							target.position = (Vector3)position - centerOfMassToTransformOffset;
 							targetRigidbody.velocity = velocity;

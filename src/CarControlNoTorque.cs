@@ -299,12 +299,12 @@ public class CarControlNoTorque : MonoBehaviour {
         }
 
         Vector3 currentPosition = transform.position;
-		Vector3 z = currentPosition;
-		z.z = -40f;
+		Vector3 explosionPosition = currentPosition;
+		explosionPosition.z = -40f;
 
 		if (explosionPrefab != null) {
 			AudioSource.PlayClipAtPoint (explosionPrefab.GetComponent<RandomSound> ().audio.clip, transform.root.position);
-			ObjectPool.Create (explosionPrefab.gameObject, z);
+			ObjectPool.Create (explosionPrefab.gameObject, explosionPosition);
 		}
 
         if (explodedPrefab != null) {

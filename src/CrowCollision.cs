@@ -17,16 +17,16 @@ public class CrowCollision : MonoBehaviour
 			
 			if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 			{
-				PlayerGUI aux = other.transform.root.gameObject.GetComponent<PlayerGUI>();
-				isResponsible = aux != null;
+				PlayerGUI playerGUI = other.transform.root.gameObject.GetComponent<PlayerGUI>();
+				isResponsible = playerGUI != null;
 			}
 			else
 			{
-				CarControlNoTorque aux = other.transform.root.GetComponent<CarControlNoTorque>();
+				CarControlNoTorque car = other.transform.root.GetComponent<CarControlNoTorque>();
 				
-				if (aux)
+				if (car)
 				{
-					isResponsible = aux.IsResponsibleForThisCar();
+					isResponsible = car.IsResponsibleForThisCar();
 				}
 			}
 			

@@ -462,25 +462,25 @@ public class RaceControl : MonoBehaviour
 	}
 	private void PerformanceAdjust () {
 		RaceSettings rs = RaceSettings.Instance;
-		string aux = "perf";
+		string key = "perf";
 		if (rs.specialRule == SpecialRule.AllNitro) {
-			aux += "N";
+			key += "N";
 		}
 		if (GlobalVars.gameMode == GlobalVars.GameMode.Multiplayer) {
-			aux += "M";
+			key += "M";
 		}
 		if (!string.IsNullOrEmpty(GameManager.Instance.CurrentTrack) && GameManager.Instance.CurrentTrack.ToLower().Contains("snow")) {
-			aux += "W";
+			key += "W";
 		}
 
-		int index = ValteRixPlayerPrefs.GetInt(aux);
+		int index = ValteRixPlayerPrefs.GetInt(key);
 		if (PerformanceChecker.AverageFPS > 27 && index < 3) {
 			index++;
 		} else if (PerformanceChecker.AverageFPS <= 20 && index > 0) {
 			index--;
 		}
 		print("Performance Index = " + index);
-		ValteRixPlayerPrefs.SetInt(aux, index);
+		ValteRixPlayerPrefs.SetInt(key, index);
 	}
 	
 	private IEnumerator EndOfRace()

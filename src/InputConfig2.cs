@@ -78,8 +78,7 @@ public class InputConfig2 : InputConfigBase
 			if (Input.GetTouch (i).phase.Equals (TouchPhase.Began) || Input.GetTouch (i).phase.Equals (TouchPhase.Stationary) || Input.GetTouch (i).phase.Equals (TouchPhase.Moved)) {
 				var r = HudCamera.ScreenPointToRay(Input.GetTouch (i).position);
 				RaycastHit hit;
-				bool is_raycast = Physics.Raycast(r, out hit, 10);
-				if (is_raycast) {
+				if (Physics.Raycast(r, out hit, 10)) {
 					colliders.Add(hit.collider);
 				}
 			}

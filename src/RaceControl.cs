@@ -585,9 +585,9 @@ public class RaceControl : MonoBehaviour
 		resultInfo.MediumCarsDestroyed = stats.moneyCarAverageCount;
 		resultInfo.BigCarsDestroyed = stats.moneyCarBigCount;
 		resultInfo.flipsDone = stats.flipCount;
-		resultInfo.moneyCarDestroyed = 100 * stats.killCount;
-		resultInfo.moneyFlipsDone = 10 * stats.flipCount;
-		resultInfo.moneyCollected = 400 * stats.moneyBoxCount;
+		resultInfo.moneyCarDestroyed = GlobalVars.moneyPerKill * stats.killCount;
+		resultInfo.moneyFlipsDone = GlobalVars.moneyPerFlip * stats.flipCount;
+		resultInfo.moneyCollected = GlobalVars.moneyPerItemCollected * stats.moneyBoxCount;
 		resultInfo.raceNumber = RaceSettings.Instance.levelIndex;
 		resultInfo.isRunningAgainstBoss = RaceSettings.Instance.specialRule == SpecialRule.BossRace;
 

@@ -61,6 +61,6 @@ public class Destructible : MonoBehaviour {
 	}
 	
 	public void SetShieldLife() {
-		currentLife = Mathf.CeilToInt(maxLife * 4);
+		currentLife = Mathf.CeilToInt(maxLife * GlobalVars.shieldLifeFactor);
 	}
 }

@@ -142,7 +142,7 @@ public class CarControlNoTorque : MonoBehaviour {
         if (useMissilesConsumable && weaponChooser != null) {
             if (weaponChooser.options.Length > 1) {
                 weaponChooser.SetIndex(1);
-                weaponChooser.GetOption(1).GetComponent<WeaponFire>().SetCurrentAmmo(5);
+                weaponChooser.GetOption(1).GetComponent<WeaponFire>().SetCurrentAmmo(GlobalVars.missilesConsumableAmount);
             } else {
                 weaponChooser.GetOption(0).GetComponent<WeaponFire>().SetCurrentAmmo(6);
             }
@@ -159,7 +159,7 @@ public class CarControlNoTorque : MonoBehaviour {
         }
 
         if (useBoostConsumable) {
-            boostConsumableTime = 4f;
+            boostConsumableTime = GlobalVars.boostConsumableTime;
             boostParticleSystem.GetComponent<ParticleAnimator>().colorAnimation = GlobalVars.specialNitroColorMain;
             boostParticleSystem2.GetComponent<ParticleAnimator>().colorAnimation = GlobalVars.specialNitroColorSecond;
         }
@@ -654,7 +654,7 @@ public class CarControlNoTorque : MonoBehaviour {
                 }
                 boostState = BoostState.Super;
                 if (isFullyGrounded) {
-                    carRigidbody.AddRelativeForce(40f, 0f, 0f, ForceMode.Acceleration);
+                    carRigidbody.AddRelativeForce(GlobalVars.boostConsumableForce, 0f, 0f, ForceMode.Acceleration);
                 }
             }
             if (!carRigidbody.isKinematic) {

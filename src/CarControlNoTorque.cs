@@ -142,7 +142,7 @@ public class CarControlNoTorque : MonoBehaviour {
         if (useMissilesConsumable && weaponChooser != null) {
             if (weaponChooser.options.Length > 1) {
                 weaponChooser.SetIndex(1);
-                weaponChooser.GetOption(1).GetComponent<WeaponFire>().SetCurrentAmmo(5);
+                weaponChooser.GetOption(1).GetComponent<WeaponFire>().SetCurrentAmmo(GlobalVars.missilesConsumableAmount);
             } else {
                 weaponChooser.GetOption(0).GetComponent<WeaponFire>().SetCurrentAmmo(6);
             }
@@ -159,7 +159,7 @@ public class CarControlNoTorque : MonoBehaviour {
         }
 
         if (useBoostConsumable) {
-            boostConsumableTime = 4f;
+            boostConsumableTime = GlobalVars.boostConsumableTime;
             boostParticleSystem.GetComponent<ParticleAnimator>().colorAnimation = GlobalVars.specialNitroColorMain;
             boostParticleSystem2.GetComponent<ParticleAnimator>().colorAnimation = GlobalVars.specialNitroColorSecond;
         }
@@ -299,12 +299,12 @@ public class CarControlNoTorque : MonoBehaviour {
         }
 
         Vector3 currentPosition = transform.position;
-		Vector3 z = currentPosition;
-		z.z = -40f;
+		Vector3 explosionPosition = currentPosition;
+		explosionPosition.z = -40f;
 
 		if (explosionPrefab != null) {
 			AudioSource.PlayClipAtPoint (explosionPrefab.GetComponent<RandomSound> ().audio.clip, transform.root.position);
-			ObjectPool.Create (explosionPrefab.gameObject, z);
+			ObjectPool.Create (explosionPrefab.gameObject, explosionPosition);
 		}
 
         if (explodedPrefab != null) {
@@ -338,7 +338,7 @@ public class CarControlNoTorque : MonoBehaviour {
                 RaycastHit hit;
                 if (Physics.Raycast(currentPosition + Vector3.up * 0.5f, Vector3.down, out hit, float.PositiveInfinity, groundLayerMask)) {
                     if (hit.collider.gameObject.name.Equals("TunnelAvoidance")) { // Original name, keep it like this to support old trails
-                        transform.position = (Vector3) RaceControl.instance.ClosestCheckPoint(currentPosition);
+                        transform.position = RaceControl.instance.ClosestCheckPoint(currentPosition);
                         transform.rotation = Quaternion.identity;
                     } else {
                         transform.position = hit.point + hit.normal;
@@ -654,7 +654,7 @@ public class CarControlNoTorque : MonoBehaviour {
                 }
                 boostState = BoostState.Super;
                 if (isFullyGrounded) {
-                    carRigidbody.AddRelativeForce(40f, 0f, 0f, ForceMode.Acceleration);
+                    carRigidbody.AddRelativeForce(GlobalVars.boostConsumableForce, 0f, 0f, ForceMode.Acceleration);
                 }
             }
             if (!carRigidbody.isKinematic) {

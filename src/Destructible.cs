@@ -57,10 +57,10 @@ public class Destructible : MonoBehaviour {
 	
 	
 	public float GetRelativeLife() {
-		return (float)currentLife / (float)maxLife;
+		return (float)currentLife / maxLife;
 	}
 	
 	public void SetShieldLife() {
-		currentLife = Mathf.CeilToInt(maxLife * 4);
+		currentLife = Mathf.CeilToInt(maxLife * GlobalVars.shieldLifeFactor);
 	}
 }

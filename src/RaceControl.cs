@@ -130,7 +130,7 @@ public class RaceControl : MonoBehaviour
 	private void PlayStartEngineSound()
 	{
 		PlayerSoundController psc = GetPlayerCar().GetComponent<CarControlNoTorque>().playerSound;
-		if ((bool) psc) {
+		if (psc) {
 			psc.OnEngineStart ();
 		}
 	}
@@ -462,25 +462,25 @@ public class RaceControl : MonoBehaviour
 	}
 	private void PerformanceAdjust () {
 		RaceSettings rs = RaceSettings.Instance;
-		string aux = "perf";
+		string key = "perf";
 		if (rs.specialRule == SpecialRule.AllNitro) {
-			aux += "N";
+			key += "N";
 		}
 		if (GlobalVars.gameMode == GlobalVars.GameMode.Multiplayer) {
-			aux += "M";
+			key += "M";
 		}
 		if (!string.IsNullOrEmpty(GameManager.Instance.CurrentTrack) && GameManager.Instance.CurrentTrack.ToLower().Contains("snow")) {
-			aux += "W";
+			key += "W";
 		}
 
-		int index = ValteRixPlayerPrefs.GetInt(aux);
+		int index = ValteRixPlayerPrefs.GetInt(key);
 		if (PerformanceChecker.AverageFPS > 27 && index < 3) {
 			index++;
 		} else if (PerformanceChecker.AverageFPS <= 20 && index > 0) {
 			index--;
 		}
 		print("Performance Index = " + index);
-		ValteRixPlayerPrefs.SetInt(aux, index);
+		ValteRixPlayerPrefs.SetInt(key, index);
 	}
 	
 	private IEnumerator EndOfRace()
@@ -531,7 +531,7 @@ public class RaceControl : MonoBehaviour
 
 		//Stop Engine Sound for focused car
 		PlayerSoundController psc = GetPlayerCar().GetComponent<CarControlNoTorque>().playerSound;
-		if ((bool) psc) {
+		if (psc) {
 			psc.OnEngineStop ();
 		}
 		
@@ -585,9 +585,9 @@ public class RaceControl : MonoBehaviour
 		resultInfo.MediumCarsDestroyed = stats.moneyCarAverageCount;
 		resultInfo.BigCarsDestroyed = stats.moneyCarBigCount;
 		resultInfo.flipsDone = stats.flipCount;
-		resultInfo.moneyCarDestroyed = 100 * stats.killCount;
-		resultInfo.moneyFlipsDone = 10 * stats.flipCount;
-		resultInfo.moneyCollected = 400 * stats.moneyBoxCount;
+		resultInfo.moneyCarDestroyed = GlobalVars.moneyPerKill * stats.killCount;
+		resultInfo.moneyFlipsDone = GlobalVars.moneyPerFlip * stats.flipCount;
+		resultInfo.moneyCollected = GlobalVars.moneyPerItemCollected * stats.moneyBoxCount;
 		resultInfo.raceNumber = RaceSettings.Instance.levelIndex;
 		resultInfo.isRunningAgainstBoss = RaceSettings.Instance.specialRule == SpecialRule.BossRace;
 
@@ -648,7 +648,7 @@ public class RaceControl : MonoBehaviour
 			ValteRixPlayerPrefs.SetInt("StartCountdown", n - 1);
 			if (n == 1)
 			{
-				ValteRixPlayerPrefs.SetInt("HasBossToShow", (int)1);
+				ValteRixPlayerPrefs.SetInt("HasBossToShow", 1);
 			}
 		}
 		else
@@ -657,7 +657,7 @@ public class RaceControl : MonoBehaviour
 			{
 				if (RaceSettings.Instance.specialRule == SpecialRule.BossRace)
 				{
-					ValteRixPlayerPrefs.SetInt("DefeatedBoss" + RaceSettings.Instance.internalBossName, (int)1);
+					ValteRixPlayerPrefs.SetInt("DefeatedBoss" + RaceSettings.Instance.internalBossName, 1);
 
 					// DefeatedBoss = 1 means boss was defeated
 					// RacesDoneFor = 1, previously the boss was activated ( on low score )
@@ -670,7 +670,7 @@ public class RaceControl : MonoBehaviour
 
 					if (nextTrackIndex < 15)
 					{
-						ValteRixPlayerPrefs.SetInt("HasBossToShow", (int)1); // HasBossToShow = 1 , will show the next boss in the boss menu screen
+						ValteRixPlayerPrefs.SetInt("HasBossToShow", 1); // HasBossToShow = 1 , will show the next boss in the boss menu screen
 					}
 				}
 				else if (RaceSettings.Instance.specialRule != SpecialRule.BonusTrack)

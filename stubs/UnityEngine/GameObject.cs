@@ -153,9 +153,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            foreach (object a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                RequireComponent r = (RequireComponent)a;
                 if (r.m_Type0 != null && GetComponent(r.m_Type0) == null)
                 {
                     AddComponent(r.m_Type0);

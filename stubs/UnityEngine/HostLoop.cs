@@ -54,8 +54,7 @@ namespace UnityEngine
         // A prefab: an object that lives outside the scene until it is instantiated.
         public static GameObject NewPrefab(string name)
         {
-            GameObject go = new GameObject(name, true);
-            return go;
+            return new GameObject(name, true);
         }
 
         // A stand-in's answer that the native side or a server gives on a later frame: it runs

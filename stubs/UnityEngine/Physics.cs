@@ -238,9 +238,8 @@ namespace UnityEngine
             direction = direction.normalized;
             float nearest = distance;
             bool found = false;
-            foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+            foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
             {
-                Collider c = (Collider)o;
                 float t;
                 Vector3 normal;
                 if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && Cross(c, origin, direction, out t, out normal) && t <= nearest)
@@ -338,9 +337,8 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
             List<Collider> found = new List<Collider>();
-            foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+            foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
             {
-                Collider c = (Collider)o;
                 if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0
                     && Vector3.Distance(c.transform.position, position) <= radius)
                 {

@@ -231,9 +231,8 @@ namespace UnityEngine
             get
             {
                 List<Camera> found = new List<Camera>();
-                foreach (Object o in Object.FindObjectsOfType(typeof(Camera)))
+                foreach (Camera c in Object.FindObjectsOfType(typeof(Camera)))
                 {
-                    Camera c = (Camera)o;
                     if (c.enabled)
                     {
                         found.Add(c);

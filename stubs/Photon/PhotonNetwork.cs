@@ -486,9 +486,9 @@ public static partial class PhotonNetwork
 
     private static bool ViewIdInUse(int id)
     {
-        foreach (Object found in Object.FindObjectsOfType(typeof(PhotonView)))
+        foreach (PhotonView found in Object.FindObjectsOfType(typeof(PhotonView)))
         {
-            if (((PhotonView)found).viewID == id)
+            if (found.viewID == id)
             {
                 return true;
             }

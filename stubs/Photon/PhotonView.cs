@@ -33,11 +33,11 @@ public class PhotonView : UnityEngine.MonoBehaviour
     /// <summary>The view with that id in this client, or null (PhotonView.Find).</summary>
     public static PhotonView Find(int viewID)
     {
-        foreach (Object found in Object.FindObjectsOfType(typeof(PhotonView)))
+        foreach (PhotonView found in Object.FindObjectsOfType(typeof(PhotonView)))
         {
-            if (((PhotonView)found).viewID == viewID)
+            if (found.viewID == viewID)
             {
-                return (PhotonView)found;
+                return found;
             }
         }
         return null;

@@ -279,15 +279,15 @@ public static partial class PhotonNetwork
         Object.Destroy(go);
     }
 
-    /// <summary>
-    /// Stand-in only (for tests): forgets the rooms, the connection, the local player and the
-    /// recorded events, and destroys the objects made by Instantiate.
-    /// </summary>
     public delegate void EventCallback(byte eventCode, object content, int senderId);
 
     // The scripts that listen for the custom events of other clients.
     public static EventCallback OnEventCall;
 
+    /// <summary>
+    /// Stand-in only (for tests): forgets the rooms, the connection, the local player and the
+    /// recorded events, and destroys the objects made by Instantiate.
+    /// </summary>
     public static void Reset()
     {
         OnEventCall = null;

@@ -450,8 +450,8 @@ public static partial class Scenes
         return hud;
     }
 
-    // A child that wakes only when its whole object is switched on.
-   private static GameObject[] Prefabs(string name, int count)
+    // The kept prefabs named name1 to nameN (e.g. Place1 to Place8).
+    private static GameObject[] Prefabs(string name, int count)
     {
         GameObject[] prefabs = new GameObject[count];
         for (int i = 0; i < count; i++)
@@ -589,7 +589,7 @@ public static partial class Scenes
         return go;
     }
 
-   // The tutorial: a camera and the animations that it shows one after the other.
+    // The tutorial: a camera and the animations that it shows one after the other.
     public static void Tutorial()
     {
         GameObject mainCamera = new GameObject("Main Camera");

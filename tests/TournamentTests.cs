@@ -20,8 +20,7 @@ public class TournamentTests
         return done();
     }
 
-    // The game started into the main menu, with the tournament screens. The menu with its dialog,
-    // the bar and the cars stand for the main menu's own parts until its builder gives them.
+    // The game started into the main menu, with the tournament screens.
     private static TournamentScreen MainMenu()
     {
         Scenes.PreLoader();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -20,23 +19,6 @@ public class CoinShopTests
     private static int Saved(string key, int defaultValue = 0)
     {
         return ValteRixPlayerPrefs.GetInt(key, defaultValue);
-    }
-
-    // What the game logs while it runs `job`.
-    private static string Logged(Action job)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            job();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
     }
 
     [Fact]
@@ -157,13 +139,13 @@ public class CoinShopTests
         OpenFreeStuff();
         Assert.False(Shop("BuyMP").active);
 
-        Assert.Contains("[Tapjoy] offer wall shown blank", Logged(() => Tap("CoinShop(Clone)/FreeMP/Tapjoy")));
+        Assert.Contains("[Tapjoy] offer wall shown blank", ConsoleLog.While(() => Tap("CoinShop(Clone)/FreeMP/Tapjoy")));
         Assert.False(Shop("FreeMP/Flurry").active);
 
         ValterixSettings.marketVendor = ValterixSettings.MarketVendor.ChineseMarket;
         Tap("CoinShop(Clone)/Close");
         OpenFreeStuff();
-        Assert.Contains("shown blank", Logged(() => Tap("CoinShop(Clone)/FreeMP/Flurry")));
+        Assert.Contains("shown blank", ConsoleLog.While(() => Tap("CoinShop(Clone)/FreeMP/Flurry")));
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using UnityEngine;
@@ -41,22 +40,6 @@ public class MainMenuTests
         HostLoop.RunFrames(2);
     }
 
-    private static string Logged(Action run)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            run();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
-    }
-
     // What another phone asks the rewards server.
     private static string AskRewardsServer(string request)
     {
@@ -93,7 +76,7 @@ public class MainMenuTests
     {
         World.Fresh();
         Menu();
-        string log = Logged(delegate
+        string log = ConsoleLog.While(delegate
         {
             foreach (string button in new string[] { "MainMenu/ForumButton", "ValteRixBar/MoreGames", "ValteRixBar/Facebook", "ValteRixBar/Twitter" })
             {
@@ -114,7 +97,7 @@ public class MainMenuTests
         try
         {
             Menu();
-            Assert.Contains("board com.valterix.roadwarrior.alltracks (all time) shown", Logged(() => Tap("ValteRixBar/Leaderboard")));
+            Assert.Contains("board com.valterix.roadwarrior.alltracks (all time) shown", ConsoleLog.While(() => Tap("ValteRixBar/Leaderboard")));
         }
         finally
         {

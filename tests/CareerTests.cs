@@ -38,7 +38,7 @@ public class CareerTests
         Assert.Equal(GarageState.StageSelection, garage.garageState);
         UIScrollList list = GameObject.Find("StageList").GetComponent<UIScrollList>();
         Assert.Equal(5, list.Count);
-        GameProgression progression = UnityEngine.Object.FindObjectOfType(typeof(GameProgression)) as GameProgression;
+        GameProgression progression = UnityEngine.Object.FindObjectOfType<GameProgression>();
         int special = 0;
         for (int i = 0; i < list.Count; i++)
         {

@@ -24,7 +24,7 @@ public class GarageTests
         Assert.True(HostLoop.RunUntil(() => GameManager.Instance.CurrentState == GameManager.State.Garage && !GameManager.Instance.IsLoading, 600));
         HostLoop.RunFrames(2);
         Assert.Empty(HostLoop.Errors);
-        return UnityEngine.Object.FindObjectOfType(typeof(GarageGUI)) as GarageGUI;
+        return UnityEngine.Object.FindObjectOfType<GarageGUI>();
     }
 
     public static void Tap(string name)

@@ -62,9 +62,9 @@ public class MultiplayerTests
     // The lobby list's row of a player.
     private static Transform Row(string name)
     {
-        foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(PlayerListItem)))
+        foreach (PlayerListItem item in UnityEngine.Object.FindObjectsOfType(typeof(PlayerListItem)))
         {
-            Transform row = ((PlayerListItem)o).transform;
+            Transform row = item.transform;
             if (row.Find("Name").GetComponent<SpriteText>().Text == name)
             {
                 return row;
@@ -292,11 +292,11 @@ public class MultiplayerTests
 
     private static T Item<T>(Func<T, bool> which) where T : Component
     {
-        foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(T)))
+        foreach (T item in UnityEngine.Object.FindObjectsOfType(typeof(T)))
         {
-            if (which((T)o))
+            if (which(item))
             {
-                return (T)o;
+                return item;
             }
         }
         return null;

@@ -10,12 +10,12 @@ public class PauseTests
         HostLoop.Frame();
         Input.SetKey(KeyCode.Escape, false);
         HostLoop.Frame();
-        return (PauseGUI)Object.FindObjectOfType(typeof(PauseGUI));
+        return Object.FindObjectOfType<PauseGUI>();
     }
 
     private static void Tap(PauseGUI pause, string control)
     {
-        ((AutoSpriteControlBase)pause.transform.Find(control).GetComponent(typeof(AutoSpriteControlBase))).Tap();
+        pause.transform.Find(control).GetComponent<AutoSpriteControlBase>().Tap();
     }
 
     [Fact]

@@ -210,7 +210,7 @@ public class RaceTests
         CrossFinish(race.GetPlayerCar());
         Assert.True(HostLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(SingleplayerResult)) != null, 600));
         HostLoop.RunFrames(300);
-        return (ResultInfo)UnityEngine.Object.FindObjectOfType(typeof(ResultInfo));
+        return UnityEngine.Object.FindObjectOfType<ResultInfo>();
     }
 
     [Fact]

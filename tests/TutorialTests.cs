@@ -13,7 +13,7 @@ public class TutorialTests
         GlobalVars.sceneToLoad = Scenes.TrackScene(3);
         GameManager.Instance.GotoState(GameManager.State.Tutorial);
         Assert.True(HostLoop.RunUntil(() => Application.loadedLevelName == "Tutorial" && !GameManager.Instance.IsLoading, 600));
-        TutorialGUI tutorial = (TutorialGUI)Object.FindObjectOfType(typeof(TutorialGUI));
+        TutorialGUI tutorial = Object.FindObjectOfType<TutorialGUI>();
 
         for (int page = 0; page < 3; page++)
         {

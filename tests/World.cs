@@ -28,8 +28,7 @@ public static class World
             {
                 if (!f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                 {
-                    object value = f.GetValue(null);
-                    initial.Add(new KeyValuePair<FieldInfo, object>(f, Copy(value)));
+                    initial.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
                 }
             }
         }

@@ -5,9 +5,8 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    // The preloader's part: the badge info popup that RankInfoConnection shows when a season ends,
-    // and the Facebook event listener that ends IntegrationFacebook's login wait. Both outlive the
-    // scene.
+    // The preloader's part: the badge info popup that RankInfoConnection shows when a season ends.
+    // It outlives the scene.
     public static void TournamentPreLoader()
     {
         GameObject holder = Inactive("BadgeInfoHolder");

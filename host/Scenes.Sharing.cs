@@ -9,7 +9,7 @@ public static partial class Scenes
     {
         GameObject panel = Child(resultScreen, "ShareButtons");
         ScoreShareButtons share = panel.AddComponent<ScoreShareButtons>();
-        share.uibtn = ButtonClick();
+        share.uibtn = Clip("uibtn", 0.2f);
         share.result = result;
         ShareButtons(panel, share);
         return share;
@@ -19,7 +19,7 @@ public static partial class Scenes
     {
         GameObject panel = Child(redeemScreen, "ShareButtons");
         RedeemCodeShareButtons share = panel.AddComponent<RedeemCodeShareButtons>();
-        share.uibtn = ButtonClick();
+        share.uibtn = Clip("uibtn", 0.2f);
         ShareButtons(panel, share);
         return share;
     }
@@ -32,13 +32,5 @@ public static partial class Scenes
             button.scriptWithMethodToInvoke = share;
             button.methodToInvoke = "doShare" + network;
         }
-    }
-
-    private static AudioClip ButtonClick()
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = "uibtn";
-        clip.length = 0.2f;
-        return clip;
     }
 }

@@ -97,11 +97,11 @@ public class FriendsRedeemedChecker : MonoBehaviour
 		
 		if(fx != null)
 		{
-			int value = friends * 3000;
+			int value = friends * GlobalVars.COINS_PER_FRIEND;
 			
 			AlertDialog.OpenAlert1( Localization.@get(Messages.CodeRedeemTitle), (friends == 1 ? Localization.@get(Messages.CodeRedeem1iOS) : Localization.@get(Messages.CodeRedeem2iOS)).Replace("[friends]",friends.ToString()).Replace("[coins]",value.ToString()), Localization.@get(Messages.OK), "");
 			
-			ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",2000) + 3000*friends);
+			ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",GlobalVars.initialMoney) + GlobalVars.COINS_PER_FRIEND*friends);
 			ValteRixPlayerPrefs.SetInt("friends_fetched",0);
 		}
 		else

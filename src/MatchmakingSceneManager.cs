@@ -147,7 +147,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 		
 		if (GlobalVars.bet)
 		{
-			int currentMoney = ValteRixPlayerPrefs.GetInt("Money", 2000);
+			int currentMoney = ValteRixPlayerPrefs.GetInt("Money", GlobalVars.initialMoney);
 			ValteRixPlayerPrefs.SetInt("Money", currentMoney - RewardAmounts.GetBetAmountForLeague(GlobalVars.myLeague));
 		}
 		

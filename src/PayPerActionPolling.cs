@@ -113,7 +113,7 @@ public class PayPerActionPolling : MonoBehaviour
 	{
 		if (Money.Instance == null)
 		{
-			ValteRixPlayerPrefs.SetInt("Money", ValteRixPlayerPrefs.GetInt("Money", 2000) + cash);
+			ValteRixPlayerPrefs.SetInt("Money", ValteRixPlayerPrefs.GetInt("Money", GlobalVars.initialMoney) + cash);
 			ValteRixPlayerPrefs.Save(true);
 		}
 		else
@@ -129,7 +129,7 @@ public class PayPerActionPolling : MonoBehaviour
 	{
 		if (Money.Instance == null)
 		{
-			ValteRixPlayerPrefs.SetInt("MPMoney", ValteRixPlayerPrefs.GetInt("MPMoney", 10) + mp);
+			ValteRixPlayerPrefs.SetInt("MPMoney", ValteRixPlayerPrefs.GetInt("MPMoney", GlobalVars.initialMP) + mp);
 			ValteRixPlayerPrefs.Save(true);
 		}
 		else

@@ -263,7 +263,7 @@ public class RedeemCodePopup : MonoBehaviour
 			yield break;
 		}
 			
-		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",2000) + 3000*friends);
+		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",GlobalVars.initialMoney) + GlobalVars.COINS_PER_FRIEND*friends);
 		ValteRixPlayerPrefs.Save(true);
 		
 		string message;
@@ -272,16 +272,16 @@ public class RedeemCodePopup : MonoBehaviour
 		{
 			if(friends == 1)
 			{
-				message = "YOU GOT " + 3000 + " CASH FROM THIS FRIEND!";
+				message = "YOU GOT " + GlobalVars.COINS_PER_FRIEND + " CASH FROM THIS FRIEND!";
 			}
 			else
 			{
-				message = "YOU GOT " + 3000 + " CASH FROM THIS FRIEND AND AN EXTRA " + 3000*(friends-1) + " CASH FROM OTHER PEOPLE!";
+				message = "YOU GOT " + GlobalVars.COINS_PER_FRIEND + " CASH FROM THIS FRIEND AND AN EXTRA " + GlobalVars.COINS_PER_FRIEND*(friends-1) + " CASH FROM OTHER PEOPLE!";
 			}
 		}
 		else
 		{
-			message = "YOU GOT " + 3000*friends + " CASH FROM " + friends + " FRIENDS WHO ENTERED YOUR CODE!";
+			message = "YOU GOT " + GlobalVars.COINS_PER_FRIEND*friends + " CASH FROM " + friends + " FRIENDS WHO ENTERED YOUR CODE!";
 		}
 		
 		yield return popup.StartCoroutine(popup.DisplayAndWaitForOK(message));

@@ -206,7 +206,7 @@ public class IntegrationFlurry
             }
             else if (!isPlaying)
             {
-                Money.Instance.UpdateMPMoney(10);
+                Money.Instance.UpdateMPMoney(VideoDialog.mpReward);
             }
             isPlaying = false;
         }

@@ -188,7 +188,7 @@ public class VideoDialog : MonoBehaviour
 
             int i = currentVideoPriority + 1;
             //If this video didn't work, try the next one down the chain (no reward was earned on the way)
-            for (; !videoPlayed.Value && i < 5; i++)
+            for (; !videoPlayed.Value && i < (int)VideoSupplier.Number; i++)
             {
                 LoadVideoAndChangeState(first, i);
                 if (promotionalVideo == null)
@@ -230,7 +230,7 @@ public class VideoDialog : MonoBehaviour
 
             int i = currentVideoPriority + 1;
             //If this video didn't work, try the next one down the chain (no reward was earned on the way)
-            for (; !videoPlayed.Value && i < 5; i++)
+            for (; !videoPlayed.Value && i < (int)VideoSupplier.Number; i++)
             {
                 LoadVideoAndChangeState(first, i);
                 if (promotionalVideo == null)

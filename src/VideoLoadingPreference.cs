@@ -5,14 +5,14 @@ using System;
 
 public class VideoLoadingPreference : MonoBehaviour
 {
-    private static List<int> _systemPriority = new List<int>(5);
+    private static List<int> _systemPriority = new List<int>((int)VideoSupplier.Number);
     private static VideoSupplier[] _videosPlayingOrder;
     private static bool _parametersLoaded;
     private DateTime nextRequestTime;
 
     static VideoLoadingPreference()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < (int)VideoSupplier.Number; i++)
             _systemPriority.Add(0);
 
         _systemPriority[0] = 1;
@@ -83,7 +83,7 @@ public class VideoLoadingPreference : MonoBehaviour
     private static void PopulateSystemPririty(Dictionary<string, int> preferences)
     {
         string[] allSupliers = { "SAMPLEVIDEOONE", "SAMPLEVIDEOTWO", "SAMPLEVIDEOTHREE", "SAMPLEVIDEOFOUR", "SAMPLEVIDEOFIVE" }; //These need to match webservices parameters
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < (int)VideoSupplier.Number; i++)
         {
             if (preferences.ContainsKey(allSupliers[i]))
                 _systemPriority[i] = preferences[allSupliers[i]];
@@ -131,8 +131,8 @@ public class VideoLoadingPreference : MonoBehaviour
 
     private static void BuildPlayingOrder()
     {
-        _videosPlayingOrder = new VideoSupplier[5];
-        for (int i = 0; i < 5; i++)
+        _videosPlayingOrder = new VideoSupplier[(int)VideoSupplier.Number];
+        for (int i = 0; i < (int)VideoSupplier.Number; i++)
             _videosPlayingOrder[_systemPriority[i] - 1] = (VideoSupplier)i;
     }
 

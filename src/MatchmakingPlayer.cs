@@ -26,8 +26,8 @@ public class MatchmakingPlayer : Photon.MonoBehaviour, IComparable
     /// </summary>
     int IComparable.CompareTo(object obj)
     {
-        var dt = (MatchmakingPlayer) obj;
-        return dt.playerData.rating.CompareTo(playerData.rating);
+        var other = (MatchmakingPlayer) obj;
+        return other.playerData.rating.CompareTo(playerData.rating);
     }
 
     private void Awake()
@@ -88,15 +88,15 @@ public class MatchmakingPlayer : Photon.MonoBehaviour, IComparable
 
     private void CalculateChanceModifier()
     {
-        var id0 = matchmakingManager.GetAllMatchmakingPlayers();
-        Array.Sort(id0);
-        var changeModifierID =
-            Array.FindIndex(id0,
+        var players = matchmakingManager.GetAllMatchmakingPlayers();
+        Array.Sort(players);
+        var ownIndex =
+            Array.FindIndex(players,
                 delegate(MatchmakingPlayer x) { return x.photonView.owner == PhotonNetwork.player; });
         // minVal is the distance from the nearest end of the rating order, so it is 0 for the top
         // or bottom player. The cap uses integer halving. For a match size of 4, minVal 0 gives
         // 1/0.5 = 2, minVal 1 gives 1/0.75 ≈ 1.33, and minVal 2 or more gives 1.
-        var minVal = Math.Min(changeModifierID, id0.Length - 1 - changeModifierID);
+        var minVal = Math.Min(ownIndex, players.Length - 1 - ownIndex);
         if (minVal >= Policies.PLAYERS_IN_MATCH/2)
         {
             chanceModifier = 1f;

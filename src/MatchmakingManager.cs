@@ -228,15 +228,15 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
 
     /// <summary>
     /// Builds peerList from three parallel arrays indexed by nameArray, so ratingArray and
-    /// usedDataArray must be at least as long. Only the peer responsible for creation runs the
+    /// userDataArray must be at least as long. Only the peer responsible for creation runs the
     /// create coroutine; all others run the join coroutine.
     /// </summary>
-    public void GoToMatch(double startTime, string roomName, bool responsibleForCreation, string[] nameArray, int[] ratingArray, string[] usedDataArray, string masterData) {
+    public void GoToMatch(double startTime, string roomName, bool responsibleForCreation, string[] nameArray, int[] ratingArray, string[] userDataArray, string masterData) {
         peerList = new MatchmakingPlayerData[nameArray.Length];
         this.masterData = masterData;
         ranCallback = false;
         for (int peerNumber = 0; peerNumber < nameArray.Length; peerNumber++) {
-            peerList[peerNumber] = new MatchmakingPlayerData(nameArray[peerNumber], ratingArray[peerNumber], usedDataArray[peerNumber]);
+            peerList[peerNumber] = new MatchmakingPlayerData(nameArray[peerNumber], ratingArray[peerNumber], userDataArray[peerNumber]);
         }
         
         if (responsibleForCreation) {

@@ -170,9 +170,9 @@ public class MatchmakingPlayer : Photon.MonoBehaviour, IComparable
     }
 
     [RPC]
-    private void SetupMatch(double startTime, string roomName, string[] nameArray, int[] ratingArray, string[] usedDataArray, string masterData)
+    private void SetupMatch(double startTime, string roomName, string[] nameArray, int[] ratingArray, string[] userDataArray, string masterData)
     {
-        matchmakingManager.GoToMatch(startTime, roomName, false, nameArray, ratingArray, usedDataArray, masterData);
+        matchmakingManager.GoToMatch(startTime, roomName, false, nameArray, ratingArray, userDataArray, masterData);
     }
 
     public void NotifyJoinGameRoomTimeout()

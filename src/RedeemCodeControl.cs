@@ -42,30 +42,30 @@ public class RedeemCodeControl : MonoBehaviour
         if (ValteRixPlayerPrefs.GetInt("RequestedCode") >= 10)
         {
             btn.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-            StartCoroutine(SetStringsCoroutine0());
+            StartCoroutine(ShowCodeUsedText());
         }
         else
         {
             btn.SetControlState(UIButton.CONTROL_STATE.NORMAL);
-            StartCoroutine(SetStringsCoroutine1());
+            StartCoroutine(ShowInvitationText());
         }
     }
 
     public void RunCoroutine()
     {
-        StartCoroutine(SetStringsCoroutine0());
+        StartCoroutine(ShowCodeUsedText());
     }
 
     /// <summary>
     /// The text is set after a 0.1 second wait rather than at once in OnEnable.
     /// </summary>
-    private System.Collections.IEnumerator SetStringsCoroutine0()
+    private System.Collections.IEnumerator ShowCodeUsedText()
     {
         yield return new WaitForSeconds(0.1f);
         message.Text = newMessage;
     }
 
-    private System.Collections.IEnumerator SetStringsCoroutine1()
+    private System.Collections.IEnumerator ShowInvitationText()
     {
         yield return new WaitForSeconds(0.1f);
         message.Text = "REDEEM A FRIEND'S CODE AND BOTH WILL EARN";

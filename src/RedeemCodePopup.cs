@@ -21,15 +21,15 @@ public class RedeemCodePopup : MonoBehaviour
 	
 	void Start()
 	{
-		StartCoroutine(MainScript2());
+		StartCoroutine(RedeemAndClose());
 	}
 	
 	// ------------------------------------------
 	// ------------------------------------------
 	
-	System.Collections.IEnumerator MainScript2()
+	System.Collections.IEnumerator RedeemAndClose()
 	{
-		yield return StartCoroutine(MainScript());
+		yield return StartCoroutine(RedeemFriendCode());
 		
 		if(popup != null)
 		{
@@ -44,7 +44,7 @@ public class RedeemCodePopup : MonoBehaviour
 	// ------------------------------------------
 	// ------------------------------------------
 	
-	System.Collections.IEnumerator MainScript()
+	System.Collections.IEnumerator RedeemFriendCode()
 	{
 		string friendCode = "";
 		

@@ -12,13 +12,13 @@ public class ClientExample : MonoBehaviour, IMatchmakingClient
 {
     public MatchmakingManager manager;
     public bool startAutomatically;
-    private string ced;
+    private string userDataSuffix;
 
     private void Awake()
     {
         // Built in Awake so it exists before Start calls GetUserData: a random value and a
         // 10-character id, each after a "|".
-        ced = "|" + UnityEngine.Random.value + "|" + UniqueId.GenerateString(10);
+        userDataSuffix = "|" + UnityEngine.Random.value + "|" + UniqueId.GenerateString(10);
     }
     void Start()
     {
@@ -56,9 +56,7 @@ public class ClientExample : MonoBehaviour, IMatchmakingClient
         LogGUI.Log("masterData=" + masterData);
         foreach (MatchmakingPlayerData player in players)
         {
-            string userData = player.userData;
-
-            LogGUI.Log("name=" + player.playerName + " rating=" + player.rating + " s=" + userData);
+            LogGUI.Log("name=" + player.playerName + " rating=" + player.rating + " s=" + player.userData);
         }
     }
 
@@ -85,18 +83,18 @@ public class ClientExample : MonoBehaviour, IMatchmakingClient
 
     public string GetUserData(string masterData)
     {
-        int rating2;
+        int masterNumber;
         if (masterData == null)
         {
-            rating2 = 0;
+            masterNumber = 0;
         }
         else
         {
-            rating2 = int.Parse(masterData);
+            masterNumber = int.Parse(masterData);
         }
         // Squares the parsed value, so "12" gives "144" plus the suffix and null gives "0";
         // int.Parse throws on non-numeric text.
-        return ((rating2 * rating2)).ToString() + ced;
+        return (masterNumber * masterNumber).ToString() + userDataSuffix;
     }
 
     public bool IsPaid()

@@ -34,9 +34,8 @@ public class VideoDialog : MonoBehaviour
     public VideoDialog Create()
     {
         GameObject g = (GameObject)Instantiate(gameObject);  
-		VideoDialog v = g.GetComponent<VideoDialog>(); 
 
-        return v;
+        return g.GetComponent<VideoDialog>();
     }
 
     void SetTexts(string topText, string bottomText)
@@ -48,10 +47,10 @@ public class VideoDialog : MonoBehaviour
 
     void Start()
     {
-        BGMControl b1 = FindObjectOfType(typeof(BGMControl)) as BGMControl;
-        if (b1)
+        BGMControl bgm = FindObjectOfType(typeof(BGMControl)) as BGMControl;
+        if (bgm)
         {
-            b1.CancelInvoke("Check");
+            bgm.CancelInvoke("Check");
             BGMControl.sharedAudioSource.Stop();
         }
     }
@@ -304,12 +303,12 @@ public class VideoDialog : MonoBehaviour
 
     void Close()
     {
-        BGMControl b1 = FindObjectOfType(typeof(BGMControl)) as BGMControl;
-        if (b1)
+        BGMControl bgm = FindObjectOfType(typeof(BGMControl)) as BGMControl;
+        if (bgm)
         {   
             BGMControl.sharedAudioSource.Play();
-            b1.Check();
-            b1.InvokeRepeating("Check", 1, 1);
+            bgm.Check();
+            bgm.InvokeRepeating("Check", 1, 1);
         }
         SetState(State.CLOSED);
         Destroy(gameObject);

@@ -8,7 +8,7 @@ public class SceneManager : MonoBehaviour
 {
 	const float				_loadingDelay = 0.15f;
 	string					_mainScene;
-	string[]				_adictiveScene;
+	string[]				_additiveScenes;
 	AsyncOperation[]		_loadStatus;
 	
 
@@ -58,14 +58,14 @@ public class SceneManager : MonoBehaviour
 	
 	#endregion
 
-    public void GotoScene(LoadingMode loadingMode, string mainScene, params string[] adictiveScene)
+    public void GotoScene(LoadingMode loadingMode, string mainScene, params string[] additiveScenes)
     {
         _loadingMode = loadingMode;
         _isLoadingScene = false;
         _isLoadingFinished = false;
         _mainScene = mainScene;
-        _adictiveScene = (string[])adictiveScene.Clone();
-        _loadStatus = new AsyncOperation[_adictiveScene.Length + 1];
+        _additiveScenes = (string[])additiveScenes.Clone();
+        _loadStatus = new AsyncOperation[_additiveScenes.Length + 1];
         StopKamcord();
         if (_loadingMode == LoadingMode.IMMEDIATE_LOAD)
         {
@@ -115,7 +115,7 @@ public class SceneManager : MonoBehaviour
         if (mainLevel != null)
         {
             _loadStatus[levelIndex++] = mainLevel;
-            foreach (string level in _adictiveScene)
+            foreach (string level in _additiveScenes)
             {
                 _loadStatus[levelIndex++] = Application.LoadLevelAdditiveAsync(level);
             }

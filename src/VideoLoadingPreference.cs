@@ -65,7 +65,7 @@ public class VideoLoadingPreference : MonoBehaviour
             yield break;
         }      
 
-        PopulateSystemPririty(preferences);
+        PopulateSystemPriority(preferences);
         ReorderSystemPriority();
 
         for (int i = 0; i < _systemPriority.Count; i++)
@@ -80,13 +80,13 @@ public class VideoLoadingPreference : MonoBehaviour
         _parametersLoaded = true;
     }
 
-    private static void PopulateSystemPririty(Dictionary<string, int> preferences)
+    private static void PopulateSystemPriority(Dictionary<string, int> preferences)
     {
-        string[] allSupliers = { "SAMPLEVIDEOONE", "SAMPLEVIDEOTWO", "SAMPLEVIDEOTHREE", "SAMPLEVIDEOFOUR", "SAMPLEVIDEOFIVE" }; //These need to match webservices parameters
+        string[] allSuppliers = { "SAMPLEVIDEOONE", "SAMPLEVIDEOTWO", "SAMPLEVIDEOTHREE", "SAMPLEVIDEOFOUR", "SAMPLEVIDEOFIVE" }; //These need to match webservices parameters
         for (int i = 0; i < (int)VideoSupplier.Number; i++)
         {
-            if (preferences.ContainsKey(allSupliers[i]))
-                _systemPriority[i] = preferences[allSupliers[i]];
+            if (preferences.ContainsKey(allSuppliers[i]))
+                _systemPriority[i] = preferences[allSuppliers[i]];
             else
                 _systemPriority[i] = 4;
         }

@@ -44,8 +44,8 @@ public class PlayersList : MonoBehaviour {
 			carGraphicT.parent = newItemT;
 			carGraphicT.localPosition = new Vector3(carIconXOffset, carGraphicT.localPosition.y, -0.1f);
 			carGraphicT.localScale = new Vector3(carIconScale, carIconScale, 1);
-			Transform refWheelArr = carGraphicT.Find("Wheels").GetChild(0).Find("Wheel");
-			float refWheelY = refWheelArr.position.y - 0.5f * carGraphicT.localScale.y * refWheelArr.GetComponent<PackedSprite>().height;
+			Transform refWheel = carGraphicT.Find("Wheels").GetChild(0).Find("Wheel");
+			float refWheelY = refWheel.position.y - 0.5f * carGraphicT.localScale.y * refWheel.GetComponent<PackedSprite>().height;
 			float negativeY = newItemT.position.y + carIconYOffset;
 			carGraphicT.Translate(0, negativeY - refWheelY, 0);
 			break;

@@ -62,12 +62,12 @@ public static class IntegrationTapjoy
     }
 
     /// <summary>
-    /// Sets v.v to the points earned on the offer wall since the last poll, or 0. The points are
+    /// Sets amount.v to the points earned on the offer wall since the last poll, or 0. The points are
     /// spent once read, so each is given only once.
     /// </summary>
-    public static IEnumerator GetCoins(IntContainer v)
+    public static IEnumerator GetCoins(IntContainer amount)
     {
-        v.v = 0;
+        amount.v = 0;
 
         bool answered = false;
         int points = 0;
@@ -105,7 +105,7 @@ public static class IntegrationTapjoy
         if (spent)
         {
             Debug.Log("[TAPJOY] Earned " + points + " points");
-            v.v = points;
+            amount.v = points;
         }
     }
 

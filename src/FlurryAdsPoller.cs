@@ -2,20 +2,15 @@
  * Persists across scenes and every four seconds calls IntegrationFlurry.Update, but only once
  * Flurry is initialised and while no race, loading or matchmaking is under way.
  */
-using System;
 using System.Collections;
 using UnityEngine;
 
 internal class FlurryAdsPoller : MonoBehaviour
 {
-	public FlurryAdsPoller()
-	{
-	}
-
 	private void Awake()
 	{
-		UnityEngine.Object.DontDestroyOnLoad(this);
-		base.StartCoroutine(PollVideos());
+		DontDestroyOnLoad(this);
+		StartCoroutine(PollVideos());
 	}
 
 	private bool ShouldCheck()
@@ -27,7 +22,7 @@ internal class FlurryAdsPoller : MonoBehaviour
 	{
 		while (true)
 		{
-			if (IntegrationFlurry.Initd && this.ShouldCheck())
+			if (IntegrationFlurry.Initd && ShouldCheck())
 			{
 				IntegrationFlurry.Update();
 			}

@@ -2,18 +2,13 @@
  * Keeps one Flurry session open while the app is in the foreground: started on wake and resume,
  * ended on pause and destruction.
  */
-using System;
 using UnityEngine;
 
 internal class FlurryInitializer : MonoBehaviour
 {
-	public FlurryInitializer()
-	{
-	}
-
 	private void Awake()
 	{
-		UnityEngine.Object.DontDestroyOnLoad(this);
+		DontDestroyOnLoad(this);
 		IntegrationFlurry.StartSession();
 	}
 

@@ -6,10 +6,6 @@ using UnityEngine;
 
 public class HideTapjoyAd : MonoBehaviour
 {
-	public HideTapjoyAd()
-	{
-	}
-
 	private IEnumerator Start()
 	{
 		while (true)

@@ -5,7 +5,4 @@ using UnityEngine;
 
 public class IntegrationAds : MonoBehaviour
 {
-	public IntegrationAds()
-	{
-	}
 }

@@ -10,8 +10,6 @@ public class ChartBoostIntegration : MonoBehaviour
 {
 	static public ChartBoostIntegration Instance;
 	
-	private int ticks = 0;
-	
 	public static Func<bool> IsInGarageAndNotLoading;
 	
 	#region Standard methods.

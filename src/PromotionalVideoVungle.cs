@@ -6,7 +6,6 @@ public class PromotionalVideoVungle : IPromotionalVideo
 {
     private bool finished = true;
     private bool worked;
-    private float BgmOldVolume;
 
     public override IEnumerator Play(BoolContainer videoPlayed)
     {

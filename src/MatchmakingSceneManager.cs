@@ -135,7 +135,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 	{
 		RaceParameters rp = new RaceParameters(masterData);
 
-		if (rp.levelIndex < 0 || rp.levelIndex >= ((ICollection)gameProgression.tracks).Count)
+		if (rp.levelIndex < 0 || rp.levelIndex >= gameProgression.tracks.Length)
 		{
 			Debug.LogError("OnReceivedMatchData(): levelIndex " + rp.levelIndex + " is out of range.");
 			return;

@@ -11,7 +11,7 @@ public class MultiplayerResult : MonoBehaviour {
 	public Transform gamecenterItemsTransform;
 	public Transform resultsItemsTransform;
 	
-	private UnityEngine.GameObject[] cars;
+	private GameObject[] cars;
 	private GameObject[] resultItems;
 	private GameObject[] leagueItems;
 	private GameObject[] oldLeagueItems;
@@ -576,7 +576,7 @@ public class MultiplayerResult : MonoBehaviour {
 			float offset = panel.GetTransition(UIPanelManager.SHOW_MODE.DismissForward).animParams[0].vec.y;
 
 			for (int i = 0; i < oldLeagueItems.Length; i++){
-				oldLeagueItems[i].transform.localPosition = new Vector3(0, ((leagueItems.Length - i))  * itemHeight, -3 - 0.15f * i);
+				oldLeagueItems[i].transform.localPosition = new Vector3(0, (leagueItems.Length - i) * itemHeight, -3 - 0.15f * i);
 			}
 
 			for (int i = 0; i < leagueItems.Length; i++){

@@ -419,8 +419,8 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
                 totalPlayerNumber += info.playerCount;
             }
             bool paid = client.IsPaid();
-                if ((Policies.GLOBAL_MAXIMUM_PLAYERS_PAID > 0 && paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_PAID) ||
-                    (Policies.GLOBAL_MAXIMUM_PLAYERS_FREE > 0 && !paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_FREE)) {
+            if ((Policies.GLOBAL_MAXIMUM_PLAYERS_PAID > 0 && paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_PAID) ||
+                (Policies.GLOBAL_MAXIMUM_PLAYERS_FREE > 0 && !paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_FREE)) {
                 LogGUI.Log("Player number " + totalPlayerNumber + " is too much.");
                 DisconnectWaitReconnect();
             } else {
@@ -510,8 +510,8 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
             case MatchmakingState.InGameRoom:
             case MatchmakingState.NoConnection:
                 return false;
-                default:
-                        return true;
+            default:
+                return true;
         }
     }
 

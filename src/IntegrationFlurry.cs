@@ -117,13 +117,13 @@ public class IntegrationFlurry
         return promotionalVideo;
     }
 
-    public static IEnumerator GetCoins(IntContainer i)
+    public static IEnumerator GetCoins(IntContainer amount)
     {
         WWW www = new WWW("http://games.example/road_warrior_flurry/get_points.php?user=" + UniqueId.Id + "&sig=" + SHA1Hash.Hash(UniqueId.Id + "SIGNATURE_SALT_PLACEHOLDER"));
         yield return www;
         if (www.error != null)
         {
-            i.v = -1;
+            amount.v = -1;
             yield break;
         }
 
@@ -131,9 +131,9 @@ public class IntegrationFlurry
 
         int coins = -1;
         if (Int32.TryParse(answer, out coins))
-            i.v = coins;
+            amount.v = coins;
         else
-            i.v = -1;
+            amount.v = -1;
     }
 
     /////////////////////////////////////////////////////////////////////////

@@ -84,7 +84,7 @@ public class PayPerActionPolling : MonoBehaviour
 		}
 	}
 	
-	IEnumerator PollForCoinsStatus(IntContainer i)
+	IEnumerator PollForCoinsStatus(IntContainer amount)
 	{
 		while (!SponsorPayPlugin.IsReady())
 			yield return null;
@@ -98,7 +98,7 @@ public class PayPerActionPolling : MonoBehaviour
 		{
 			int delta = (int)jc.CallStatic<double>("getLastReceivedDeltaOfCoins");
 			if (delta > 0)
-				i.v = delta;
+				amount.v = delta;
 		}
 
 		yield break;

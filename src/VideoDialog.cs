@@ -106,14 +106,14 @@ public class VideoDialog : MonoBehaviour
 
             case State.OFFERING_FIRST:
                 playButton.SetActiveRecursively(true);
-                SetTexts("WATCH A VIDEO", earn10MpString);
+                SetTexts("WATCH A VIDEO", earnMpString);
                 break;
 
             case State.OFFERING_SECOND_OR_MORE:
                 playButton.SetActiveRecursively(true);
                 SetTexts(
                         "YOU HAVE EARNED MP [AMOUNT]! ANOTHER VIDEO?".Replace("[AMOUNT]", mpReward.ToString()),
-                        earn10MpString
+                        earnMpString
                     );
                 break;
 
@@ -152,7 +152,7 @@ public class VideoDialog : MonoBehaviour
         }
     }
 
-    private string earn10MpString
+    private string earnMpString
     {
         get
         {

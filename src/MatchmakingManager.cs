@@ -444,7 +444,7 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
         } else {
             string roomName = RoomName.GenerateMatchmaking();
             // Creates a visible, open room capped at the policy's matchmaking room capacity.
-            PhotonNetwork.CreateRoom(roomName, true, true, (int)Policies.MATCHMAKING_ROOM_CAPACITY);
+            PhotonNetwork.CreateRoom(roomName, true, true, Policies.MATCHMAKING_ROOM_CAPACITY);
             state = MatchmakingState.CreatingMatchmakingRoom;
         }
     }

@@ -296,8 +296,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 			return;
 		}
 
-		CarData carData = carInstantiator.GenerateCarDataForRandomMultiplayer(rp);
-		rp.carData = carData;
+		rp.carData = carInstantiator.GenerateCarDataForRandomMultiplayer(rp);
 	}
 
 	public string GetUserData(string masterData)

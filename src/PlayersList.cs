@@ -26,8 +26,7 @@ public class PlayersList : MonoBehaviour {
 	}
 	
 	public GameObject InstantiateEmptyPlayer () {
-		GameObject newItem = (GameObject) Instantiate(emptyPlayerListItem);
-		return newItem;		
+		return (GameObject) Instantiate(emptyPlayerListItem);
 	}
 	
 	public GameObject InstantiatePlayer (MatchmakingPlayerData pd, CarAndBadges cab) {

@@ -199,9 +199,7 @@ public class RedeemCodePopup : MonoBehaviour
 				yield break;
 			}
 						
-			string answer = www.text.Trim();
-			
-			string generatedCode = answer;
+			string generatedCode = www.text.Trim();
 			
 			if(generatedCode.Length > 8)
 				generatedCode = generatedCode.Substring(0,8);

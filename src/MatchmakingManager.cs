@@ -228,15 +228,15 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
 
     /// <summary>
     /// Builds peerList from three parallel arrays indexed by nameArray, so ratingArray and
-    /// usedDataArray must be at least as long. Only the peer responsible for creation runs the
+    /// userDataArray must be at least as long. Only the peer responsible for creation runs the
     /// create coroutine; all others run the join coroutine.
     /// </summary>
-    public void GoToMatch(double startTime, string roomName, bool responsibleForCreation, string[] nameArray, int[] ratingArray, string[] usedDataArray, string masterData) {
+    public void GoToMatch(double startTime, string roomName, bool responsibleForCreation, string[] nameArray, int[] ratingArray, string[] userDataArray, string masterData) {
         peerList = new MatchmakingPlayerData[nameArray.Length];
         this.masterData = masterData;
         ranCallback = false;
         for (int peerNumber = 0; peerNumber < nameArray.Length; peerNumber++) {
-            peerList[peerNumber] = new MatchmakingPlayerData(nameArray[peerNumber], ratingArray[peerNumber], usedDataArray[peerNumber]);
+            peerList[peerNumber] = new MatchmakingPlayerData(nameArray[peerNumber], ratingArray[peerNumber], userDataArray[peerNumber]);
         }
         
         if (responsibleForCreation) {
@@ -419,8 +419,8 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
                 totalPlayerNumber += info.playerCount;
             }
             bool paid = client.IsPaid();
-                if ((Policies.GLOBAL_MAXIMUM_PLAYERS_PAID > 0 && paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_PAID) ||
-                    (Policies.GLOBAL_MAXIMUM_PLAYERS_FREE > 0 && !paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_FREE)) {
+            if ((Policies.GLOBAL_MAXIMUM_PLAYERS_PAID > 0 && paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_PAID) ||
+                (Policies.GLOBAL_MAXIMUM_PLAYERS_FREE > 0 && !paid && totalPlayerNumber >= Policies.GLOBAL_MAXIMUM_PLAYERS_FREE)) {
                 LogGUI.Log("Player number " + totalPlayerNumber + " is too much.");
                 DisconnectWaitReconnect();
             } else {
@@ -444,7 +444,7 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
         } else {
             string roomName = RoomName.GenerateMatchmaking();
             // Creates a visible, open room capped at the policy's matchmaking room capacity.
-            PhotonNetwork.CreateRoom(roomName, true, true, (int)Policies.MATCHMAKING_ROOM_CAPACITY);
+            PhotonNetwork.CreateRoom(roomName, true, true, Policies.MATCHMAKING_ROOM_CAPACITY);
             state = MatchmakingState.CreatingMatchmakingRoom;
         }
     }
@@ -510,8 +510,8 @@ public class MatchmakingManager : Photon.MonoBehaviour, IMatchmakingManager
             case MatchmakingState.InGameRoom:
             case MatchmakingState.NoConnection:
                 return false;
-                default:
-                        return true;
+            default:
+                return true;
         }
     }
 

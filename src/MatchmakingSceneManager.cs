@@ -135,7 +135,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 	{
 		RaceParameters rp = new RaceParameters(masterData);
 
-		if (rp.levelIndex < 0 || rp.levelIndex >= ((ICollection)gameProgression.tracks).Count)
+		if (rp.levelIndex < 0 || rp.levelIndex >= gameProgression.tracks.Length)
 		{
 			Debug.LogError("OnReceivedMatchData(): levelIndex " + rp.levelIndex + " is out of range.");
 			return;
@@ -147,7 +147,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 		
 		if (GlobalVars.bet)
 		{
-			int currentMoney = ValteRixPlayerPrefs.GetInt("Money", 2000);
+			int currentMoney = ValteRixPlayerPrefs.GetInt("Money", GlobalVars.initialMoney);
 			ValteRixPlayerPrefs.SetInt("Money", currentMoney - RewardAmounts.GetBetAmountForLeague(GlobalVars.myLeague));
 		}
 		
@@ -296,8 +296,7 @@ public class MatchmakingSceneManager : MonoBehaviour, IMatchmakingClient
 			return;
 		}
 
-		CarData carData = carInstantiator.GenerateCarDataForRandomMultiplayer(rp);
-		rp.carData = carData;
+		rp.carData = carInstantiator.GenerateCarDataForRandomMultiplayer(rp);
 	}
 
 	public string GetUserData(string masterData)

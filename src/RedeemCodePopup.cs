@@ -21,15 +21,15 @@ public class RedeemCodePopup : MonoBehaviour
 	
 	void Start()
 	{
-		StartCoroutine(MainScript2());
+		StartCoroutine(RedeemAndClose());
 	}
 	
 	// ------------------------------------------
 	// ------------------------------------------
 	
-	System.Collections.IEnumerator MainScript2()
+	System.Collections.IEnumerator RedeemAndClose()
 	{
-		yield return StartCoroutine(MainScript());
+		yield return StartCoroutine(RedeemFriendCode());
 		
 		if(popup != null)
 		{
@@ -44,7 +44,7 @@ public class RedeemCodePopup : MonoBehaviour
 	// ------------------------------------------
 	// ------------------------------------------
 	
-	System.Collections.IEnumerator MainScript()
+	System.Collections.IEnumerator RedeemFriendCode()
 	{
 		string friendCode = "";
 		
@@ -199,9 +199,7 @@ public class RedeemCodePopup : MonoBehaviour
 				yield break;
 			}
 						
-			string answer = www.text.Trim();
-			
-			string generatedCode = answer;
+			string generatedCode = www.text.Trim();
 			
 			if(generatedCode.Length > 8)
 				generatedCode = generatedCode.Substring(0,8);
@@ -263,7 +261,7 @@ public class RedeemCodePopup : MonoBehaviour
 			yield break;
 		}
 			
-		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",2000) + 3000*friends);
+		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",GlobalVars.initialMoney) + GlobalVars.COINS_PER_FRIEND*friends);
 		ValteRixPlayerPrefs.Save(true);
 		
 		string message;
@@ -272,16 +270,16 @@ public class RedeemCodePopup : MonoBehaviour
 		{
 			if(friends == 1)
 			{
-				message = "YOU GOT " + 3000 + " CASH FROM THIS FRIEND!";
+				message = "YOU GOT " + GlobalVars.COINS_PER_FRIEND + " CASH FROM THIS FRIEND!";
 			}
 			else
 			{
-				message = "YOU GOT " + 3000 + " CASH FROM THIS FRIEND AND AN EXTRA " + 3000*(friends-1) + " CASH FROM OTHER PEOPLE!";
+				message = "YOU GOT " + GlobalVars.COINS_PER_FRIEND + " CASH FROM THIS FRIEND AND AN EXTRA " + GlobalVars.COINS_PER_FRIEND*(friends-1) + " CASH FROM OTHER PEOPLE!";
 			}
 		}
 		else
 		{
-			message = "YOU GOT " + 3000*friends + " CASH FROM " + friends + " FRIENDS WHO ENTERED YOUR CODE!";
+			message = "YOU GOT " + GlobalVars.COINS_PER_FRIEND*friends + " CASH FROM " + friends + " FRIENDS WHO ENTERED YOUR CODE!";
 		}
 		
 		yield return popup.StartCoroutine(popup.DisplayAndWaitForOK(message));

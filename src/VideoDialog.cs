@@ -34,9 +34,8 @@ public class VideoDialog : MonoBehaviour
     public VideoDialog Create()
     {
         GameObject g = (GameObject)Instantiate(gameObject);  
-		VideoDialog v = g.GetComponent<VideoDialog>(); 
 
-        return v;
+        return g.GetComponent<VideoDialog>();
     }
 
     void SetTexts(string topText, string bottomText)
@@ -48,10 +47,10 @@ public class VideoDialog : MonoBehaviour
 
     void Start()
     {
-        BGMControl b1 = FindObjectOfType(typeof(BGMControl)) as BGMControl;
-        if (b1)
+        BGMControl bgm = FindObjectOfType(typeof(BGMControl)) as BGMControl;
+        if (bgm)
         {
-            b1.CancelInvoke("Check");
+            bgm.CancelInvoke("Check");
             BGMControl.sharedAudioSource.Stop();
         }
     }
@@ -107,14 +106,14 @@ public class VideoDialog : MonoBehaviour
 
             case State.OFFERING_FIRST:
                 playButton.SetActiveRecursively(true);
-                SetTexts("WATCH A VIDEO", earn10MpString);
+                SetTexts("WATCH A VIDEO", earnMpString);
                 break;
 
             case State.OFFERING_SECOND_OR_MORE:
                 playButton.SetActiveRecursively(true);
                 SetTexts(
                         "YOU HAVE EARNED MP [AMOUNT]! ANOTHER VIDEO?".Replace("[AMOUNT]", mpReward.ToString()),
-                        earn10MpString
+                        earnMpString
                     );
                 break;
 
@@ -153,7 +152,7 @@ public class VideoDialog : MonoBehaviour
         }
     }
 
-    private string earn10MpString
+    private string earnMpString
     {
         get
         {
@@ -188,7 +187,7 @@ public class VideoDialog : MonoBehaviour
 
             int i = currentVideoPriority + 1;
             //If this video didn't work, try the next one down the chain (no reward was earned on the way)
-            for (; !videoPlayed.Value && i < 5; i++)
+            for (; !videoPlayed.Value && i < (int)VideoSupplier.Number; i++)
             {
                 LoadVideoAndChangeState(first, i);
                 if (promotionalVideo == null)
@@ -230,7 +229,7 @@ public class VideoDialog : MonoBehaviour
 
             int i = currentVideoPriority + 1;
             //If this video didn't work, try the next one down the chain (no reward was earned on the way)
-            for (; !videoPlayed.Value && i < 5; i++)
+            for (; !videoPlayed.Value && i < (int)VideoSupplier.Number; i++)
             {
                 LoadVideoAndChangeState(first, i);
                 if (promotionalVideo == null)
@@ -304,12 +303,12 @@ public class VideoDialog : MonoBehaviour
 
     void Close()
     {
-        BGMControl b1 = FindObjectOfType(typeof(BGMControl)) as BGMControl;
-        if (b1)
+        BGMControl bgm = FindObjectOfType(typeof(BGMControl)) as BGMControl;
+        if (bgm)
         {   
             BGMControl.sharedAudioSource.Play();
-            b1.Check();
-            b1.InvokeRepeating("Check", 1, 1);
+            bgm.Check();
+            bgm.InvokeRepeating("Check", 1, 1);
         }
         SetState(State.CLOSED);
         Destroy(gameObject);

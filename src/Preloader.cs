@@ -14,15 +14,15 @@ public class Preloader : MonoBehaviour {
     // Use this for initialization
     private IEnumerator Start () {
         if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
-            Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
         }
         try {
             if (ValteRixPlayerPrefs.GetInt("EarlyAdopter") == 1)
             {
                 GlobalVars.isEarlyAdopter = true;
             }
-            ValteRixPlayerPrefs.SetString("Version", "1.4.6");
-            Debug.Log("[VERSION] Version updated to 1.4.6");
+            ValteRixPlayerPrefs.SetString("Version", GameInfo.version);
+            Debug.Log("[VERSION] Version updated to " + GameInfo.version);
             if (!initialized) {
                 initialized = true;
                 InitializeMonetizationPlugins();

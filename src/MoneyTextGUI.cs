@@ -31,9 +31,9 @@ public class MoneyTextGUI : MonoBehaviour
 		changed=true;
 		switch(cartype)
 		{
-			case MoneyCarType.Big: totalMoney+=1500; break;
-			case MoneyCarType.Medium: totalMoney+=500; break;
-			case MoneyCarType.Small: totalMoney+=1000; break;
+			case MoneyCarType.Big: totalMoney+=GlobalVars.MoneyCarBigMultiplyFactor; break;
+			case MoneyCarType.Medium: totalMoney+=GlobalVars.MoneyCarMediumMultiplyFactor; break;
+			case MoneyCarType.Small: totalMoney+=GlobalVars.MoneyCarSmallMultiplyFactor; break;
 		}
 	}
 }

@@ -237,9 +237,9 @@ public class ResultScreen : MonoBehaviour
 		
 		if(RaceSettings.Instance && RaceSettings.Instance.specialRule == SpecialRule.BonusTrack)
 		{
-			SetMoneyAndDescription(info.SmallCarsDestroyed * 1000, Localization.get(Messages.SmallCarsDestroyed)+info.SmallCarsDestroyed);
-			SetMoneyAndDescription(info.MediumCarsDestroyed * 500, Localization.get(Messages.MediumCarsDestroyed)+info.MediumCarsDestroyed);
-			SetMoneyAndDescription(info.BigCarsDestroyed * 1500, Localization.get(Messages.BigCarsDestroyed)+info.BigCarsDestroyed);
+			SetMoneyAndDescription(info.SmallCarsDestroyed * GlobalVars.MoneyCarSmallMultiplyFactor, Localization.get(Messages.SmallCarsDestroyed)+info.SmallCarsDestroyed);
+			SetMoneyAndDescription(info.MediumCarsDestroyed * GlobalVars.MoneyCarMediumMultiplyFactor, Localization.get(Messages.MediumCarsDestroyed)+info.MediumCarsDestroyed);
+			SetMoneyAndDescription(info.BigCarsDestroyed * GlobalVars.MoneyCarBigMultiplyFactor, Localization.get(Messages.BigCarsDestroyed)+info.BigCarsDestroyed);
 		}
 		
 		if(RaceSettings.Instance && RaceSettings.Instance.specialRule != SpecialRule.BonusTrack)
@@ -311,9 +311,9 @@ public class ResultScreen : MonoBehaviour
 		int totalCash = rewards.cash + 
 						info.moneyFlipsDone + 
 						info.moneyCollected + 
-						(info.BigCarsDestroyed  * 1500)  + 
-						(info.SmallCarsDestroyed * 1000) + 
-						(info.MediumCarsDestroyed * 500) + 
+						(info.BigCarsDestroyed  * GlobalVars.MoneyCarBigMultiplyFactor)  + 
+						(info.SmallCarsDestroyed * GlobalVars.MoneyCarSmallMultiplyFactor) + 
+						(info.MediumCarsDestroyed * GlobalVars.MoneyCarMediumMultiplyFactor) + 
 						info.moneyCarDestroyed + 
 						moneyTrackRecord;
 		

@@ -100,8 +100,8 @@ public class Money : MonoBehaviour
 
     void Awake()
     {
-        _money = ValteRixPlayerPrefs.GetInt("Money", 2000);
-        _mp = ValteRixPlayerPrefs.GetInt("MPMoney", 10);
+        _money = ValteRixPlayerPrefs.GetInt("Money", GlobalVars.initialMoney);
+        _mp = ValteRixPlayerPrefs.GetInt("MPMoney", GlobalVars.initialMP);
 
         currentShownMoney = _money;
         currentShownMPMoney = _mp;

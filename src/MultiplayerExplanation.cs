@@ -79,7 +79,7 @@ public class MultiplayerExplanation : MonoBehaviour
 
         // A missing MPMoney key counts as 10, so a 120 refund on a device with no stored balance
         // saves 130.
-        refundMP += ValteRixPlayerPrefs.GetInt("MPMoney", 10);
+        refundMP += ValteRixPlayerPrefs.GetInt("MPMoney", GlobalVars.initialMP);
         ValteRixPlayerPrefs.SetInt("MPMoney", refundMP);
         ValteRixPlayerPrefs.Save(true);
     }

@@ -333,8 +333,8 @@ public class ResultScreen : MonoBehaviour
 		SpriteText totalMPText = rewardsNode.FindChild("TotalMP").GetComponent<SpriteText>();
 		totalMPText.Text = "MP "+rewards.mp;
 
-		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",2000) + totalCash);
-		ValteRixPlayerPrefs.SetInt("MPMoney",ValteRixPlayerPrefs.GetInt("MPMoney",10)+ rewards.mp);
+		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",GlobalVars.initialMoney) + totalCash);
+		ValteRixPlayerPrefs.SetInt("MPMoney",ValteRixPlayerPrefs.GetInt("MPMoney",GlobalVars.initialMP)+ rewards.mp);
 
 		Transform timeNode = transform.FindChild("Time");
 

@@ -55,7 +55,7 @@ public class ResultScreen : MonoBehaviour
 		// did we break our record?
 		if( levelBestTime >= info.raceTime && RaceSettings.Instance.specialRule != SpecialRule.BonusTrack )
 		{
-			moneyTrackRecord 	= 200;
+			moneyTrackRecord 	= GlobalVars.moneyPerRecord;
 			levelBestTime 		= info.raceTime;
 
 			if(RaceSettings.Instance.specialRule == SpecialRule.AllNitro)

@@ -91,7 +91,7 @@ public class CarInstantiator : MonoBehaviour
 	public int LastCarUnlocked(CarOwnedData[] carsOwned)
 	{
 		int[] carList;
-		if (GlobalVars.gameMode == 0)
+		if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 		{
 			carList = CarInstantiator.garageCars;
 		}
@@ -113,7 +113,7 @@ public class CarInstantiator : MonoBehaviour
 	public int getCarGarageIndex(int index)
 	{
 		int[] carList;
-		if (GlobalVars.gameMode == 0)
+		if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 		{
 			carList = CarInstantiator.garageCars;
 		}
@@ -135,7 +135,7 @@ public class CarInstantiator : MonoBehaviour
 	{
 		get
 		{
-			if (GlobalVars.gameMode == 0)
+			if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 			{
 				return CarInstantiator.garageCars.Length;
 			}
@@ -153,7 +153,7 @@ public class CarInstantiator : MonoBehaviour
 
 	public int MapGarageIndex(int i)
 	{
-		if (GlobalVars.gameMode == 0)
+		if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 		{
 			return CarInstantiator.garageCars[i];
 		}

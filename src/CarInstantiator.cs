@@ -454,7 +454,7 @@ public class CarInstantiator : MonoBehaviour
 		{
 			int upgradeSum = instanceData.armorUpgradeLevel + instanceData.boostUpgradeLevel + instanceData.speedUpgradeLevel + instanceData.weaponLevel;
 			int upgradeMax = car.armorUpgradeTable.Length + car.boostUpgradeTable.Length + car.speedUpgradeTable.Length + this.weaponUpgradesCount;
-			upgradeRatio = (float)upgradeSum / (float)upgradeMax;
+			upgradeRatio = (float)upgradeSum / upgradeMax;
 		}
 		Transform carTransform;
 		if (car.emptyCar)
@@ -597,16 +597,15 @@ public class CarInstantiator : MonoBehaviour
 			}
 			if (weaponPrefab != null || builtInWeapon != null)
 			{
-				WeaponFire spawnedWeapon;
+				WeaponFire weapon;
 				if (builtInWeapon == null)
 				{
-					spawnedWeapon = (UnityEngine.Object.Instantiate(weaponPrefab) as WeaponFire);
+					weapon = UnityEngine.Object.Instantiate(weaponPrefab) as WeaponFire;
 				}
 				else
 				{
-					spawnedWeapon = builtInWeapon.GetComponent<WeaponFire>();
+					weapon = builtInWeapon.GetComponent<WeaponFire>();
 				}
-				WeaponFire weapon = spawnedWeapon;
 				Transform weaponTransform = weapon.transform;
 				weaponTransform.parent = weaponParent;
 				weaponTransform.localPosition = Vector3.zero;
@@ -628,8 +627,8 @@ public class CarInstantiator : MonoBehaviour
 					EmpBullet empBullet;
 					if ((empBullet = weapon.GetComponentInChildren<EmpBullet>()) != null)
 					{
-						empBullet.explosionSize = 2f + 0.1f * (float)instanceData.weaponLevel;
-						empBullet.preExplosionTime = 1f - 0.14f * (float)instanceData.weaponLevel;
+						empBullet.explosionSize = 2f + 0.1f * instanceData.weaponLevel;
+						empBullet.preExplosionTime = 1f - 0.14f * instanceData.weaponLevel;
 					}
 				}
 				if (isPlayerCar)

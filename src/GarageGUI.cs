@@ -494,15 +494,15 @@ public class GarageGUI : MonoBehaviour
 	private void UnlockDefeatedBosses()
 	{
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossJacker") == 1)
-			inventory.UnlockCar(12);
+			inventory.UnlockCar((int)CarIndexes.CarJacker);
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossEscalade") == 1)
-			inventory.UnlockCar(8);
+			inventory.UnlockCar((int)CarIndexes.Butcher);
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossWraith") == 1)
-			inventory.UnlockCar(9);		
+			inventory.UnlockCar((int)CarIndexes.Wraith);		
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossCobra") == 1)
-			inventory.UnlockCar(10);
+			inventory.UnlockCar((int)CarIndexes.Vindicator);
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossTesla") == 1)
-			inventory.UnlockCar(15);
+			inventory.UnlockCar((int)CarIndexes.ThunderGod);
 	}
 
 	public void SetLockStatus()

@@ -78,16 +78,16 @@ public class Inventory : MonoBehaviour
 		}
 
         if (ValteRixPlayerPrefs.GetInt("DefeatedBossJacker") == 1) {
-            this.ownedParts[12].isCarOwned = true;
+            this.ownedParts[(int)CarIndexes.CarJacker].isCarOwned = true;
         }
         if (ValteRixPlayerPrefs.GetInt("DefeatedBossEscalade") == 1) {
-            this.ownedParts[8].isCarOwned = true;
+            this.ownedParts[(int)CarIndexes.Butcher].isCarOwned = true;
         }
         if (ValteRixPlayerPrefs.GetInt("DefeatedBossWraith") == 1) {
-            this.ownedParts[9].isCarOwned = true;
+            this.ownedParts[(int)CarIndexes.Wraith].isCarOwned = true;
         }
         if (ValteRixPlayerPrefs.GetInt("DefeatedBossCobra") == 1) {
-            this.ownedParts[10].isCarOwned = true;
+            this.ownedParts[(int)CarIndexes.Vindicator].isCarOwned = true;
         }
 
         this.ownedWeapons = ValteRixPlayerPrefs.GetInt("OwnedWeapons", 1);

@@ -48,7 +48,7 @@ public class GarageGUI : MonoBehaviour
 	public UIScrollList topList;
 	public UIPanel bottomList;
 	public AccountConflictScreenController _accountScreenConflictController;
-	UIListItem[] topListPool = new UIListItem[6 + maxWheelCount + 1 + maxAccessoryCount + maxStripCount + maxDecalCount];
+	UIListItem[] topListPool = new UIListItem[maxWeaponCount + maxWheelCount + maxColorCount + maxAccessoryCount + maxStripCount + maxDecalCount];
 
 	public AudioClip[] engineSounds;
 	public Popup inappPopupPrefab;

@@ -39,7 +39,7 @@ public class ColorPicker : MonoBehaviour
 			print("RED");
 			hueSelector.transform.position = new Vector3(hueScale.transform.position.x  + hueScale.GetComponent<BoxCollider>().size.x / 2, hueScale.transform.position.y, hueSelector.transform.position.z);
 		}
-		svSelector.transform.GetChild(0).GetComponent<PackedSprite>().SetColor(HSVtoRGB(new Color(color.r, color.g / 0.5f, (color.b - minV) / (maxV - minV))));
+		svSelector.transform.GetChild(0).GetComponent<PackedSprite>().SetColor(HSVtoRGB(new Color(color.r, color.g / maxS, (color.b - minV) / (maxV - minV))));
 		svSelector.transform.position = new Vector3(svSelector.transform.parent.position.x + (color.g / maxS) * svSelector.transform.parent.GetComponent<BoxCollider>().size.x - svSelector.transform.parent.GetComponent<BoxCollider>().size.x / 2, svSelector.transform.parent.position.y + ((color.b - minV) / (maxV - minV)) * svSelector.transform.parent.GetComponent<BoxCollider>().size.y - svSelector.transform.parent.GetComponent<BoxCollider>().size.y / 2, svSelector.transform.position.z);
 
 	}

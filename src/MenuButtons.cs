@@ -381,7 +381,7 @@ public class MenuButtons : MonoBehaviour {
 			// reply (done with time ≥ 0) means the device is online and the server is being
 			// updated; no reply means the device is offline.
 			Ping ping = new Ping(ValterixSettings.pingAddress);
-			yield return new WaitForSeconds(1.0f);
+			yield return new WaitForSeconds(GlobalVars.pingTestTimeout);
 			Debug.Log("Pinged: " + ping.isDone + " in " + ping.time);
 			if(ping.isDone && ping.time >= 0) {
 				StartCoroutine(rwdialog.ShowServerUpdate());

@@ -35,7 +35,7 @@ public class BossUIManager : StageButton
 	void Start ()
 	{
 		IUIObject obj = (IUIObject)botao.GetComponent(typeof(IUIObject));
-		obj.AddInputDelegate ((EZInputDelegate) OnBossBtnClick);
+		obj.AddInputDelegate (OnBossBtnClick);
 		
 		images = new List<PackedSprite>();
 		images.Add(subVindicator1);

@@ -5,7 +5,7 @@ public class ProgressBarUnit : MonoBehaviour {
 
 	public void SetState (ProgressBarStates state)
 	{
-		units[0].renderer.enabled = (state == ProgressBarStates.Inactive? true : false);
-		units[1].renderer.enabled = (state == ProgressBarStates.Active? true : false);
+		units[0].renderer.enabled = state == ProgressBarStates.Inactive;
+		units[1].renderer.enabled = state == ProgressBarStates.Active;
 	}
 }

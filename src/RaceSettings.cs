@@ -20,7 +20,7 @@ public class RaceSettings : MonoBehaviour
 	            instance = obj.AddComponent<RaceSettings>();
 				instance.playerCar = new CarDefinition();
 			}
-	        return instance as RaceSettings;
+	        return instance;
 	    }
 	}
 	

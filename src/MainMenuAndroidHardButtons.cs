@@ -12,21 +12,21 @@ public class MainMenuAndroidHardButtons : MonoBehaviour {
         	
 			Debug.Log("BRANWEL IM DEAD");
 			
-            CreditsGUI temp1 = FindObjectOfType(typeof(CreditsGUI)) as CreditsGUI;
-			CodeManager temp2 = FindObjectOfType(typeof(CodeManager)) as CodeManager;
-			Popup temp3 = FindObjectOfType(typeof(Popup)) as Popup;
+            CreditsGUI credits = FindObjectOfType(typeof(CreditsGUI)) as CreditsGUI;
+			CodeManager codeManager = FindObjectOfType(typeof(CodeManager)) as CodeManager;
+			Popup popup = FindObjectOfType(typeof(Popup)) as Popup;
 
-			if(temp3 != null)
+			if(popup != null)
 			{
-				Destroy(temp3.gameObject);
+				Destroy(popup.gameObject);
 			}
-			else if(temp1 != null)
+			else if(credits != null)
 			{
-				temp1.KillPopup();
+				credits.KillPopup();
 			}
-			else if(temp2 != null)
+			else if(codeManager != null)
 			{
-				temp2.doBackToMainMenu();
+				codeManager.doBackToMainMenu();
 			}
 			else
 			{
@@ -44,16 +44,16 @@ public class MainMenuAndroidHardButtons : MonoBehaviour {
 		
 		if( AndroidHardButtons.Menu == AndroidHardButtons.ButtonState.JustPressed) 
 		{
-			CodeManager temp2 = FindObjectOfType(typeof(CodeManager)) as CodeManager;
-			Popup temp3 = FindObjectOfType(typeof(Popup)) as Popup;
+			CodeManager codeManager = FindObjectOfType(typeof(CodeManager)) as CodeManager;
+			Popup popup = FindObjectOfType(typeof(Popup)) as Popup;
 			
-			if(temp3 != null)
+			if(popup != null)
 			{
-				Destroy(temp3.gameObject);
+				Destroy(popup.gameObject);
 			}
-			else if(temp2 != null)
+			else if(codeManager != null)
 			{
-				temp2.doBackToMainMenu();
+				codeManager.doBackToMainMenu();
 			}
 			main.gameObject.SetActiveRecursively(false);
 			credi.gameObject.SetActiveRecursively(true);

@@ -63,19 +63,19 @@ public class BossUIManager : StageButton
 	
 	private void UpdateBossImages ()
 	{
-		string car;
-		int shot;
+		string bossName;
+		int racesToWin;
 		
-		gameProgression.GetCurrentBossInfo(out car, out shot);
+		gameProgression.GetCurrentBossInfo(out bossName, out racesToWin);
 		
-		if (shot == 0) 
+		if (racesToWin == 0) 
 		{
 			foreach (PackedSprite a in images) 
 			{
 				a.animation.Stop();
 			}
 		}
-		if (shot == -1) 
+		if (racesToWin == -1) 
 		{
 			allBoss.gameObject.SetActiveRecursively(false);
 			Destroy(transform.parent.gameObject);
@@ -83,7 +83,7 @@ public class BossUIManager : StageButton
 		else 
 		{
 			allBoss.gameObject.SetActiveRecursively(true);
-			switch (car) 
+			switch (bossName) 
 			{
 				case "": 
 					Destroy(transform.parent.gameObject); 
@@ -152,7 +152,7 @@ public class BossUIManager : StageButton
 					bossNameText.Text = Localization.get(Messages.BossNameTesla);
 					break;
 				default: 
-					Debug.LogError("Not subpared for boss " + car);
+					Debug.LogError("Not subpared for boss " + bossName);
 					EnableBoss(butcher);
 					bossNameText.Text = "";
 					break;

@@ -116,19 +116,19 @@ public class Inventory : MonoBehaviour
             // copy remaining cars at the end of the list
             for (; i < newUsedParts.Length; i++) {
                 var carInstantiatorData = this.carInstantiator.GetCar(i);
-                CarData carOwnedData = new CarData();
+                CarData carData = new CarData();
 
-                carOwnedData.carIndex = i;
-                carOwnedData.accessoriesMask = 0;
-                carOwnedData.armorUpgradeLevel = 0;
-                carOwnedData.boostUpgradeLevel = 0;
-                carOwnedData.speedUpgradeLevel = 0;
-                carOwnedData.color = carInstantiatorData.initialColor;
-                carOwnedData.decalIndex = -1;
-                carOwnedData.stripIndex = -1;
-                carOwnedData.weaponIndex =  -1;
-                carOwnedData.wheelIndex = 0;
-                newUsedParts[i] = carOwnedData;
+                carData.carIndex = i;
+                carData.accessoriesMask = 0;
+                carData.armorUpgradeLevel = 0;
+                carData.boostUpgradeLevel = 0;
+                carData.speedUpgradeLevel = 0;
+                carData.color = carInstantiatorData.initialColor;
+                carData.decalIndex = -1;
+                carData.stripIndex = -1;
+                carData.weaponIndex =  -1;
+                carData.wheelIndex = 0;
+                newUsedParts[i] = carData;
             }
 			
 			this.usedParts = newUsedParts;
@@ -169,17 +169,17 @@ public class Inventory : MonoBehaviour
     {
         get
         {
-            CarInstantiatorData bestCat = carInstantiator.cars[0];
+            CarInstantiatorData bestCar = carInstantiator.cars[0];
             for (int i = 0; i < carInstantiator.cars.Length; i++)
             {
                 if (carInstantiator.cars[i] == null || carInstantiator.cars[i].type == CarType.BOSS)
                     continue;
-                if (IsCarOwned(i) && carInstantiator.cars[i].bestCarOrder >= bestCat.bestCarOrder) 
+                if (IsCarOwned(i) && carInstantiator.cars[i].bestCarOrder >= bestCar.bestCarOrder) 
                 {
-                    bestCat = carInstantiator.cars[i];
+                    bestCar = carInstantiator.cars[i];
                 }
             }
-            return bestCat;
+            return bestCar;
         }
     }
 

@@ -442,10 +442,10 @@ public class ResultScreen : MonoBehaviour
 	{
 		GameObject rewardMoney = (GameObject)Instantiate(prefabRewardMoney);
 		GameObject rewardDescription = (GameObject)Instantiate(prefabRewardDescription); 
-		SpriteText spriteText = rewardMoney.GetComponent<SpriteText>();
-		SpriteText spriteText2 = rewardDescription.GetComponent<SpriteText>();
-		spriteText.Text = s;
-		spriteText2.Text = description;
+		SpriteText moneyText = rewardMoney.GetComponent<SpriteText>();
+		SpriteText descriptionText = rewardDescription.GetComponent<SpriteText>();
+		moneyText.Text = s;
+		descriptionText.Text = description;
 		rewardsMoney.Add(rewardMoney);
 		rewardsDescription.Add(rewardDescription);
 	}

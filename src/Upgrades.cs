@@ -36,16 +36,16 @@ public class Upgrades : MonoBehaviour
 
     public void LoadUpgradesFromUsedData()
     {
-        CarInstantiator instan = this.garageGUI.carInstantiator;
-        CarInstantiatorData carData = instan.GetCar(this.inventory.currentCar);
+        CarInstantiator carInstantiator = this.garageGUI.carInstantiator;
+        CarInstantiatorData carData = carInstantiator.GetCar(this.inventory.currentCar);
 
         initialLevel = 0;
         if (this.name == "Weapon")
         {
             this.initialLevel = 0;
-            this.levelCount = instan.weaponUpgradesCount + 1;
+            this.levelCount = carInstantiator.weaponUpgradesCount + 1;
             this.currentLevel = this.inventory.usedWeaponLevel;
-            if (instan.GetCarType(this.inventory.currentCar) == CarType.BOSS)
+            if (carInstantiator.GetCarType(this.inventory.currentCar) == CarType.BOSS)
             {
                 this.currentLevel = this.levelCount - 1;
             }
@@ -55,7 +55,7 @@ public class Upgrades : MonoBehaviour
                     this.currentLevel = Mathf.Max(5, this.currentLevel);
             }
 
-            this.upgradeCost = this.currentLevel == this.levelCount - 1 ? int.MaxValue : instan.weapons[this.inventory.usedWeaponIndex].upgradeCost;
+            this.upgradeCost = this.currentLevel == this.levelCount - 1 ? int.MaxValue : carInstantiator.weapons[this.inventory.usedWeaponIndex].upgradeCost;
         }
         else if (this.name == "Boost")
         {

@@ -61,7 +61,7 @@ public class CarData
 
 	public string GetSerializedString()
 	{
-		string res =
+		return
 			carIndex +
 			"|" +
 			ColorPicker.SerializeColor(color) +
@@ -84,7 +84,6 @@ public class CarData
 			"|" +
 			weaponLevel +
 			"";
-		return res;
 	}
 
 }
@@ -147,7 +146,7 @@ public class RaceParameters
 			carDataString = String.Empty;
 		}
 
-		string res =
+		return
 			(int) raceType +
 			"#" +
 			levelIndex +
@@ -158,8 +157,6 @@ public class RaceParameters
 			"#" +
 			carDataString +
 			"";
-
-		return res;
 	}
 }
 
@@ -193,8 +190,6 @@ public class CarAndBadges
 	{
 		string carSerialized = car != null ? car.GetSerializedString() : string.Empty;
 		string badgesSerialized = badges != null ? badges.GetSerializedString() : string.Empty;
-		string res = carSerialized + "#" + badgesSerialized;
-
-		return res;
+		return carSerialized + "#" + badgesSerialized;
 	}
 }

@@ -245,8 +245,7 @@ public class SingleplayerResult : MonoBehaviour
 	/// </summary>
 	public static string FormatTime (int time)
 	{
-		string timeString = (time/6000).ToString("00") + ":" + (time/100%60).ToString("00") + ":" + (time%100).ToString("00");
-		return timeString;
+		return (time/6000).ToString("00") + ":" + (time/100%60).ToString("00") + ":" + (time%100).ToString("00");
 	}
 
 	/// <summary>

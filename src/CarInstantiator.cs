@@ -790,15 +790,13 @@ public class CarInstantiator : MonoBehaviour
 			{
 				if (car.type != CarType.BOSS)
 				{
-					Color color = car.initialColor;
-					color = ColorPicker.ConstrainColorIfWrong(color);
+					Color color = ColorPicker.ConstrainColorIfWrong(car.initialColor);
 					front.GetComponent<PackedSprite>().SetColor(color);
 				}
 			}
 			else if (car.type != CarType.BOSS)
 			{
-				Color color = usedParts.color;
-				color = ColorPicker.ConstrainColorIfWrong(color);
+				Color color = ColorPicker.ConstrainColorIfWrong(usedParts.color);
 				front.GetComponent<PackedSprite>().SetColor(color);
 			}
 		}

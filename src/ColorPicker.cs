@@ -172,8 +172,7 @@ public class ColorPicker : MonoBehaviour
         hsv.r = th < 0 ? 1 + (th) : th;
         print("SetColor2 " + hsv);
         PackedSprite car = garage.carList[garage.inventory.currentCar].FindChild("BodyGraphics").FindChild("Front").GetComponent<PackedSprite>();
-        Color c = hsv;
-        c = ConstrainColorIfWrong(c);
+        Color c = ConstrainColorIfWrong(hsv);
         print("SetColorFinal " + c);
         car.SetColor(c);
 	}

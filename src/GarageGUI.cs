@@ -330,8 +330,7 @@ public class GarageGUI : MonoBehaviour
 			if (cd.color == Color.black) {
 				if (cInst.type != CarType.BOSS)
 				{
-					Color c = cInst.initialColor;
-					c = ColorPicker.ConstrainColorIfWrong(c);
+					Color c = ColorPicker.ConstrainColorIfWrong(cInst.initialColor);
 					body.GetComponent<PackedSprite>().SetColor(c);
 				}
 			}
@@ -339,8 +338,7 @@ public class GarageGUI : MonoBehaviour
 			{
 				if (cInst.type != CarType.BOSS)
 				{
-					Color c = cd.color;
-					c = ColorPicker.ConstrainColorIfWrong(c);
+					Color c = ColorPicker.ConstrainColorIfWrong(cd.color);
 					body.GetComponent<PackedSprite>().SetColor(c);
 				}
 			}

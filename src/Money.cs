@@ -19,13 +19,13 @@ public class Money : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject temp = GameObject.Find("Money");
-                if (temp == null)
+                GameObject moneyObject = GameObject.Find("Money");
+                if (moneyObject == null)
                 {
                     return null;
                 }
 
-                instance = temp.GetComponent<Money>();
+                instance = moneyObject.GetComponent<Money>();
             }
 
             return instance;
@@ -246,10 +246,9 @@ public class Money : MonoBehaviour
     public void BuyCoins()
     {
         GameObject coin = Instantiate(coinShop) as GameObject;
-        CoinShopManager p;
-        p = coin.GetComponent<CoinShopManager>();
-        if (p != null)
-            p.StartUsingState(CoinShopState.MPtoCash);
+        CoinShopManager shop = coin.GetComponent<CoinShopManager>();
+        if (shop != null)
+            shop.StartUsingState(CoinShopState.MPtoCash);
         else
             Debug.Log("GameObject without CoinShopManager");
     }
@@ -258,10 +257,9 @@ public class Money : MonoBehaviour
     public void BuyMP()
     {
         GameObject coin = Instantiate(coinShop) as GameObject;
-        CoinShopManager p;
-        p = coin.GetComponent<CoinShopManager>();
-        if (p != null)
-            p.StartUsingState(CoinShopState.BuyMP);
+        CoinShopManager shop = coin.GetComponent<CoinShopManager>();
+        if (shop != null)
+            shop.StartUsingState(CoinShopState.BuyMP);
         else
             Debug.Log("GameObject without CoinShopManager");
     }

@@ -35,46 +35,46 @@ public class MultiplayerExplanation : MonoBehaviour
         }
 
         print("refundMP = " + refundMP);
-        var description5 = GameObject.Find("Description5");
+        var description = GameObject.Find("Description5");
         // Showing Description5 moves Description4, 6, 7 and 8 down by the same 0.3 units to make
         // room for it. The variable is reused to hold each of those objects in turn.
         if (refundMP > 0)
         {
             var movement = 0.3f;
             
-            description5.SetActiveRecursively(true);
+            description.SetActiveRecursively(true);
 
-            description5 = GameObject.Find("Description4");
-            description5.transform.position = new Vector3(
-                description5.transform.position.x,
-                description5.transform.position.y - movement,
-                description5.transform.position.z
+            description = GameObject.Find("Description4");
+            description.transform.position = new Vector3(
+                description.transform.position.x,
+                description.transform.position.y - movement,
+                description.transform.position.z
                 );
 
-            description5 = GameObject.Find("Description6");
-            description5.transform.position = new Vector3(
-                description5.transform.position.x,
-                description5.transform.position.y - movement,
-                description5.transform.position.z
+            description = GameObject.Find("Description6");
+            description.transform.position = new Vector3(
+                description.transform.position.x,
+                description.transform.position.y - movement,
+                description.transform.position.z
                 );
 
-            description5 = GameObject.Find("Description7");
-            description5.transform.position = new Vector3(
-                description5.transform.position.x,
-                description5.transform.position.y - movement,
-                description5.transform.position.z
+            description = GameObject.Find("Description7");
+            description.transform.position = new Vector3(
+                description.transform.position.x,
+                description.transform.position.y - movement,
+                description.transform.position.z
                 );
 
-            description5 = GameObject.Find("Description8");
-            description5.transform.position = new Vector3(
-                description5.transform.position.x,
-                description5.transform.position.y - movement,
-                description5.transform.position.z
+            description = GameObject.Find("Description8");
+            description.transform.position = new Vector3(
+                description.transform.position.x,
+                description.transform.position.y - movement,
+                description.transform.position.z
                 );
         }
         else
         {
-            description5.SetActiveRecursively(false);
+            description.SetActiveRecursively(false);
         }
 
         // A missing MPMoney key counts as 10, so a 120 refund on a device with no stored balance

@@ -245,7 +245,7 @@ public class ResultScreen : MonoBehaviour
 		if(RaceSettings.Instance && RaceSettings.Instance.specialRule != SpecialRule.BonusTrack)
 		{
 			SetMoneyAndDescription(rewards.cash,Localization.get(Messages.Place).Replace("[position]",info.racePosition.ToString()).
-				Replace("[numbercomplement]",numberComplement.ToString()) + potPercent);
+				Replace("[numbercomplement]",numberComplement) + potPercent);
 			if(RaceSettings.Instance.specialRule == SpecialRule.NoWeapon || RaceSettings.Instance.specialRule == SpecialRule.BonusTrack)
 			{
 				info.carsDestroyed = 0;

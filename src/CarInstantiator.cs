@@ -91,7 +91,7 @@ public class CarInstantiator : MonoBehaviour
 	public int LastCarUnlocked(CarOwnedData[] carsOwned)
 	{
 		int[] carList;
-		if (GlobalVars.gameMode == 0)
+		if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 		{
 			carList = CarInstantiator.garageCars;
 		}
@@ -113,7 +113,7 @@ public class CarInstantiator : MonoBehaviour
 	public int getCarGarageIndex(int index)
 	{
 		int[] carList;
-		if (GlobalVars.gameMode == 0)
+		if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 		{
 			carList = CarInstantiator.garageCars;
 		}
@@ -135,7 +135,7 @@ public class CarInstantiator : MonoBehaviour
 	{
 		get
 		{
-			if (GlobalVars.gameMode == 0)
+			if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 			{
 				return CarInstantiator.garageCars.Length;
 			}
@@ -153,7 +153,7 @@ public class CarInstantiator : MonoBehaviour
 
 	public int MapGarageIndex(int i)
 	{
-		if (GlobalVars.gameMode == 0)
+		if (GlobalVars.gameMode == GlobalVars.GameMode.Singleplayer)
 		{
 			return CarInstantiator.garageCars[i];
 		}
@@ -454,7 +454,7 @@ public class CarInstantiator : MonoBehaviour
 		{
 			int upgradeSum = instanceData.armorUpgradeLevel + instanceData.boostUpgradeLevel + instanceData.speedUpgradeLevel + instanceData.weaponLevel;
 			int upgradeMax = car.armorUpgradeTable.Length + car.boostUpgradeTable.Length + car.speedUpgradeTable.Length + this.weaponUpgradesCount;
-			upgradeRatio = (float)upgradeSum / (float)upgradeMax;
+			upgradeRatio = (float)upgradeSum / upgradeMax;
 		}
 		Transform carTransform;
 		if (car.emptyCar)
@@ -597,16 +597,15 @@ public class CarInstantiator : MonoBehaviour
 			}
 			if (weaponPrefab != null || builtInWeapon != null)
 			{
-				WeaponFire spawnedWeapon;
+				WeaponFire weapon;
 				if (builtInWeapon == null)
 				{
-					spawnedWeapon = (UnityEngine.Object.Instantiate(weaponPrefab) as WeaponFire);
+					weapon = UnityEngine.Object.Instantiate(weaponPrefab) as WeaponFire;
 				}
 				else
 				{
-					spawnedWeapon = builtInWeapon.GetComponent<WeaponFire>();
+					weapon = builtInWeapon.GetComponent<WeaponFire>();
 				}
-				WeaponFire weapon = spawnedWeapon;
 				Transform weaponTransform = weapon.transform;
 				weaponTransform.parent = weaponParent;
 				weaponTransform.localPosition = Vector3.zero;
@@ -628,8 +627,8 @@ public class CarInstantiator : MonoBehaviour
 					EmpBullet empBullet;
 					if ((empBullet = weapon.GetComponentInChildren<EmpBullet>()) != null)
 					{
-						empBullet.explosionSize = 2f + 0.1f * (float)instanceData.weaponLevel;
-						empBullet.preExplosionTime = 1f - 0.14f * (float)instanceData.weaponLevel;
+						empBullet.explosionSize = 2f + 0.1f * instanceData.weaponLevel;
+						empBullet.preExplosionTime = 1f - 0.14f * instanceData.weaponLevel;
 					}
 				}
 				if (isPlayerCar)
@@ -791,15 +790,13 @@ public class CarInstantiator : MonoBehaviour
 			{
 				if (car.type != CarType.BOSS)
 				{
-					Color color = car.initialColor;
-					color = ColorPicker.ConstrainColorIfWrong(color);
+					Color color = ColorPicker.ConstrainColorIfWrong(car.initialColor);
 					front.GetComponent<PackedSprite>().SetColor(color);
 				}
 			}
 			else if (car.type != CarType.BOSS)
 			{
-				Color color = usedParts.color;
-				color = ColorPicker.ConstrainColorIfWrong(color);
+				Color color = ColorPicker.ConstrainColorIfWrong(usedParts.color);
 				front.GetComponent<PackedSprite>().SetColor(color);
 			}
 		}

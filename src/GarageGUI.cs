@@ -48,7 +48,7 @@ public class GarageGUI : MonoBehaviour
 	public UIScrollList topList;
 	public UIPanel bottomList;
 	public AccountConflictScreenController _accountScreenConflictController;
-	UIListItem[] topListPool = new UIListItem[6 + maxWheelCount + 1 + maxAccessoryCount + maxStripCount + maxDecalCount];
+	UIListItem[] topListPool = new UIListItem[maxWeaponCount + maxWheelCount + maxColorCount + maxAccessoryCount + maxStripCount + maxDecalCount];
 
 	public AudioClip[] engineSounds;
 	public Popup inappPopupPrefab;
@@ -330,8 +330,7 @@ public class GarageGUI : MonoBehaviour
 			if (cd.color == Color.black) {
 				if (cInst.type != CarType.BOSS)
 				{
-					Color c = cInst.initialColor;
-					c = ColorPicker.ConstrainColorIfWrong(c);
+					Color c = ColorPicker.ConstrainColorIfWrong(cInst.initialColor);
 					body.GetComponent<PackedSprite>().SetColor(c);
 				}
 			}
@@ -339,8 +338,7 @@ public class GarageGUI : MonoBehaviour
 			{
 				if (cInst.type != CarType.BOSS)
 				{
-					Color c = cd.color;
-					c = ColorPicker.ConstrainColorIfWrong(c);
+					Color c = ColorPicker.ConstrainColorIfWrong(cd.color);
 					body.GetComponent<PackedSprite>().SetColor(c);
 				}
 			}
@@ -494,15 +492,15 @@ public class GarageGUI : MonoBehaviour
 	private void UnlockDefeatedBosses()
 	{
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossJacker") == 1)
-			inventory.UnlockCar(12);
+			inventory.UnlockCar((int)CarIndexes.CarJacker);
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossEscalade") == 1)
-			inventory.UnlockCar(8);
+			inventory.UnlockCar((int)CarIndexes.Butcher);
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossWraith") == 1)
-			inventory.UnlockCar(9);		
+			inventory.UnlockCar((int)CarIndexes.Wraith);		
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossCobra") == 1)
-			inventory.UnlockCar(10);
+			inventory.UnlockCar((int)CarIndexes.Vindicator);
 		if (ValteRixPlayerPrefs.GetInt("DefeatedBossTesla") == 1)
-			inventory.UnlockCar(15);
+			inventory.UnlockCar((int)CarIndexes.ThunderGod);
 	}
 
 	public void SetLockStatus()

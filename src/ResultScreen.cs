@@ -55,7 +55,7 @@ public class ResultScreen : MonoBehaviour
 		// did we break our record?
 		if( levelBestTime >= info.raceTime && RaceSettings.Instance.specialRule != SpecialRule.BonusTrack )
 		{
-			moneyTrackRecord 	= 200;
+			moneyTrackRecord 	= GlobalVars.moneyPerRecord;
 			levelBestTime 		= info.raceTime;
 
 			if(RaceSettings.Instance.specialRule == SpecialRule.AllNitro)
@@ -237,15 +237,15 @@ public class ResultScreen : MonoBehaviour
 		
 		if(RaceSettings.Instance && RaceSettings.Instance.specialRule == SpecialRule.BonusTrack)
 		{
-			SetMoneyAndDescription(info.SmallCarsDestroyed * 1000, Localization.get(Messages.SmallCarsDestroyed)+info.SmallCarsDestroyed);
-			SetMoneyAndDescription(info.MediumCarsDestroyed * 500, Localization.get(Messages.MediumCarsDestroyed)+info.MediumCarsDestroyed);
-			SetMoneyAndDescription(info.BigCarsDestroyed * 1500, Localization.get(Messages.BigCarsDestroyed)+info.BigCarsDestroyed);
+			SetMoneyAndDescription(info.SmallCarsDestroyed * GlobalVars.MoneyCarSmallMultiplyFactor, Localization.get(Messages.SmallCarsDestroyed)+info.SmallCarsDestroyed);
+			SetMoneyAndDescription(info.MediumCarsDestroyed * GlobalVars.MoneyCarMediumMultiplyFactor, Localization.get(Messages.MediumCarsDestroyed)+info.MediumCarsDestroyed);
+			SetMoneyAndDescription(info.BigCarsDestroyed * GlobalVars.MoneyCarBigMultiplyFactor, Localization.get(Messages.BigCarsDestroyed)+info.BigCarsDestroyed);
 		}
 		
 		if(RaceSettings.Instance && RaceSettings.Instance.specialRule != SpecialRule.BonusTrack)
 		{
 			SetMoneyAndDescription(rewards.cash,Localization.get(Messages.Place).Replace("[position]",info.racePosition.ToString()).
-				Replace("[numbercomplement]",numberComplement.ToString()) + potPercent);
+				Replace("[numbercomplement]",numberComplement) + potPercent);
 			if(RaceSettings.Instance.specialRule == SpecialRule.NoWeapon || RaceSettings.Instance.specialRule == SpecialRule.BonusTrack)
 			{
 				info.carsDestroyed = 0;
@@ -311,9 +311,9 @@ public class ResultScreen : MonoBehaviour
 		int totalCash = rewards.cash + 
 						info.moneyFlipsDone + 
 						info.moneyCollected + 
-						(info.BigCarsDestroyed  * 1500)  + 
-						(info.SmallCarsDestroyed * 1000) + 
-						(info.MediumCarsDestroyed * 500) + 
+						(info.BigCarsDestroyed  * GlobalVars.MoneyCarBigMultiplyFactor)  + 
+						(info.SmallCarsDestroyed * GlobalVars.MoneyCarSmallMultiplyFactor) + 
+						(info.MediumCarsDestroyed * GlobalVars.MoneyCarMediumMultiplyFactor) + 
 						info.moneyCarDestroyed + 
 						moneyTrackRecord;
 		
@@ -333,8 +333,8 @@ public class ResultScreen : MonoBehaviour
 		SpriteText totalMPText = rewardsNode.FindChild("TotalMP").GetComponent<SpriteText>();
 		totalMPText.Text = "MP "+rewards.mp;
 
-		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",2000) + totalCash);
-		ValteRixPlayerPrefs.SetInt("MPMoney",ValteRixPlayerPrefs.GetInt("MPMoney",10)+ rewards.mp);
+		ValteRixPlayerPrefs.SetInt("Money",ValteRixPlayerPrefs.GetInt("Money",GlobalVars.initialMoney) + totalCash);
+		ValteRixPlayerPrefs.SetInt("MPMoney",ValteRixPlayerPrefs.GetInt("MPMoney",GlobalVars.initialMP)+ rewards.mp);
 
 		Transform timeNode = transform.FindChild("Time");
 
@@ -442,10 +442,10 @@ public class ResultScreen : MonoBehaviour
 	{
 		GameObject rewardMoney = (GameObject)Instantiate(prefabRewardMoney);
 		GameObject rewardDescription = (GameObject)Instantiate(prefabRewardDescription); 
-		SpriteText spriteText = rewardMoney.GetComponent<SpriteText>();
-		SpriteText spriteText2 = rewardDescription.GetComponent<SpriteText>();
-		spriteText.Text = s;
-		spriteText2.Text = description;
+		SpriteText moneyText = rewardMoney.GetComponent<SpriteText>();
+		SpriteText descriptionText = rewardDescription.GetComponent<SpriteText>();
+		moneyText.Text = s;
+		descriptionText.Text = description;
 		rewardsMoney.Add(rewardMoney);
 		rewardsDescription.Add(rewardDescription);
 	}
